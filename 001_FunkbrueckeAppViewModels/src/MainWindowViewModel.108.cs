@@ -1,0 +1,50 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Styling;
+using Avalonia.Threading;
+using System.ComponentModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+using Funkbruecke.App.Services;
+using Funkbruecke.App.Text;
+using Funkbruecke.App.Views;
+using Funkbruecke.Core.Alarmierung;
+using Funkbruecke.Infrastructure.Cat;
+using Funkbruecke.Infrastructure.Protokoll;
+using IkeKernAsg = Funkbruecke.Core.Kern.AsgKern;
+using IkeKernFb2 = Funkbruecke.Core.Kern.Fb2Kern;
+using InA = Funkbruecke.Infrastructure.Audio.WinMmWavEingang;
+
+namespace Funkbruecke.App.ViewModels;
+
+public sealed partial class MainWindowViewModel : ViewModelBase
+{
+    /// <summary>
+    /// Raises change notifications for the proximity and scenario dialog view models so that
+    /// bindings re-read them after they are replaced.
+    /// </summary>
+    private void RaiseProximityDialogViewModelsChanged()
+    {
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(EinfachFb2NaeherungDialogViewModel)));
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(BereichNaeherungDialogViewModel)));
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(SzenarioNaeherungDialogViewModel)));
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(StoerVorlageNaeherungDialogViewModel)));
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(SzenariosDialogViewModel)));
+    }
+
+    /// <summary>
+    /// Notifies every dialog view model property, then the proximity group, so a caller that swaps
+    /// the whole set needs only this one call.
+    /// </summary>
+    private void RaiseDialogViewModelsChanged()
+    {
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(ProfilDialogViewModel)));
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(ProfilVorlagenDialogViewModel)));
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(EinstellungenNaeherungDialogViewModel)));
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(WizardDialogViewModel)));
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(MuehlenhofNaeherungDialogViewModel)));
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(VeranstaltungDialogViewModel)));
+        // The proximity dialogs are kept in their own method so they can be refreshed alone
+        // without notifying the profile and settings dialogs.
+        RaiseProximityDialogViewModelsChanged();
+    }
+}

@@ -1,0 +1,24 @@
+namespace Funkbruecke.Infrastructure.Modem;
+
+/// <summary>
+///     Ergebnis der Kernmodus-Abnahme vor CAT-/Direkt-Audio-Zugriff.
+/// </summary>
+public sealed record Fb2DirektAudioKernmodusAbnahme(
+    bool IstBestanden,
+    string Status,
+    string Detail,
+    string NaechsteAktion,
+    IReadOnlyList<Fb2DirektAudioKernmodusAbnahmePunkt> Punkte);
+
+/// <summary>
+///     Einzelner technischer Kernmodus-Abnahmepunkt.
+/// </summary>
+public sealed record Fb2DirektAudioKernmodusAbnahmePunkt(
+    string Nummer,
+    string Bereich,
+    string Status,
+    string Wert,
+    string Quelle,
+    string Anforderung,
+    string Nachweis,
+    string NaechsteAktion);

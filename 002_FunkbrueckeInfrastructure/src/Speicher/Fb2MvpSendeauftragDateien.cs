@@ -1,0 +1,19 @@
+using Funkbruecke.Core.Dekodierung;
+using Funkbruecke.Core.Kern;
+using Funkbruecke.Core.Protokoll;
+using Funkbruecke.Core.Zuverlaessigkeit;
+
+namespace Funkbruecke.Infrastructure.Speicher;
+
+public sealed record Fb2MvpSendeauftragDateien(
+    string Auftragskennung,
+    string JsonPfad,
+    string WavPfad,
+    Fb2UebertragungsModus Modus,
+    ushort Sequenznummer,
+    int SampleAnzahl,
+    int AbtastrateHz,
+    double DauerSekunden,
+    ushort RahmenPruefsumme,
+    ushort WavSamplePruefsumme,
+    ushort JsonPruefsumme);

@@ -1,0 +1,25 @@
+namespace Funkbruecke.Core.Kern;
+
+public sealed record Fb2DirektBetriebsbereitschaftLage(
+    string EigeneStation,
+    string ZielStation,
+    bool ZielGueltig,
+    bool FrequenzFreigegeben,
+    string FrequenzText,
+    bool BetriebsartVorhanden,
+    string Betriebsart,
+    int SendeleistungWatt,
+    int MaximaleLeistungWatt,
+    bool AudioEingangGewaehlt,
+    bool AudioEingangAktiv,
+    bool DauerRxAktiv,
+    bool AudioAusgangGewaehlt,
+    bool KanalpruefungAktiv,
+    bool Fb1HorchfensterAktiv,
+    bool PttAus,
+    bool CatVerbunden,
+    bool CatBeschaeftigt,
+    bool EchteCatPttFreigegeben,
+    bool SendesicherheitOk,
+    string Sendesicherheitswarnung,
+    bool HatSendetextOderAuftrag);

@@ -1,0 +1,8 @@
+namespace Funkbruecke.Core.Kern;
+
+public sealed record Fb2DirektBetriebsbereitschaftPunkt(
+    string Name,
+    bool Ok,
+    bool Kritisch,
+    string Detail,
+    string NaechsteAktion);

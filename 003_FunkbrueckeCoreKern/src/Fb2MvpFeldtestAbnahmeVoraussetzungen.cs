@@ -1,0 +1,26 @@
+namespace Funkbruecke.Core.Kern;
+
+public sealed record Fb2MvpFeldtestAbnahmeVoraussetzungen(
+    bool StartRollencheckBereit,
+    string StartRollencheckNachweis,
+    bool TestTxGesendet,
+    bool PassiveBeobachtungAktiv,
+    bool PassiveBeobachtungAbgeschlossen,
+    bool GegenstationsRxBestaetigt,
+    bool AckNackAntwortGesendet,
+    bool AckNackRxZugeordnet,
+    bool AckNackAuftragsbindungBestaetigt,
+    bool AckNackAuftragsbindungGesperrt,
+    bool RundlaufVollstaendig,
+    string RundlaufAmpel,
+    bool TimeoutFehlerOderTimeoutVorhanden,
+    string TimeoutAmpel,
+    bool KeineAutomatik,
+    bool QsoAssistentBereit,
+    bool QsoAssistentHatSperren,
+    bool QsoProtokollVorhanden,
+    bool QsoProtokollVollstaendig,
+    string QsoProtokollId,
+    bool ProduktiverTxBleibtGesperrt,
+    bool PttAktiv,
+    bool SendepfadLaeuft);

@@ -1,0 +1,38 @@
+using System;
+
+namespace Funkbruecke.Core.Kern;
+
+public sealed record FunkbrueckeBetaFolgebelegFb2MvpZweiStationenPassiveTestTxBeobachtung(
+    string Status,
+    bool BeobachtungAktiv,
+    bool BeobachtungAbgeschlossen,
+    bool TestTxGesendet,
+    bool PassiveRxBereit,
+    bool ErwarteterAckNackRahmenBekannt,
+    bool AckNackEmpfangen,
+    bool BeobachtungsfensterAktiv,
+    bool BeobachtungsfensterAbgelaufen,
+    bool AutomatischeAntwortBleibtGesperrt,
+    bool ProduktiverFb2TxWeiterGesperrt,
+    string EigeneStation,
+    string Gegenstation,
+    string Stationspaar,
+    long FrequenzHz,
+    Fb2Betriebsprofil Betriebsprofil,
+    Fb2UebertragungsModus MvpModus,
+    string Profil,
+    string Modus,
+    string Testkennung,
+    string Auftragskennung,
+    ushort Sequenznummer,
+    string ErwarteterTxRahmen,
+    string ErwarteterAckNackRahmen,
+    int BeobachtungsfensterSekunden,
+    DateTimeOffset? TestTxGesendetAm,
+    int RestfensterSekunden,
+    int Pruefpunkte,
+    int BlockierendePunkte,
+    string Kurzfassung,
+    string Beobachtungszeile,
+    string NaechsteAktion,
+    System.Collections.Generic.IReadOnlyList<FunkbrueckeBetaFolgebelegFb2MvpZweiStationenTestpunkt> Punkte);

@@ -1,0 +1,5 @@
+namespace Funkbruecke.Core.Kern;
+
+public static partial class FunkbrueckeFeldtestBeta
+{
+}

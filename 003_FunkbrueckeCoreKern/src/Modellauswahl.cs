@@ -1,0 +1,1 @@
+namespace Funkbruecke.Core.Kern;
