@@ -1,6 +1,3 @@
-using Funkbruecke.Core.Protocol;
-using Funkbruecke.Core.Chronicle;
-
 namespace Funkbruecke.App.ViewModels;
 
 /// <summary>

@@ -12,8 +12,6 @@ namespace Funkbruecke.App.ViewModels
 {
     public partial class MainWindowViewModel : ViewModelBase
     {
-        private string EigenesRufzeichen { get; }
-
         [RelayCommand]
         private void SpeichereFb2Feldnachweis()
         {
@@ -254,7 +252,7 @@ namespace Funkbruecke.App.ViewModels
                 EinfachFb2ZweiInstanzenNaechsteAktion = "Station B im zweiten Fenster mit dem Station-B-Profil starten; danach Station A eine kurze Nachricht vorbereiten lassen.";
                 EinfachFb2ZweiInstanzenKurzablauf = "Kurzablauf: " + Fb2ZweiFensterAblauf.Kurztext(EigenesRufzeichen, gegenstation);
                 EinfachFb2ZweiInstanzenBedienhilfe = "Austauschordner: " + ordner + ". Nur `Als Sender ablegen` und `Als Empfänger lesen` benutzen; echte PTT bleibt aus.";
-                SetzeFb2ZweiFensterAbnahme(0, $"A={EigenesRufzeichen}, B={gegenstation}.", Fb2ZweiFensterAntwort.Unbekannt);
+                SetzeFb2ZweiFensterAbnahme(0, $"A={EigenesRufzeichen}, B={gegenstation}.", Fb2ZweiFensterAntwort.Offen);
                 EinfachFb2AustauschSchutzStatus = "Austauschschutz: Sitzung neu gestartet, eigene und bereits gelesene Dateien werden übersprungen.";
                 ProfilStatus = $"QSO-Simulationsprofile bereit: {Path.GetFileName(profilA)} / {Path.GetFileName(profilB)}.";
                 AktualisiereKanalFreiStatus();
@@ -267,7 +265,7 @@ namespace Funkbruecke.App.ViewModels
                 EinfachFb2ZweiInstanzenStatus = "QSO-Simulation: Vorbereitung fehlgeschlagen.";
                 EinfachFb2ZweiInstanzenDetail = hoererfassungFehler.Message;
                 EinfachFb2ZweiInstanzenBedienhilfe = "Vorbereitung prüfen; ohne Profile und Austauschordner keine QSO-Simulation starten.";
-                SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Unbekannt, hoererfassungFehler.Message);
+                SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Offen, hoererfassungFehler.Message);
                 SetzeFb2Fehlerhilfe("Zwei-Instanzen-Vorbereitung", hoererfassungFehler.Message);
                 FuegeDiagnoseHinzu("FB2-Zwei-Instanzen", "Fehler", hoererfassungFehler.Message);
             }
@@ -285,7 +283,7 @@ namespace Funkbruecke.App.ViewModels
                 {
                     EinfachFb2AustauschStatus = "Austausch gesperrt: keine FB2-Nachricht vorhanden.";
                     EinfachFb2AustauschDatei = "Zuerst eine Nachricht vorbereiten oder eine FB2-Datei importieren.";
-                    SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Unbekannt, EinfachFb2AustauschDatei);
+                    SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Offen, EinfachFb2AustauschDatei);
                     SetzeFb2Fehlerhilfe("Austausch exportieren", EinfachFb2AustauschDatei);
                     return;
                 }
@@ -296,7 +294,7 @@ namespace Funkbruecke.App.ViewModels
                 {
                     EinfachFb2AustauschStatus = "Austausch gesperrt: FB2-Inhalt ist ungültig.";
                     EinfachFb2AustauschDatei = rahmenFehler;
-                    SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Unbekannt, rahmenFehler);
+                    SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Offen, rahmenFehler);
                     SetzeFb2Fehlerhilfe("Austausch exportieren", rahmenFehler);
                     return;
                 }
@@ -328,7 +326,7 @@ namespace Funkbruecke.App.ViewModels
             {
                 EinfachFb2AustauschStatus = "Austausch: Schreiben fehlgeschlagen.";
                 EinfachFb2AustauschDatei = hoererfassungFehler.Message;
-                SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Unbekannt, hoererfassungFehler.Message);
+                SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Offen, hoererfassungFehler.Message);
                 SetzeFb2Fehlerhilfe("Austausch exportieren", hoererfassungFehler.Message);
                 FuegeDiagnoseHinzu("FB2-Austausch", "Fehler", hoererfassungFehler.Message);
             }
@@ -346,7 +344,7 @@ namespace Funkbruecke.App.ViewModels
                 {
                     EinfachFb2AustauschStatus = "Austausch gesperrt: Ordner fehlt.";
                     EinfachFb2AustauschDatei = ordner;
-                    SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Unbekannt, "Austauschordner fehlt.");
+                    SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Offen, "Austauschordner fehlt.");
                     SetzeFb2Fehlerhilfe("Austausch importieren", "QSO-Simulation zuerst vorbereiten, dann erneut lesen.");
                     return;
                 }
@@ -358,7 +356,7 @@ namespace Funkbruecke.App.ViewModels
                     EinfachFb2AustauschStatus = "Austausch: keine neue passende FB2-Datei gefunden.";
                     EinfachFb2AustauschDatei = fund;
                     EinfachFb2AustauschSchutzStatus = fund;
-                    SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Unbekannt, fund);
+                    SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Offen, fund);
                     SetzeFb2Fehlerhilfe("Austausch importieren", fund);
                     return;
                 }
@@ -383,7 +381,7 @@ namespace Funkbruecke.App.ViewModels
             {
                 EinfachFb2AustauschStatus = "Austausch: Lesen fehlgeschlagen.";
                 EinfachFb2AustauschDatei = hoererfassungFehler.Message;
-                SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Unbekannt, hoererfassungFehler.Message);
+                SetzeFb2ZweiFensterAbnahme(0, null, Fb2ZweiFensterAntwort.Offen, hoererfassungFehler.Message);
                 SetzeFb2Fehlerhilfe("Austausch importieren", hoererfassungFehler.Message);
                 FuegeDiagnoseHinzu("FB2-Austausch", "Fehler", hoererfassungFehler.Message);
             }

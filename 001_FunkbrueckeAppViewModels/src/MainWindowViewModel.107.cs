@@ -2,13 +2,8 @@ using System.IO.Compression;
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.Core.Common;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Stellwerk;
 using Funkbruecke.Infrastructure.Audio;
-using Funkbruecke.Infrastructure.Sicherheit;
-using Funkbruecke.Infrastructure.Speichern;
-using Funkbruecke.Infrastructure.Stellwerk;
 
 namespace Funkbruecke.App.ViewModels;
 

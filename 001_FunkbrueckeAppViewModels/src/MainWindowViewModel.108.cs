@@ -4,15 +4,8 @@ using Avalonia.Styling;
 using Avalonia.Threading;
 using System.ComponentModel;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Funkbruecke.App.Services;
-using Funkbruecke.App.Text;
 using Funkbruecke.App.Views;
-using Funkbruecke.Core.Alarmierung;
 using Funkbruecke.Infrastructure.Cat;
-using Funkbruecke.Infrastructure.Protokoll;
-using IkeKernAsg = Funkbruecke.Core.Kern.AsgKern;
-using IkeKernFb2 = Funkbruecke.Core.Kern.Fb2Kern;
-using InA = Funkbruecke.Infrastructure.Audio.WinMmWavEingang;
 
 namespace Funkbruecke.App.ViewModels;
 

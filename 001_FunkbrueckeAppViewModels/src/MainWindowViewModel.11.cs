@@ -5,18 +5,9 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Services;
-using Funkbruecke.Core.Diagnose;
-using Funkbruecke.Core.Infrastruktur;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Modulation;
 using Funkbruecke.Infrastructure;
 using Funkbruecke.Infrastructure.Audio;
-using Funkbruecke.Infrastructure.CatPtt;
-using CoreAudioEingang = Funkbruecke.Core.Infrastruktur.AudioEingang;
-using CoreAudioGeraet = Funkbruecke.Core.Infrastruktur.AudioGeraet;
-using CoreIGeraeteDiagnose = Funkbruecke.Core.Infrastruktur.IGeraeteDiagnose;
-using CoreWavDateiAudioEingang = Funkbruecke.Core.Infrastruktur.WavDateiAudioEingang;
 
 namespace Funkbruecke.App.ViewModels;
 

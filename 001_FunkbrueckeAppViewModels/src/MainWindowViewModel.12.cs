@@ -12,11 +12,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Audio;
-using Funkbruecke.Infrastructure.Fb1;
-using Funkbruecke.Infrastructure.Fb2;
-using Funkbruecke.Infrastructure.Profiles;
-using Funkbruecke.Infrastructure.Rig;
-using Funkbruecke.Infrastructure.Transport.Audio;
 
 namespace Funkbruecke.App.ViewModels;
 
@@ -344,7 +339,7 @@ public partial class MainWindowViewModel : ViewModelBase
             // result replaces the status and next action set just above. Only a confirmed answer
             // counts as passed; "none" and "negative" both report failure.
             var finaleAbnahme = Fb2ZweiFensterAblauf.BewerteAbnahme(4, antwort);
-            EinfachFb2ZweiInstanzenSchrittStatus = antwort == Fb2ZweiFensterAntwort.Bestaetigt
+            EinfachFb2ZweiInstanzenSchrittStatus = antwort == Fb2ZweiFensterAntwort.Ok
                 ? "Schritt 6/6: Antwortdatei gelesen, Abnahme bestanden."
                 : "Schritt 6/6: Antwortdatei gelesen, Abnahme fehlgeschlagen.";
             EinfachFb2ZweiInstanzenNaechsteAktion = finaleAbnahme.NaechsteAktion;
@@ -369,7 +364,7 @@ public partial class MainWindowViewModel : ViewModelBase
     private void SetzeFb2ZweiFensterAbnahme(
         int abgeschlosseneSchritte,
         string? detailPraefix = null,
-        Fb2ZweiFensterAntwort antwort = Fb2ZweiFensterAntwort.Keine,
+        Fb2ZweiFensterAntwort antwort = Fb2ZweiFensterAntwort.Offen,
         string? fehler = null)
     {
         var abnahme = Fb2ZweiFensterAblauf.BewerteAbnahme(abgeschlosseneSchritte, antwort, fehler);
@@ -463,12 +458,12 @@ public partial class MainWindowViewModel : ViewModelBase
                 out _) ||
             rueckmeldung is null)
         {
-            return Fb2ZweiFensterAntwort.Keine;
+            return Fb2ZweiFensterAntwort.Offen;
         }
 
         return rueckmeldung.Art == Fb2MvpRueckmeldungArt.Ok
-            ? Fb2ZweiFensterAntwort.Bestaetigt
-            : Fb2ZweiFensterAntwort.Negativ;
+            ? Fb2ZweiFensterAntwort.Ok
+            : Fb2ZweiFensterAntwort.Wiederholen;
     }
 
     private static string BeschreibeFb2RueckmeldeRahmenKurz(Fb2Rahmen rahmen)

@@ -8,8 +8,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     [RelayCommand]
     private void AktualisiereMesh()
     {

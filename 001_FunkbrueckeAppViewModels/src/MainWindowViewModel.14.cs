@@ -9,7 +9,6 @@ using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.App.Services;
 using Funkbruecke.Infrastructure.Audio;
 
 namespace Funkbruecke.App.ViewModels;

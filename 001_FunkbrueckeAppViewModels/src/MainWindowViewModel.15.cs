@@ -7,13 +7,8 @@ using System.Text.Json;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.Core.Dsp;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Audio;
-using Funkbruecke.Infrastructure.Diagnostik;
-using Funkbruecke.Infrastructure.Fecs;
-using Funkbruecke.Infrastructure.Identifikation;
-using Funkbruecke.Infrastructure.Laborbericht;
 using Funkbruecke.Infrastructure.Speicher;
 
 namespace Funkbruecke.App.ViewModels;

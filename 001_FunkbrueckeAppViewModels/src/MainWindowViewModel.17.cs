@@ -11,8 +11,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     /// <summary>
     /// Erstellt für einen reinen FB2-Rundlauf einen offensichtlichen Laboreintrag, ohne Audio vorzutäuschen.
     /// </summary>
@@ -429,7 +427,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // 65535 at 65535 rather than wrapping.
         _rxSequenz++;
         var nutzlast = MeshStatusCodec.Kodiere(status);
-        var paket = new FunkbrueckePaket(1, PaketTyp.MeshStatus, PaketPrioritaet.Spaeter, (ushort)Math.Clamp(_rxSequenz, 0, 65535), "DF2MESH", BroadcastRufzeichen, DateTimeOffset.UtcNow.ToUnixTimeSeconds(), false, nutzlast, "");
+        var paket = new FunkbrueckePaket(1, PaketTyp.MeshStatus, PaketPrioritaet.Routine, (ushort)Math.Clamp(_rxSequenz, 0, 65535), "DF2MESH", BroadcastRufzeichen, DateTimeOffset.UtcNow.ToUnixTimeSeconds(), false, nutzlast, "");
         var kodiert = FunkbrueckePaketCodec.Kodiere(paket);
         // The encoded frame is written to the receive input field and then fed through the normal
         // receive path, as a real reception would be.

@@ -6,16 +6,9 @@ using System.Threading.Tasks;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Services;
-using Funkbruecke.Core.Applikation;
-using Funkbruecke.Core.Diagnose;
-using Funkbruecke.Core.Domaene;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Audio;
-using Funkbruecke.Infrastructure.Bake;
 using Funkbruecke.Infrastructure.Modem;
-using Funkbruecke.Infrastructure.Persistierung;
-using Funkbruecke.Infrastructure.Settings;
 
 namespace Funkbruecke.App.ViewModels;
 

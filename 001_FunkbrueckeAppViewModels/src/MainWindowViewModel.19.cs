@@ -1,11 +1,8 @@
 using Avalonia.Controls;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Services;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Audio;
-using Funkbruecke.Infrastructure.Funk;
-using Funkbruecke.Infrastructure.Netzwerkabstraktion;
 using Funkbruecke.Infrastructure.Speicher;
 
 namespace Funkbruecke.App.ViewModels;

@@ -7,65 +7,13 @@ using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Audio;
 using Funkbruecke.Infrastructure.Cat;
-using Funkbruecke.Infrastructure.Fernsteuerung;
 using Funkbruecke.Infrastructure.Modem;
-using Funkbruecke.Infrastructure.Protokoll;
-using Funkbruecke.Infrastructure.Sicherheit;
 using Funkbruecke.Infrastructure.Speicher;
-using Funkbruecke.Infrastructure.Win32;
 
 namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private const string LeitstationRufzeichen = "Q0XYZ";
-    private const int MaxDateiTransfersAnzeige = 50;
-
-    private static readonly IReadOnlyList<Fb2UebertragungsModus> UnterstuetzteFb2AudioModi =
-    [
-        Fb2UebertragungsModus.Bps100,
-        Fb2UebertragungsModus.Bps100Robust
-    ];
-
-    private readonly Fb2LaborUebertragung _fb2LaborUebertragung;
-    private readonly Fb2MvpSendeauftragSpeicher _fb2MvpSendeauftragSpeicher;
-    private readonly Fb2MvpQsoProtokollSpeicher _fb2MvpQsoProtokollSpeicher;
-    private readonly Fb2MvpFeldtestAbnahmeProtokollSpeicher _fb2MvpFeldtestAbnahmeProtokollSpeicher;
-    private int _sequenz;
-    private string _letzterFb2MvpSendeauftragJsonPfad = string.Empty;
-    private bool _fb2MvpLetzterSendeauftragBereit;
-    private bool _fb2MvpLetztesSendeauftragArtefaktGespeichert;
-    private bool _fb2MvpLetzteSendeauftragWavRxGeprueft;
-    private bool _fb2MvpLetzteSendeauftragWavRxPasst;
-    private int _fb2MvpLetzteSendeauftragWavRxAbweichungen;
-    private bool _fb2MvpProduktiverTxBleibtGesperrt = true;
-    private FunkbrueckeBetaFolgebelegFb2MvpZweiStationenAckNackAuftragsbindung? _fb2MvpLetzteAckNackAuftragsbindung;
-    private FunkbrueckeBetaFolgebelegFb2MvpZweiStationenEinzelschrittTestauftrag? _fb2MvpLetzterTestTxAuftrag;
-    private FunkbrueckeBetaFolgebelegFb2MvpZweiStationenHarteTestTxFreigabe? _fb2MvpLetzteHarteTestTxFreigabe;
-    private FunkbrueckeBetaFolgebelegFb2MvpFeldtestStartRollencheck? _fb2MvpLetzterStartRollencheck;
-
-    private string EigenesRufzeichen { get; } = "Q0ABC";
-    public ObservableCollection<Fb2MvpBetriebsfreigabePunktZeile> Fb2MvpSendeauftragPunkte { get; } = new();
-    public ObservableCollection<Fb2MvpBetriebsfreigabePunktZeile> Fb2MvpSendeauftragWavRxPunkte { get; } = new();
-    public bool PttAktiv { get; set; }
-    public string SendeText { get; set; } = "Funkbrücke Test.";
-    public bool SendemotorEchtePttFreigegeben { get; set; }
-    public AudioGeraet? AusgewaehlterAudioAusgang { get; set; }
-    public string PaketStatus { get; set; } = "Kein Paket vorbereitet.";
-    public bool Fb2TestaudioFreigegeben { get; set; }
-    public string Fb2MvpSendeauftragStatus { get; set; } = "FB2-MVP-Sendeauftrag prüft noch.";
-    public string Fb2MvpSendeauftragDetails { get; set; } = "Voraussetzungen werden beim ersten lokalen Lauf eingesammelt.";
-    public string Fb2MvpSendeauftragRahmen { get; set; } = "Rahmen: noch keiner vorhanden.";
-    public string Fb2MvpSendeauftragArtefaktStatus { get; set; } = "FB2-MVP-Sendeauftrag-Artefakt: noch nicht geschrieben.";
-    public string Fb2MvpSendeauftragWavRxStatus { get; set; } = "FB2-MVP-WAV-RX: noch kein prüfbares Artefakt.";
-    public string Fb2MvpSendeauftragAmpelStatus { get; set; } = "FB2-MVP-Kette: Ampel Rot bis Auftrag, Artefakt und WAV/RX-Rückprüfung passen.";
-    public string Fb2MvpFeldtestAbnahmeProtokollStatus { get; set; } = "FB2-MVP-Abnahme-Protokoll noch nicht erzeugt oder geladen.";
-    public string Fb2MvpFeldtestAbnahmeProtokollVorschau { get; set; } = "Keine JSON-/HTML-Datei ausgewählt.";
-    public string Fb2MvpFeldtestAbnahmeProtokollPruefung { get; set; } = "Abnahme-Protokoll noch nicht geprüft.";
-    public string Fb2MvpFeldtestAbnahmeProtokollPrueffaelle { get; set; } = "Abnahme-Protokoll-Prüffälle noch nicht erzeugt.";
-    public bool KanalFreiPruefungAktiv { get; set; } = true;
-    public bool Fb1HorchfensterAktiv { get; set; } = true;
-
     private void AktualisiereFb2MvpFeldtestAbnahmeProtokollPrueffaelle(string jsonPfad, bool diagnose)
     {
         try

@@ -4,15 +4,8 @@ using CommunityToolkit.Mvvm.Input;
 using System;
 using System.Text.Json;
 using System.Text.Encodings.Web;
-using Funkbruecke.Core.Audio;
-using Funkbruecke.Core.Packet;
-using Funkbruecke.Core.Protocol;
-using Funkbruecke.Core.Radio;
 using Funkbruecke.Infrastructure.Audio;
 using Funkbruecke.Infrastructure.Cat;
-using Funkbruecke.Infrastructure.Compatibility;
-using Funkbruecke.Infrastructure.History;
-using Funkbruecke.Infrastructure.AppPaths;
 
 namespace Funkbruecke.App.ViewModels
 {

@@ -7,23 +7,14 @@ using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Sicherheit;
-using Funkbruecke.Core.Telemetrie;
 using Funkbruecke.Infrastructure.Audio;
 using Funkbruecke.Infrastructure.Cat;
-using Funkbruecke.Infrastructure.Datenschutz;
-using Funkbruecke.Infrastructure.Hilfe;
-using Funkbruecke.Infrastructure.Instanz;
-using Funkbruecke.Infrastructure.Laufzeit;
-using Funkbruecke.Infrastructure.NodeCenter;
 using Funkbruecke.Infrastructure.Speicher;
 
 namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     [RelayCommand]
     private async Task PruefeFb2MeshLiveLast()
     {

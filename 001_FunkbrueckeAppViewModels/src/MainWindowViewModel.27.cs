@@ -9,8 +9,6 @@ using System.Linq;
 namespace Funkbruecke.App.ViewModels;
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     /// <summary>
     /// Rebuilds the list of adaptive-mode rule checks from scratch. Each step records OK or Sperre,
     /// and the overall status is "bereit" only if every step is OK. The overall mesh check later

@@ -95,7 +95,7 @@ public partial class MainWindowViewModel
         _rxSequenz++;
         var testPaket = ErzeugeEmpfangsTestPaket(
             PaketTyp.AesMessageDatenpaket,
-            PaketPrioritaet.Normal,
+            PaketPrioritaet.Routine,
             "2-FSK-Empfangstest: Audio wurde demoduliert und als FB1 übernommen.");
         var rahmen = FunkbrueckePaketCodec.Kodiere(testPaket);
         var audioSamples = _modem.ErzeugeGerahmteAudioSamples(

@@ -15,14 +15,10 @@ using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Protokoll;
 using Funkbruecke.Infrastructure.Audio;
 using Funkbruecke.Infrastructure.Cat;
-using Funkbruecke.Infrastructure.Logging;
 using Funkbruecke.Infrastructure.Modem;
-using Funkbruecke.Infrastructure.Simulation;
 using Funkbruecke.Infrastructure.Speicher;
-using Funkbruecke.Infrastructure.Transport;
 
 namespace Funkbruecke.App.ViewModels;
 

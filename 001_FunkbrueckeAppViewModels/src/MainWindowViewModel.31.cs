@@ -8,8 +8,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     /// <summary>
     /// Queues the missing chunks of a file from the send buffer for a direct resend to the given
     /// target. If the file is not in the buffer, only a "fehlt" row and a diagnostic entry are
@@ -54,7 +52,7 @@ public partial class MainWindowViewModel : ViewModelBase
             var paket = new FunkbrueckePaket(
                 Version: 1,
                 Typ: PaketTyp.DateiChunk,
-                Prioritaet: PaketPrioritaet.Normal,
+                Prioritaet: PaketPrioritaet.Routine,
                 Sequenznummer: (ushort)Math.Clamp(_sequenz, 0, 65535),
                 Absender: EigenesRufzeichen,
                 Ziel: ziel,
@@ -123,7 +121,7 @@ public partial class MainWindowViewModel : ViewModelBase
             MeshWeiterleitungGueltigSekunden);
         MerkeMeshPaket(weiterleitung, "Mesh-Datei-NACK vorbereitet");
 
-        var paket = ErzeugeMeshPaket(route.NaechsterHop, weiterleitung, PaketPrioritaet.Normal);
+        var paket = ErzeugeMeshPaket(route.NaechsterHop, weiterleitung, PaketPrioritaet.Routine);
         var rahmen = FunkbrueckePaketCodec.Kodiere(paket);
         var inhalt = ergebnis.Dateiname + ": fehlend " + FormatiereChunkListe(ergebnis.FehlendeChunkIndizes);
         // Inserting at position 0 sends the NACK before anything already waiting. The text
@@ -213,7 +211,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshWeiterleitungGueltigSekunden);
             MerkeMeshPaket(weiterleitung, "Mesh-Datei-Wiederaufnahme vorbereitet");
 
-            var paket = ErzeugeMeshPaket(route.NaechsterHop, weiterleitung, PaketPrioritaet.Normal);
+            var paket = ErzeugeMeshPaket(route.NaechsterHop, weiterleitung, PaketPrioritaet.Routine);
             var rahmen = FunkbrueckePaketCodec.Kodiere(paket);
             var chunkInhalt = DateiMeshTransferCodec.ErzeugeChunkKurztext(chunk) + " Wiederaufnahme";
             Sendewarteschlange.Insert(0, new SendeAuftrag(

@@ -11,11 +11,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Cat;
-using Funkbruecke.Infrastructure.MeshbrethreteNativ;
-using Funkbruecke.Infrastructure.Nachweis;
 using Funkbruecke.Infrastructure.Netz;
-using Funkbruecke.Infrastructure.Profile;
-using Funkbruecke.Infrastructure.Zwei;
 
 namespace Funkbruecke.App.ViewModels;
 

@@ -7,14 +7,10 @@ using System.Runtime.InteropServices;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Avalonia.Threading;
-using Funkbruecke.Core.Konfiguration;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Modell;
 using Funkbruecke.Infrastructure.Audio;
 using Funkbruecke.Infrastructure.Cat;
 using Funkbruecke.Infrastructure.Modem;
-using Funkbruecke.Infrastructure.Plattform;
-using Funkbruecke.Infrastructure.TextToSpeech;
 
 namespace Funkbruecke.App.ViewModels;
 

@@ -12,8 +12,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; } = "DN0XYZ";
-
     private Funkbruecke.Core.Kern.FunkbrueckePaket ErzeugeChatPaket(string text)
     {
         return ErzeugeChatPaket(text, LeitstationRufzeichen);
@@ -24,7 +22,7 @@ public partial class MainWindowViewModel : ViewModelBase
         return new Funkbruecke.Core.Kern.FunkbrueckePaket(
             ProtokollVersion: 1,
             Typ: PaketTyp.Daten,
-            Prioritaet: PaketPrioritaet.Normal,
+            Prioritaet: PaketPrioritaet.Routine,
             Sequenz: (ushort)Math.Clamp(_sequenz, 0, ushort.MaxValue),
             Quelle: EigenesRufzeichen,
             Ziel: empfaenger,

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Models;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Audio;
 
@@ -7,8 +6,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-  private string EigenesRufzeichen { get; }
-
   private void AktualisiereEinfachSendefreigabe()
   {
     var jetzt = DateTimeOffset.UtcNow;

@@ -4,13 +4,7 @@ using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
-using Funkbruecke.App.Services;
-using Funkbruecke.App.Nachrichten;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Vorlagen;
-using Funkbruecke.Infrastructure.Ausgang;
-using Funkbruecke.Infrastructure.Dateien;
-using Funkbruecke.Infrastructure.Formulare;
 using Funkbruecke.Infrastructure.Speicher;
 using System.Threading.Tasks;
 

@@ -6,8 +6,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     private void AktualisiereFb2Lauffaehigkeit()
     {
         var bewertung = ErzeugeFb2LauffaehigkeitsBewertung();

@@ -7,8 +7,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     private Fb2AdaptiveModusKorrektur BewerteAdaptiveDirektModuskorrektur(
         string ziel,
         Fb2UebertragungsModus aktuellerModus,

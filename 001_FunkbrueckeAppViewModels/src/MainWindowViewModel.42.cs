@@ -9,8 +9,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     private void VerarbeiteEmpfangenesPaket(FunkbrueckePaket paket, string rahmenText, string kompressionsHinweis = "")
     {
         _letztesEmpfangenesPaket = paket;

@@ -6,8 +6,6 @@ using Funkbruecke.Core.Kern;
 namespace Funkbruecke.App.ViewModels;
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     /// <summary>
     /// Handles short mode envelopes. It returns false only when the text is not a non-beacon "M"
     /// envelope, and true once the frame is consumed, including invalid or ignored ones.

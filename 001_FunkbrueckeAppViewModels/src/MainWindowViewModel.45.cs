@@ -4,9 +4,6 @@ using System.Linq;
 using Funkbruecke.App;
 using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Infrastructure.CAT;
-using Funkbruecke.Infrastructure.Ft991a;
-using Funkbruecke.Infrastructure.ProcessRunner;
 using Funkbruecke.Infrastructure.Speicher;
 using Fb2Feldnachweis = Funkbruecke.Core.Kern.Fb2Feldnachweis;
 using Fb2FeldnachweisSpeicher = Funkbruecke.Infrastructure.Speicher.Fb2FeldnachweisSpeicher;
@@ -15,8 +12,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     /// <summary>
     /// Handles a mesh error answer travelling back along the return path. An undecodable payload is
     /// only reported; a valid one marks the matching outgoing mesh message as failed.

@@ -8,8 +8,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen => UtcRufzeichenLabel.Get(Einstellungen.Rufzeichen);
-
     private bool VerarbeiteMeshWeiterleitung(Funkbruecke.Core.Kern.FunkbrueckePaket paket)
     {
         // A payload that does not decode returns false. All later outcomes return true, including

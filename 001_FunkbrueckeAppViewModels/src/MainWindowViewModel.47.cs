@@ -464,7 +464,7 @@ public partial class MainWindowViewModel : ViewModelBase
         MeshDuplikatStatus = $"Mesh-Duplikatschutz aktiv: {aktion}, {weiterleitung.PaketId}, {_meshPaketMerker.Anzahl} Paket-ID(s) gemerkt.";
     }
 
-    private FunkbrueckePaket ErzeugeMeshPaket(string naechsterHop, MeshWeiterleitungNutzlast weiterleitung, PaketPrioritaet prioritaet = PaketPrioritaet.Normal)
+    private FunkbrueckePaket ErzeugeMeshPaket(string naechsterHop, MeshWeiterleitungNutzlast weiterleitung, PaketPrioritaet prioritaet = PaketPrioritaet.Routine)
     {
         // Each packet takes the next shared sequence number, the same counter used by FB2 retries.
         _sequenz++;

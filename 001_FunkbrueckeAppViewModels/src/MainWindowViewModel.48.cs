@@ -7,16 +7,7 @@ using Avalonia.Controls;
 using Avalonia.Platform.Storage;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Infrastrukturvorhaben;
-using Funkbruecke.App.Kommunikationsvorhaben;
-using Funkbruecke.App.Meshvorhaben;
-using Funkbruecke.Core.Codec2;
-using Funkbruecke.Core.Dateitransfer;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Morse;
-using Funkbruecke.Core.Navtex;
-using Funkbruecke.Core.Rundfunk;
-using Funkbruecke.Core.Sitzungen;
 using Funkbruecke.Infrastructure.Audio;
 
 namespace Funkbruecke.App.ViewModels;

@@ -2,15 +2,7 @@ using System.Collections.ObjectModel;
 using System.Text.Json;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Services;
-using Funkbruecke.Core.Modulation;
-using Funkbruecke.Core.Netzwerk;
-using Funkbruecke.Core.Protokoll;
 using Funkbruecke.Infrastructure.Audio;
-using Funkbruecke.Infrastructure.CAT;
-using Funkbruecke.Infrastructure.Diagnostik;
-using Funkbruecke.Infrastructure.Netzwerk;
-using Funkbruecke.Infrastructure.Sicherheit;
 using Avalonia.Threading;
 
 namespace Funkbruecke.App.ViewModels;

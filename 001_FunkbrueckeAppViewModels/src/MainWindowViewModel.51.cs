@@ -8,10 +8,7 @@ using System.Text.Json;
 using System.Linq;
 using System.IO;
 using System.Collections.Concurrent;
-using Funkbruecke.Core.Erfassung;
-using Funkbruecke.Core.Diagnose;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Meshtasthi;
 using Funkbruecke.Infrastructure.Speicher;
 using CommunityToolkit.Mvvm.ComponentModel;
 

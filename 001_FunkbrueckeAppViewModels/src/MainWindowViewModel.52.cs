@@ -1,7 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using Funkbruecke.Core.Daten;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Infrastructure.SdrPlay;
 
 namespace Funkbruecke.App.ViewModels;
 

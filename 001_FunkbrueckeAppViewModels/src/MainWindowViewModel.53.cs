@@ -8,8 +8,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     /// <summary>
     /// Builds the field-test export overview. betaStartentscheidungEinschliessen has no default and
     /// must be chosen by every caller; all other switches default to including their sources.

@@ -5,10 +5,6 @@ using Avalonia.Controls;
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Models;
-using Funkbruecke.Core.Audio;
-using Funkbruecke.Core.Betrieb;
-using Funkbruecke.Core.Export;
 using Funkbruecke.Core.Kern;
 
 namespace Funkbruecke.App.ViewModels;

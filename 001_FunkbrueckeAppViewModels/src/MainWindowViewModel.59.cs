@@ -6,17 +6,7 @@ using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.Core.Exams;
-using Funkbruecke.Core.Infrastructure;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Projekt;
-using Funkbruecke.Core.Station;
-using Funkbruecke.Infrastructure.Persistence;
-using Funkbruecke.Core.Exchange;
-using Funkbruecke.Core.Transfer;
-using Xca = Funkbruecke.Core.Exchange.Xca;
-using Xmt = Funkbruecke.Core.Exchange.Xmt;
-using Funkbruecke.Core.Translation;
 using IOPath = System.IO.Path;
 
 namespace Funkbruecke.App.ViewModels;

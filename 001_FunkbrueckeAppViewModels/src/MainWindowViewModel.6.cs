@@ -4,15 +4,10 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using Avalonia.Platform.Storage;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.Core.Datei;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Protokoll;
-using Funkbruecke.Core.Spiegelung;
-using Funkbruecke.Core.Sprache;
-using Funkbruecke.Core.Status;
 using Funkbruecke.Infrastructure.Audio;
 using Funkbruecke.Infrastructure.Cat;
-using Funkbruecke.Infrastructure.Konfiguration;
+using Funkbruecke.Infrastructure.Speicher;
 
 namespace Funkbruecke.App.ViewModels;
 
@@ -24,18 +19,17 @@ public partial class MainWindowViewModel : ViewModelBase
     public ObservableCollection<FeldtestBerichtEntwurfZeitachsenZeile> FeldtestBerichtEntwurfZeitachse { get; } = [];
 
     public ObservableCollection<string> FeldtestArchivFilterOptionen { get; } = [
-        FeldtestArchivAnsichtsregeln.AnsichtAlleAkteure,
-        FeldtestArchivAnsichtsregeln.AnsichtOeffnerEigeneUndSender,
-        FeldtestArchivAnsichtsregeln.AnsichtSender,
-        FeldtestArchivAnsichtsregeln.AnsichtOeffner,
-        FeldtestArchivAnsichtsregeln.AnsichtMit,
-        FeldtestArchivAnsichtsregeln.AnsichtOhne];
+        FeldtestBerichtEntwurfSpeicher.ArchivFilterAlle,
+        FeldtestBerichtEntwurfSpeicher.ArchivFilterAktuellerEntwurf,
+        FeldtestBerichtEntwurfSpeicher.ArchivFilterZwischenstaende,
+        FeldtestBerichtEntwurfSpeicher.ArchivFilterWarnungSperre,
+        FeldtestBerichtEntwurfSpeicher.ArchivFilterFreigabeOk];
 
     public ObservableCollection<string> FeldtestArchivSortierOptionen { get; } = [
-        FeldtestArchivAnsichtsregeln.SortierungNeuesteZuerst,
-        FeldtestArchivAnsichtsregeln.SortierungAelteste_Zuerst,
-        FeldtestArchivAnsichtsregeln.SortierungRufzeichen,
-        FeldtestArchivAnsichtsregeln.SortierungKategorie];
+        FeldtestBerichtEntwurfSpeicher.ArchivSortierungNeuesteZuerst,
+        FeldtestBerichtEntwurfSpeicher.ArchivSortierungAeltesteZuerst,
+        FeldtestBerichtEntwurfSpeicher.ArchivSortierungStatus,
+        FeldtestBerichtEntwurfSpeicher.ArchivSortierungQuelle];
 
     public ObservableCollection<FeldtestArchivZeile> FeldtestArchivEintraege { get; } = [];
 
@@ -61,7 +55,7 @@ public partial class MainWindowViewModel : ViewModelBase
     public ObservableCollection<EmpfangenesFormularZeile> EmpfangeneFormulare { get; } = [];
     public ObservableCollection<DateiTransferZeile> DateiTransfers { get; } = [];
     public ObservableCollection<DateiSendePufferZeile> DateiSendePuffer { get; } = [];
-    public ObservableCollection<string> MeshDateiArbeitsFilterOptionen { get; } = [MeshDateiArbeitsZeile.FilterAlle, MeshDateiArbeitsZeile.FilterAktiv, MeshDateiArbeitsZeile.FilterWarten, MeshDateiArbeitsZeile.FilterUeberfaellig, MeshDateiArbeitsZeile.FilterAbgeschlossen, MeshDateiArbeitsZeile.FilterAbgelehnt, MeshDateiArbeitsZeile.FilterKopiewache];
+    public ObservableCollection<string> MeshDateiArbeitsFilterOptionen { get; } = ["Offen", "Alle", "Erledigt", "Fehler", "NACK"];
     public ObservableCollection<MeshDateiArbeitsZeile> MeshDateiArbeitsliste { get; } = [];
     public ObservableCollection<MeshDateiDetailZeile> MeshDateiDetails { get; } = [];
     public ObservableCollection<MeshLinkZeile> MeshLinks { get; } = [];

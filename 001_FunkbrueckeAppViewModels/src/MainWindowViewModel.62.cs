@@ -2,10 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Funkbruecke.Core.Datenfluss;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Labor;
-using Funkbruecke.Infrastructure.Aufnahme;
 
 namespace Funkbruecke.App.ViewModels;
 

@@ -6,18 +6,8 @@ using Avalonia;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.Core.Diagnose;
-using Funkbruecke.Core.Freigabe;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Medien;
-using Funkbruecke.Core.Netz;
-using Funkbruecke.Core.Oeffentlich;
-using Funkbruecke.Core.Relais;
-using Funkbruecke.Core.Telemetrie;
 using Funkbruecke.Infrastructure.Audio;
-using Funkbruecke.Infrastructure.Audio.Fb2;
-using Funkbruecke.Infrastructure.Hardware;
-using Funkbruecke.Infrastructure.Interfunk;
 using Funkbruecke.Infrastructure.Speicher;
 
 namespace Funkbruecke.App.ViewModels;

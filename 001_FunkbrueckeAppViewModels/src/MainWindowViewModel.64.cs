@@ -1,7 +1,4 @@
-using Funkbruecke.Audio;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Modelle;
-using Funkbruecke.Hf.Kurzwelle;
 using Funkbruecke.Infrastructure;
 using CommunityToolkit.Mvvm.Input;
 

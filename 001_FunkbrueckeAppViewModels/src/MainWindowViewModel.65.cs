@@ -1,10 +1,4 @@
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Services;
-using Funkbruecke.Core.Diagnostik;
-using Funkbruecke.Core.Parser;
-using Funkbruecke.Core.Pruefung;
-using Funkbruecke.Infrastructure.Radios.Kenwood44010;
-using Funkbruecke.Infrastructure.Radios.Kenwood980;
 
 namespace Funkbruecke.App.ViewModels;
 

@@ -12,8 +12,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     private void UebernehmeFeldtestBetaFeldversuchStartlaufFolgelaufAbschlussnacharbeit(FunkbrueckeBetaFeldversuchStartlaufFolgelaufAbschlussnacharbeit nacharbeit)
     {
         // Produces a line such as "OK: <summary> Abschlussnacharbeit bereit. Nächste Aktion:

@@ -5,17 +5,11 @@ using System.Timers;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Modem;
 using Funkbruecke.Infrastructure.Audio;
-using Funkbruecke.Infrastructure.Bestaetigung;
-using Funkbruecke.Infrastructure.Diagnose;
 #if WINDOWS
 using Funkbruecke.Infrastructure.Fs20;
 using Funkbruecke.Infrastructure.Sdr;
 #endif
-using Funkbruecke.Infrastructure.Sicherheit;
 using Funkbruecke.Infrastructure.Speicher;
-using Funkbruecke.Infrastructure.Versand;
-using Funkbruecke.Infrastructure.Vollexe;
-using Funkbruecke.Infrastructure.Vpn;
 
 namespace Funkbruecke.App.ViewModels;
 

@@ -4,8 +4,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     /// <summary>
     /// Resolves the result for a live takeover: null without a case number, the live result when
     /// that case is the one currently selected, otherwise the stored result for that number, or

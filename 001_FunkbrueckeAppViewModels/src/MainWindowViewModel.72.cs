@@ -7,8 +7,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    private string EigenesRufzeichen { get; }
-
     /// <summary>
     /// Each step uses the results of the ones before it, so the order is fixed. Evidence needs
     /// input and radio data, the start check needs evidence, the start package needs everything up

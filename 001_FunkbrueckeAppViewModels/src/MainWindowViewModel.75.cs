@@ -8,12 +8,10 @@ using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Services;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Audio;
 using Funkbruecke.Infrastructure.Cat;
 using Funkbruecke.Infrastructure.Modem;
-using Funkbruecke.Infrastructure.Seriell;
 
 namespace Funkbruecke.App.ViewModels;
 

@@ -2,15 +2,8 @@ using Avalonia.Controls;
 using Avalonia.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.Core.Catalog;
-using Funkbruecke.Core.Cat;
-using Funkbruecke.Core.Geraete;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Modi;
-using Funkbruecke.Core.Sicherheit;
 using Funkbruecke.Infrastructure.Cat;
-using Funkbruecke.Infrastructure.Diagnostik;
-using Funkbruecke.Infrastructure.Netzwerk;
 using System.Linq;
 
 namespace Funkbruecke.App.ViewModels;

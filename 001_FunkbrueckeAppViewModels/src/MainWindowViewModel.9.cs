@@ -7,23 +7,13 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.Core.Fb2;
-using Funkbruecke.Core.Funk;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Modem;
-using Funkbruecke.Core.Texte;
-using Funkbruecke.Infrastructure.Fb2;
-using Funkbruecke.Infrastructure.Funk;
-using Funkbruecke.Infrastructure.Fobos;
 using Funkbruecke.Infrastructure.Modem;
-using InfraFunk = Funkbruecke.Infrastructure.Funk;
 
 namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-private string EigenesRufzeichen { get; }
-
 /// <summary>
 /// Runs the full message and acknowledgement round trip through modulation and demodulation without
 /// keying the transmitter, as a check before a real two-station test.

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using Funkbruecke.App.Services;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Modem;
 

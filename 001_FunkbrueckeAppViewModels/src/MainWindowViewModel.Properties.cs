@@ -8,18 +8,6 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    [ObservableProperty]
-    private Fb2MvpCaptureWavAufnahmeZeile? ausgewaehlteFb2MvpCaptureWavAufnahme;
-    [ObservableProperty]
-    private Fb2MvpTrockenlaufProtokollZeile? ausgewaehltesFb2MvpTrockenlaufProtokoll;
-    [ObservableProperty]
-    private FeldtestBetaFb2MvpArtefaktZeile? ausgewaehltesFeldtestBetaFb2MvpArtefakt;
-    [ObservableProperty]
-    private DateiTransferZeile? ausgewaehlterDateiTransfer;
-    [ObservableProperty]
-    private MeshAusgangskorbZeile? ausgewaehlterMeshAusgangskorb;
-    [ObservableProperty]
-    private HardwareTestProtokollZeile? ausgewaehltesHardwareTestProtokoll;
     /// <summary>
     /// The frequency input starts at 14.110 MHz until the user enters one.
     /// </summary>
@@ -40,7 +28,6 @@ public partial class MainWindowViewModel : ViewModelBase
     private string _txFrame = string.Empty;
     private string _rxRahmenEingabe = string.Empty;
     private readonly ReedSolomonSchichtDienst _reedSolomonDienst = new();
-    private readonly ArqSendefensterDienst _arqSendefenster = new();
     private string _audioProfilVorlagenQuelle = "nicht erkennbar";
     private DateTimeOffset? _audioProfilVorlagenQuelleGeprueftAm;
     private string _audioProfilVorlagenQuelleAenderungsstatus = "Quelle noch nicht geprüft";
@@ -56,7 +43,6 @@ public partial class MainWindowViewModel : ViewModelBase
     private string _zuletztExportierteFeldtestBerichtDateien = string.Empty;
     private string _zuletztExportierteFeldtestBerichtSha256 = string.Empty;
     private DateTimeOffset? _zuletztExportierteFeldtestBerichtErstelltAm;
-    private DateTimeOffset? _feldtestBetaStartprotokollBestaetigtAm;
     private string _feldtestBetaStartprotokollProtokollPfad = string.Empty;
     private string _feldtestBetaStartprotokollProtokollDateien = string.Empty;
     private string _feldtestBetaStartprotokollProtokollSha256 = string.Empty;

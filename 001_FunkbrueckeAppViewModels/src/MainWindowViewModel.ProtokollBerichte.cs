@@ -1,6 +1,5 @@
 using Avalonia.Threading;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Infrastructure.Meldungen;
 using Funkbruecke.Infrastructure.Speicher;
 
 namespace Funkbruecke.App.ViewModels;

@@ -3,17 +3,12 @@ using System.Text.RegularExpressions;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Funkbruecke.App.Services;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Protokoll;
 using Funkbruecke.Infrastructure.Audio;
 using Funkbruecke.Infrastructure.Cat;
-using Funkbruecke.Infrastructure.Diagnose;
-using Funkbruecke.Infrastructure.Info;
 using Funkbruecke.Infrastructure.Modem;
 using Funkbruecke.Infrastructure.Netz;
 using Funkbruecke.Infrastructure.Speicher;
-using Funkbruecke.Infrastructure.Versionierung;
 
 namespace Funkbruecke.App.ViewModels;
 

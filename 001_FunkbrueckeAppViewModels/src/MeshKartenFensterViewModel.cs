@@ -12,30 +12,30 @@ public partial class MeshKartenFensterViewModel : ViewModelBase
     private readonly Action<string> _zielUebernehmen;
     private readonly MeshKartenDaten _daten;
 
-    [ObservableProperty] private string status;
+    [ObservableProperty] private string modusAnzeige;
     [ObservableProperty] private string hoverInfo = "Maus über eine Station oder Verbindung bewegen.";
     [ObservableProperty] private string zielRufzeichen;
     [ObservableProperty] private string ausgewaehltesRufzeichen = "";
     [ObservableProperty] private MeshKartenStation ausgewaehlteStation;
-    [ObservableProperty] private string ansichtsmodus = "Nachbarn";
-    [ObservableProperty] private string suchtext = "";
+    [ObservableProperty] private string ansichtsModus = "Nachbarn";
+    [ObservableProperty] private string suche = "";
 
     public ObservableCollection<MeshKartenStation> Stationen { get; } = new();
     public ObservableCollection<MeshKartenStation> GefilterteStationen { get; } = new();
     public ObservableCollection<MeshKartenVerbindung> AlleVerbindungen { get; } = new();
-    public ObservableCollection<MeshKartenVerbindung> SichtbareVerbindungen { get; } = new();
-    public ObservableCollection<string> Ansichtsmodi { get; } = new() { "Nachbarn", "Beste Route", "Alle Routen" };
+    public ObservableCollection<MeshKartenVerbindung> Verbindungen { get; } = new();
+    public ObservableCollection<string> AnsichtsModi { get; } = new() { "Nachbarn", "Beste Route", "Alle Routen" };
 
     public MeshKartenFensterViewModel(MeshKartenDaten daten, Action<string> zielUebernehmen)
     {
         _daten = daten;
         _zielUebernehmen = zielUebernehmen;
-        Status = daten.Status;
+        ModusAnzeige = daten.Status;
         ZielRufzeichen = daten.ZielRufzeichen;
 
         foreach (var station in daten.Stationen)
             Stationen.Add(station);
-        // Runs before AusgewaehlteStation is set, so with an empty Suchtext it already selects the
+        // Runs before AusgewaehlteStation is set, so with an empty Suche it already selects the
         // first station; the assignment below then overrides that choice.
         AktualisiereGefilterteStationen();
 
@@ -45,11 +45,11 @@ public partial class MeshKartenFensterViewModel : ViewModelBase
         // Only ever selects "Nachbarn", which is also the field's initial value, so no change
         // notification fires and AktualisiereSichtbareVerbindungen below must be called
         // explicitly.
-        foreach (var modus in Ansichtsmodi)
+        foreach (var modus in AnsichtsModi)
         {
             if (modus == "Nachbarn")
             {
-                Ansichtsmodus = modus;
+                AnsichtsModus = modus;
                 break;
             }
         }
@@ -63,17 +63,17 @@ public partial class MeshKartenFensterViewModel : ViewModelBase
                               ?? Stationen.FirstOrDefault();
     }
 
-    public string ZielAnzeige => string.IsNullOrWhiteSpace(ZielRufzeichen)
+    public string AuswahlInfo => string.IsNullOrWhiteSpace(ZielRufzeichen)
         ? "Aktuelles Ziel: nicht gesetzt"
         : $"Aktuelles Ziel: {ZielRufzeichen}";
 
-    public string SichtbareVerbindungenAnzeige => $"{SichtbareVerbindungen.Count} sichtbare Verbindung(en)";
+    public string LinienInfo => $"{Verbindungen.Count} sichtbare Verbindung(en)";
 
-    public string StationenAnzeige => string.IsNullOrWhiteSpace(Suchtext)
+    public string SucheInfo => string.IsNullOrWhiteSpace(Suche)
         ? $"{Stationen.Count} bekannte Station(en)"
         : $"{GefilterteStationen.Count}/{Stationen.Count} Station(en) gefiltert";
 
-    partial void OnZielRufzeichenChanged(string value) => OnPropertyChanged(nameof(ZielAnzeige));
+    partial void OnZielRufzeichenChanged(string value) => OnPropertyChanged(nameof(AuswahlInfo));
 
     partial void OnAusgewaehltesRufzeichenChanged(string value)
     {
@@ -96,9 +96,9 @@ public partial class MeshKartenFensterViewModel : ViewModelBase
         HoverInfo = value.PopupText;
     }
 
-    partial void OnAnsichtsmodusChanged(string value) => AktualisiereSichtbareVerbindungen();
+    partial void OnAnsichtsModusChanged(string value) => AktualisiereSichtbareVerbindungen();
 
-    partial void OnSuchtextChanged(string value) => AktualisiereGefilterteStationen();
+    partial void OnSucheChanged(string value) => AktualisiereGefilterteStationen();
 
     [RelayCommand]
     private void ZielUebernehmen()
@@ -108,32 +108,32 @@ public partial class MeshKartenFensterViewModel : ViewModelBase
         var ziel = AusgewaehlteStation?.Rufzeichen ?? AusgewaehltesRufzeichen;
         if (string.IsNullOrWhiteSpace(ziel))
         {
-            Status = "Kein Ziel ausgewählt.";
+            ModusAnzeige = "Kein Ziel ausgewählt.";
             return;
         }
 
         // The callback runs before the local state is updated, so if it throws, ZielRufzeichen and
-        // Status stay unchanged.
+        // ModusAnzeige stay unchanged.
         _zielUebernehmen(ziel);
         ZielRufzeichen = ziel;
-        Status = "Ziel übernommen: " + ziel + ".";
+        ModusAnzeige = "Ziel übernommen: " + ziel + ".";
     }
 
     [RelayCommand]
-    private void ZeigeNachbarn() => Ansichtsmodus = "Nachbarn";
+    private void NachbarnAusgewaehlterStationAnzeigen() => AnsichtsModus = "Nachbarn";
 
     [RelayCommand]
-    private void ZeigeBesteRoute() => Ansichtsmodus = "Beste Route";
+    private void RouteZwischenAngezeigtenStationenAnzeigen() => AnsichtsModus = "Beste Route";
 
     [RelayCommand]
-    private void ZeigeAlleRouten() => Ansichtsmodus = "Alle Routen";
+    private void GesamteKarteAnzeigen() => AnsichtsModus = "Alle Routen";
 
     private void AktualisiereSichtbareVerbindungen()
     {
-        SichtbareVerbindungen.Clear();
+        Verbindungen.Clear();
         // Any mode other than the two named ones shows only current links, which is the neighbour
         // view.
-        var quelle = Ansichtsmodus switch
+        var quelle = AnsichtsModus switch
         {
             "Beste Route" => AlleVerbindungen.Where(verbindung => verbindung.IstBesteRoute),
             "Alle Routen" => AlleVerbindungen.AsEnumerable(),
@@ -141,20 +141,20 @@ public partial class MeshKartenFensterViewModel : ViewModelBase
         };
 
         foreach (var verbindung in quelle)
-            SichtbareVerbindungen.Add(verbindung);
+            Verbindungen.Add(verbindung);
 
         // Always rebuilt from _daten.Status, so a message from ZielUebernehmen is replaced on the
         // next mode change.
-        Status = Ansichtsmodus == "Beste Route" && SichtbareVerbindungen.Count == 0
+        ModusAnzeige = AnsichtsModus == "Beste Route" && Verbindungen.Count == 0
             ? _daten.Status + " Keine berechnete Route nach " + ZielRufzeichen + "."
-            : $"{_daten.Status} Ansicht: {Ansichtsmodus}, {SichtbareVerbindungen.Count} Linie(n).";
-        OnPropertyChanged(nameof(SichtbareVerbindungenAnzeige));
+            : $"{_daten.Status} Ansicht: {AnsichtsModus}, {Verbindungen.Count} Linie(n).";
+        OnPropertyChanged(nameof(LinienInfo));
     }
 
     private void AktualisiereGefilterteStationen()
     {
         GefilterteStationen.Clear();
-        var suchbegriff = Suchtext.Trim();
+        var suchbegriff = Suche.Trim();
         var quelle = string.IsNullOrWhiteSpace(suchbegriff)
             ? Stationen
             : Stationen.Where(station => PasstZurSuche(station, suchbegriff));
@@ -167,7 +167,7 @@ public partial class MeshKartenFensterViewModel : ViewModelBase
         if (AusgewaehlteStation is null || !GefilterteStationen.Contains(AusgewaehlteStation))
             AusgewaehlteStation = GefilterteStationen.FirstOrDefault();
 
-        OnPropertyChanged(nameof(StationenAnzeige));
+        OnPropertyChanged(nameof(SucheInfo));
     }
 
     private static bool PasstZurSuche(MeshKartenStation station, string suchbegriff)

@@ -13,7 +13,7 @@ public static class BetriebsProbelaufPlan
             return new(
                 BetriebsProbelaufBereitschaft.Gesperrt,
                 "Das Sicherheitsprofil sperrt den Probelauf.",
-                DarfSimuliertStarten: false);
+                DarfSenden: false);
         }
 
         // Without an audio output even the simulated run is refused, because it still sends real
@@ -23,7 +23,7 @@ public static class BetriebsProbelaufPlan
             return new(
                 BetriebsProbelaufBereitschaft.Gesperrt,
                 "Es ist kein Audioausgang für den 2-FSK-Sendepfad ausgewählt.",
-                DarfSimuliertStarten: false);
+                DarfSenden: false);
         }
 
         // Either missing CAT or PTT not released drops to simulated PTT rather than blocking the
@@ -33,13 +33,13 @@ public static class BetriebsProbelaufPlan
             return new(
                 BetriebsProbelaufBereitschaft.Simulation,
                 "Der Probelauf nutzt simulierte PTT und echten 2-FSK-Audioausgang.",
-                DarfSimuliertStarten: true);
+                DarfSenden: true);
         }
 
         return new(
             BetriebsProbelaufBereitschaft.Bereit,
             "Der Probelauf darf CAT-PTT und 2-FSK-Audio verwenden.",
-            DarfSimuliertStarten: true);
+            DarfSenden: true);
     }
 
     /// <summary>

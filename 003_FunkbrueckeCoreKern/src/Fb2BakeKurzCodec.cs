@@ -146,33 +146,33 @@ public static class Fb2BakeKurzCodec
         if (!normalisiert.IstBake)
         {
             return new Fb2BakeEmpfangsBewertung(
-                NutztFb2Bake: false,
-                GueltigerBake: false,
-                MussRundrufVolkslisteAkzeptieren: !normalisiert.IstRundruf,
-                DarfDirektModusproben: false,
-                DarfMeshModusprobenStattNachbarlink: false,
-                AbsenderRufzeichen: normalisiert.AbsenderRufzeichen,
+                IstBake: false,
+                IstGueltig: false,
+                ImChatAnzeigen: !normalisiert.IstRundruf,
+                Weiterleiten: false,
+                ModusAushandlungVorbereiten: false,
+                Gegenstation: normalisiert.AbsenderRufzeichen,
                 Bake: null,
-                ModusProbe: null,
-                Meldung: "FB2-BAKE-RX: kein BAKE-Umschlag.",
-                Details: "Ziel ist " + normalisiert.ZielRufzeichen + ".",
-                Empfehlung: "Normalen Direkt- oder Mesh-Pfad auswerten.");
+                ModusAnfrage: null,
+                Status: "FB2-BAKE-RX: kein BAKE-Umschlag.",
+                Detail: "Ziel ist " + normalisiert.ZielRufzeichen + ".",
+                NaechsteAktion: "Normalen Direkt- oder Mesh-Pfad auswerten.");
         }
 
         if (!normalisiert.Typ.Equals("M", StringComparison.OrdinalIgnoreCase))
         {
             return new Fb2BakeEmpfangsBewertung(
-                NutztFb2Bake: true,
-                GueltigerBake: false,
-                MussRundrufVolkslisteAkzeptieren: false,
-                DarfDirektModusproben: false,
-                DarfMeshModusprobenStattNachbarlink: false,
-                AbsenderRufzeichen: normalisiert.AbsenderRufzeichen,
+                IstBake: true,
+                IstGueltig: false,
+                ImChatAnzeigen: false,
+                Weiterleiten: false,
+                ModusAushandlungVorbereiten: false,
+                Gegenstation: normalisiert.AbsenderRufzeichen,
                 Bake: null,
-                ModusProbe: null,
-                Meldung: "FB2-BAKE-RX: falscher Umschlagtyp.",
-                Details: "BAKE erwartet Typ M, empfangen wurde " + normalisiert.Typ + ".",
-                Empfehlung: "Bake nur protokollieren und nicht weiterleiten.");
+                ModusAnfrage: null,
+                Status: "FB2-BAKE-RX: falscher Umschlagtyp.",
+                Detail: "BAKE erwartet Typ M, empfangen wurde " + normalisiert.Typ + ".",
+                NaechsteAktion: "Bake nur protokollieren und nicht weiterleiten.");
         }
 
         // The null check keeps the compiler's flow analysis satisfied, because bake is assigned
@@ -180,17 +180,17 @@ public static class Fb2BakeKurzCodec
         if (!VersucheDekodieren(normalisiert.Daten, out var bake, out var fehler) || bake is null)
         {
             return new Fb2BakeEmpfangsBewertung(
-                NutztFb2Bake: true,
-                GueltigerBake: false,
-                MussRundrufVolkslisteAkzeptieren: false,
-                DarfDirektModusproben: false,
-                DarfMeshModusprobenStattNachbarlink: false,
-                AbsenderRufzeichen: normalisiert.AbsenderRufzeichen,
+                IstBake: true,
+                IstGueltig: false,
+                ImChatAnzeigen: false,
+                Weiterleiten: false,
+                ModusAushandlungVorbereiten: false,
+                Gegenstation: normalisiert.AbsenderRufzeichen,
                 Bake: null,
-                ModusProbe: null,
-                Meldung: "FB2-BAKE-RX: Nutzlast ungültig.",
-                Details: fehler,
-                Empfehlung: "Bake im Monitor zeigen, aber nicht für Nachbarlink oder Modusprobe verwenden.");
+                ModusAnfrage: null,
+                Status: "FB2-BAKE-RX: Nutzlast ungültig.",
+                Detail: fehler,
+                NaechsteAktion: "Bake im Monitor zeigen, aber nicht für Nachbarlink oder Modusprobe verwenden.");
         }
 
         // '?' with the beacon's own mode number forms a query command addressed back to the beacon
@@ -206,17 +206,17 @@ public static class Fb2BakeKurzCodec
             modusAuftrag);
 
         return new Fb2BakeEmpfangsBewertung(
-            NutztFb2Bake: true,
-            GueltigerBake: true,
-            MussRundrufVolkslisteAkzeptieren: false,
-            DarfDirektModusproben: false,
-            DarfMeshModusprobenStattNachbarlink: true,
-            AbsenderRufzeichen: normalisiert.AbsenderRufzeichen,
+            IstBake: true,
+            IstGueltig: true,
+            ImChatAnzeigen: false,
+            Weiterleiten: false,
+            ModusAushandlungVorbereiten: true,
+            Gegenstation: normalisiert.AbsenderRufzeichen,
             Bake: bake,
-            ModusProbe: modusProbe,
-            Meldung: "FB2-BAKE-RX: Bake von " + normalisiert.AbsenderRufzeichen + " übernommen.",
-            Details: "Version " + bake.Version + ", Locator " + bake.Locator + ", " + bake.Nachbarn.Count + " gemeldete Nachbar(s). Direkte Modusprobe vorbereitet.",
-            Empfehlung: "Mesh/Monitor/FB2L aktualisieren und Modusprobe direkt mit dem Bake-Absender einreihen.");
+            ModusAnfrage: modusProbe,
+            Status: "FB2-BAKE-RX: Bake von " + normalisiert.AbsenderRufzeichen + " übernommen.",
+            Detail: "Version " + bake.Version + ", Locator " + bake.Locator + ", " + bake.Nachbarn.Count + " gemeldete Nachbar(s). Direkte Modusprobe vorbereitet.",
+            NaechsteAktion: "Mesh/Monitor/FB2L aktualisieren und Modusprobe direkt mit dem Bake-Absender einreihen.");
     }
 
 

@@ -36,7 +36,7 @@ public static class Fb2BakeKurzTopologieAnbindung
                 VerlustAusQualitaet(q),
                 q,
                 jetzt,
-                SichtbarInTabelle: true,
+                Aktiv: true,
                 Modus: Fb2ModusKatalog.Hole(Fb2ModusKurzCodec.ModusAusNummer(normalisiert.ModusNummer)).Kurzname);
             links.Add(link);
             links.Add(link with { VonRufzeichen = absender, NachRufzeichen = station });
@@ -59,7 +59,7 @@ public static class Fb2BakeKurzTopologieAnbindung
                 VerlustAusQualitaet(nachbar.QualitaetProzent),
                 Math.Clamp(nachbar.QualitaetProzent, 10, 100),
                 jetzt,
-                SichtbarInTabelle: true,
+                Aktiv: true,
                 Modus: Fb2ModusKatalog.Hole(nachbar.Modus).Kurzname));
         }
 
@@ -78,7 +78,7 @@ public static class Fb2BakeKurzTopologieAnbindung
                 Math.Clamp(topologieLink.VerlustProzent, 0, 100),
                 Math.Clamp(topologieLink.QualitaetProzent - Math.Max(0, topologieLink.HopTiefe - 2) * 3, 10, 100),
                 jetzt,
-                SichtbarInTabelle: true,
+                Aktiv: true,
                 Modus: Fb2ModusKatalog.Hole(topologieLink.Modus).Kurzname));
         }
 

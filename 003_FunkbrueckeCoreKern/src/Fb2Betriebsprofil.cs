@@ -25,7 +25,7 @@ public sealed record Fb2BetriebsprofilDefinition(
     /// </summary>
     public Fb2UebertragungsModus SchnellsterErlaubterModus =>
         ErlaubteModi.OrderByDescending(modus => Fb2ModusKatalog.Hole(modus).RohbitrateBitProSekunde).FirstOrDefault(
-            Fb2UebertragungsModus.Raw300Bps);
+            Fb2UebertragungsModus.ZweiFskRobust);
 }
 
 /// <summary>

@@ -40,7 +40,7 @@ public static class Fb2BetriebsprofilKatalog
             ],
             "Für normale FM-Datenpfade; breite Modi erst nach Geräteprüfung."),
         new(
-            Fb2Betriebsprofil.FmBreiteLabor,
+            Fb2Betriebsprofil.FmBreitLabor,
             "FML",
             "FM breit/Labor",
             12000,

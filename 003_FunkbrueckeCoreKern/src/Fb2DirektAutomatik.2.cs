@@ -45,7 +45,7 @@ public static class Fb2DirektAutomatikRundlauf
         // A null message is sent as an empty UTF-8 payload rather than failing; the frame always
         // carries the mode, sequence number and both call signs.
         var paketRahmen = Fb2RahmenCodec.Kodiere(
-            Fb2RahmenArt.Nutzpaket,
+            Fb2RahmenArt.Paket,
             modus,
             sequenznummer,
             stationA,
@@ -83,7 +83,7 @@ public static class Fb2DirektAutomatikRundlauf
             stationB,
             stationA,
             "OK",
-            automatikGesperrt: true);
+            warteschlangenAutomatik: true);
 
         // The reply must decode back through the receive path, so the encoder and decoder are
         // checked against each other. A true return with null content is also treated as a

@@ -248,7 +248,7 @@ public static class Fb2DirektQsoPruefung
         var ok = inhalt.Art == Fb2MvpRueckmeldungArt.Ack;
         var abgeschlossen = basis with
         {
-            Phase = ok ? Fb2DirektQsoPhase.Abgeschlossen : Fb2DirektQsoPhase.WiederholungVorgesehen,
+            Phase = ok ? Fb2DirektQsoPhase.Bestaetigt : Fb2DirektQsoPhase.WiederholungNoetig,
             LetzterRxAm = jetzt,
             LetzteRxKlasse = ok ? "OK" : "Wiederholen",
             Abgeschlossen = ok,
@@ -259,7 +259,7 @@ public static class Fb2DirektQsoPruefung
                 : $"Wiederholen von {rahmen.Kopf.Absender}, Nutzdaten-CRC {inhalt.NutzdatenPruefsumme:X4}; Wiederholung wird automatisch vorgemerkt."
         };
         return new Fb2DirektRxBewertung(
-            ok ? Fb2DirektRxKategorie.OkAntwort : Fb2DirektRxKategorie.WiederholenAntwort,
+            ok ? Fb2DirektRxKategorie.Ok : Fb2DirektRxKategorie.Wiederholen,
             abgeschlossen,
             true,
             false,

@@ -2,7 +2,7 @@ namespace Funkbruecke.Core.Kern;
 
 /// <summary>
 /// Decides from the queued frame text alone whether a due job may go to the pre-TX check. Every
-/// blocking result comes from Sperre, so only the three success paths set DarfStarten.
+/// blocking result comes from Sperre, so only the three success paths set DarfVorTxPruefen.
 /// </summary>
 public static class Fb2DirektSendeauftragPruefung
 {
@@ -32,21 +32,21 @@ public static class Fb2DirektSendeauftragPruefung
                 "Der Sendemotor braucht einen vollständigen FB1- oder FB2-Rahmen.");
         }
 
-        // FB1 frames are passed on without decoding or a mode check. Rahmen stays null and IstFb2
+        // FB1 frames are passed on without decoding or a mode check. Fb2Rahmen stays null and IstFb2
         // false, so callers must not expect a decoded frame here.
         if (rahmenText.StartsWith("FB1|", StringComparison.Ordinal))
         {
             return new Fb2DirektSendeauftragBewertung(
-                DarfStarten: true,
+                DarfVorTxPruefen: true,
                 IstFb2: false,
-                Rahmen: null,
+                Fb2Rahmen: null,
                 Blockade: Fb2DirektSendeauftragBlockade.Keine,
                 Status: "FB1-Auftrag bereit für Vor-TX-Prüfung.",
                 Detail: $"Auftrag {lage.Typ} enthält einen FB1-Rahmen.");
         }
 
         // "FB2L|" does not start with "FB2|", so link beacons never reach the FB2 decoder below.
-        // They must decode, but they also return IstFb2 false and no Rahmen.
+        // They must decode, but they also return IstFb2 false and no Fb2Rahmen.
         if (rahmenText.StartsWith("FB2L|", StringComparison.Ordinal))
         {
             if (!Fb2LinkBakeCodec.VersucheDekodieren(rahmenText, out var linkBake, out var linkBakeFehler) || linkBake is null)
@@ -58,9 +58,9 @@ public static class Fb2DirektSendeauftragPruefung
             }
 
             return new Fb2DirektSendeauftragBewertung(
-                DarfStarten: true,
+                DarfVorTxPruefen: true,
                 IstFb2: false,
-                Rahmen: null,
+                Fb2Rahmen: null,
                 Blockade: Fb2DirektSendeauftragBlockade.Keine,
                 Status: "FB2L-Link-Bake bereit für Vor-TX-Prüfung.",
                 Detail: $"Auftrag {lage.Typ} enthält eine FB2L-Link-Bake von {linkBake.Rufzeichen}.");
@@ -97,16 +97,16 @@ public static class Fb2DirektSendeauftragPruefung
         }
 
         return new Fb2DirektSendeauftragBewertung(
-            DarfStarten: true,
+            DarfVorTxPruefen: true,
             IstFb2: true,
-            Rahmen: rahmen,
+            Fb2Rahmen: rahmen,
             Blockade: Fb2DirektSendeauftragBlockade.Keine,
             Status: "FB2-Auftrag bereit für Vor-TX-Prüfung.",
             Detail: $"Sequenz {rahmen.Kopf.Sequenznummer}, {Fb2ModusKatalog.Hole(rahmen.Kopf.Modus).AnzeigeName}, {rahmen.Kopf.NutzdatenBytes} Nutzdatenbyte(s). Direktbetrieb ist bis OFDM schnell prüfbar; vor HF folgen Kanalwache, Horchfenster, Sendesicherheit und echte CAT-PTT-Freigabe.");
     }
 
     /// <summary>
-    /// Every blocked result has DarfStarten and IstFb2 false and no Rahmen, whatever frame was
+    /// Every blocked result has DarfVorTxPruefen and IstFb2 false and no Fb2Rahmen, whatever frame was
     /// read.
     /// </summary>
     private static Fb2DirektSendeauftragBewertung Sperre(
@@ -114,9 +114,9 @@ public static class Fb2DirektSendeauftragPruefung
         string status,
         string detail)
         => new(
-            DarfStarten: false,
+            DarfVorTxPruefen: false,
             IstFb2: false,
-            Rahmen: null,
+            Fb2Rahmen: null,
             Blockade: blockade,
             Status: status,
             Detail: detail);

@@ -163,7 +163,7 @@ public static class Fb2DirektSendeautomatikPruefung
             Status: "Sendeautomatik bereit: Auftrag darf nach aktueller Prüfung starten.",
             NaechsteAktion: "Sendemotor übernimmt PTT und Audio nach letzter Kanalprüfung.",
             ErneutPruefenNach: TimeSpan.FromSeconds(3),
-            Diagnose: true);
+            DiagnoseSchreiben: true);
     }
 
     private static Fb2DirektSendeautomatikBewertung Wartet(
@@ -178,5 +178,5 @@ public static class Fb2DirektSendeautomatikPruefung
             Status: status,
             NaechsteAktion: naechsteAktion,
             ErneutPruefenNach: erneutPruefenNach,
-            Diagnose: diagnose);
+            DiagnoseSchreiben: diagnose);
 }

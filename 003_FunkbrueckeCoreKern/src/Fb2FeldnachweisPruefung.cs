@@ -25,7 +25,7 @@ public static class Fb2FeldnachweisPruefung
         if (string.IsNullOrWhiteSpace(nachweis.Modus)) pflichtMeldungen.Add("FB2-Modus fehlt.");
         // Sequence number zero counts as missing, so a record with sequence 0 can never pass.
         if (nachweis.Sequenznummer == 0) pflichtMeldungen.Add("Sequenznummer fehlt.");
-        if (nachweis.Ergebnis is Fb2FeldnachweisErgebnis.KeinQso or Fb2FeldnachweisErgebnis.Gesperrt) pflichtMeldungen.Add("QSO-Ergebnis ist nicht bestätigt.");
+        if (nachweis.Ergebnis is Fb2FeldnachweisErgebnis.Offen or Fb2FeldnachweisErgebnis.Gesperrt) pflichtMeldungen.Add("QSO-Ergebnis ist nicht bestätigt.");
 
         // Mesh readiness requires technical completeness first, so an incomplete record is never
         // reported as mesh-ready.

@@ -72,7 +72,7 @@ public static class Fb2FeldnachweisVorschlagPruefung
     {
         if (paketRahmen.Kopf.Art != Fb2RahmenArt.Paket) return "Der Ausgangsrahmen ist kein FB2-Paket.";
         if (steuerRahmen.Kopf.Art != Fb2RahmenArt.Steuerung) return "Der Rückweg ist kein FB2-Steuerrahmen.";
-        if (rueckmeldung.Art != Fb2MvpRueckmeldungArt.Ok) return "Die Rückmeldung ist kein OK.";
+        if (rueckmeldung.Art != Fb2MvpRueckmeldungArt.Ack) return "Die Rückmeldung ist kein OK.";
         // The OK must echo the packet's sequence number, original direction and payload CRC. This
         // ties the reply to exactly this packet.
         if (rueckmeldung.Sequenznummer != paketRahmen.Kopf.Sequenznummer) return "Sequenznummer von Paket und OK passt nicht zusammen.";

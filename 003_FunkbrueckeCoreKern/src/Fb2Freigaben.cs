@@ -36,10 +36,20 @@ public enum Fb2MeshFreigabeBlockade : int
 
 public enum Fb2MeshWeiterleitungsEntscheid : int
 {
+    /// <summary>
+    /// A packet this station does not handle, such as a control frame, an echo, a direct packet or
+    /// a broadcast.
+    /// </summary>
     NichtZustaendig = 0,
     RouteFehlt = 1,
+    /// <summary>
+    /// A route is known, but productive forwarding has not been enabled.
+    /// </summary>
     FreigabeErforderlich = 2,
     WeiterleitungBereit = 3,
+    /// <summary>
+    /// A duplicate or an exhausted hop count. IstMeshKandidat stays true.
+    /// </summary>
     Gesperrt = 4,
 }
 

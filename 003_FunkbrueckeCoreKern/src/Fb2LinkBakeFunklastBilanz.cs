@@ -62,17 +62,17 @@ public static class Fb2LinkBakeFunklastBilanz
         var nachbarlisten = new[]
         {
             new Fb2LinkBakeNachbar("DL1ABC", Fb2UebertragungsModus.ZweiFskRobust, Fb2UebertragungsModus.ZweiFskRobust, 92, 420, 18),
-            new Fb2LinkBakeNachbar("N1CALL", Fb2UebertragungsModus.VierFskSchnell, Fb2UebertragungsModus.ZweiFskStandard, 87, 610, 42)
+            new Fb2LinkBakeNachbar("N1CALL", Fb2UebertragungsModus.VierFsk, Fb2UebertragungsModus.ZweiFskRobust, 87, 610, 42)
         };
         return new Fb2LinkBake(
             "N0CALL/P",
             1,
             new DateTimeOffset(2026, 6, 20, 12, 0, 0, TimeSpan.Zero).ToUnixTimeSeconds(),
             300,
-            Fb2UebertragungsModus.VierFskSchnell,
+            Fb2UebertragungsModus.VierFsk,
             Fb2UebertragungsModus.ZweiFskRobust,
             Fb2UebertragungsModus.ZweiFskRobust,
-            Fb2UebertragungsModus.EinFskRruf,
+            Fb2UebertragungsModus.ZweiFskRobust,
             4,
             470,
             nachbarlisten.Take(nachbarn).ToArray(),

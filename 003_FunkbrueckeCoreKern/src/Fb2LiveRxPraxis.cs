@@ -76,7 +76,7 @@ public static class Fb2LiveRxPraxis
             ? Fb2LiveRxAndockAktion.MeshMithoeren
             : vonEigenem
                 ? Fb2LiveRxAndockAktion.Ignorieren
-                : Fb2LiveRxAndockAktion.QsoAnnehmen;
+                : Fb2LiveRxAndockAktion.DirektQso;
 
         var zusammenfassung = aktion switch
         {

@@ -34,10 +34,10 @@ public static class Fb2MeshAckTimeoutPruefung
         if (lage.RueckmeldungEingetroffen)
         {
             return new Fb2MeshAckTimeoutBewertung(
-                MussErneutGesendetWerden: false,
-                DarfSofortSenden: false,
-                RouteWechseln: false,
-                AuftragUngueltig: false,
+                TimeoutFaellig: false,
+                SollWiederholen: false,
+                SollErsatzrouteVersuchen: false,
+                SollFehlerantwortErzeugen: false,
                 Status: $"FB2-Mesh-ACK: Paket {paketId} bestätigt.",
                 Detail: "Die Ende-zu-Ende-Zustellbestätigung ist eingetroffen; kein Timeout aktiv.",
                 NaechsteAktion: "Auftrag abschließen und nicht erneut senden.");
@@ -51,10 +51,10 @@ public static class Fb2MeshAckTimeoutPruefung
         if (lage.Jetzt < timeoutFaelligAm)
         {
             return new Fb2MeshAckTimeoutBewertung(
-                MussErneutGesendetWerden: false,
-                DarfSofortSenden: false,
-                RouteWechseln: false,
-                AuftragUngueltig: false,
+                TimeoutFaellig: false,
+                SollWiederholen: false,
+                SollErsatzrouteVersuchen: false,
+                SollFehlerantwortErzeugen: false,
                 Status: $"FB2-Mesh-ACK: Paket {paketId} wartet.",
                 Detail: $"Timeout läuft bis {timeoutFaelligAm:O}; bisher {verbrauchtVersuche} Versuch(e).",
                 NaechsteAktion: "Weiter auf ACK oder Fehlerantwort warten.");
@@ -67,10 +67,10 @@ public static class Fb2MeshAckTimeoutPruefung
             var routeWechseln = lage.ErsatzrouteVorhanden && verbrauchtVersuche > 1;
 
             return new Fb2MeshAckTimeoutBewertung(
-                MussErneutGesendetWerden: true,
-                DarfSofortSenden: true,
-                RouteWechseln: routeWechseln,
-                AuftragUngueltig: false,
+                TimeoutFaellig: true,
+                SollWiederholen: true,
+                SollErsatzrouteVersuchen: routeWechseln,
+                SollFehlerantwortErzeugen: false,
                 Status: routeWechseln
                     ?
                         $"FB2-Mesh-ACK: Paket {paketId} per Ersatzroute wiederholen."
@@ -87,10 +87,10 @@ public static class Fb2MeshAckTimeoutPruefung
 
         // Fall 4: Timeout abgelaufen und alle Versuche verbraucht — endgültig fehlgeschlagen
         return new Fb2MeshAckTimeoutBewertung(
-            MussErneutGesendetWerden: true,
-            DarfSofortSenden: false,
-            RouteWechseln: false,
-            AuftragUngueltig: true,
+            TimeoutFaellig: true,
+            SollWiederholen: false,
+            SollErsatzrouteVersuchen: false,
+            SollFehlerantwortErzeugen: true,
             Status: $"FB2-Mesh-ACK: Paket {paketId} endgültig fehlgeschlagen.",
             Detail: $"ACK-Timeout nach {timeout.TotalSeconds:0} s; maximale Versuche {maximaleVersuche} erreicht.",
             NaechsteAktion: "Auftrag als fehlgeschlagen markieren und FB2-Mesh-Fehlerantwort vorbereiten.");

@@ -123,7 +123,7 @@ public static class Fb2MeshAutomatik
                 if (!pongAntwort.AuftragBereit)
                 {
                     return new Fb2MeshEmpfangsBewertung(
-                        Fb2MeshEmpfangsEntscheid.WeiterleitungAbgelehnt,
+                        Fb2MeshEmpfangsEntscheid.Gesperrt,
                         true,
                         false,
                         weiterleitung,
@@ -176,7 +176,7 @@ public static class Fb2MeshAutomatik
             if (!bestätigung.AuftragBereit)
             {
                 return new Fb2MeshEmpfangsBewertung(
-                    Fb2MeshEmpfangsEntscheid.WeiterleitungAbgelehnt,
+                    Fb2MeshEmpfangsEntscheid.Gesperrt,
                     true,
                     false,
                     weiterleitung,
@@ -316,7 +316,7 @@ public static class Fb2MeshAutomatik
         // The rejected and ready cases share one result: the status text comes from the release
         // check when the job is blocked, and the hop ack is attached in both cases.
         return new Fb2MeshEmpfangsBewertung(
-            auftrag.AuftragBereit ? Fb2MeshEmpfangsEntscheid.WeiterleitungBereit : Fb2MeshEmpfangsEntscheid.WeiterleitungAbgelehnt,
+            auftrag.AuftragBereit ? Fb2MeshEmpfangsEntscheid.WeiterleitungBereit : Fb2MeshEmpfangsEntscheid.Gesperrt,
             false,
             auftrag.AuftragBereit,
             weiterleitung,
@@ -718,7 +718,8 @@ public static class Fb2MeshAutomatik
             "FB2-Mesh-Hop-ACK: Empfang dieses Hop-Pakets gilt als unmittelbare Hop-Spur.",
             "Der Hop-ACK bestätigt nur den gerade dekodierten Rahmen und ersetzt keinen Produktivnachweis für Nutzdaten.",
             "Kurz senden und danach normalen Weiterleitauftrag abarbeiten.",
-            1);
+            1,
+            null);
         var freigabe = new Fb2MeshFreigabeBewertung(
             Fb2MeshFreigabeBlockade.Keine,
             true,
@@ -845,7 +846,7 @@ public static class Fb2MeshAutomatik
         string naechsteAktion)
     {
         return new Fb2MeshEmpfangsBewertung(
-            Fb2MeshEmpfangsEntscheid.WeiterleitungAbgelehnt,
+            Fb2MeshEmpfangsEntscheid.Gesperrt,
             false,
             true,
             empfangeneWeiterleitung,

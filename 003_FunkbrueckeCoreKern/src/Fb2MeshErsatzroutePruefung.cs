@@ -16,19 +16,19 @@ public static class Fb2MeshErsatzroutePruefung
         if (!lage.TimeoutFaellig)
         {
             return new Fb2MeshErsatzrouteBewertung(
-                MussUmschalten: false,
-                AktiverHop: lage.Plan.Primaer,
+                SollErsatzNutzen: false,
+                GewaehlterHop: lage.Plan.Primaer,
                 Status: "FB2-Mesh-Ersatzroute: Timeout noch nicht fällig.",
                 Detail: "Der primäre Hop darf nicht vorzeitig gewechselt werden.",
                 NaechsteAktion: "Weiter auf ACK oder Fehlerantwort warten.");
         }
 
-        // Without approval no hop is returned at all (AktiverHop null), not even the primary.
+        // Without approval no hop is returned at all (GewaehlterHop null), not even the primary.
         if (!lage.BedienfreigabeAktiv)
         {
             return new Fb2MeshErsatzrouteBewertung(
-                MussUmschalten: false,
-                AktiverHop: null,
+                SollErsatzNutzen: false,
+                GewaehlterHop: null,
                 Status: "FB2-Mesh-Ersatzroute: Bedienfreigabe fehlt.",
                 Detail: "Automatischer Routenwechsel ist ohne ausdrückliche Freigabe gesperrt.",
                 NaechsteAktion: "Bedienfreigabe prüfen oder Auftrag manuell zurückstellen.");
@@ -41,8 +41,8 @@ public static class Fb2MeshErsatzroutePruefung
         if (fehlversuche < mindestFehlversuche)
         {
             return new Fb2MeshErsatzrouteBewertung(
-                MussUmschalten: false,
-                AktiverHop: lage.Plan.Primaer,
+                SollErsatzNutzen: false,
+                GewaehlterHop: lage.Plan.Primaer,
                 Status: "FB2-Mesh-Ersatzroute: primäre Route bleibt aktiv.",
                 Detail: $"{fehlversuche}/{mindestFehlversuche} Fehlversuch(e) erreicht.",
                 NaechsteAktion: "Primäre Route erneut senden und danach Timeout neu bewerten.");
@@ -51,8 +51,8 @@ public static class Fb2MeshErsatzroutePruefung
         if (lage.Plan.Ersatz is null)
         {
             return new Fb2MeshErsatzrouteBewertung(
-                MussUmschalten: false,
-                AktiverHop: null,
+                SollErsatzNutzen: false,
+                GewaehlterHop: null,
                 Status: "FB2-Mesh-Ersatzroute: keine Ersatzroute vorhanden.",
                 Detail: "Der Routenplan enthält keinen unabhängigen nächsten Hop.",
                 NaechsteAktion: "Mesh-Erreichbarkeiten aktualisieren oder Fehlerstatus zurückmelden.");
@@ -66,16 +66,16 @@ public static class Fb2MeshErsatzroutePruefung
                 StringComparison.OrdinalIgnoreCase))
         {
             return new Fb2MeshErsatzrouteBewertung(
-                MussUmschalten: false,
-                AktiverHop: null,
+                SollErsatzNutzen: false,
+                GewaehlterHop: null,
                 Status: "FB2-Mesh-Ersatzroute: Ersatz nutzt denselben Hop.",
                 Detail: "Der verfügbare Ersatzweg ist nicht unabhängig vom fehlgeschlagenen Hop.",
                 NaechsteAktion: "Nicht umschalten; Fehlerstatus zurückmelden oder neue Nachbarbaken abwarten.");
         }
 
         return new Fb2MeshErsatzrouteBewertung(
-            MussUmschalten: true,
-            AktiverHop: lage.Plan.Ersatz,
+            SollErsatzNutzen: true,
+            GewaehlterHop: lage.Plan.Ersatz,
             Status: "FB2-Mesh-Ersatzroute bereit: "
                 + $"{lage.Plan.Ersatz.NaechsterHop}.",
             Detail: $"Nach {fehlversuche} Fehlversuch(en) wird der unabhängige Ersatzweg mit "

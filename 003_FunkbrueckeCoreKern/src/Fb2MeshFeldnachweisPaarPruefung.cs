@@ -31,11 +31,11 @@ public static class Fb2MeshFeldnachweisPaarPruefung
         if (hinweg is not null && rueckweg is not null)
         {
             return new Fb2MeshFeldnachweisPaarBewertung(
-                IstFreigegeben: true,
-                HinwegBelegt: true,
-                RueckwegBelegt: true,
-                Hinwegnachweis: hinweg,
-                Rueckwegnachweis: rueckweg,
+                FreigabeketteVollstaendig: true,
+                HinwegNachweisVorhanden: true,
+                RueckwegNachweisVorhanden: true,
+                HinwegNachweis: hinweg,
+                RueckwegNachweis: rueckweg,
                 Status: "FB2-Mesh-Feldnachweise für Hin- und Rückweg vollständig.",
                 Detail: $"{lage.HinwegVonStation} -> {lage.HinwegNachStation} und "
                     + $"{lage.RueckwegVonStation} -> {lage.RueckwegNachStation} sind belegt.",
@@ -56,11 +56,11 @@ public static class Fb2MeshFeldnachweisPaarPruefung
         }
 
         return new Fb2MeshFeldnachweisPaarBewertung(
-            IstFreigegeben: false,
-            HinwegBelegt: hinweg is not null,
-            RueckwegBelegt: rueckweg is not null,
-            Hinwegnachweis: hinweg,
-            Rueckwegnachweis: rueckweg,
+            FreigabeketteVollstaendig: false,
+            HinwegNachweisVorhanden: hinweg is not null,
+            RueckwegNachweisVorhanden: rueckweg is not null,
+            HinwegNachweis: hinweg,
+            RueckwegNachweis: rueckweg,
             Status: "FB2-Mesh-Feldnachweise unvollständig.",
             Detail: "Es fehlt ein mesh-tauglicher Feldnachweis für "
                 + string.Join(", ", fehlWege) + ".",

@@ -116,11 +116,11 @@ public static class Fb2MeshFreigabePruefung
                 "Laufende Sendung beenden lassen und danach erneut prüfen.");
         }
 
-        // Only this path sets both IstFreigegeben and IstBereit to true.
+        // Only this path sets both FreigabeketteBereit and DarfInAusgangskorb to true.
         return new Fb2MeshFreigabeBewertung(
             Blockade: Fb2MeshFreigabeBlockade.Keine,
-            IstFreigegeben: true,
-            IstBereit: true,
+            FreigabeketteBereit: true,
+            DarfInAusgangskorb: true,
             Status: $"FB2-Mesh-Freigabekette bereit: via {vorentscheidung.NaechsterHop}.",
             Detail: $"{vorentscheidung.Detail} Feldnachweis, Bedienfreigabe, Kanalprüfung, Horchfenster und Sendesicherheit sind erfüllt.",
             NaechsteAktion: "Paket mit verringertem Hop-Zähler in den Mesh-Ausgangskorb einplanen.");
@@ -130,5 +130,5 @@ public static class Fb2MeshFreigabePruefung
     /// Every blocked result carries both flags as false.
     /// </summary>
     private static Fb2MeshFreigabeBewertung Sperre(Fb2MeshFreigabeBlockade blockade, string status, string detail, string naechsteAktion)
-        => new(blockade, IstFreigegeben: false, IstBereit: false, status, detail, naechsteAktion);
+        => new(blockade, FreigabeketteBereit: false, DarfInAusgangskorb: false, status, detail, naechsteAktion);
 }

@@ -23,7 +23,7 @@ public static class Fb2MeshModusPlaner
             return new Fb2MeshUebertragungsPlan(
                 Primaer: null,
                 Ersatz: null,
-                Urteil: $"Keine FB2-Route nach {zielRufzeichen} bekannt.");
+                Meldung: $"Keine FB2-Route nach {zielRufzeichen} bekannt.");
         }
 
         var primaer = ErzeugeHopEmpfehlung(primaerRoute, messungen, jetzt, betriebsprofil, maximalerAutomatikModus);
@@ -89,11 +89,11 @@ public static class Fb2MeshModusPlaner
         var adaptiveModusKorrektur = Fb2AdaptiveModusKorrekturPruefung.Bewerte(new Fb2AdaptiveModusKorrekturLage(
             Betriebsprofil: betriebsprofil ?? Fb2Betriebsprofil.FmBreitLabor,
             AktuellerModus: messung.AktuellerModus,
-            Kandidaten: kandidaten,
+            TechnischUnterstuetzteModi: kandidaten,
             NutzdatenBytes: nutzdatenBytes,
-            Zuverlaessigkeit: zuverlaessigkeit,
-            Paketverlust: paketverlust,
-            RttMs: messung.AckZeitMs,
+            ZuverlaessigkeitProzent: zuverlaessigkeit,
+            PaketverlustProzent: paketverlust,
+            AckZeitMs: messung.AckZeitMs,
             SnrDb: messung.SnrDb,
             FrequenzAbweichungHz: messung.FrequenzAbweichungHz));
         // The adaptive correction wins when it succeeds; otherwise the next adaptive mode is
@@ -139,9 +139,9 @@ public static class Fb2MeshModusPlaner
             Modus: modus,
             ModusName: definition.AnzeigeName,
             RohbitrateBitProSekunde: definition.RohbitrateBitProSekunde,
-            Zuverlaessigkeit: Math.Clamp(zuverlaessigkeit, 0, 100),
-            RttMs: Math.Max(1, rtt),
-            Begruendung: begruendung);
+            ZuverlaessigkeitProzent: Math.Clamp(zuverlaessigkeit, 0, 100),
+            AckZeitMs: Math.Max(1, rtt),
+            Meldung: begruendung);
     }
 
     /// <summary>

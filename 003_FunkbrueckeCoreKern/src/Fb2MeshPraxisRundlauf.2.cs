@@ -108,20 +108,20 @@ public static class Fb2MeshPraxisRundlauf
                 stationen.Ursprung,
                 stationen.Ziel,
                 nutzlast,
-                NutzlastArt.Text,
+                MeshNutzlastArt.Text,
                 links,
                 messungen,
                 nachbarNachweise,
                 betriebsprofil,
-                UrsprungSendebereit: true,
-                ReservefunkFrei: true,
-                LinkqualitaetFrei: true,
-                ModusqualitaetFrei: true,
-                SendekanalVerwendet: false,
-                ReservefunkVerwendet: false,
-                Zeitstempel: jetzt,
+                BedienfreigabeAktiv: true,
+                KanalFreiPruefungAktiv: true,
+                Fb1HorchfensterAktiv: true,
+                SendesicherheitOk: true,
+                PttAktiv: false,
+                SendemotorLaeuft: false,
+                Jetzt: jetzt,
                 Sequenznummer: 0x032A,
-                VerbleibendeWegpunkte: 4));
+                RestHops: 4));
 
         if (!ausgang.AuftragBereit || ausgang.Auftrag is null)
         {
@@ -300,7 +300,7 @@ public static class Fb2MeshPraxisRundlauf
         // text frame or a re-queued ACK fails.
         bool vollstaendig = ursprungEmpfang.Zugestellt
             && ursprungEmpfang.WarteschlangenEintrag is null
-            && ursprungEmpfang.Weiterleitung?.NutzlastArt == NutzlastArt.Zustellbestaetigung;
+            && ursprungEmpfang.Weiterleitung?.NutzlastArt == MeshNutzlastArt.Zustellbestaetigung;
 
         bool bestanden = vollstaendig;
         string status = bestanden ? "FB2-Mesh-Praxisrundlauf bestanden." : "FB2-Mesh-Praxisrundlauf unvollständig.";
@@ -423,7 +423,7 @@ public static class Fb2MeshPraxisRundlauf
 
         bool ackWirklichAmUrsprung = rundlauf.Bestanden
             && rundlauf.UrsprungEmpfang?.Entscheid == Fb2MeshEmpfangsEntscheid.Zugestellt
-            && rundlauf.UrsprungEmpfang.Weiterleitung?.NutzlastArt == NutzlastArt.Zustellbestaetigung;
+            && rundlauf.UrsprungEmpfang.Weiterleitung?.NutzlastArt == MeshNutzlastArt.Zustellbestaetigung;
 
         Fb2MeshVierStationenPunkt[] punkte =
         [
@@ -544,7 +544,7 @@ public static class Fb2MeshPraxisRundlauf
         bool ackAmUrsprung = route.Rundlauf.UrsprungEmpfang?.Entscheid
                                 == Fb2MeshEmpfangsEntscheid.Zugestellt
             && route.Rundlauf.UrsprungEmpfang.Weiterleitung?.NutzlastArt
-                == NutzlastArt.Zustellbestaetigung
+                == MeshNutzlastArt.Zustellbestaetigung
             && route.Rundlauf.UrsprungEmpfang.WarteschlangenEintrag is null;
 
         Fb2MeshProduktivKettePunkt[] punkte =
@@ -709,17 +709,17 @@ public static class Fb2MeshPraxisRundlauf
         return
         [
             new Fb2LinkModusMessung(
-                stationen.Relais, Fb2UebertragungsModus.Fsk96Bit, Fb2UebertragungsModus.Gmsk32Byte,
-                Fb2UebertragungsModus.Gmsk32Byte, 96, 1, 180, jetzt),
+                stationen.Relais, Fb2UebertragungsModus.AchtFsk, Fb2UebertragungsModus.VierFsk,
+                Fb2UebertragungsModus.VierFsk, 96, 1, 180, jetzt),
             new Fb2LinkModusMessung(
-                stationen.Ziel, Fb2UebertragungsModus.Fsk96Bit, Fb2UebertragungsModus.Gmsk32Byte,
-                Fb2UebertragungsModus.Gmsk32Byte, 95, 1, 190, jetzt),
+                stationen.Ziel, Fb2UebertragungsModus.AchtFsk, Fb2UebertragungsModus.VierFsk,
+                Fb2UebertragungsModus.VierFsk, 95, 1, 190, jetzt),
             new Fb2LinkModusMessung(
-                stationen.Ursprung, Fb2UebertragungsModus.Fsk96Bit, Fb2UebertragungsModus.Gmsk32Byte,
-                Fb2UebertragungsModus.Gmsk32Byte, 96, 1, 180, jetzt),
+                stationen.Ursprung, Fb2UebertragungsModus.AchtFsk, Fb2UebertragungsModus.VierFsk,
+                Fb2UebertragungsModus.VierFsk, 96, 1, 180, jetzt),
             new Fb2LinkModusMessung(
-                "DL1ABC", Fb2UebertragungsModus.Qpsk, Fb2UebertragungsModus.Bpsk,
-                Fb2UebertragungsModus.Bpsk, 72, 10, 740, jetzt)
+                "DL1ABC", Fb2UebertragungsModus.VierFsk, Fb2UebertragungsModus.ZweiFskRobust,
+                Fb2UebertragungsModus.ZweiFskRobust, 72, 10, 740, jetzt)
         ];
     }
 
@@ -735,9 +735,9 @@ public static class Fb2MeshPraxisRundlauf
         return kette
             .Select((rufzeichen, index) => new Fb2LinkModusMessung(
                 rufzeichen,
-                Fb2UebertragungsModus.Fsk96Bit,
-                Fb2UebertragungsModus.Gmsk32Byte,
-                Fb2UebertragungsModus.Gmsk32Byte,
+                Fb2UebertragungsModus.AchtFsk,
+                Fb2UebertragungsModus.VierFsk,
+                Fb2UebertragungsModus.VierFsk,
                 Math.Max(88, 97 - index),
                 Math.Min(4, 1 + index / 2),
                 170 + index * 15,
@@ -752,24 +752,24 @@ public static class Fb2MeshPraxisRundlauf
         string gegenstation,
         ushort sequenznummer)
     {
-        // The sequence number supplies the QSO id suffix and the callsign fingerprint. The payload
-        // and nonce fingerprints add fixed offsets and wrap within ushort.
+        // The sequence number supplies the proof id suffix and the sequence field. The header and
+        // payload checksums add fixed offsets and wrap within ushort.
         return new Fb2Feldnachweis(
-            QsoId: $"FB2-FELD-PRAXIS-{sequenznummer:0000}",
-            Zeitstempel: jetzt,
+            NachweisId: $"FB2-FELD-PRAXIS-{sequenznummer:0000}",
+            ErfasstAm: jetzt,
             EigeneStation: eigeneStation,
             Gegenstation: gegenstation,
             Frequenz: "145.550 MHz",
-            LetzterModus: "FM-DATA",
-            Datenmodus: "OFDM normal",
-            RufzeichenFingerabdruck: sequenznummer,
-            Payloadpruefung: unchecked((ushort)(0x1200 + sequenznummer)),
-            NonceFingerabdruck: unchecked((ushort)(0x3400 + sequenznummer)),
+            Betriebsart: "FM-DATA",
+            Modus: "OFDM normal",
+            Sequenznummer: sequenznummer,
+            KopfPruefsumme: unchecked((ushort)(0x1200 + sequenznummer)),
+            NutzdatenPruefsumme: unchecked((ushort)(0x3400 + sequenznummer)),
             Ergebnis: Fb2FeldnachweisErgebnis.QsoBestaetigt,
-            KomplettesRueckbestaetigungsfenster: true,
-            Direktempfangbar: true,
-            ReviewstatusUncodiert: "FB2-Mesh-Praxisrundlauf",
-            ReviewstatusCodiert: "Automatischer Prüfpfad für Hin- und Rückweg.");
+            EchteFunkstrecke: true,
+            TestleitungBestaetigt: true,
+            Quelle: "FB2-Mesh-Praxisrundlauf",
+            Bemerkung: "Automatischer Prüfpfad für Hin- und Rückweg.");
     }
 
     private static Fb2MeshPraxisRundlaufErgebnis FuehreStationenketteRundlaufAus(
@@ -794,7 +794,7 @@ public static class Fb2MeshPraxisRundlauf
                 ursprung,
                 ziel,
                 nutzlast,
-                NutzlastArt.Text,
+                MeshNutzlastArt.Text,
                 links,
                 messungen,
                 [
@@ -805,15 +805,15 @@ public static class Fb2MeshPraxisRundlauf
                         NaechsteSequenz(ref sequenznummer))
                 ],
                 betriebsprofil,
-                UrsprungSendebereit: true,
-                ReservefunkFrei: true,
-                LinkqualitaetFrei: true,
-                ModusqualitaetFrei: true,
-                SendekanalVerwendet: false,
-                ReservefunkVerwendet: false,
-                Zeitstempel: jetzt,
+                BedienfreigabeAktiv: true,
+                KanalFreiPruefungAktiv: true,
+                Fb1HorchfensterAktiv: true,
+                SendesicherheitOk: true,
+                PttAktiv: false,
+                SendemotorLaeuft: false,
+                Jetzt: jetzt,
                 Sequenznummer: NaechsteSequenz(ref sequenznummer),
-                VerbleibendeWegpunkte: kette.Length - 1));
+                RestHops: kette.Length - 1));
 
         if (!ausgang.AuftragBereit || ausgang.Auftrag is null)
         {
@@ -996,7 +996,7 @@ public static class Fb2MeshPraxisRundlauf
         bool vollstaendig = ursprungRx is not null
             && ursprungRx.Zugestellt
             && ursprungRx.WarteschlangenEintrag is null
-            && ursprungRx.Weiterleitung?.NutzlastArt == NutzlastArt.Zustellbestaetigung
+            && ursprungRx.Weiterleitung?.NutzlastArt == MeshNutzlastArt.Zustellbestaetigung
             && schritte.Count == (kette.Length - 1) * 2 + 1;
         bool bestanden = vollstaendig;
         string hinweg = string.Join(" -> ", kette);
@@ -1039,12 +1039,13 @@ public static class Fb2MeshPraxisRundlauf
             messungen,
             feldnachweise,
             betriebsprofil,
-            ReservefunkFrei: true,
-            LinkqualitaetFrei: true,
-            ModusqualitaetFrei: true,
-            SendekanalVerwendet: false,
-            ReservefunkVerwendet: false,
-            Zeitstempel: jetzt,
+            BedienfreigabeAktiv: true,
+            KanalFreiPruefungAktiv: true,
+            Fb1HorchfensterAktiv: true,
+            SendesicherheitOk: true,
+            PttAktiv: false,
+            SendemotorLaeuft: false,
+            Jetzt: jetzt,
             NeueSequenznummer: neueSequenznummer));
     }
 

@@ -29,8 +29,8 @@ public static class Fb2MeshRoutenFeldnachweisPruefung
                 IstFreigegeben: false,
                 HopAnzahl: 0,
                 MaximaleHops: hopGrenze,
-                NachweisVorhanden: Array.Empty<Fb2NachbarFeldnachweis>(),
-                NachweisFehlt: new[] { "Route braucht mindestens Start und Ziel." },
+                Nachbarlinks: Array.Empty<Fb2NachbarFeldnachweis>(),
+                FehlendeHops: new[] { "Route braucht mindestens Start und Ziel." },
                 Status: "FB2-Mesh-Route nicht freigegeben.",
                 Detail: "Für eine Mesh-Freigabe müssen mindestens zwei Stationen in der Route stehen.",
                 NaechsteAktion: "Start, Ziel und direkte Nachbarn ergänzen.");
@@ -44,8 +44,8 @@ public static class Fb2MeshRoutenFeldnachweisPruefung
                 IstFreigegeben: false,
                 HopAnzahl: hopAnzahl,
                 MaximaleHops: hopGrenze,
-                NachweisVorhanden: Array.Empty<Fb2NachbarFeldnachweis>(),
-                NachweisFehlt: new[] { string.Join(" -> ", stationen) },
+                Nachbarlinks: Array.Empty<Fb2NachbarFeldnachweis>(),
+                FehlendeHops: new[] { string.Join(" -> ", stationen) },
                 Status: "FB2-Mesh-Route zu lang.",
                 Detail: $"{hopAnzahl} Hop(s) geplant; erlaubt sind höchstens {hopGrenze} Hop(s).",
                 NaechsteAktion: "Route kürzen oder als beaufsichtigten Sondertest planen.");
@@ -83,8 +83,8 @@ public static class Fb2MeshRoutenFeldnachweisPruefung
                 IstFreigegeben: false,
                 HopAnzahl: hopAnzahl,
                 MaximaleHops: hopGrenze,
-                NachweisVorhanden: vorhanden,
-                NachweisFehlt: fehlt,
+                Nachbarlinks: vorhanden,
+                FehlendeHops: fehlt,
                 Status: "FB2-Mesh-Route: Nachbar-Feldnachweise fehlen.",
                 Detail: $"Route {string.Join(" -> ", stationen)} ist innerhalb der {hopGrenze}-Hop-Grenze, "
                     + $"aber ohne Nachweis für {string.Join(", ", fehlt)}.",
@@ -95,8 +95,8 @@ public static class Fb2MeshRoutenFeldnachweisPruefung
             IstFreigegeben: true,
             HopAnzahl: hopAnzahl,
             MaximaleHops: hopGrenze,
-            NachweisVorhanden: vorhanden,
-            NachweisFehlt: Array.Empty<string>(),
+            Nachbarlinks: vorhanden,
+            FehlendeHops: Array.Empty<string>(),
             Status: "FB2-Mesh-Route über echte Nachbarlinks freigegeben.",
             Detail: $"Route {string.Join(" -> ", stationen)} nutzt {hopAnzahl} Hop(s) und "
                 + $"{vorhanden.Count} bidirektionale Nachbar-Feldnachweise.",

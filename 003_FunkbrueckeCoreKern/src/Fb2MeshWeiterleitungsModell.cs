@@ -10,39 +10,6 @@ namespace Funkbruecke.Core.Kern;
 /// Empfangsquelle, Duplikatprüfung und Freigabe zusammenpassen, darf ein Paket
 /// später in den bestehenden FB2-Ausgangskorb gelangen.
 /// </summary>
-public enum Fb2MeshWeiterleitungsEntscheid
-{
-    /// <summary>
-    /// A packet this station does not handle, such as a control frame, an echo, a direct packet or
-    /// a broadcast.
-    /// </summary>
-    NichtZustaendig,
-    WeiterleitungBereit,
-    /// <summary>
-    /// A route is known, but productive forwarding has not been enabled.
-    /// </summary>
-    FreigabeErforderlich,
-    /// <summary>
-    /// A duplicate or an exhausted hop count. IstMeshKandidat stays true.
-    /// </summary>
-    Gesperrt,
-    RouteFehlt
-}
-
-/// <summary>
-/// RestHops and MaximaleHops both default to 4. A value of 0 or less blocks forwarding.
-/// </summary>
-public sealed record Fb2MeshWeiterleitungsLage(
-    string EigeneStation,
-    Fb2Rahmen Rahmen,
-    int RestHops = 4,
-    int MaximaleHops = 4,
-    string QuelleEmpfangen = "FB2 Tonweiche",
-    string? QuellePaar = null,
-    bool DuplikatBekannt = false,
-    bool ProduktiveWeiterleitungFreigegeben = false,
-    Fb2MeshRoute? Route = null);
-
 public sealed record Fb2MeshWeiterleitungsBewertung(
     Fb2MeshWeiterleitungsEntscheid Entscheid,
     bool IstMeshKandidat,

@@ -114,11 +114,11 @@ public static class Fb2SendemodusEntscheider
         return new Fb2SendemodusEntscheidung(
             Erfolgreich: erfolgreich,
             Modus: modus,
-            Rueckfall: rueckfall,
+            RueckfallModus: rueckfall,
             IstAusgehandelt: istAusgehandelt,
             Quelle: quelle,
             Begruendung: begruendung,
-            Meldung: meldung);
+            Anzeige: meldung);
     }
 
     /// <summary>

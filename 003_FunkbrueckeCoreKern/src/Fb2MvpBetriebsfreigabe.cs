@@ -28,7 +28,7 @@ public sealed record Fb2MvpBetriebsfreigabePunkt(
     string Status,
     string Bewertung,
     string NaechsteAktion,
-    bool Blockierend);
+    bool Blockierend = false);
 
 /// <summary>
 /// Result of the check: the two readiness flags and the transmit lock are carried separately from

@@ -61,11 +61,11 @@ public static class Fb2MvpBetriebsfreigabePruefung
 
         return new Fb2MvpBetriebsfreigabeErgebnis(
             Status: status,
-            Zusammenfassung: zusammenfassung,
+            Kurzfassung: zusammenfassung,
             NaechsteAktion: naechsteAktion,
-            KontrolliertesAudioTestMoeglich: kontrolliertesAudioTestMoeglich,
-            KontrollierterRahmenTestMoeglich: kontrollierterRahmenTestMoeglich && sperrungenAnzahl == 0,
-            RahmenLaufvorbereitungMoeglich: true,
+            BereitFuerDauerRx: kontrolliertesAudioTestMoeglich,
+            BereitFuerKontrolliertesTestaudio: kontrollierterRahmenTestMoeglich && sperrungenAnzahl == 0,
+            ProduktiverTxBleibtGesperrt: true,
             Punkte: punkte);
     }
 

@@ -25,7 +25,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
         };
 
         // Only points that are both blocking and "Sperre" count as locks. Every "Sperre" built in
-        // this class passes blockierend: true, so any lock turns the status red. A non-blocking
+        // this class passes Blockierend: true, so any lock turns the status red. A non-blocking
         // "Sperre" would fall into none of the four counts. It could then only produce yellow,
         // because ok would stay below punkte.Count.
         var sperren = punkte.Count(punkt =>
@@ -84,7 +84,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
                 "Sperre",
                 "PTT ist aktiv.",
                 "PTT ausschalten und Feldtest-Abnahme danach erneut prüfen.",
-                blockierend: true);
+                Blockierend: true);
         }
 
         if (voraussetzungen.SendepfadLaeuft)
@@ -95,7 +95,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
                 "Sperre",
                 "Ein Sendepfad läuft gerade.",
                 "Einzelschuss abwarten und Feldtest-Abnahme danach erneut prüfen.",
-                blockierend: true);
+                Blockierend: true);
         }
 
         if (!voraussetzungen.ProduktiverTxBleibtGesperrt)
@@ -106,7 +106,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
                 "Sperre",
                 "Produktiver FB2-TX ist nicht gesperrt.",
                 "Produktiven FB2-TX gesperrt halten; nur beaufsichtigte Einzelschüsse verwenden.",
-                blockierend: true);
+                Blockierend: true);
         }
 
         return new Fb2MvpBetriebsfreigabePunkt(
@@ -142,7 +142,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
             "Sperre",
             "Start-/Rollencheck ist nicht vollständig belegt.",
             "Testauftrag, Rollen, harte Freigabe, Frequenz und QSO-Protokollpflicht vor dem Test-TX prüfen.",
-            blockierend: true);
+            Blockierend: true);
     }
 
     private static Fb2MvpBetriebsfreigabePunkt BewerteTestTxBeobachtung(
@@ -223,7 +223,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
                 "Sperre",
                 "ACK/NACK-RX passt nicht sicher zum gespeicherten Testauftrag.",
                 "Falsche Auftragsbindung dokumentieren und mit frischem Testauftrag neu prüfen.",
-                blockierend: true);
+                Blockierend: true);
         }
 
         // The full success case is checked first. The three checks below then report the first
@@ -282,7 +282,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
                 "Sperre",
                 $"Rundlauf {voraussetzungen.RundlaufAmpel}, Timeout {voraussetzungen.TimeoutAmpel}.",
                 "Rote Rundlauf- oder Timeoutbewertung zuerst beheben.",
-                blockierend: true);
+                Blockierend: true);
         }
 
         // An incomplete round trip is reported as "Offen" before any timeout warning is
@@ -341,7 +341,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
                 "Sperre",
                 "QSO-Assistent enthält mindestens eine Sperre.",
                 "Sperren im QSO-Assistenten beheben.",
-                blockierend: true);
+                Blockierend: true);
         }
 
         if (!voraussetzungen.QsoAssistentBereit)
@@ -415,7 +415,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
                 "Sperre",
                 "Automatik ist nicht vollständig gesperrt.",
                 "Automatische Antwort, Wiederholung, Warteschlange und Mesh-Weiterleitung gesperrt halten.",
-                blockierend: true);
+                Blockierend: true);
         }
 
         // The same input is already checked in point 01. When the productive TX is open, both 01
@@ -428,7 +428,7 @@ public static class Fb2MvpFeldtestAbnahmePruefung
                 "Sperre",
                 "Produktiver FB2-TX ist offen.",
                 "Produktiven FB2-TX bis zur Feldtestfreigabe gesperrt halten.",
-                blockierend: true);
+                Blockierend: true);
         }
 
         return new Fb2MvpBetriebsfreigabePunkt(

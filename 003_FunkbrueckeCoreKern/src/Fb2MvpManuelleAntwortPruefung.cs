@@ -85,17 +85,17 @@ namespace Funkbruecke.Core.Kern
 
             return new Fb2MvpManuelleAntwortErgebnis(
                 Status: status,
-                Zusammenfassung: zusammenfassung,
+                Kurzfassung: zusammenfassung,
                 NaechsteAktion: BestimmeNaechsteAktion(
                     status,
                     punkte,
                     antwortart),
-                SteuerrahmenBereit: steuerrahmenOk,
-                DarfAntwortjobVormerken: false,
-                DarfSenden: false,
-                Rueckmeldungsart: inhalt?.Art,
+                AntwortauftragVorgemerkt: steuerrahmenOk,
+                DarfManuellSenden: false,
+                AutomatischeAntwortBleibtGesperrt: true,
+                AntwortArt: inhalt?.Art,
                 Sequenznummer: inhalt?.Sequenznummer,
-                VorschauRahmenText: voraussetzungen.Rueckmeldung?.VorschauRahmenText ?? string.Empty,
+                RahmenText: voraussetzungen.Rueckmeldung?.VorschauRahmenText ?? string.Empty,
                 Punkte: punkte);
         }
 

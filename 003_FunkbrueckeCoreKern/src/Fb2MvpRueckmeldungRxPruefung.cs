@@ -77,12 +77,12 @@ public static class Fb2MvpRueckmeldungRxPruefung
             art);
 
         return new Fb2MvpRueckmeldungRxErgebnis(
-            StatusWort: status,
-            Zusammenfassung: zusammenfassung,
+            Status: status,
+            Kurzfassung: zusammenfassung,
             NaechsteAktion: naechsteAktion,
-            VoraussetzungenOk: ok,
-            BetreiberBestaetigungKannErteiltWerden: true,
-            EmpfangeneArt: inhalt?.Art,
+            RueckmeldungZugeordnet: ok,
+            AutomatischeAntwortBleibtGesperrt: true,
+            RueckmeldungArt: inhalt?.Art,
             inhalt,
             Punkte: punkte);
     }
@@ -229,9 +229,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "01",
-                Name: "Steuerrahmen",
+                Bereich: "Steuerrahmen",
                 Status: "Offen",
-                Wert: "Noch kein FB2-ACK/NACK-Steuerrahmen empfangen.",
+                Bewertung: "Noch kein FB2-ACK/NACK-Steuerrahmen empfangen.",
                 NaechsteAktion:
                 "Gegenstation ACK/NACK-Steuerrahmen senden lassen oder " +
                 "RX-Suche laufen lassen.",
@@ -243,9 +243,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "01",
-                Name: "Steuerrahmen",
+                Bereich: "Steuerrahmen",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     $"Letzter FB2-Rahmen ist " +
                     $"{voraussetzungen.EmpfangenerSteuerrahmen.Kopf.Art}, " +
                     "aber erwartet wird ein Steuerrahmen.",
@@ -258,9 +258,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "01",
-                Name: "Steuerrahmen",
+                Bereich: "Steuerrahmen",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     "Steuerrahmen enthält keine gültige FB2-MVP-ACK/NACK-" +
                     "Nutzlast.",
                 NaechsteAktion:
@@ -279,9 +279,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
 
         return new Fb2MvpBetriebsfreigabePunkt(
             Nummer: "01",
-            Name: "Steuerrahmen",
+            Bereich: "Steuerrahmen",
             Status: "OK",
-            Wert: $"FB2-{FormatiereRueckmeldung(inhalt.Art)}-Steuerrahmen aus " +
+            Bewertung: $"FB2-{FormatiereRueckmeldung(inhalt.Art)}-Steuerrahmen aus " +
                   $"{quelle}, {zeit}.",
             NaechsteAktion: "Typ, Sequenz und Richtung prüfen.",
             Blockierend: false);
@@ -295,9 +295,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "02",
-                Name: "Typ",
+                Bereich: "Typ",
                 Status: "Offen",
-                Wert: "Noch kein ACK/NACK-Typ auswertbar.",
+                Bewertung: "Noch kein ACK/NACK-Typ auswertbar.",
                 NaechsteAktion:
                 "Gültigen FB2-MVP-ACK/NACK-Steuerrahmen empfangen.",
                 Blockierend: false);
@@ -305,9 +305,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
 
         return new Fb2MvpBetriebsfreigabePunkt(
             Nummer: "02",
-            Name: "Typ",
+            Bereich: "Typ",
             Status: "OK",
-            Wert:
+            Bewertung:
                 $"{FormatiereRueckmeldung(inhalt.Art)} mit Status " +
                 $"{(string.IsNullOrWhiteSpace(inhalt.Status) ? "ohne Status" : inhalt.Status)} erkannt.",
             NaechsteAktion: "Sequenzbezug prüfen.",
@@ -322,9 +322,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "03",
-                Name: "Sequenz",
+                Bereich: "Sequenz",
                 Status: "Offen",
-                Wert: "Noch keine ACK/NACK-Sequenz auswertbar.",
+                Bewertung: "Noch keine ACK/NACK-Sequenz auswertbar.",
                 NaechsteAktion: "Steuerrahmen empfangen.",
                 Blockierend: false);
         }
@@ -336,9 +336,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "03",
-                Name: "Sequenz",
+                Bereich: "Sequenz",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     $"Payload-Sequenz {inhalt.Sequenznummer} passt nicht zur " +
                     $"Rahmen-Sequenz " +
                     $"{voraussetzungen.EmpfangenerSteuerrahmen.Kopf.Sequenznummer}.",
@@ -355,9 +355,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "03",
-                Name: "Sequenz",
+                Bereich: "Sequenz",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     $"ACK/NACK-Sequenz {inhalt.Sequenznummer} passt nicht zum " +
                     $"erwarteten Testpaket " +
                     $"{voraussetzungen.ErwarteteSequenznummer.Value}.",
@@ -368,9 +368,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
 
         return new Fb2MvpBetriebsfreigabePunkt(
             Nummer: "03",
-            Name: "Sequenz",
+            Bereich: "Sequenz",
             Status: "OK",
-            Wert: $"Sequenz {inhalt.Sequenznummer} passt zu Rahmen und Erwartung.",
+            Bewertung: $"Sequenz {inhalt.Sequenznummer} passt zu Rahmen und Erwartung.",
             NaechsteAktion: "Richtung und CRC-Bezug prüfen.",
             Blockierend: false);
     }
@@ -383,9 +383,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "04",
-                Name: "Richtung",
+                Bereich: "Richtung",
                 Status: "Offen",
-                Wert: "Noch keine ACK/NACK-Richtung auswertbar.",
+                Bewertung: "Noch keine ACK/NACK-Richtung auswertbar.",
                 NaechsteAktion: "Steuerrahmen empfangen.",
                 Blockierend: false);
         }
@@ -400,9 +400,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "04",
-                Name: "Richtung",
+                Bereich: "Richtung",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     $"Unplausible Steuerrahmenrichtung: {kopf.Absender} → " +
                     $"{kopf.Empfaenger}.",
                 NaechsteAktion: "Rufzeichenkonfiguration prüfen.",
@@ -422,9 +422,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
             {
                 return new Fb2MvpBetriebsfreigabePunkt(
                     Nummer: "04",
-                    Name: "Richtung",
+                    Bereich: "Richtung",
                     Status: "Sperre",
-                    Wert:
+                    Bewertung:
                         $"ACK/NACK-Richtung {kopf.Absender} → " +
                         $"{kopf.Empfaenger} passt nicht zum Testpaket " +
                         $"{paketKopf.Absender} → {paketKopf.Empfaenger}.",
@@ -442,9 +442,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
             {
                 return new Fb2MvpBetriebsfreigabePunkt(
                     Nummer: "04",
-                    Name: "Richtung",
+                    Bereich: "Richtung",
                     Status: "Sperre",
-                    Wert:
+                    Bewertung:
                         $"ORIG {inhalt.OriginalAbsender} → " +
                         $"{inhalt.OriginalEmpfaenger} passt nicht zum Testpaket " +
                         $"{paketKopf.Absender} → {paketKopf.Empfaenger}.",
@@ -455,9 +455,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
 
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "04",
-                Name: "Richtung",
+                Bereich: "Richtung",
                 Status: "OK",
-                Wert:
+                Bewertung:
                     $"Rückweg {kopf.Absender} → {kopf.Empfaenger} passt zum " +
                     $"Testpaket {paketKopf.Absender} → {paketKopf.Empfaenger}.",
                 NaechsteAktion: "Modus und CRC-Bezug prüfen.",
@@ -476,9 +476,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "04",
-                Name: "Richtung",
+                Bereich: "Richtung",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     $"Eigenes Rufzeichen {NormalisiereRufzeichen(voraussetzungen.EigeneStation)} kommt in der ACK/NACK-Richtung nicht vor.",
                 NaechsteAktion: "Eigenes Rufzeichen und Gegenstation prüfen.",
                 Blockierend: true);
@@ -496,9 +496,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "04",
-                Name: "Richtung",
+                Bereich: "Richtung",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     $"Gegenstation {NormalisiereRufzeichen(voraussetzungen.Gegenstation)} kommt in der ACK/NACK-Richtung nicht vor.",
                 NaechsteAktion:
                     "Passenden Steuerrahmen auswählen.",
@@ -507,9 +507,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
 
         return new Fb2MvpBetriebsfreigabePunkt(
             Nummer: "04",
-            Name: "Richtung",
+            Bereich: "Richtung",
             Status: "OK",
-            Wert:
+            Bewertung:
                 $"ACK/NACK-Richtung plausibel: {kopf.Absender} → " +
                 $"{kopf.Empfaenger}, ORIG {inhalt.OriginalAbsender} → " +
                 $"{inhalt.OriginalEmpfaenger}.",
@@ -525,9 +525,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "05",
-                Name: "Modus/CRC",
+                Bereich: "Modus/CRC",
                 Status: "Offen",
-                Wert: "Noch kein Modus- und CRC-Bezug auswertbar.",
+                Bewertung: "Noch kein Modus- und CRC-Bezug auswertbar.",
                 NaechsteAktion: "Steuerrahmen empfangen.",
                 Blockierend: false);
         }
@@ -551,9 +551,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "05",
-                Name: "Modus/CRC",
+                Bereich: "Modus/CRC",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     $"{modusDefinition.AnzeigeName} ist im Profil " +
                     $"{profil.AnzeigeName} für ACK/NACK-RX nicht zulässig.",
                 NaechsteAktion:
@@ -570,9 +570,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
 
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "05",
-                Name: "Modus/CRC",
+                Bereich: "Modus/CRC",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     $"ACK/NACK-Modus {modusDefinition.AnzeigeName} passt " +
                     $"nicht zum erwarteten Modus {erwartet.AnzeigeName}.",
                 NaechsteAktion:
@@ -589,9 +589,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "05",
-                Name: "Modus/CRC",
+                Bereich: "Modus/CRC",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     $"Payload-Modus {inhalt.ModusKurzname} passt nicht zum " +
                     $"Rahmenmodus {modusDefinition.Kurzname}.",
                 NaechsteAktion: "Steuerrahmen neu empfangen.",
@@ -610,9 +610,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
             {
                 return new Fb2MvpBetriebsfreigabePunkt(
                     Nummer: "05",
-                    Name: "Modus/CRC",
+                    Bereich: "Modus/CRC",
                     Status: "Sperre",
-                    Wert:
+                    Bewertung:
                         $"Kopf-CRC {inhalt.KopfPruefsumme.Value:X4} passt " +
                         $"nicht zum Testpaket {paketKopf.KopfPruefsumme:X4}.",
                     NaechsteAktion:
@@ -626,9 +626,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
             {
                 return new Fb2MvpBetriebsfreigabePunkt(
                     Nummer: "05",
-                    Name: "Modus/CRC",
+                    Bereich: "Modus/CRC",
                     Status: "Sperre",
-                    Wert:
+                    Bewertung:
                         $"Nutzdaten-CRC {inhalt.NutzdatenPruefsumme.Value:X4} " +
                         $"passt nicht zum Testpaket " +
                         $"{paketKopf.NutzdatenPruefsumme:X4}.",
@@ -640,9 +640,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
 
         return new Fb2MvpBetriebsfreigabePunkt(
             Nummer: "05",
-            Name: "Modus/CRC",
+            Bereich: "Modus/CRC",
             Status: "OK",
-            Wert:
+            Bewertung:
                 $"{modusDefinition.AnzeigeName}, Kopf-CRC " +
                 $"{inhalt.KopfPruefsumme?.ToString("X4", System.Globalization.CultureInfo.InvariantCulture) ?? "-"}, " +
                 $"Nutzdaten-CRC " +
@@ -664,9 +664,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "06",
-                Name: "TX-Sicherheit",
+                Bereich: "TX-Sicherheit",
                 Status: "Sperre",
-                Wert: "PTT ist aktiv, während ACK/NACK-RX bewertet wird.",
+                Bewertung: "PTT ist aktiv, während ACK/NACK-RX bewertet wird.",
                 NaechsteAktion: "PTT ausschalten und ACK/NACK-RX erneut prüfen.",
                 Blockierend: true);
         }
@@ -675,9 +675,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "06",
-                Name: "TX-Sicherheit",
+                Bereich: "TX-Sicherheit",
                 Status: "Sperre",
-                Wert: "Echte CAT-PTT ist freigegeben.",
+                Bewertung: "Echte CAT-PTT ist freigegeben.",
                 NaechsteAktion: "CAT-PTT für ACK/NACK-RX sperren.",
                 Blockierend: true);
         }
@@ -686,9 +686,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "06",
-                Name: "TX-Sicherheit",
+                Bereich: "TX-Sicherheit",
                 Status: "Sperre",
-                Wert: "Ein Sendepfad läuft bereits.",
+                Bewertung: "Ein Sendepfad läuft bereits.",
                 NaechsteAktion:
                     "Sendepfad beenden, bevor ACK/NACK-RX bewertet wird.",
                 Blockierend: true);
@@ -698,9 +698,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "06",
-                Name: "TX-Sicherheit",
+                Bereich: "TX-Sicherheit",
                 Status: "Sperre",
-                Wert: "Produktiver FB2-TX ist nicht gesperrt markiert.",
+                Bewertung: "Produktiver FB2-TX ist nicht gesperrt markiert.",
                 NaechsteAktion: "Produktiven FB2-TX sperren.",
                 Blockierend: true);
         }
@@ -711,9 +711,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
         {
             return new Fb2MvpBetriebsfreigabePunkt(
                 Nummer: "06",
-                Name: "TX-Sicherheit",
+                Bereich: "TX-Sicherheit",
                 Status: "Sperre",
-                Wert:
+                Bewertung:
                     "ACK/NACK-Nutzlast markiert die Automatik nicht als " +
                     "gesperrt.",
                 NaechsteAktion:
@@ -723,9 +723,9 @@ public static class Fb2MvpRueckmeldungRxPruefung
 
         return new Fb2MvpBetriebsfreigabePunkt(
             Nummer: "06",
-            Name: "TX-Sicherheit",
+            Bereich: "TX-Sicherheit",
             Status: "OK",
-            Wert:
+            Bewertung:
                 "ACK/NACK-RX löst keine Antwort, keine PTT, keine Warteschlange " +
                 "und keine Mesh-Weiterleitung aus.",
             NaechsteAktion:

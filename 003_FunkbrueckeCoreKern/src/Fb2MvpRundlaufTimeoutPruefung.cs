@@ -46,8 +46,8 @@ public static class Fb2MvpRundlaufTimeoutPruefung
             ampel,
             zusammenfassung,
             BestimmeNaechsteAktion(ampel, punkte),
-            BrauchtManuelleDurchsicht: anzahlSperren > 0 || anzahlFehler > 0 || anzahlTimeouts > 0,
-            AutomatischeWiederholungBleibtGesperrt: voraussetzungen.ProduktiverTxBleibtGesperrt && voraussetzungen.AutomatischeWiederholungBleibtGesperrt,
+            FehlerOderTimeoutVorhanden: anzahlSperren > 0 || anzahlFehler > 0 || anzahlTimeouts > 0,
+            KeineAutomatik: voraussetzungen.ProduktiverTxBleibtGesperrt && voraussetzungen.AutomatischeWiederholungBleibtGesperrt,
             punkte);
     }
 

@@ -41,7 +41,7 @@ public static class Fb2MvpTestTxPruefung
             BestimmeNaechsteAktion(status, punkte),
             bereit,
             voraussetzungen.CatVerbunden && voraussetzungen.EchteCatPttFreigegeben,
-            NurAktuellesHorchfensterWiederholenVorTestTx: true,
+            KeineAutomatik: true,
             punkte);
     }
 

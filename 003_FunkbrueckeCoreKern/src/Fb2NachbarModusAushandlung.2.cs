@@ -2,36 +2,6 @@ using System.Text;
 
 namespace Funkbruecke.Core.Kern;
 
-/// <summary>Eingang für eine gedrosselte, bidirektionale Modusaushandlung.</summary>
-public sealed record Fb2NachbarModusAushandlungsLage(
-    string EigeneStation,
-    string NachbarStation,
-    Fb2UebertragungsModus EigenerProfilMaximalModus,
-    Fb2UebertragungsModus GemeldeterProfilMaximalModus,
-    Fb2UebertragungsModus GemeldeterAktuellerModus,
-    Fb2UebertragungsModus? BestaetigterRueckwegModus,
-    bool KanalFrei,
-    bool BereitsInWarteschlange,
-    bool Fb1HorchfensterBereit,
-    DateTimeOffset Jetzt,
-    DateTimeOffset? LetzteAushandlung,
-    int MindestAbstandMinuten,
-    int ZufallsversatzSekunden,
-    int HopAnzahl);
-
-/// <summary>Entscheidung über eine kurze, zeitlich verteilte 2-FSK/Modusprobe.</summary>
-public sealed record Fb2NachbarModusAushandlungsEntscheidung(
-    bool SollProbeEinplanen,
-    Fb2UebertragungsModus BakeModus,
-    Fb2UebertragungsModus ProbeModus,
-    Fb2UebertragungsModus AntwortModus,
-    Fb2UebertragungsModus HoechsterGemeinsamerModus,
-    TimeSpan AntwortTimeout,
-    DateTimeOffset NaechstePruefung,
-    string Status,
-    string Detail,
-    string NaechsteAktion);
-
 /// <summary>
 /// Plant die bidirektionale Modusaushandlung getrennt von robusten 2-FSK-Baken.
 /// Die Methode sendet nichts und verwaltet keine Zeitzähler; sie liefert nur eine testbare Entscheidung.
@@ -218,7 +188,7 @@ public static class Fb2NachbarModusAushandlung
                 null,
                 egoStation,
                 probe.ProbeModus,
-                istAntwort: false,
+                ausgehend: false,
                 lage.Jetzt.AddSeconds(1),
                 "FB2-Modusprobe RX",
                 probe.SoftwareVersion)
@@ -271,7 +241,7 @@ public static class Fb2NachbarModusAushandlung
                 null,
                 nachbarStation,
                 antwort.AntwortModus,
-                istAntwort: false,
+                ausgehend: false,
                 lage.Jetzt.AddSeconds(2),
                 "FB2-Modusantwort RX",
                 antwort.SoftwareVersion)
@@ -283,7 +253,7 @@ public static class Fb2NachbarModusAushandlung
                 nachbarSiehtEgoVorAntwort,
                 nachbarStation,
                 antwort.ProbeModus,
-                istAntwort: true,
+                ausgehend: true,
                 lage.Jetzt.AddSeconds(2),
                 "FB2-Modusantwort bestätigt",
                 antwort.SoftwareVersion)

@@ -93,7 +93,7 @@ public static class Fb2ProduktivnachweisPruefung
 
         return new Fb2ProduktivnachweisVorschlag(
             IstGueltig: true,
-            ModusNachweis: modusNachweis,
+            Nachweis: modusNachweis,
             StationsNachweis: stationsNachweis,
             Status: $"FB2-Produktivnachweis: Direkt-QSO {Fb2ModusKatalog.Hole(modus).AnzeigeName} gültig.",
             Detail: $"{paketRahmen.Kopf.Absender} -> {paketRahmen.Kopf.Empfaenger}, Sequenz {paketRahmen.Kopf.Sequenznummer}, CRC {paketRahmen.Kopf.NutzdatenPruefsumme:X4}, RX nach TX aktiv, keine manuelle PTT.",
@@ -152,7 +152,7 @@ public static class Fb2ProduktivnachweisPruefung
 
         return new Fb2ProduktivnachweisVorschlag(
             IstGueltig: true,
-            ModusNachweis: modusNachweis,
+            Nachweis: modusNachweis,
             StationsNachweis: stationsNachweis,
             Status: $"FB2-Produktivnachweis: Mesh-Hop {Fb2ModusKatalog.Hole(modus).AnzeigeName} gültig.",
             Detail: $"{meshRahmen.Kopf.Absender} -> {gegenstation}, Sequenz {meshRahmen.Kopf.Sequenznummer}, Hop bestätigt und Ende-zu-Ende-ACK empfangen.",
@@ -301,7 +301,7 @@ public static class Fb2ProduktivnachweisPruefung
     {
         // Route approval over at most 6 hops stands in for the "field proof saved" flag of the
         // mesh proof.
-        var feldnachweis = Fb2MeshRoutenFeldnachweisPruefung.Bewerte(stationenkette, feldnachweise, maximalHops: 6);
+        var feldnachweis = Fb2MeshRoutenFeldnachweisPruefung.Bewerte(stationenkette, feldnachweise, maximaleHops: 6);
         var produktivnachweis = ErzeugeAusMeshHop(
             meshRahmen,
             hopWeitergeleitet,
@@ -326,7 +326,7 @@ public static class Fb2ProduktivnachweisPruefung
     {
         return new Fb2ProduktivnachweisVorschlag(
             IstGueltig: false,
-            ModusNachweis: null,
+            Nachweis: null,
             StationsNachweis: null,
             Status: status,
             Detail: detail,

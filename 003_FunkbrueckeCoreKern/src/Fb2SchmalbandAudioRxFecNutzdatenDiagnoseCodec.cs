@@ -492,7 +492,7 @@ public static class Fb2SchmalbandAudioRxFecNutzdatenDiagnoseCodec
 
         // Reference blocks are keyed by the block index in the sent header; duplicate indices make
         // ToDictionary throw an ArgumentException.
-        return datenPlan.Bloecke.ToDictionary(block => block.QuellBlock.QuellBlock.QuellBlock.Kopf.BlockIndex);
+        return datenPlan.Bloecke.ToDictionary(block => (int)block.QuellBlock.QuellBlock.QuellBlock.Kopf.BlockIndex);
     }
 
     private static string ErzeugeMeldung(

@@ -14,7 +14,7 @@ public static class Fb2SchmalbandAudioRxSymbolAbtastPlaner
         var audioSnapshot = symbolfensterPlan.QuellAuswertung.QuellTreffer.QuellSnapshot;
         // ToDictionary throws ArgumentException on a repeated block index. PruefePlan catches that
         // and returns false.
-        var blockNachIndex = audioSnapshot.QuellPlan.Bloecke.ToDictionary(block => HoleFecBlock(block).QuellBlock.Kopf.BlockIndex);
+        var blockNachIndex = audioSnapshot.QuellPlan.Bloecke.ToDictionary(block => (int)HoleFecBlock(block).QuellBlock.Kopf.BlockIndex);
         var punkte = new List<Fb2SchmalbandAudioRxSymbolAbtastpunkt>(Math.Max(0, symbolfensterPlan.SymbolAnzahl));
 
         // Windows are processed in block order, so the order of the points and the plan checksum

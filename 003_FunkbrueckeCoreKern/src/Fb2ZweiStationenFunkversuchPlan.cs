@@ -165,19 +165,19 @@ public static class Fb2ZweiStationenFunkversuchPlan
         if (fehler.Count > 0)
         {
             return new Fb2ZweiStationenStartfreigabe(
-                IstFreigegeben: false,
+                StartFreigegeben: false,
                 Status: "FB2-Zwei-Stationen-Start gesperrt.",
                 Detail: $"{lage.Versuch.StationA} → {lage.Versuch.StationB}: {fehler.Count} offene Pflichtpunkte.",
                 NaechsteAktion: fehler[0],
-                Fehler: fehler);
+                OffenePunkte: fehler);
         }
 
         return new Fb2ZweiStationenStartfreigabe(
-            IstFreigegeben: true,
+            StartFreigegeben: true,
             Status: "FB2-Zwei-Stationen-Start bereit.",
             Detail: $"{lage.Versuch.StationA} → {lage.Versuch.StationB}, {lage.Versuch.Frequenz}, {lage.Versuch.Betriebsart}, {lage.Versuch.LeistungWatt} W, {lage.Versuch.ModusKurzname}.",
             NaechsteAktion: "Genau einen Warteschlangenauftrag einreihen, RX beider Stationen laufen lassen und Feldnachweis nach dem Rundlauf speichern.",
-            Fehler: Array.Empty<string>());
+            OffenePunkte: Array.Empty<string>());
     }
 
     /// <summary>
@@ -242,21 +242,21 @@ public static class Fb2ZweiStationenFunkversuchPlan
         if (offenePunkte.Count > 0)
         {
             return new Fb2ZweiStationenPraxisstartBewertung(
-                IstPraxisstartBereit: false,
+                IstBereit: false,
                 Status: "FB2-Zwei-Stationen-Praxisstart gesperrt.",
                 Detail: $"{versuch.StationA} -> {versuch.StationB}: {offenePunkte.Count} offene Praxispunkte.",
                 NaechsteAktion: offenePunkte[0],
-                OffenePraxispunkte: offenePunkte);
+                OffenePunkte: offenePunkte);
         }
 
         // The detail shows station A's reported values and falls back to the planned test values
         // where A reported nothing.
         return new Fb2ZweiStationenPraxisstartBewertung(
-            IstPraxisstartBereit: true,
+            IstBereit: true,
             Status: "FB2-Zwei-Stationen-Praxisstart bereit.",
             Detail: $"{versuch.StationA} -> {versuch.StationB}: Version {BereinigeText(lage.VersionStationA, "unbekannt")}, {BereinigeText(lage.FrequenzStationA, versuch.Frequenz)}, {BereinigeText(lage.ProfilStationA, versuch.Betriebsart)}, {BereinigeText(lage.ModusStationA, versuch.ModusKurzname)}. Genau ein Warteschlangenauftrag, Auto-OK und RX beider Stationen sind bereit.",
             NaechsteAktion: "Station A reiht den vorbereiteten Auftrag ein; danach übernehmen Kanalwache, Sendeautomatik, RX und Auto-OK den Rundlauf.",
-            OffenePraxispunkte: Array.Empty<string>());
+            OffenePunkte: Array.Empty<string>());
     }
 
     /// <summary>

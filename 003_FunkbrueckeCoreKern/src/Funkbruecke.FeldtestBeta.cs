@@ -268,7 +268,7 @@ public static partial class FunkbrueckeFeldtestBeta
 
     private static bool IstFeldlaufNutzpaket(PaketTyp typ)
     {
-        return typ is PaketTyp.Chat or PaketTyp.ChatAnfrage or PaketTyp.ChatAntwort or PaketTyp.Hop or PaketTyp.Historiensync;
+        return typ is PaketTyp.Chat or PaketTyp.Weiterleitung;
     }
 
     private static FunkbrueckeBetaFolgebelegFeldlaufNachweisAbgleichspunkt ErzeugeFolgebelegFeldlaufNachweisAbgleichspunkt(

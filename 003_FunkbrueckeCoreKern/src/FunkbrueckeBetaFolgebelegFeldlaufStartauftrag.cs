@@ -1,5 +1,4 @@
 using System.Text.Json;
-using Funkbruecke.Core.Eingabe;
 
 namespace Funkbruecke.Core.Kern;
 

@@ -176,7 +176,7 @@ public static partial class FunkbrueckeFeldtestBeta
             Status: erfassungsStatus,
             ErfassungBereit: erfassungBereit,
             Vollstaendig: belegbar,
-            GefordertFelder: felder.Length,
+            AnzahlFelder: felder.Length,
             OffeneFelder: offeneFelder,
             KritischeFelder: kritischeFelder,
             ZielMehrstationsfall: maske.ZielMehrstationsfall,
@@ -382,7 +382,7 @@ public static partial class FunkbrueckeFeldtestBeta
             Status: status,
             RueckfuehrungBereit: rueckfuehrungBereit,
             ErgebnisSpeicherbar: belegbar,
-            GefordertPunkte: punkte.Length,
+            AnzahlPunkte: punkte.Length,
             OffenePunkte: offeneFelder,
             KritischePunkte: kritischeFelder,
             MehrstationsFallNummer: fall?.Nummer,
@@ -462,7 +462,7 @@ public static partial class FunkbrueckeFeldtestBeta
                 Status: status,
                 BisherigerWert: Bereinige(bisherigerWert),
                 NeuerWert: Bereinige(neuerWert),
-                Pruefung: pruefung,
+                Pruefregel: pruefung,
                 NaechsteAktion: aktion,
                 Blockierend: IstSperre(status));
         }
@@ -486,7 +486,7 @@ public static partial class FunkbrueckeFeldtestBeta
 
         var blockierend = felder.Count(feld => feld.Blockierend);
         var warnungen = felder.Count(feld => feld.Status.Equals("Warnung", StringComparison.OrdinalIgnoreCase));
-        // Block wins over warning. UeberschreibbareFelder counts only the warnings, which can only
+        // Block wins over warning. Warnfelder counts only the warnings, which can only
         // appear when nothing is blocked, because kannFelderBefuellen applies to all fields alike.
         var status = blockierend > 0
             ? "Sperre"
@@ -508,10 +508,10 @@ public static partial class FunkbrueckeFeldtestBeta
 
         return new FunkbrueckeBetaFolgebelegFeldlaufLiveUebernahme(
             Status: status,
-            RueckfuehrungBereit: rueckfuehrung.RueckfuehrungBereit,
-            FelderSpeicherbar: kannFelderBefuellen,
-            GefordertFelder: felder.Length,
-            UeberschreibbareFelder: warnungen,
+            UebernahmeBereit: rueckfuehrung.RueckfuehrungBereit,
+            KannFelderBefuellen: kannFelderBefuellen,
+            AnzahlFelder: felder.Length,
+            Warnfelder: warnungen,
             BlockierendeFelder: blockierend,
             MehrstationsFallNummer: rueckfuehrung.MehrstationsFallNummer,
             ZielMehrstationsfall: rueckfuehrung.ZielMehrstationsfall,

@@ -19,13 +19,13 @@ public static partial class FunkbrueckeFeldtestBeta
                 // list.
                 var istErledigt = punkt.Status.Equals("OK", StringComparison.OrdinalIgnoreCase)
                     || erledigte.Contains(punkt.Quelle)
-                    || erledigte.Contains(BestimmeLiveNachversuchAuftragsschluessel(punkt));
+                    || erledigte.Contains(LiveNachversuchpunktSchluessel(punkt));
                 var statusFuerAnzeige = istErledigt ? "OK" : punkt.Status;
                 var abhakstatus = istErledigt ? "erledigt" : "offen";
-                var zielFeld = BestimmeLiveNachversuchZielfeld(punkt);
-                var merkmale = BestimmeLiveNachversuchMerkmale(punkt, zielFeld);
-                var eingabebeispiel = BestimmeLiveNachversuchEingabebeispiel(punkt, zielFeld);
-                var pruefung = BestimmeLiveNachversuchPruefung(punkt, zielFeld, istErledigt);
+                var zielFeld = ZielEingabefeldFuerLiveNachversuchpunkt(punkt);
+                var merkmale = ErwartungFuerZielEingabefeld(punkt, zielFeld);
+                var eingabebeispiel = VorschlagstextFuerLiveNachversuchpunkt(punkt, zielFeld);
+                var pruefung = FreigabehinweisFuerLiveNachversuchpunkt(punkt, zielFeld, istErledigt);
                 // Done points are always sent back to the final comparison. Open points keep their
                 // own next action, with the target field added.
                 var art = istErledigt
@@ -40,12 +40,12 @@ public static partial class FunkbrueckeFeldtestBeta
                     punkt.Grund,
                     punkt.Quelle,
                     punkt.Nachweisziel,
-                    merkmale,
                     eingabebeispiel,
+                    merkmale,
                     pruefung,
                     art,
                     punkt.Prioritaet,
-                    BestimmeLiveNachversuchFriedensform(zielFeld),
+                    IstBedienbaresZielEingabefeld(zielFeld),
                     istErledigt,
                     !istErledigt && punkt.Blockierend);
             })

@@ -66,15 +66,15 @@ public static partial class FunkbrueckeFeldtestBeta
 
         return new FunkbrueckeBetaNaechsterFunkarbeitspunkt(
             StatusAusText(aufgabe.Status),
-            IstBlockend: true,
-            ZeilenText: "Nächster Funkarbeitspunkt: Feldtestoffen-Beleg " + aufgabe.Phase + ".",
+            StartFreigegeben: true,
+            Kurzfassung: "Nächster Funkarbeitspunkt: Feldtestoffen-Beleg " + aufgabe.Phase + ".",
             Station: aufgabe.Station,
-            Pruefpunkt: aufgabe.Phase,
-            Pflichtfeld: aufgabe.Quelle,
-            Fundstelle: aufgabe.Pflichtnachweis,
-            Ziel: ziel,
-            Mehrstationsfall: mehrstationsFall,
-            MehrstationsfallGesetzt: mehrstationsFall is not null,
+            Phase: aufgabe.Phase,
+            Quelle: aufgabe.Quelle,
+            Pflichtnachweis: aufgabe.Pflichtnachweis,
+            NaechsteAktion: ziel,
+            MehrstationsFallNummer: mehrstationsFall,
+            KannMehrstationsfallOeffnen: mehrstationsFall is not null,
             Arbeitsanweisung: arbeitsanweisung);
     }
 

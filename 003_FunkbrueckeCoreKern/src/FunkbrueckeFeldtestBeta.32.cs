@@ -176,7 +176,7 @@ public static partial class FunkbrueckeFeldtestBeta
         }
 
         // A missing check point leads to "Warnung", not "Sperre". The comparison here is
-        // case-sensitive, unlike IstStatusOk.
+        // case-sensitive, unlike IstOk.
         return pruefpunkt?.Status == "OK"
             ? "OK"
             : "Warnung";
@@ -196,13 +196,13 @@ public static partial class FunkbrueckeFeldtestBeta
             : string.Join(", ", werte);
     }
 
-    internal static bool IstStatusOk(string status) => status.Equals("OK", StringComparison.OrdinalIgnoreCase);
+    internal static bool IstOk(string status) => status.Equals("OK", StringComparison.OrdinalIgnoreCase);
 
-    internal static bool IstPruefStatusOk(string status) => status.Equals("OK", StringComparison.OrdinalIgnoreCase);
+    internal static bool IstPruefungOk(string status) => status.Equals("OK", StringComparison.OrdinalIgnoreCase);
 
-    internal static bool IstStartStatusOk(string status) => status.Equals("OK", StringComparison.OrdinalIgnoreCase);
+    internal static bool IstFreigabe(string status) => status.Equals("OK", StringComparison.OrdinalIgnoreCase);
 
-    internal static bool IstAbgleichStatusOk(string status) => status.Equals("OK", StringComparison.OrdinalIgnoreCase);
+    internal static bool IstFeldstatusOk(string status) => status.Equals("OK", StringComparison.OrdinalIgnoreCase);
 
     /// <summary>
     /// Both null inputs compare as unequal. The text fields are compared trimmed and without regard

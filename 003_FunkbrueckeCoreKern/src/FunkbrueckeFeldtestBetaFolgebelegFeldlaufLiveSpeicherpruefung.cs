@@ -33,7 +33,7 @@ public static partial class FunkbrueckeFeldtestBeta
         // fails point 1 and also speicherbereit.
         var zielPasst = zielFall is not null && uebernahme.MehrstationsFallNummer == zielFall.Nummer;
         var zielbarAusgehend = uebernahme.KannFelderBefuellen && entwurf is not null;
-        var felderGeladen = EntsprichtMehrstationsfallEntwurf(entwurf!, aktuellesErgebnis);
+        var felderGeladen = SindErgebnisseGleich(entwurf!, aktuellesErgebnis);
         var pflichtfelder = zielFall is not null && aktuellesErgebnis is not null
             ? FunkbrueckeFeldtestKurzstart.PruefeMehrstationsPflichtfelder(zielFall, aktuellesErgebnis)
             : null;
@@ -200,7 +200,7 @@ public static partial class FunkbrueckeFeldtestBeta
         // Compares the takeover's case number with the stored result's number, not with an open
         // case. When nothing is stored this is false.
         var mehrstationspasst = gespeichert && uebernahme.MehrstationsFallNummer == gespeichertesErgebnis!.FallNummer;
-        var feldlaufspaltenPassen = PruefeMehrstationsfallAktuell(entwurf!, gespeichertesErgebnis);
+        var feldlaufspaltenPassen = SindGespeicherteErgebnisseGleich(entwurf!, gespeichertesErgebnis);
         // The three stored text fields are joined with single spaces, so the package id may appear
         // in any of them. Without a stored result the text is empty.
         var nachweisText = gespeichertesErgebnis is null
@@ -325,7 +325,7 @@ public static partial class FunkbrueckeFeldtestBeta
         {
             FunkbrueckeBetaFolgebelegFeldlaufLiveNachversuchpunkt[] keinNachversuch =
             [
-                ErzeugeNachversuchpunkt(
+                ErstelleLiveNachversuchpunkt(
                     1,
                     "Feldlauf abschließen",
                     "OK",
@@ -359,13 +359,13 @@ public static partial class FunkbrueckeFeldtestBeta
             .Where(punkt => !string.Equals(punkt.Status, "OK", StringComparison.OrdinalIgnoreCase))
             .OrderByDescending(punkt => punkt.Blockierend)
             .ThenBy(punkt => punkt.Nummer)
-            .Select((punkt, index) => ErzeugeNachversuchpunkt(
+            .Select((punkt, index) => ErstelleLiveNachversuchpunkt(
                 index + 1,
-                NachversuchzielAus(punkt.Bereich),
+                NaechsteAktionFuerAbschlussBereich(punkt.Bereich),
                 punkt.Blockierend ? "Sperre" : "Warnung",
                 punkt.Befund,
                 punkt.Bereich,
-                NachversuchAktionAus(punkt.Bereich),
+                NachweiszielFuerAbschlussBereich(punkt.Bereich),
                 punkt.NaechsteAktion,
                 punkt.Blockierend ? "P1 blockierend" : "P2 offen",
                 punkt.Blockierend))

@@ -3,93 +3,6 @@ using System.Text.RegularExpressions;
 namespace Funkbruecke.Core.Kern;
 
 /// <summary>
-/// Status eines Feldtest-Kurzstartschritts.
-/// </summary>
-public enum FeldtestKurzstartStatus
-{
-    Offen,
-    Bereit,
-    Warnung,
-    Erledigt,
-    Sperre
-}
-
-/// <summary>
-/// Ein Schritt im operativen Feldtestplan.
-/// </summary>
-public sealed record FunkbrueckeFeldtestKurzstartSchritt(
-    int Nummer,
-    string Block,
-    string Titel,
-    string Vorgehen,
-    string Erfolgskriterium,
-    bool Pflicht);
-
-/// <summary>
-/// Kompakter Feldtest-Kurzstart mit schriftlichem und technisch prüfbarem Datenmodell.
-/// </summary>
-public sealed record FunkbrueckeFeldtestKurzstartPlan(
-    string Titel,
-    string Kurzfassung,
-    string Sicherheitshinweis,
-    IReadOnlyList<FunkbrueckeFeldtestKurzstartSchritt> Schritte);
-
-/// <summary>
-/// Aktuelle Prüfung des Kurzstartschritts im Plan.
-/// </summary>
-public sealed record FunkbrueckeFeldtestKurzstartBewertung(
-    FunkbrueckeFeldtestKurzstartSchritt Schritt,
-    FeldtestKurzstartStatus Status,
-    string Hinweis,
-    string NaechsteAktion);
-
-/// <summary>
-/// Mehrstationsfall aus dem FB1-Feldtestkatalog.
-/// </summary>
-public sealed record FunkbrueckeMehrstationsFeldtestfall(
-    int Nummer,
-    string Titel,
-    string Topologie,
-    string Ablauf,
-    string Erfolgssignal,
-    string Nachweis,
-    string HauptsperreBei);
-
-/// <summary>
-/// Nachgewiesenes Protokollergebnis eines Mehrstationsfalls.
-/// </summary>
-public sealed record FunkbrueckeMehrstationsFeldtestErgebnis(
-    int FallNummer,
-    string Beobachtung,
-    string Nachweis,
-    string Abweichung,
-    bool ErfolgBestaetigt,
-    string ErfassteStationen,
-    bool OhneAussendung = false);
-
-/// <summary>
-/// Bewertung eines Mehrstationsfalls anhand begonnener Dokumentation.
-/// </summary>
-public sealed record FunkbrueckeMehrstationsFeldtestBewertung(
-    FunkbrueckeMehrstationsFeldtestfall Fall,
-    string ErfolgStatus,
-    string NachweisStatus,
-    string Gesamtstatus,
-    string Kurzfassung,
-    string NaechsteAktion,
-    FunkbrueckeMehrstationsFeldtestErgebnis? Ergebnis);
-
-/// <summary>
-/// Eine aktuelle Pflichtfeldbewertung für ein Mehrstationsergebnis.
-/// </summary>
-public sealed record FunkbrueckeMehrstationsPflichtfeldEintrag(
-    string Feld,
-    string Status,
-    string Fundstelle,
-    string Erwartung,
-    string NaechsteAktion);
-
-/// <summary>
 /// Belegaktualisierung für die Nacharbeitstafel auf Grundlage gespeicherter Mehrstationsergebnisse.
 /// </summary>
 public sealed record FunkbrueckeMehrstationsEvidenzAbgleich(
@@ -101,38 +14,6 @@ public sealed record FunkbrueckeMehrstationsEvidenzAbgleich(
     string Kurzfassung,
     string RestrisikoHinweis,
     IReadOnlyList<FunkbrueckeMehrstationsFeldtestErgebnis> AmpelErgebnisse);
-
-/// <summary>
-/// Pflichtfeldstand für ein einzelnes Ergebnis.
-/// </summary>
-public sealed record FunkbrueckeMehrstationsPflichtfeldPruefung(
-    string Status,
-    string Zusammenfassung,
-    string NaechsteAktion,
-    int Erfuellt,
-    int Gesamt,
-    IReadOnlyList<FunkbrueckeMehrstationsPflichtfeldEintrag> Eintraege);
-
-/// <summary>
-/// Ausfüllhilfe für einen einzelnen Mehrstationsfall.
-/// </summary>
-public sealed record FunkbrueckeMehrstationsFeldtestErfassungshilfe(
-    string Kurzstatus,
-    string Pflichtfelder,
-    string BeobachtungHinweis,
-    string NachweisHinweis,
-    string AbweichungHinweis,
-    string BeispielBeobachtung,
-    string BeispielNachweis);
-
-/// <summary>
-/// Platzhalterprüfung für übernommene Funkarbeitspunkt-Vorlagen in einem Ergebnis.
-/// </summary>
-public sealed record FunkbrueckeMehrstationsPlatzhalterPruefung(
-    string Status,
-    string Zusammenfassung,
-    string NaechsteAktion,
-    IReadOnlyList<string> Treffer);
 
 /// <summary>
 /// Kompakter Kurzstart für einen operativen Feldtest mit drei Stationen.

@@ -12,4 +12,4 @@ public sealed record FunkbrueckeMehrstationsFeldtestBewertung(
     string Gesamtstatus,
     string Kurzfassung,
     string NaechsteAktion,
-    FunkbrueckeMehrstationsFeldtestErgebnis Ergebnis);
+    FunkbrueckeMehrstationsFeldtestErgebnis? Ergebnis);

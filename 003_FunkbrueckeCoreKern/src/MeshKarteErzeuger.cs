@@ -1,6 +1,3 @@
-using Funkbruecke.Core.Modelle;
-using Funkbruecke.Core.Protokoll;
-
 namespace Funkbruecke.Core.Kern;
 
 /// <summary>

@@ -7,19 +7,10 @@ namespace Funkbruecke.Core.Kern;
 public sealed record Fb2MeshWeiterleitungsLage(
     string EigeneStation,
     Fb2Rahmen Rahmen,
-    MeshRoute Route,
+    MeshRoute? Route,
     bool DuplikatBekannt,
     bool ProduktiveWeiterleitungFreigegeben,
     int RestHops);
-
-public sealed record Fb2MeshWeiterleitungsBewertung(
-    Fb2MeshWeiterleitungsEntscheid Entscheid,
-    bool IstMeshKandidat,
-    bool DarfWeiterleiten,
-    string NaechsterHop,
-    string Status,
-    string Detail,
-    string NaechsteAktion);
 
 /// <summary>
 /// Release conditions are checked against an earlier forwarding verdict, so release is a second

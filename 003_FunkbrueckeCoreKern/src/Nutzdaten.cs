@@ -1,11 +1,5 @@
 namespace Funkbruecke.Core.Kern;
 
-public enum NutzdatenKompressionsart : byte
-{
-    Keine = 0,
-    Brotli = 1,
-}
-
 /// <summary>
 /// Result of a profile check. IstGueltig needs both a call sign and a valid locator, while Hinweise
 /// may also list missing operator, site, radio or antenna entries.

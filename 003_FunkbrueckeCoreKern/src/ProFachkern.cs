@@ -152,9 +152,9 @@ public static class Fb2DirektBetriebsbereitschaftPruefung
         var normalerHinweisOffen = punkte.Count(
             punkt => !punkt.Kritisch && !punkt.Ok);
         var status = kritischOffen > 0
-            ? Fb2DirektBetriebsbereitschaftStatus.Nicht
+            ? Fb2DirektBetriebsbereitschaftStatus.Gesperrt
             : normalerHinweisOffen > 0
-                ? Fb2DirektBetriebsbereitschaftStatus.Teilweise
+                ? Fb2DirektBetriebsbereitschaftStatus.Warnung
                 : Fb2DirektBetriebsbereitschaftStatus.Bereit;
         // Receive readiness is taken from the raw inputs, not from the points list. It ignores the
         // callsign, frequency, mode, power, audio output and send safety. IstEmpfangsbereit can

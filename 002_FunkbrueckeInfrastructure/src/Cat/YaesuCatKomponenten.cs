@@ -35,7 +35,18 @@ public sealed class SerielleYaesuCatSchnittstelle : IDisposable
     {
         if (!IstOffen)
         {
-            _port.Open();
+            try
+            {
+                _port.Open();
+            }
+            catch (IOException) when (_port.DtrEnable || _port.RtsEnable)
+            {
+                // A pseudo-terminal (such as the FT-991A stand-in in stubs/) has no DTR/RTS lines,
+                // so setting them fails with "Inappropriate ioctl for device"; open it without.
+                _port.DtrEnable = false;
+                _port.RtsEnable = false;
+                _port.Open();
+            }
         }
     }
 
@@ -227,9 +238,9 @@ public static class YaesuCatBefehlssatz
             return null;
         }
 
-        // Every digit in the reply counts, including the meter number after "RM", e.g. "RM6015;"
-        // gives 6015.
-        var ziffern = new string(antwort.Where(char.IsDigit).ToArray());
+        // The meter number after "RM" is skipped, so only the reading counts, e.g. "RM6015;"
+        // gives 15.
+        var ziffern = new string(antwort.Skip(3).Where(char.IsDigit).ToArray());
         // A malformed or zero reading gives null instead of an exception, so an absent SWR does
         // not abort the status snapshot.
         if (!int.TryParse(ziffern, CultureInfo.InvariantCulture, out var rohwert) || rohwert <= 0)

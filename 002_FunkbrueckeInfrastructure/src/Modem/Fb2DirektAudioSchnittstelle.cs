@@ -9,16 +9,3 @@ public sealed record Fb2DirektAudioKernmodusAbnahme(
     string Detail,
     string NaechsteAktion,
     IReadOnlyList<Fb2DirektAudioKernmodusAbnahmePunkt> Punkte);
-
-/// <summary>
-///     Einzelner technischer Kernmodus-Abnahmepunkt.
-/// </summary>
-public sealed record Fb2DirektAudioKernmodusAbnahmePunkt(
-    string Nummer,
-    string Bereich,
-    string Status,
-    string Wert,
-    string Quelle,
-    string Anforderung,
-    string Nachweis,
-    string NaechsteAktion);

@@ -7,21 +7,6 @@ using Funkbruecke.Infrastructure.Audio;
 
 namespace Funkbruecke.Infrastructure.Modem;
 
-/// <summary>
-/// Result of one direct audio transport: the frame sent, the audio produced, the receive search and
-/// receive result, and the steps taken.
-/// </summary>
-public record Fb2DirektAudioTransportErgebnis(
-    bool Erfolgreich,
-    string Status,
-    Fb2Rahmen AusgangsRahmen,
-    Fb2LaborSendung Sendung,
-    string WaveDatei,
-    Fb2AudioSuchErgebnis Suche,
-    Fb2AudioEmpfangsErgebnis Empfang,
-    IReadOnlyList<string> Schritte
-);
-
 public static partial class Fb2DirektAudioTransport
 {
     /// <summary>
@@ -31,10 +16,10 @@ public static partial class Fb2DirektAudioTransport
     public static IReadOnlyList<Fb2UebertragungsModus> LauffaehigeKernAudioModi { get; } =
         new[]
         {
-            Fb2UebertragungsModus.Fsk2,
-            Fb2UebertragungsModus.Fsk4,
-            Fb2UebertragungsModus.Fsk8,
-            Fb2UebertragungsModus.MFsk16
+            Fb2UebertragungsModus.ZweiFskRobust,
+            Fb2UebertragungsModus.VierFsk,
+            Fb2UebertragungsModus.AchtFsk,
+            Fb2UebertragungsModus.SechzehnMfsk
         };
 
     /// <summary>
@@ -45,10 +30,10 @@ public static partial class Fb2DirektAudioTransport
     public static IReadOnlyList<Fb2UebertragungsModus> UnterstuetzteAutomatikAudioModi { get; } =
         new[]
         {
-            Fb2UebertragungsModus.Fsk2,
-            Fb2UebertragungsModus.Fsk4,
-            Fb2UebertragungsModus.Fsk8,
-            Fb2UebertragungsModus.MFsk16
+            Fb2UebertragungsModus.ZweiFskRobust,
+            Fb2UebertragungsModus.VierFsk,
+            Fb2UebertragungsModus.AchtFsk,
+            Fb2UebertragungsModus.SechzehnMfsk
         };
 
     /// <summary>
@@ -90,7 +75,7 @@ public static partial class Fb2DirektAudioTransport
             ergebnis.StationBSendeautomatik?.DarfStarten == true &&
             ergebnis.StationBAntwortAuftrag?.DarfVorTxPruefen == true,
             rueckmeldungEmpfangen,
-            ergebnis.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Rueckmeldung &&
+            ergebnis.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Ok &&
             ergebnis.StationARueckweg.Zustand.Abgeschlossen,
             rxNachTxBereit));
     }
@@ -109,7 +94,7 @@ public static partial class Fb2DirektAudioTransport
         return Fb2DirektEndeZuEndePruefung.Bewerte(new Fb2DirektEndeZuEndeLage(
             ergebnis.PaketRahmen,
             ergebnis.StationAAuftrag.DarfVorTxPruefen,
-            ergebnis.StationAAblaufVorTx.Phase == Fb2DirektAutomatikPhase.OeffentlichSenden &&
+            ergebnis.StationAAblaufVorTx.Phase == Fb2DirektAutomatikPhase.AuftragPruefen &&
             ergebnis.StationAAblaufVorTx.DarfAutomatischHandeln &&
             ergebnis.StationASendeautomatik.DarfStarten,
             ergebnis.PaketTransport?.Erfolgreich == true &&
@@ -127,11 +112,11 @@ public static partial class Fb2DirektAudioTransport
             ergebnis.RueckmeldeEmpfang?.Rahmen is not null &&
             ergebnis.RueckmeldeInhalt is not null &&
             ergebnis.StationARueckweg is not null,
-            ergebnis.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Rueckmeldung &&
+            ergebnis.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Ok &&
             ergebnis.StationARueckweg.Zustand.Abgeschlossen &&
             ergebnis.RueckmeldeInhalt?.AutomatikGesperrt == false,
             ergebnis.StationAAblaufNachTx?.Phase
-                == Fb2DirektAutomatikPhase.Empfangsbereit &&
+                == Fb2DirektAutomatikPhase.WartetAufAntwort &&
             ergebnis.StationAAblaufNachTx.DarfAutomatischHandeln,
             ergebnis.StationAAblaufVorTx.Phase
                 != Fb2DirektAutomatikPhase.Gesperrt &&
@@ -173,7 +158,7 @@ public static partial class Fb2DirektAudioTransport
                 $"{modusDefinition.AnzeigeName} ist für den automatischen Audio-Sendepfad freigegeben.",
                 "Modus aus Nachbarmodus, Profil oder Rückfallentscheidung bestimmen."),
             LivePunkt("04", "Vor-TX",
-                ergebnis.StationAAblaufVorTx.Phase == Fb2DirektAutomatikPhase.OeffentlichSenden &&
+                ergebnis.StationAAblaufVorTx.Phase == Fb2DirektAutomatikPhase.AuftragPruefen &&
                 ergebnis.StationAAblaufVorTx.DarfAutomatischHandeln &&
                 ergebnis.StationASendeautomatik.DarfStarten,
                 $"{ergebnis.StationAAblaufVorTx.Status}; {ergebnis.StationASendeautomatik.Status}",
@@ -190,16 +175,16 @@ public static partial class Fb2DirektAudioTransport
                 ergebnis.StationAAblaufVorTx.Phase != Fb2DirektAutomatikPhase.Gesperrt
                     && ergebnis.StationBAblaufVorAntwort?.Phase is not Fb2DirektAutomatikPhase.Gesperrt
                     && ergebnis.StationASendeautomatik.Blockade
-                        == Fb2DirektSendeautomatikBlockade.KeineBlockade,
+                        == Fb2DirektSendeautomatikBlockade.Keine,
                 "Keine manuelle PTT im Livepfad; PTT bleibt an die Sendeautomatik gebunden.",
                 "PTT nur aus dem Sendemotor führen und nach TX wieder abschalten."),
             LivePunkt("07", "RX nach TX",
-                ergebnis.StationAAblaufNachTx?.Phase == Fb2DirektAutomatikPhase.Empfangsbereit &&
+                ergebnis.StationAAblaufNachTx?.Phase == Fb2DirektAutomatikPhase.WartetAufAntwort &&
                 ergebnis.StationAAblaufNachTx.DarfAutomatischHandeln,
                 ergebnis.StationAAblaufNachTx?.Detail ?? "RX nach TX wurde noch nicht bewertet.",
                 "Nach jeder Aussendung sofort wieder Audio-RX, Dauer-RX und Horchfenster aktivieren."),
             LivePunkt("08", "Rückweg",
-                ergebnis.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Rueckmeldung &&
+                ergebnis.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Ok &&
                 ergebnis.StationARueckweg.Zustand.Abgeschlossen,
                 ergebnis.StationARueckweg?.Detail ?? "Noch keine passende Rückmeldung.",
                 "OK/Wiederholen über denselben RX-Pfad zuordnen.")
@@ -250,14 +235,14 @@ public static partial class Fb2DirektAudioTransport
         // AutomatikGesperrt must be exactly false. With no reply content, the comparison is false,
         // so the auto OK counts as not delivered.
         var autoOkZugestellt = lauf.StationBAutoOk?.RueckwegBereit == true
-                               && lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ok
+                               && lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ack
                                && lauf.RueckmeldeInhalt.AutomatikGesperrt == false
-                               && lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Rueckmeldung;
+                               && lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Ok;
         // Both stations must show no send blockade and no locked phase. A missing Station B result
         // blocks through the null comparison.
-        var autoOffenGehalten = lauf.StationASendeautomatik.Blockade == Fb2DirektSendeautomatikBlockade.KeineBlockade
+        var autoOffenGehalten = lauf.StationASendeautomatik.Blockade == Fb2DirektSendeautomatikBlockade.Keine
                                 && lauf.StationAAblaufVorTx.Phase != Fb2DirektAutomatikPhase.Gesperrt
-                                && lauf.StationBSendeautomatik?.Blockade == Fb2DirektSendeautomatikBlockade.KeineBlockade
+                                && lauf.StationBSendeautomatik?.Blockade == Fb2DirektSendeautomatikBlockade.Keine
                                 && lauf.StationBAblaufVorAntwort?.Phase
                                     is not Fb2DirektAutomatikPhase.Gesperrt;
 
@@ -469,15 +454,15 @@ public static partial class Fb2DirektAudioTransport
                 "Monitor muss alle FB2-Rahmen anzeigen, unabhängig vom Zielrufzeichen."),
             RealpfadPunkt("06", "Auto-OK-Rückweg",
                 lauf.StationBAutoOk?.RueckwegBereit == true &&
-                lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ok &&
+                lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ack &&
                 lauf.StationBAntwortAuftrag?.DarfVorTxPruefen == true,
                 lauf.RueckmeldeInhalt is null
                     ? "Keine Rückmeldung dekodiert."
                     : $"Auto-OK für Sequenz {lauf.RueckmeldeInhalt.Sequenznummer}; Antwortauftrag {lauf.StationBAntwortAuftrag?.Status}.",
                 "Gegenstation muss OK/Wiederholen automatisch über die Warteschlange zurückgeben."),
             RealpfadPunkt("07", "RX nach TX und Abschluss",
-                lauf.StationAAblaufNachTx?.Phase == Fb2DirektAutomatikPhase.Empfangsbereit &&
-                lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Rueckmeldung &&
+                lauf.StationAAblaufNachTx?.Phase == Fb2DirektAutomatikPhase.WartetAufAntwort &&
+                lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Ok &&
                 lauf.StationARueckweg.Zustand.Abgeschlossen,
                 lauf.StationARueckweg?.Detail ?? "Der Rückweg hat den Auftrag noch nicht abgeschlossen.",
                 "Nach TX sofort wieder RX aktivieren und die Antwort dem offenen QSO zuordnen.")
@@ -543,36 +528,40 @@ public static partial class Fb2DirektAudioTransport
         var audioRealpfad = PruefeAudioRealpfad(
             stationA, stationB, modus, sequenznummer, nachricht, optionen, labor, abtastrate);
         // Maps Station A's return-path category to a state-machine event. Any category other than
-        // acknowledgement or interference, including no result at all, counts as no valid return
-        // path.
+        // acknowledgement or a damaged frame, including no result at all, counts as a timeout,
+        // since no valid return path arrived.
         var ereignis = audioRealpfad.Lauf.StationARueckweg?.Kategorie switch
         {
-            Fb2DirektRxKategorie.Rueckmeldung => Fb2TxRxAntwortereignis.GueltigeAlternative,
-            Fb2DirektRxKategorie.Stoerung => Fb2TxRxAntwortereignis.MonitorStoerung,
-            _ => Fb2TxRxAntwortereignis.KeinGueltigerRueckweg
+            Fb2DirektRxKategorie.Ok => Fb2TxRxAntwortereignis.Ack,
+            Fb2DirektRxKategorie.Beschaedigt => Fb2TxRxAntwortereignis.Nack,
+            _ => Fb2TxRxAntwortereignis.Timeout
         };
         // The state machine receives a fixed, uninterrupted situation with no exclusive mode and
         // no external operator action. Only the option flags and the outcome of the run vary.
         var zustandsmaschine = Fb2TxRxZustandsmaschine.Pruefe(new Fb2TxRxZustandsmaschinenLage(
             sequenznummer,
             new Fb2DirektAutomatikAblaufLage(
-                AudioEingangOffen: optionen.AudioEingangAktiv,
-                AudioAusgangOffen: true,
-                KanalFreiAktiv: optionen.KanalFreiPruefungAktiv,
+                AudioEingangAktiv: optionen.AudioEingangAktiv,
+                DauerRxAktiv: true,
+                KanalFreiPruefungAktiv: optionen.KanalFreiPruefungAktiv,
                 FbHorchfensterAktiv: optionen.FbHorchfensterAktiv,
-                AntwortVorbereiten: true,
-                ExklusivAktiv: false,
-                ExklusivBeendet: false,
-                ExterneBedienaktionAktiv: false,
-                PttGefuehrt: optionen.PttAktiv,
+                HatFaelligenAuftrag: true,
+                HatAntwortAuftrag: false,
+                HatOffenesQso: false,
+                HatTimeoutFaelligeWiederholung: false,
+                SendemotorLaeuft: false,
+                PttAktiv: optionen.PttAktiv,
                 CatBeschaeftigt: optionen.CatBeschaeftigt,
                 AudioAusgangVorhanden: optionen.AudioAusgangVorhanden),
             ErzeugeSendeautomatikLage(optionen, true),
-            KanalFrei: optionen.KanalFreiPruefungAktiv,
-            UnterbrechungAktiv: false,
-            RueckwegErfolgreich: audioRealpfad.Lauf.PaketTransport?.Erfolgreich == true,
-            OffeneNachrichtVorhanden: audioRealpfad.Lauf.StationAAblaufNachTx?.DarfAutomatischHandeln == true,
-            Antwortereignis: ereignis));
+            FrequenzFrei: optionen.KanalFreiPruefungAktiv,
+            Fb2SignalVorTxErkannt: false,
+            RahmenGesendet: audioRealpfad.Lauf.PaketTransport?.Erfolgreich == true,
+            RxNachTxWiederAktiv: audioRealpfad.Lauf.StationAAblaufNachTx?.DarfAutomatischHandeln == true,
+            Antwortereignis: ereignis,
+            BisherigeWiederholungen: 0,
+            MaximaleWiederholungen: 3,
+            WiederholauftragBereitsBereit: false));
 
         var punkte = new[]
         {
@@ -593,7 +582,7 @@ public static partial class Fb2DirektAudioTransport
                 "Chat nur für eigene Ziele/ALLE, Monitor für alle Rahmen verwenden."),
             MvpQsoPunkt("05", "Auto-OK",
                 zweiStationen.Lauf.StationBAutoOk?.RueckwegBereit == true &&
-                zweiStationen.Lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ok,
+                zweiStationen.Lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ack,
                 zweiStationen.Lauf.RueckmeldeInhalt is null
                     ? "Keine Auto-OK-Rückmeldung."
                     : $"Auto-OK Sequenz {zweiStationen.Lauf.RueckmeldeInhalt.Sequenznummer}.",
@@ -648,30 +637,34 @@ public static partial class Fb2DirektAudioTransport
         // judge the return path alike.
         var ereignis = lauf.StationARueckweg?.Kategorie switch
         {
-            Fb2DirektRxKategorie.Rueckmeldung => Fb2TxRxAntwortereignis.GueltigeAlternative,
-            Fb2DirektRxKategorie.Stoerung => Fb2TxRxAntwortereignis.MonitorStoerung,
-            _ => Fb2TxRxAntwortereignis.KeinGueltigerRueckweg
+            Fb2DirektRxKategorie.Ok => Fb2TxRxAntwortereignis.Ack,
+            Fb2DirektRxKategorie.Beschaedigt => Fb2TxRxAntwortereignis.Nack,
+            _ => Fb2TxRxAntwortereignis.Timeout
         };
         var zustandsmaschine = Fb2TxRxZustandsmaschine.Pruefe(new Fb2TxRxZustandsmaschinenLage(
             sequenznummer,
             new Fb2DirektAutomatikAblaufLage(
-                AudioEingangOffen: optionen.AudioEingangAktiv,
-                AudioAusgangOffen: true,
-                KanalFreiAktiv: optionen.KanalFreiPruefungAktiv,
+                AudioEingangAktiv: optionen.AudioEingangAktiv,
+                DauerRxAktiv: true,
+                KanalFreiPruefungAktiv: optionen.KanalFreiPruefungAktiv,
                 FbHorchfensterAktiv: optionen.FbHorchfensterAktiv,
-                AntwortVorbereiten: true,
-                ExklusivAktiv: false,
-                ExklusivBeendet: false,
-                ExterneBedienaktionAktiv: false,
-                PttGefuehrt: optionen.PttAktiv,
+                HatFaelligenAuftrag: true,
+                HatAntwortAuftrag: false,
+                HatOffenesQso: false,
+                HatTimeoutFaelligeWiederholung: false,
+                SendemotorLaeuft: false,
+                PttAktiv: optionen.PttAktiv,
                 CatBeschaeftigt: optionen.CatBeschaeftigt,
                 AudioAusgangVorhanden: optionen.AudioAusgangVorhanden),
             ErzeugeSendeautomatikLage(optionen, true),
-            KanalFrei: optionen.KanalFreiPruefungAktiv,
-            UnterbrechungAktiv: false,
-            RueckwegErfolgreich: lauf.PaketTransport?.Erfolgreich == true,
-            OffeneNachrichtVorhanden: lauf.StationAAblaufNachTx?.DarfAutomatischHandeln == true,
-            Antwortereignis: ereignis));
+            FrequenzFrei: optionen.KanalFreiPruefungAktiv,
+            Fb2SignalVorTxErkannt: false,
+            RahmenGesendet: lauf.PaketTransport?.Erfolgreich == true,
+            RxNachTxWiederAktiv: lauf.StationAAblaufNachTx?.DarfAutomatischHandeln == true,
+            Antwortereignis: ereignis,
+            BisherigeWiederholungen: 0,
+            MaximaleWiederholungen: 3,
+            WiederholauftragBereitsBereit: false));
         // The audio I/O check runs only when a situation is supplied. Without one, point 08 passes
         // and its text says the check is done separately.
         var audioIo = audioIoLage is null
@@ -705,17 +698,17 @@ public static partial class Fb2DirektAudioTransport
                 "Geplanten FB2-Rahmen exakt als Audio ausgeben und lokal wiederfinden."),
             ProduktivSendemotorPunkt("04", "PTT-Führung",
                 !optionen.PttAktiv &&
-                lauf.StationASendeautomatik.Blockade == Fb2DirektSendeautomatikBlockade.KeineBlockade,
+                lauf.StationASendeautomatik.Blockade == Fb2DirektSendeautomatikBlockade.Keine,
                 "PTT ist vor und nach dem automatischen Sendemotor nicht manuell aktiv.",
                 "PTT ausschließlich durch Sendemotor führen und danach freigeben."),
             ProduktivSendemotorPunkt("05", "RX-Rückkehr",
-                lauf.StationAAblaufNachTx?.Phase == Fb2DirektAutomatikPhase.Empfangsbereit &&
+                lauf.StationAAblaufNachTx?.Phase == Fb2DirektAutomatikPhase.WartetAufAntwort &&
                 lauf.StationAAblaufNachTx.DarfAutomatischHandeln,
                 lauf.StationAAblaufNachTx?.Detail ?? "RX nach TX nicht bewertet.",
                 "Nach TX automatisch Audio-RX, Dauer-RX und Horchfenster wieder aktivieren."),
             ProduktivSendemotorPunkt("06", "Antwort",
-                lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ok &&
-                lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Rueckmeldung,
+                lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ack &&
+                lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Ok,
                 lauf.RueckmeldeInhalt is null
                     ? "Keine ACK/NACK-Antwort empfangen."
                     : $"Antwort {lauf.RueckmeldeInhalt.Art} für Sequenz {lauf.RueckmeldeInhalt.Sequenznummer}.",
@@ -801,7 +794,7 @@ public static partial class Fb2DirektAudioTransport
                 lauf.StationBAutoOk?.Detail ?? "Keine Auto-Antwort vorbereitet.",
                 "Nach gültigem Nutzdaten-RX automatisch OK oder Wiederholen in die Warteschlange legen."),
             ProduktivRxPunkt("07", "Rückweg-Zuordnung",
-                lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Rueckmeldung &&
+                lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Ok &&
                 lauf.StationARueckweg.Zustand.Abgeschlossen,
                 lauf.StationARueckweg?.Detail ?? "Rückweg nicht abgeschlossen.",
                 "ACK/NACK auf dem gleichen RX-Pfad dem offenen Auftrag zuordnen.")
@@ -932,8 +925,8 @@ public static partial class Fb2DirektAudioTransport
                                        rueckwegQualitaet >= mindestQualitaet &&
                                        lauf.PaketTransport?.Sendung.SampleAnzahl > 0 &&
                                        lauf.RueckmeldeSendung?.SampleAnzahl > 0 &&
-                                       lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ok &&
-                                       lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Rueckmeldung;
+                                       lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ack &&
+                                       lauf.StationARueckweg?.Kategorie == Fb2DirektRxKategorie.Ok;
 
             punkte.Add(new Fb2DirektAudioKernmodusAbnahmePunkt(
                 modus,
@@ -1000,7 +993,7 @@ public static partial class Fb2DirektAudioTransport
             // A lifted comparison with false: a missing reply content yields false and does not
             // pass as unlocked.
             var autoOkFreigegeben = lauf.StationBAutoOk?.RueckwegBereit == true &&
-                                    lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ok &&
+                                    lauf.RueckmeldeInhalt?.Art == Fb2MvpRueckmeldungArt.Ack &&
                                     lauf.RueckmeldeInhalt.AutomatikGesperrt == false;
             // A mode passes only if all three checks pass and the mode is also listed among the
             // mesh automatic modes. A mode missing from that list blocks even when every run
@@ -1035,6 +1028,175 @@ public static partial class Fb2DirektAudioTransport
             punkte);
     }
 
+    /// <summary>
+    /// Runs one automatic direct QSO between two local station instances over the lab audio path:
+    /// Station A checks the queued packet and its pre-TX gates and sends it as audio, Station B
+    /// decodes it, queues the auto OK and sends it back, and Station A, back on RX after its own
+    /// TX, decodes the reply and closes the QSO. The first blocked stage ends the run, so the
+    /// later stages stay null.
+    /// </summary>
+    private static Fb2DirektAutomatikAudioQsoErgebnis FuehreAutomatischenZweiInstanzenQsoAus(
+        string stationA,
+        string stationB,
+        Fb2UebertragungsModus modus,
+        ushort sequenznummer,
+        string nachricht,
+        Fb2DirektAutomatikPraxisoptionen? optionen,
+        Fb2LaborUebertragung? labor,
+        int abtastrate,
+        IReadOnlyCollection<Fb2UebertragungsModus>? unterstuetzteModi = null)
+    {
+        optionen ??= new Fb2DirektAutomatikPraxisoptionen();
+        labor ??= new Fb2LaborUebertragung();
+        var modi = unterstuetzteModi ?? UnterstuetzteAutomatikAudioModi;
+        var schritte = new List<string>();
+
+        // Station A: the message goes into the queue as a packet frame and is taken from there.
+        var paketRahmen = Fb2RahmenCodec.Kodiere(
+            Fb2RahmenArt.Paket,
+            modus,
+            sequenznummer,
+            stationA,
+            stationB,
+            Encoding.UTF8.GetBytes(nachricht ?? string.Empty));
+        schritte.Add($"Warteschlange Station A: Sequenz {paketRahmen.Kopf.Sequenznummer} an {paketRahmen.Kopf.Empfaenger}, {Fb2ModusKatalog.Hole(modus).AnzeigeName}.");
+        var stationAAuftrag = Fb2DirektSendeauftragPruefung.Bewerte(
+            new Fb2DirektSendeauftragLage("FB2", paketRahmen.RahmenText, true, modi));
+        var stationAAblaufVorTx = BewerteAblauf(optionen, optionen.AudioEingangAktiv, true, false, false);
+        var stationASendeautomatik = BewerteSendeautomatik(optionen, true);
+        schritte.Add($"Station A vor TX: {stationAAuftrag.Status} {stationAAblaufVorTx.Status} {stationASendeautomatik.Status}");
+        if (!stationAAuftrag.DarfVorTxPruefen
+            || stationAAblaufVorTx.Phase != Fb2DirektAutomatikPhase.AuftragPruefen
+            || !stationAAblaufVorTx.DarfAutomatischHandeln
+            || !stationASendeautomatik.DarfStarten)
+        {
+            return ErzeugePraxisErgebnis(
+                false,
+                "FB2-Automatiklauf gesperrt: Station A darf den Auftrag nicht senden.",
+                $"{stationAAuftrag.Detail} {stationAAblaufVorTx.Detail} {stationASendeautomatik.Status}",
+                paketRahmen, stationAAblaufVorTx, stationASendeautomatik, stationAAuftrag, schritte);
+        }
+
+        // Station A TX, Station B RX: the packet is rendered to audio, padded with silence and
+        // searched again in its own mode.
+        var senderQso = Fb2DirektQsoPruefung.BeginneAusgehendesQso(paketRahmen, DateTimeOffset.UtcNow);
+        var sendung = labor.ErzeugeRahmenSendung(paketRahmen, abtastrate);
+        var suche = labor.SucheAudioSamples(
+            BauePraxisAudioPuffer(sendung.Samples, abtastrate),
+            [paketRahmen.Kopf.Modus],
+            Fb2LaborUebertragung.ErzeugeRxErwartung(sendung),
+            abtastrate);
+        var empfang = suche.BestesErgebnis;
+        var stationBRx = empfang.Rahmen is null
+            ? Fb2DirektQsoPruefung.BewerteFehler(Fb2DirektQsoPruefung.KeinQso(stationB), stationB, empfang.Meldung)
+            : Fb2DirektQsoPruefung.BewerteRx(Fb2DirektQsoPruefung.KeinQso(stationB), empfang.Rahmen, stationB);
+        var hinwegDekodiert = suche.Erfolgreich && empfang.Rahmen?.RahmenText == paketRahmen.RahmenText;
+        var paketTransport = new Fb2DirektAudioTransportErgebnis(
+            hinwegDekodiert,
+            hinwegDekodiert ? "FB2-Audio-Hinweg dekodiert." : "FB2-Audio-Hinweg nicht dekodiert.",
+            $"{Fb2ModusKatalog.Hole(modus).AnzeigeName}, {sendung.SampleAnzahl:N0} Samples, {sendung.DauerSekunden:0.0} s; {suche.Meldung}",
+            paketRahmen,
+            sendung,
+            suche,
+            empfang,
+            stationBRx,
+            senderQso);
+        schritte.Add($"Audio-TX Station A: {paketTransport.Detail}");
+
+        // After its own TX Station A goes back to RX and waits for the answer to the open QSO.
+        var rxNachTx = optionen.AudioEingangAktiv && optionen.RxNachTxWiederAktiv;
+        var stationAAblaufNachTx = BewerteAblauf(optionen, rxNachTx, false, false, true);
+        schritte.Add($"Station A nach TX: {stationAAblaufNachTx.Status}");
+        schritte.Add($"RX Station B: {stationBRx.Status}");
+        if (!hinwegDekodiert
+            || stationBRx.Kategorie != Fb2DirektRxKategorie.Nutzdaten
+            || !stationBRx.SollAntwortVorbereiten)
+        {
+            return ErzeugePraxisErgebnis(
+                false,
+                "FB2-Automatiklauf unterbrochen: Station B hat das Paket nicht angenommen.",
+                $"{paketTransport.Detail} {stationBRx.Detail}",
+                paketRahmen, stationAAblaufVorTx, stationASendeautomatik, stationAAuftrag, schritte,
+                paketTransport, stationAAblaufNachTx, stationBRx);
+        }
+
+        // Station B: the auto OK goes through its own queue and pre-TX gates.
+        var stationBAutoOk = Fb2DirektAutoOkRueckweg.PruefeUndErzeuge(empfang.Rahmen!, stationB);
+        var stationBAblauf = BewerteAblauf(optionen, optionen.AudioEingangAktiv, false, stationBAutoOk.RueckwegBereit, false);
+        var stationBSendeautomatik = BewerteSendeautomatik(optionen, stationBAutoOk.RueckwegBereit);
+        var stationBAntwortAuftrag = Fb2DirektSendeauftragPruefung.Bewerte(new Fb2DirektSendeauftragLage(
+            "FB2-ACK",
+            stationBAutoOk.RueckmeldeRahmen?.RahmenText ?? string.Empty,
+            stationBAutoOk.RueckwegBereit,
+            modi));
+        schritte.Add($"Auto-OK Station B: {stationBAutoOk.Status} {stationBAblauf.Status} {stationBSendeautomatik.Status}");
+        if (!stationBAutoOk.RueckwegBereit
+            || stationBAutoOk.RueckmeldeRahmen is null
+            || !stationBAntwortAuftrag.DarfVorTxPruefen
+            || stationBAblauf.Phase != Fb2DirektAutomatikPhase.AntwortSenden
+            || !stationBAblauf.DarfAutomatischHandeln
+            || !stationBSendeautomatik.DarfStarten)
+        {
+            return ErzeugePraxisErgebnis(
+                false,
+                "FB2-Automatiklauf unterbrochen: Station B sendet kein Auto-OK.",
+                $"{stationBAutoOk.Detail} {stationBAntwortAuftrag.Status} {stationBAblauf.Detail} {stationBSendeautomatik.Status}",
+                paketRahmen, stationAAblaufVorTx, stationASendeautomatik, stationAAuftrag, schritte,
+                paketTransport, stationAAblaufNachTx, stationBRx, stationBAutoOk, stationBAblauf,
+                stationBSendeautomatik, stationBAntwortAuftrag);
+        }
+
+        // Station B TX, Station A RX on the same audio path.
+        var rueckmeldeRahmen = stationBAutoOk.RueckmeldeRahmen;
+        var rueckmeldeSendung = labor.ErzeugeRahmenSendung(rueckmeldeRahmen, abtastrate);
+        var rueckmeldeSuche = labor.SucheAudioSamples(
+            BauePraxisAudioPuffer(rueckmeldeSendung.Samples, abtastrate),
+            [rueckmeldeRahmen.Kopf.Modus],
+            Fb2LaborUebertragung.ErzeugeRxErwartung(rueckmeldeSendung),
+            abtastrate);
+        var rueckmeldeEmpfang = rueckmeldeSuche.BestesErgebnis;
+        schritte.Add($"Audio-TX Station B: {rueckmeldeSendung.SampleAnzahl:N0} Samples, {rueckmeldeSendung.DauerSekunden:0.0} s; {rueckmeldeSuche.Meldung}");
+
+        // Without RX after TX Station A cannot hear the answer.
+        if (stationAAblaufNachTx.Phase != Fb2DirektAutomatikPhase.WartetAufAntwort
+            || !stationAAblaufNachTx.DarfAutomatischHandeln)
+        {
+            return ErzeugePraxisErgebnis(
+                false,
+                "FB2-Automatiklauf unterbrochen: RX nach TX ist bei Station A nicht aktiv.",
+                stationAAblaufNachTx.Detail,
+                paketRahmen, stationAAblaufVorTx, stationASendeautomatik, stationAAuftrag, schritte,
+                paketTransport, stationAAblaufNachTx, stationBRx, stationBAutoOk, stationBAblauf,
+                stationBSendeautomatik, stationBAntwortAuftrag, rueckmeldeSendung, rueckmeldeSuche,
+                rueckmeldeEmpfang);
+        }
+
+        Fb2MvpRueckmeldungInhalt? rueckmeldeInhalt = null;
+        if (rueckmeldeEmpfang.Rahmen is not null
+            && Fb2MvpRueckmeldungRxPruefung.VersucheDekodierenRueckmeldung(rueckmeldeEmpfang.Rahmen, out var inhalt, out _))
+        {
+            rueckmeldeInhalt = inhalt;
+        }
+
+        var stationARueckweg = rueckmeldeEmpfang.Rahmen is null
+            ? Fb2DirektQsoPruefung.BewerteFehler(senderQso, stationA, rueckmeldeEmpfang.Meldung)
+            : Fb2DirektQsoPruefung.BewerteRx(senderQso, rueckmeldeEmpfang.Rahmen, stationA);
+        schritte.Add($"RX Station A: {stationARueckweg.Status}");
+        var erfolgreich = stationARueckweg.Kategorie == Fb2DirektRxKategorie.Ok
+                          && stationARueckweg.Zustand.Abgeschlossen
+                          && rueckmeldeInhalt is { AutomatikGesperrt: false };
+        return ErzeugePraxisErgebnis(
+            erfolgreich,
+            erfolgreich
+                ? "FB2-Automatiklauf bestanden: Paket, Auto-OK und QSO-Abschluss über Audio."
+                : "FB2-Automatiklauf unvollständig: Rückweg schließt das QSO nicht ab.",
+            $"{stationA} → {stationB}, Sequenz {sequenznummer}, {Fb2ModusKatalog.Hole(modus).AnzeigeName}; {stationARueckweg.Detail}",
+            paketRahmen, stationAAblaufVorTx, stationASendeautomatik, stationAAuftrag, schritte,
+            paketTransport, stationAAblaufNachTx, stationBRx, stationBAutoOk, stationBAblauf,
+            stationBSendeautomatik, stationBAntwortAuftrag, rueckmeldeSendung, rueckmeldeSuche,
+            rueckmeldeEmpfang, rueckmeldeInhalt, stationARueckweg);
+    }
+
     private static double[] BauePraxisAudioPuffer(IReadOnlyList<double> samples, int abtastrate)
     {
         // Pads the signal with leading silence of a fifth of a second and trailing silence of an
@@ -1056,8 +1218,8 @@ public static partial class Fb2DirektAudioTransport
     }
 
     /// <summary>
-    /// Queue, send engine, exclusive mode, OK return path and CAT decoupling are always reported as
-    /// idle here. Only the options and the due-order flag vary.
+    /// Running checks, start reloading, send engine, trial run and throttling are always reported
+    /// as idle here. Only the options and the due-order flag vary.
     /// </summary>
     private static Fb2DirektSendeautomatikLage ErzeugeSendeautomatikLage(
         Fb2DirektAutomatikPraxisoptionen optionen,
@@ -1065,20 +1227,46 @@ public static partial class Fb2DirektAudioTransport
     {
         return new Fb2DirektSendeautomatikLage(
             HatFaelligenAuftrag: hatFaelligenAuftrag,
-            WarteschlangeAngehalten: false,
-            SendemotorGesperrt: false,
-            ExklusivModusAktiv: false,
-            OkRueckwegWartet: false,
-            PttGefuehrt: optionen.PttAktiv,
+            PruefungLaeuft: false,
+            StartNachladungLaeuft: false,
+            SendemotorLaeuft: false,
+            BetriebsProbelaufLaeuft: false,
+            PttAktiv: optionen.PttAktiv,
             CatBeschaeftigt: optionen.CatBeschaeftigt,
-            CatGefuehrteEntkopplungAktiv: false,
+            Gedrosselt: false,
             AudioAusgangVorhanden: optionen.AudioAusgangVorhanden,
-            AudioEingangOffen: optionen.AudioEingangAktiv,
-            KanalFrei: optionen.KanalFreiPruefungAktiv,
-            HorchfensterAktiv: optionen.FbHorchfensterAktiv,
-            HorchfensterRestSekunden: optionen.FbHorchfensterRestSekunden,
+            AudioEingangAktiv: optionen.AudioEingangAktiv,
+            KanalFreiPruefungAktiv: optionen.KanalFreiPruefungAktiv,
+            Fb1HorchfensterAktiv: optionen.FbHorchfensterAktiv,
+            Fb1HorchfensterRestSekunden: optionen.FbHorchfensterRestSekunden,
             SendesicherheitOk: optionen.SendesicherheitOk,
-            SendesicherheitWarnung: optionen.Sendesicherheitswarnung);
+            Sendesicherheitswarnung: optionen.Sendesicherheitswarnung);
+    }
+
+    /// <summary>
+    /// One station's automatic flow for the given queue situation. Continuous RX follows the audio
+    /// input; the send engine and PTT are idle apart from the PTT option.
+    /// </summary>
+    private static Fb2DirektAutomatikAblaufStatus BewerteAblauf(
+        Fb2DirektAutomatikPraxisoptionen optionen,
+        bool rxAktiv,
+        bool hatFaelligenAuftrag,
+        bool hatAntwortAuftrag,
+        bool hatOffenesQso)
+    {
+        return Fb2DirektAutomatikAblaufPruefung.Bewerte(new Fb2DirektAutomatikAblaufLage(
+            AudioEingangAktiv: rxAktiv,
+            DauerRxAktiv: rxAktiv,
+            KanalFreiPruefungAktiv: optionen.KanalFreiPruefungAktiv,
+            FbHorchfensterAktiv: optionen.FbHorchfensterAktiv,
+            HatFaelligenAuftrag: hatFaelligenAuftrag,
+            HatAntwortAuftrag: hatAntwortAuftrag,
+            HatOffenesQso: hatOffenesQso,
+            HatTimeoutFaelligeWiederholung: false,
+            SendemotorLaeuft: false,
+            PttAktiv: optionen.PttAktiv,
+            CatBeschaeftigt: optionen.CatBeschaeftigt,
+            AudioAusgangVorhanden: optionen.AudioAusgangVorhanden));
     }
 
 

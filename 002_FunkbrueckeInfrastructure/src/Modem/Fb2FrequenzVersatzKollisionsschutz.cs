@@ -25,18 +25,16 @@ public static class Fb2FrequenzVersatzKollisionsschutz
         // Candidates are listed in ascending order, which the step calculation below relies on.
         IReadOnlyList<double> kandidaten = modus switch
         {
-            Fb2UebertragungsModus.Go4Fsk31Baud50 => new[] { -80.0, -40, 0, 40, 80 },
-            Fb2UebertragungsModus.Go4Fsk31Baud100 => new[] { -80.0, -40, 0, 40, 80 },
-            Fb2UebertragungsModus.Go8Fsk31Baud100 => new[] { -40.0, -20, 0, 20, 40 },
+            Fb2UebertragungsModus.VierFsk => new[] { -80.0, -40, 0, 40, 80 },
+            Fb2UebertragungsModus.AchtFsk => new[] { -40.0, -20, 0, 20, 40 },
             _ => Array.Empty<double>()
         };
 
         var status = kandidaten.Count == 0 ? "kein TX-Versatz" : "TX-Versatz erlaubt";
         var hinweis = modus switch
         {
-            Fb2UebertragungsModus.Go4Fsk31Baud50 => "Schmaler FSK-Modus: kleiner Zufallsversatz kann Kollisionen entschärfen, Mehrfachdekodierung bleibt konservativ.",
-            Fb2UebertragungsModus.Go4Fsk31Baud100 => "Schmaler FSK-Modus: Zufallsversatz ist zulässig, aber nicht als garantierter Mehrfachzugriff zu werten.",
-            Fb2UebertragungsModus.Go8Fsk31Baud100 => "8-FSK nutzt nur kleine Versätze, damit das SSB-Audiospektrum nicht unnötig belegt wird.",
+            Fb2UebertragungsModus.VierFsk => "Schmaler FSK-Modus: Zufallsversatz ist zulässig, aber nicht als garantierter Mehrfachzugriff zu werten.",
+            Fb2UebertragungsModus.AchtFsk => "8-FSK nutzt nur kleine Versätze, damit das SSB-Audiospektrum nicht unnötig belegt wird.",
             _ => "Breite MFSK-/OFDM-Modi erhalten keinen Zufallsversatz, weil sie das verfügbare Audiospektrum selbst benötigen."
         };
 

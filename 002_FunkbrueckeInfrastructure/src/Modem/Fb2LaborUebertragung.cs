@@ -18,7 +18,7 @@ public sealed class Fb2LaborUebertragung
     }
 
     /// <summary>
-    /// Encodes text as a file frame, renders it to audio and demodulates it again in memory.
+    /// Encodes text as a packet frame, renders it to audio and demodulates it again in memory.
     /// Success needs a decoded frame with the sent header fields and identical payload text.
     /// Argument, format and overflow errors become a failed result; other exceptions propagate.
     /// </summary>
@@ -47,7 +47,7 @@ public sealed class Fb2LaborUebertragung
                     definition.AnzeigeName,
                     sequenznummer,
                     sendung.Rahmen.RahmenText,
-                    rahmen: null,
+                    EmpfangenerRahmen: null,
                     sicherText,
                     sendung.DauerSekunden,
                     empfang.SignalQualitaet,
@@ -100,7 +100,7 @@ public sealed class Fb2LaborUebertragung
                 definition.AnzeigeName,
                 sequenznummer,
                 string.Empty,
-                rahmen: null,
+                EmpfangenerRahmen: null,
                 sicherText,
                 0.0,
                 0.0,
@@ -120,7 +120,7 @@ public sealed class Fb2LaborUebertragung
     {
         var sicherText = text ?? string.Empty;
         var nutzdaten = Encoding.UTF8.GetBytes(sicherText);
-        var rahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Datei, modus, sequenznummer, absender, empfaenger, nutzdaten);
+        var rahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Paket, modus, sequenznummer, absender, empfaenger, nutzdaten);
         var samples = ErzeugeAudioSamples(rahmen.RahmenText, modus, abtastrate);
         var dauerSekunden = samples.Length / (double)abtastrate;
 
@@ -163,7 +163,7 @@ public sealed class Fb2LaborUebertragung
         try
         {
             // 2-FSK uses its own modem and fixed 100 baud tones, handled separately.
-            if (modus == Fb2UebertragungsModus.ZweiFsk)
+            if (modus == Fb2UebertragungsModus.ZweiFskRobust)
             {
                 return EmpfangeZweiFskAudioSamples(samples, abtastrate, frequenzKorrekturHz, sucheKollisionsversatzKandidaten);
             }
@@ -207,15 +207,15 @@ public sealed class Fb2LaborUebertragung
                             modus,
                             definition.AnzeigeName,
                             linkBakeText,
-                            rahmen: null,
+                            Rahmen: null,
                             linkBake,
                             demodulation.Text,
                             demodulation.SignalQualitaet,
                             demodulation.SymbolAnzahl,
                             startOffset,
                             $"FB2-Audio-RX {definition.AnzeigeName}: FB2L von {linkBake.Rufzeichen}, Qualität {demodulation.SignalQualitaet:P0}, Startsample {startOffset}, Frequenzkorrektur {frequenzOffsetHz:+0;-0;0} Hz.",
-                            SnrDbGeschaetzt: SchaetzeSnrDb(demodulation.SignalQualitaet),
-                            FrequenzKorrekturHz: frequenzOffsetHz);
+                            SnrDb: SchaetzeSnrDb(demodulation.SignalQualitaet),
+                            FrequenzAbweichungHz: frequenzOffsetHz);
                     }
 
                     if (Fb2RahmenCodec.VersucheFindenRahmen(demodulation.Text, out var gefundenerRahmenText, out var gefundenerRahmen, out var rahmenMeldung) &&
@@ -233,8 +233,8 @@ public sealed class Fb2LaborUebertragung
                             demodulation.SymbolAnzahl,
                             startOffset,
                             $"FB2-Audio-RX {definition.AnzeigeName}: {gefundenerRahmen.Kopf.Art}, Sequenz {gefundenerRahmen.Kopf.Sequenznummer}, Qualität {demodulation.SignalQualitaet:P0}, Startsample {startOffset}, Frequenzkorrektur {frequenzOffsetHz:+0;-0;0} Hz.",
-                            SnrDbGeschaetzt: SchaetzeSnrDb(demodulation.SignalQualitaet),
-                            FrequenzKorrekturHz: frequenzOffsetHz);
+                            SnrDb: SchaetzeSnrDb(demodulation.SignalQualitaet),
+                            FrequenzAbweichungHz: frequenzOffsetHz);
                     }
 
                     // Keeps the frame codec's reason unless it is blank, then the beacon codec's.
@@ -279,7 +279,7 @@ public sealed class Fb2LaborUebertragung
     /// </summary>
     private double[] ErzeugeAudioSamples(string rahmenText, Fb2UebertragungsModus modus, int abtastrate, double sendeVersatzHz = 0d)
     {
-        if (modus != Fb2UebertragungsModus.ZweiFsk)
+        if (modus != Fb2UebertragungsModus.ZweiFskRobust)
         {
             return _modem.ErzeugeAudioSamples(rahmenText, modus, 900d + sendeVersatzHz, 180d, abtastrate);
         }
@@ -287,9 +287,9 @@ public sealed class Fb2LaborUebertragung
         return _zweiFskModem.ErzeugeGerahmteAudioSamples(
             rahmenText,
             baudrate: 100,
-            mark: 1600d + sendeVersatzHz,
-            space: 1200d + sendeVersatzHz,
-            sampleRate: abtastrate);
+            markHz: 1600d + sendeVersatzHz,
+            spaceHz: 1200d + sendeVersatzHz,
+            abtastrate: abtastrate);
     }
 
     private Fb2AudioEmpfangsErgebnis EmpfangeZweiFskAudioSamples(
@@ -298,12 +298,12 @@ public sealed class Fb2LaborUebertragung
         double frequenzKorrekturHz,
         bool sucheKollisionsversatzKandidaten)
     {
-        var definition = Fb2ModusKatalog.Hole(Fb2UebertragungsModus.ZweiFsk);
+        var definition = Fb2ModusKatalog.Hole(Fb2UebertragungsModus.ZweiFskRobust);
         if (samples.Count == 0)
         {
             return new Fb2AudioEmpfangsErgebnis(
                 false,
-                Fb2UebertragungsModus.ZweiFsk,
+                Fb2UebertragungsModus.ZweiFskRobust,
                 definition.AnzeigeName,
                 string.Empty,
                 null,
@@ -322,14 +322,14 @@ public sealed class Fb2LaborUebertragung
         foreach (var startOffset in ErzeugeStartKandidaten(samples, samplesProSymbol))
         {
             var ausgerichteteSamples = samples.Skip(startOffset).ToArray();
-            foreach (var frequenzOffsetHz in ErzeugeFrequenzKandidaten(frequenzKorrekturHz, Fb2UebertragungsModus.ZweiFsk, istOfdm: false, sucheKollisionsversatzKandidaten))
+            foreach (var frequenzOffsetHz in ErzeugeFrequenzKandidaten(frequenzKorrekturHz, Fb2UebertragungsModus.ZweiFskRobust, istOfdm: false, sucheKollisionsversatzKandidaten))
             {
                 var demodulation = _zweiFskModem.DemoduliereText(
                     ausgerichteteSamples,
                     baudrate: 100,
-                    mark: 1600d + frequenzOffsetHz,
-                    space: 1200d + frequenzOffsetHz,
-                    sampleRate: abtastrate);
+                    markHz: 1600d + frequenzOffsetHz,
+                    spaceHz: 1200d + frequenzOffsetHz,
+                    abtastrate: abtastrate);
                 if (besteDemodulation is null || demodulation.SignalQualitaet > besteDemodulation.SignalQualitaet)
                 {
                     besteDemodulation = demodulation;
@@ -346,18 +346,18 @@ public sealed class Fb2LaborUebertragung
                 {
                     return new Fb2AudioEmpfangsErgebnis(
                         true,
-                        Fb2UebertragungsModus.ZweiFsk,
+                        Fb2UebertragungsModus.ZweiFskRobust,
                         definition.AnzeigeName,
                         linkBakeText,
-                        rahmen: null,
+                        Rahmen: null,
                         linkBake,
                         demodulation.Text,
                         demodulation.SignalQualitaet,
                         demodulation.BitAnzahl,
                         startOffset,
                         $"FB2-2-FSK-RX: FB2L von {linkBake.Rufzeichen}, Qualität {demodulation.SignalQualitaet:P0}, Startsample {startOffset}, Frequenzkorrektur {frequenzOffsetHz:+0;-0;0} Hz.",
-                        SnrDbGeschaetzt: SchaetzeSnrDb(demodulation.SignalQualitaet),
-                        FrequenzKorrekturHz: frequenzOffsetHz);
+                        SnrDb: SchaetzeSnrDb(demodulation.SignalQualitaet),
+                        FrequenzAbweichungHz: frequenzOffsetHz);
                 }
 
                 if (Fb2RahmenCodec.VersucheFindenRahmen(demodulation.Text, out var gefundenerRahmenText, out var gefundenerRahmen, out var rahmenMeldung) &&
@@ -365,7 +365,7 @@ public sealed class Fb2LaborUebertragung
                 {
                     return new Fb2AudioEmpfangsErgebnis(
                         true,
-                        Fb2UebertragungsModus.ZweiFsk,
+                        Fb2UebertragungsModus.ZweiFskRobust,
                         definition.AnzeigeName,
                         gefundenerRahmenText,
                         gefundenerRahmen,
@@ -375,8 +375,8 @@ public sealed class Fb2LaborUebertragung
                         demodulation.BitAnzahl,
                         startOffset,
                         $"FB2-2-FSK-RX: {gefundenerRahmen.Kopf.Art}, Sequenz {gefundenerRahmen.Kopf.Sequenznummer}, Qualität {demodulation.SignalQualitaet:P0}, Startsample {startOffset}, Frequenzkorrektur {frequenzOffsetHz:+0;-0;0} Hz.",
-                        SnrDbGeschaetzt: SchaetzeSnrDb(demodulation.SignalQualitaet),
-                        FrequenzKorrekturHz: frequenzOffsetHz);
+                        SnrDb: SchaetzeSnrDb(demodulation.SignalQualitaet),
+                        FrequenzAbweichungHz: frequenzOffsetHz);
                 }
 
                 meldung = string.IsNullOrWhiteSpace(rahmenMeldung) ? linkBakeMeldung : rahmenMeldung;
@@ -385,7 +385,7 @@ public sealed class Fb2LaborUebertragung
 
         return new Fb2AudioEmpfangsErgebnis(
             false,
-            Fb2UebertragungsModus.ZweiFsk,
+            Fb2UebertragungsModus.ZweiFskRobust,
             definition.AnzeigeName,
             string.Empty,
             null,
@@ -545,7 +545,7 @@ public sealed class Fb2LaborUebertragung
     {
         var definition = Fb2ModusKatalog.Hole(modus);
         var modusDefinition = Fb2ModusKatalog.Hole(modus);
-        var samplesProSymbol = modus == Fb2UebertragungsModus.ZweiFsk
+        var samplesProSymbol = modus == Fb2UebertragungsModus.ZweiFskRobust
             ? Math.Max(1, abtastrate / 100)
             : Math.Max(1, abtastrate / modusDefinition.SymbolrateBaud);
         var ergebnisse = new List<Fb2AudioEmpfangsErgebnis>();
@@ -558,14 +558,14 @@ public sealed class Fb2LaborUebertragung
                 string demodulierterText;
                 double signalQualitaet;
                 int symbolAnzahl;
-                if (modus == Fb2UebertragungsModus.ZweiFsk)
+                if (modus == Fb2UebertragungsModus.ZweiFskRobust)
                 {
                     var demodulation = _zweiFskModem.DemoduliereText(
                         ausgerichteteSamples,
                         baudrate: 100,
-                        mark: 1600d + frequenzOffsetHz,
-                        space: 1200d + frequenzOffsetHz,
-                        sampleRate: abtastrate);
+                        markHz: 1600d + frequenzOffsetHz,
+                        spaceHz: 1200d + frequenzOffsetHz,
+                        abtastrate: abtastrate);
                     demodulierterText = demodulation.Text;
                     signalQualitaet = demodulation.SignalQualitaet;
                     symbolAnzahl = demodulation.BitAnzahl;
@@ -670,15 +670,15 @@ public sealed class Fb2LaborUebertragung
                 modus,
                 modusName,
                 linkBakeText,
-                rahmen: null,
+                Rahmen: null,
                 linkBake,
                 text,
                 signalQualitaet,
                 symbolAnzahl,
                 startSample,
                 $"FB2-Mehrfach-RX {modusName}: FB2L von {linkBake.Rufzeichen}, Frequenzkorrektur {frequenzOffsetHz:+0;-0;0} Hz.",
-                SnrDbGeschaetzt: SchaetzeSnrDb(signalQualitaet),
-                FrequenzKorrekturHz: frequenzOffsetHz));
+                SnrDb: SchaetzeSnrDb(signalQualitaet),
+                FrequenzAbweichungHz: frequenzOffsetHz));
             return;
         }
 
@@ -696,8 +696,8 @@ public sealed class Fb2LaborUebertragung
                 symbolAnzahl,
                 startSample,
                 $"FB2-Mehrfach-RX {modusName}: {rahmen.Kopf.Absender} -> {rahmen.Kopf.Empfaenger}, Sequenz {rahmen.Kopf.Sequenznummer}, Frequenzkorrektur {frequenzOffsetHz:+0;-0;0} Hz.",
-                SnrDbGeschaetzt: SchaetzeSnrDb(signalQualitaet),
-                FrequenzKorrekturHz: frequenzOffsetHz));
+                SnrDb: SchaetzeSnrDb(signalQualitaet),
+                FrequenzAbweichungHz: frequenzOffsetHz));
         }
     }
 
@@ -749,37 +749,37 @@ public sealed class Fb2LaborUebertragung
         if (erwartung is null)
         {
             return new Fb2LaborRxVergleich(
-                AbgleichAusgewertet: false,
+                ErwartungVorhanden: false,
                 Passt: false,
-                Meldung: "RX-Vergleich ohne Erwartung: Es wurde noch kein FB2-Testaudio als Zielrahmen gemerkt.",
-                Naechster: "Erst FB2-Testaudio ausgeben oder den RX als freie Laborprüfung werten.");
+                Status: "RX-Vergleich ohne Erwartung: Es wurde noch kein FB2-Testaudio als Zielrahmen gemerkt.",
+                NaechsteAktion: "Erst FB2-Testaudio ausgeben oder den RX als freie Laborprüfung werten.");
         }
 
         if (!ergebnis.Erfolgreich)
         {
             return new Fb2LaborRxVergleich(
-                AbgleichAusgewertet: true,
+                ErwartungVorhanden: true,
                 Passt: false,
-                Meldung: $"RX-Vergleich offen: erwartet {erwartung.Kurzbeschreibung}, aber kein gültiger FB2-Rahmen empfangen.",
-                Naechster: "Passenden Modus wählen, Audioeingang prüfen oder Testaudio erneut ausgeben.");
+                Status: $"RX-Vergleich offen: erwartet {erwartung.Kurzbeschreibung}, aber kein gültiger FB2-Rahmen empfangen.",
+                NaechsteAktion: "Passenden Modus wählen, Audioeingang prüfen oder Testaudio erneut ausgeben.");
         }
 
         if (ergebnis.LinkBake is not null)
         {
             return new Fb2LaborRxVergleich(
-                AbgleichAusgewertet: true,
+                ErwartungVorhanden: true,
                 Passt: false,
-                Meldung: $"RX-Vergleich passt nicht: empfangen wurde eine FB2L-Link-Bake von {ergebnis.LinkBake.Rufzeichen}, erwartet war {erwartung.Kurzbeschreibung}.",
-                Naechster: "Für Testaudio-Vergleich einen generischen FB2-Paketrahmen empfangen.");
+                Status: $"RX-Vergleich passt nicht: empfangen wurde eine FB2L-Link-Bake von {ergebnis.LinkBake.Rufzeichen}, erwartet war {erwartung.Kurzbeschreibung}.",
+                NaechsteAktion: "Für Testaudio-Vergleich einen generischen FB2-Paketrahmen empfangen.");
         }
 
         if (ergebnis.Rahmen is null)
         {
             return new Fb2LaborRxVergleich(
-                AbgleichAusgewertet: true,
+                ErwartungVorhanden: true,
                 Passt: false,
-                Meldung: $"RX-Vergleich offen: erwartet {erwartung.Kurzbeschreibung}, aber kein FB2-Paketrahmen übernommen.",
-                Naechster: "Audio-RX erneut prüfen.");
+                Status: $"RX-Vergleich offen: erwartet {erwartung.Kurzbeschreibung}, aber kein FB2-Paketrahmen übernommen.",
+                NaechsteAktion: "Audio-RX erneut prüfen.");
         }
 
         var abweichungen = new List<string>();
@@ -817,17 +817,17 @@ public sealed class Fb2LaborUebertragung
         if (abweichungen.Count > 0)
         {
             return new Fb2LaborRxVergleich(
-                AbgleichAusgewertet: true,
+                ErwartungVorhanden: true,
                 Passt: false,
-                Meldung: $"RX-Vergleich passt nicht: {string.Join("; ", abweichungen)}.",
-                Naechster: "Modus, Sequenz und Audio-Routing prüfen, dann Testaudio/RX wiederholen.");
+                Status: $"RX-Vergleich passt nicht: {string.Join("; ", abweichungen)}.",
+                NaechsteAktion: "Modus, Sequenz und Audio-Routing prüfen, dann Testaudio/RX wiederholen.");
         }
 
         return new Fb2LaborRxVergleich(
-            AbgleichAusgewertet: true,
+            ErwartungVorhanden: true,
             Passt: true,
-            Meldung: $"RX-Vergleich passt: {erwartung.Kurzbeschreibung} wurde empfangen.",
-            Naechster: "Nächsten FB2-Testaudio-/RX-Durchlauf starten oder Modus wechseln.");
+            Status: $"RX-Vergleich passt: {erwartung.Kurzbeschreibung} wurde empfangen.",
+            NaechsteAktion: "Nächsten FB2-Testaudio-/RX-Durchlauf starten oder Modus wechseln.");
     }
 
     /// <summary>
@@ -1051,7 +1051,7 @@ public sealed class Fb2LaborUebertragung
         var bereinigterAbsender = BereinigeRufzeichen(absender);
         var bereinigterEmpfaenger = BereinigeRufzeichen(empfaenger);
 
-        return rahmen.Kopf.Art == Fb2RahmenArt.Datei &&
+        return rahmen.Kopf.Art == Fb2RahmenArt.Paket &&
                rahmen.Kopf.Modus == modus &&
                rahmen.Kopf.Sequenznummer == sequenznummer &&
                rahmen.Kopf.Absender.Equals(bereinigterAbsender, StringComparison.Ordinal) &&

@@ -17,22 +17,22 @@ public static partial class Fb2MeshAudioTransport
         var links = Fb2MeshPraxisRundlauf.ErzeugePraxisLinks(jetzt, stationen);
         var messungen = Fb2MeshPraxisRundlauf.ErzeugePraxisMessungen(jetzt, stationen);
         var lage = new Fb2MeshAutomatikLage(
-            Ursprung: stationen.Ursprung,
-            Ziel: stationen.Ziel,
+            EigeneStation: stationen.Ursprung,
+            EndzielRufzeichen: stationen.Ziel,
             Nutzlast: nutzlast ?? "DRINGEND: Automatische Mesh-Audio-Moduswahl mit äöüß.",
-            EmpfohleneNutzlastArt: "Text",
+            NutzlastArt: "Text",
             Links: links,
             Messungen: messungen,
             Feldnachweise: [Fb2MeshPraxisRundlauf.ErzeugePraxisNachweis(jetzt, stationen.Ursprung, stationen.Relais, 930)],
-            Profil: Fb2Betriebsprofil.RelaisBetrieb,
-            AkkuKorridorErreicht: true,
-            Niedrigleistung: true,
-            ExterneAntenne: true,
-            AbseitsGesperrterFunkpfad: true,
-            ExpliziteMessungVorhanden: false, PayloadKryptographischAbgesichert: false,
-            Beobachtungszeit: jetzt,
-            NeueSequenznummer: 930,
-            MaximaleHops: 4);
+            Betriebsprofil: Fb2Betriebsprofil.FmNormal,
+            BedienfreigabeAktiv: true,
+            KanalFreiPruefungAktiv: true,
+            Fb1HorchfensterAktiv: true,
+            SendesicherheitOk: true,
+            PttAktiv: false, SendemotorLaeuft: false,
+            Jetzt: jetzt,
+            Sequenznummer: 930,
+            RestHops: 4);
         var automatik = Fb2MeshAutomatik.BereiteAusgangsauftrag(lage);
 
         // A blocked mode selection returns before any audio is sent, so the result carries no hops
@@ -105,7 +105,7 @@ public static partial class Fb2MeshAudioTransport
         // The receipt only counts as end-to-end when the origin delivers it locally and leaves
         // nothing queued. The forwarded payload type must also be "Zustellbestaetigung"; the same
         // rule decides success in FuehreDreiStationenRundlaufAus.
-        var endToEndAck = rundlauf.UrsprungEmpfang is { Entscheid: Fb2MeshEmpfangsEntscheid.LokalGeliefert }
+        var endToEndAck = rundlauf.UrsprungEmpfang is { Entscheid: Fb2MeshEmpfangsEntscheid.Zugestellt }
             && rundlauf.UrsprungEmpfang.WarteschlangenEintrag is null
             && rundlauf.UrsprungEmpfang.Weiterleitung?.NutzlastArt == "Zustellbestaetigung";
         // This is true for any run produced here, since it never has more than four hops. It only
@@ -179,10 +179,10 @@ public static partial class Fb2MeshAudioTransport
         // transport object.
         labor ??= new Fb2LaborUebertragung();
         var lage = new Fb2MeshAutomatikLage(
-            Ursprung: stationen.Ursprung,
-            Ziel: stationen.Ziel,
+            EigeneStation: stationen.Ursprung,
+            EndzielRufzeichen: stationen.Ziel,
             Nutzlast: nutzlast ?? "DRINGEND: Audio-Mesh-Rundlauf mit äöüß.",
-            EmpfohleneNutzlastArt: "Text",
+            NutzlastArt: "Text",
             Links: links,
             Messungen: messungen,
             Feldnachweise:
@@ -190,15 +190,15 @@ public static partial class Fb2MeshAudioTransport
                 Fb2MeshPraxisRundlauf.ErzeugePraxisNachweis(
                     jetzt, stationen.Ursprung, stationen.Relais, 910)
             ],
-            Profil: Fb2Betriebsprofil.RelaisBetrieb,
-            AkkuKorridorErreicht: true,
-            Niedrigleistung: true,
-            ExterneAntenne: true,
-            AbseitsGesperrterFunkpfad: true,
-            ExpliziteMessungVorhanden: false, PayloadKryptographischAbgesichert: false,
-            Beobachtungszeit: jetzt,
-            NeueSequenznummer: 910,
-            MaximaleHops: 4);
+            Betriebsprofil: Fb2Betriebsprofil.FmNormal,
+            BedienfreigabeAktiv: true,
+            KanalFreiPruefungAktiv: true,
+            Fb1HorchfensterAktiv: true,
+            SendesicherheitOk: true,
+            PttAktiv: false, SendemotorLaeuft: false,
+            Jetzt: jetzt,
+            Sequenznummer: 910,
+            RestHops: 4);
         var ausgang = Fb2MeshAutomatik.BereiteAusgangsauftrag(lage);
         if (!ausgang.AuftragBereit || ausgang.Auftrag is null)
             return Fehlgeschlagen(
@@ -316,7 +316,7 @@ public static partial class Fb2MeshAudioTransport
             links,
             messungen,
             [Fb2MeshPraxisRundlauf.ErzeugePraxisNachweis(jetzt, stationen.Ursprung, stationen.Relais, 920)],
-            Fb2Betriebsprofil.RelaisBetrieb,
+            Fb2Betriebsprofil.FmNormal,
             true, true, true, true, false, false,
             jetzt, 920, 4));
         if (!ausgang.AuftragBereit || ausgang.Auftrag is null)
@@ -392,7 +392,48 @@ public static partial class Fb2MeshAudioTransport
                 rahmen.Nutzdaten);
 
     /// <summary>
-    /// Every station uses the relay profile with the same fixed flags, so the only per-station
+    /// Sends one hop over the lab audio path: the frame is forced into the hop's mode, rendered to
+    /// audio, padded with silence and searched again in that mode. The hop counts as successful
+    /// only when the decoded frame text equals the sent one.
+    /// </summary>
+    private static Fb2MeshAudioHopErgebnis SendeUndEmpfange(
+        int nummer,
+        string vonStation,
+        string anStation,
+        Fb2Rahmen rahmen,
+        Fb2UebertragungsModus modus,
+        Fb2LaborUebertragung labor,
+        int abtastrate)
+    {
+        var gesendet = ErzwingeModus(rahmen, modus);
+        var sendung = labor.ErzeugeRahmenSendung(gesendet, abtastrate);
+        var puffer = BauePraxisAudioPuffer(sendung.Samples, abtastrate);
+        var suche = labor.SucheAudioSamples(
+            puffer,
+            [modus],
+            Fb2LaborUebertragung.ErzeugeRxErwartung(sendung),
+            abtastrate);
+        var empfangen = suche.Erfolgreich ? suche.BestesErgebnis.Rahmen : null;
+        var erfolgreich = empfangen is not null
+            && empfangen.RahmenText == gesendet.RahmenText;
+        return new Fb2MeshAudioHopErgebnis(
+            nummer,
+            vonStation,
+            anStation,
+            modus,
+            sendung.DauerSekunden,
+            erfolgreich,
+            erfolgreich
+                ? $"FB2-Mesh-Audio-Hop {nummer} {vonStation} -> {anStation} übertragen."
+                : $"FB2-Mesh-Audio-Hop {nummer} {vonStation} -> {anStation} nicht dekodiert.",
+            $"{Fb2ModusKatalog.Hole(modus).AnzeigeName}, {sendung.SampleAnzahl:N0} Samples, {sendung.DauerSekunden:0.0} s; {suche.Meldung}",
+            gesendet,
+            empfangen,
+            suche);
+    }
+
+    /// <summary>
+    /// Every station uses the FM profile with the same fixed flags, so the only per-station
     /// differences are the station name, the frame, the links, the measurements, the evidence and
     /// the sequence number.
     /// </summary>
@@ -410,7 +451,7 @@ public static partial class Fb2MeshAudioTransport
             links,
             messungen,
             feldnachweise,
-            Fb2Betriebsprofil.RelaisBetrieb,
+            Fb2Betriebsprofil.FmNormal,
             true, true, true, true, false, false,
             jetzt,
             neueSequenznummer,
@@ -446,15 +487,15 @@ public static partial class Fb2MeshAudioTransport
     [
         new Fb2LinkModusMessung(
             stationen.Ursprung,
-            Fb2UebertragungsModus.FSK4Warp160,
-            Fb2UebertragungsModus.FSK2Warp160,
-            Fb2UebertragungsModus.FSK2Warp160,
+            Fb2UebertragungsModus.VierFsk,
+            Fb2UebertragungsModus.ZweiFskRobust,
+            Fb2UebertragungsModus.ZweiFskRobust,
             96, 1, 180, jetzt),
         new Fb2LinkModusMessung(
             stationen.Relais,
-            Fb2UebertragungsModus.FSK4Warp160,
-            Fb2UebertragungsModus.FSK2Warp160,
-            Fb2UebertragungsModus.FSK2Warp160,
+            Fb2UebertragungsModus.VierFsk,
+            Fb2UebertragungsModus.ZweiFskRobust,
+            Fb2UebertragungsModus.ZweiFskRobust,
             96, 1, 180, jetzt)
     ];
 

@@ -17,12 +17,12 @@ public sealed class MehrFskModemExperiment
 
     public static IReadOnlyList<Fb2UebertragungsModus> UnterstuetzteModi { get; } =
     [
-        Fb2UebertragungsModus.MfskV1,
-        Fb2UebertragungsModus.MfskV2,
-        Fb2UebertragungsModus.Ultra16MfskV1,
-        Fb2UebertragungsModus.Ultra32MfskV1,
-        Fb2UebertragungsModus.Ultra64MfskV1,
-        Fb2UebertragungsModus.OfdmSchmalV1
+        Fb2UebertragungsModus.VierFsk,
+        Fb2UebertragungsModus.AchtFsk,
+        Fb2UebertragungsModus.SechzehnMfsk,
+        Fb2UebertragungsModus.ZweiunddreissigMfsk,
+        Fb2UebertragungsModus.VierundsechzigMfsk,
+        Fb2UebertragungsModus.OfdmRobust
     ];
 
     public double[] ErzeugeAudioSamples(

@@ -1,6 +1,4 @@
 using System.Buffers.Binary;
-using Funkbruecke.Core.Modell;
-using Funkbruecke.Core.Protokoll;
 
 namespace Funkbruecke.Infrastructure.Speicher;
 

@@ -2,7 +2,6 @@ using System.Net;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Funkbruecke.Core.Host;
 using Funkbruecke.Core.Kern;
 
 namespace Funkbruecke.Infrastructure.Speicher;

@@ -1,7 +1,6 @@
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Funkbruecke.Core.Dienste;
 using Funkbruecke.Core.Kern;
 
 namespace Funkbruecke.Infrastructure.Speicher;

@@ -1,7 +1,4 @@
-using Funkbruecke.Core.Dekodierung;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Core.Protokoll;
-using Funkbruecke.Core.Zuverlaessigkeit;
 
 namespace Funkbruecke.Infrastructure.Speicher;
 

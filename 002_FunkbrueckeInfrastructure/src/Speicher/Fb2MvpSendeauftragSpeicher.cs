@@ -80,7 +80,7 @@ public sealed class Fb2MvpSendeauftragSpeicher
         SchreibeWav(wavPfad, sampleBytes, sendung.Abtastrate);
 
         var metadaten = new Fb2MvpSendeauftragMetadaten(
-            Schema: 1,
+            SchemaVersion: 1,
             ErstelltAm: erstelltAm,
             Auftragskennung: auftragskennung,
             Status: ergebnis.Status,
@@ -94,17 +94,16 @@ public sealed class Fb2MvpSendeauftragSpeicher
             Absender: sendung.Rahmen.Kopf.Absender,
             Empfaenger: sendung.Rahmen.Kopf.Empfaenger,
             NutzdatenBytes: sendung.NutzdatenBytes,
-            RahmenTextBytes: sendung.Rahmen.RahmenText.Length,
+            RahmenZeichen: sendung.Rahmen.RahmenText.Length,
             SampleAnzahl: sendung.SampleAnzahl,
             AbtastrateHz: sendung.Abtastrate,
             DauerSekunden: sendung.DauerSekunden,
+            JsonDateiname: jsonDateiname,
             WavDateiname: wavDateiname,
-            WavFormat: "PCM 16 Bit mono",
-            Kanaele: 1,
             RahmenPruefsumme: rahmenPruefsumme,
             WavSamplePruefsumme: wavSamplePruefsumme,
-            SicherheitsHinweis: "Lokaler FB2-MVP-Sendeauftrag: WAV und JSON werden nur gespeichert; keine Wiedergabe, keine PTT, kein Sendemotor, keine Mesh-Weiterleitung.",
-            PruefungKurzfassung: ergebnis.Kurzfassung,
+            Sicherheitsstatus: "Lokaler FB2-MVP-Sendeauftrag: WAV und JSON werden nur gespeichert; keine Wiedergabe, keine PTT, kein Sendemotor, keine Mesh-Weiterleitung.",
+            Kurzfassung: ergebnis.Kurzfassung,
             NaechsteAktion: ergebnis.NaechsteAktion);
 
         var json = JsonSerializer.SerializeToUtf8Bytes(metadaten, JsonOptionen);
@@ -269,10 +268,10 @@ public sealed class Fb2MvpSendeauftragSpeicher
                 ? "Sendeauftrag-Artefakt ist lokal reproduzierbar; produktiver FB2-TX bleibt weiterhin gesperrt."
                 : "Artefakt neu erzeugen oder Modus/WAV-Datei prüfen; keine Wiedergabe und keine PTT auslösen.";
             var bilanz = new Fb2MvpSendeauftragWavRxBilanz(
-                Schema: 1,
+                SchemaVersion: 1,
                 GeprueftAm: pruefzeitpunkt,
                 Erfolgreich: empfang.Erfolgreich,
-                BereitZumCodecRueckgleich: ampel == "Grün",
+                RahmenPasst: ampel == "Grün",
                 Ampel: ampel,
                 Kurzfassung: kurzfassung,
                 NaechsteAktion: naechsteAktion,
@@ -283,17 +282,17 @@ public sealed class Fb2MvpSendeauftragSpeicher
                 Modus: metadaten.Modus,
                 ModusName: metadaten.ModusName,
                 Sequenznummer: metadaten.Sequenznummer,
-                LesbareSamples: wav.Samples.Length,
-                LesbareAbtastrateHz: wav.AbtastrateHz,
-                LesbareDauerS: (double)wav.Samples.Length / wav.AbtastrateHz,
+                SampleAnzahl: wav.Samples.Length,
+                AbtastrateHz: wav.AbtastrateHz,
+                DauerSekunden: (double)wav.Samples.Length / wav.AbtastrateHz,
                 SignalQualitaet: empfang.SignalQualitaet,
-                SymbolAnzahlRx: empfang.SymbolAnzahl,
+                SymbolAnzahl: empfang.SymbolAnzahl,
                 StartSample: empfang.StartSample,
                 RahmenPruefsumme: metadaten.RahmenPruefsumme,
                 WavSamplePruefsumme: wavSamplePruefsumme,
                 RxMeldung: empfang.Meldung,
-                AbweichungZaehler: abweichungen,
-                Pruefzeilen: pruefzeilen);
+                Abweichungen: abweichungen,
+                Zeilen: pruefzeilen);
             SpeichereWavRxBilanz(bilanz);
             return bilanz;
         }
@@ -475,10 +474,10 @@ public sealed class Fb2MvpSendeauftragSpeicher
         string naechsteAktion)
     {
         return new Fb2MvpSendeauftragWavRxBilanz(
-            Schema: 1,
+            SchemaVersion: 1,
             GeprueftAm: geprueftAm,
             Erfolgreich: false,
-            BereitZumCodecRueckgleich: false,
+            RahmenPasst: false,
             Ampel: "Rot",
             Kurzfassung: kurzfassung,
             NaechsteAktion: naechsteAktion,
@@ -486,20 +485,20 @@ public sealed class Fb2MvpSendeauftragSpeicher
             WavPfad: wavPfad,
             BilanzPfad: bilanzPfad,
             Auftragskennung: "-",
-            Modus: Fb2UebertragungsModus.Schnell,
+            Modus: Fb2UebertragungsModus.OfdmSchnell,
             ModusName: "-",
             Sequenznummer: 0,
-            LesbareSamples: 0,
-            LesbareAbtastrateHz: 0,
-            LesbareDauerS: 0,
+            SampleAnzahl: 0,
+            AbtastrateHz: 0,
+            DauerSekunden: 0,
             SignalQualitaet: 0,
-            SymbolAnzahlRx: 0,
+            SymbolAnzahl: 0,
             StartSample: 0,
             RahmenPruefsumme: 0,
             WavSamplePruefsumme: 0,
             RxMeldung: kurzfassung,
-            AbweichungZaehler: 1,
-            Pruefzeilen: new[]
+            Abweichungen: 1,
+            Zeilen: new[]
             {
                 ErzeugeWavRxPruefzeile("WAV-RX-Rückprüfung", "prüfbar", kurzfassung, "Sperre"),
             });

@@ -8,9 +8,6 @@ namespace Funkbruecke.App.Views
 {
     public partial class AutomatikFenster : Window
     {
-        public AutomatikFenster() { InitializeComponent(); }
-        private void InitializeComponent() => Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-
         /// <summary>
         /// Both lambda arguments are ignored; the bindings resolve their paths against each entry's
         /// DataContext at runtime.

@@ -12,11 +12,6 @@ namespace Funkbruecke.App.Views;
 /// </summary>
 public partial class BetriebsDetailsFenster : Window
 {
-    public BetriebsDetailsFenster()
-    {
-        InitializeComponent();
-    }
-
     /// <summary>
     /// Baut den Detailbereich: Kopfzeile mit Titel und Kennung rechts,
     /// darunter kleine Zeilen, von denen einige nur bei vorhandenem Wert
