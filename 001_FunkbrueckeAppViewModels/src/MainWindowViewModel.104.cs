@@ -127,7 +127,7 @@ public partial class MainWindowViewModel : ViewModelBase
         if (!AudioEingangAktiv)
         {
             Fb2AudioRxStatus = "FB2-RX-Suche: Audioeingang ist nicht aktiv.";
-            AktualisiereFb2LaborUebersicht("RX-Suche", Fb2UebertragungsModus.Standard, null, null, null, Fb2AudioRxStatus, "Audioeingang starten und RX-Puffer füllen.", modiText, "AUTO");
+            AktualisiereFb2LaborUebersicht("RX-Suche", Fb2UebertragungsModus.AchtFsk, null, null, null, Fb2AudioRxStatus, "Audioeingang starten und RX-Puffer füllen.", modiText, "AUTO");
             FuegeDiagnoseHinzu("FB2-RX-Suche", "Hinweis", Fb2AudioRxStatus);
             return;
         }
@@ -136,7 +136,7 @@ public partial class MainWindowViewModel : ViewModelBase
         if (snapshot.Length < 24000)
         {
             Fb2AudioRxStatus = "FB2-RX-Suche: zu wenig Audio im Puffer.";
-            AktualisiereFb2LaborUebersicht("RX-Suche", Fb2UebertragungsModus.Standard, null, null, null, Fb2AudioRxStatus, "Noch kurz Audio sammeln oder Testaudio erneut ausgeben.", modiText, "AUTO");
+            AktualisiereFb2LaborUebersicht("RX-Suche", Fb2UebertragungsModus.AchtFsk, null, null, null, Fb2AudioRxStatus, "Noch kurz Audio sammeln oder Testaudio erneut ausgeben.", modiText, "AUTO");
             FuegeDiagnoseHinzu("FB2-RX-Suche", "Hinweis", Fb2AudioRxStatus);
             return;
         }
@@ -147,7 +147,7 @@ public partial class MainWindowViewModel : ViewModelBase
             Fb2LaborRxVergleichStatus = $"RX-Vergleich läuft: erwartet {_fb2LaborRxErwartung.ModusName}, Sequenz {_fb2LaborRxErwartung.Sequenznummer}.";
         }
 
-        AktualisiereFb2LaborUebersicht("RX-Suche", Fb2UebertragungsModus.Standard, null, null, snapshot.Length / 48000d, Fb2AudioRxStatus, "Warte auf automatische Auswertung: " + modiText + ".", modiText, "AUTO");
+        AktualisiereFb2LaborUebersicht("RX-Suche", Fb2UebertragungsModus.AchtFsk, null, null, snapshot.Length / 48000d, Fb2AudioRxStatus, "Warte auf automatische Auswertung: " + modiText + ".", modiText, "AUTO");
         FuegeAudioMonitorHinzu("FB2-RX", "AUTO", Fb2AudioRxStatus);
 
         // The expectation is handed to the search as well, so it can take part in picking the best
@@ -161,7 +161,7 @@ public partial class MainWindowViewModel : ViewModelBase
         {
             Fb2AudioRxStatus = suchErgebnis.Meldung;
             DemodulatorStatus = suchErgebnis.Meldung;
-            AktualisiereFb2LaborUebersicht("RX-Suche", Fb2UebertragungsModus.Standard, null, null, null, Fb2AudioRxStatus, "Audioeingang und Testaudio prüfen, dann Suche wiederholen.", modiText, "AUTO");
+            AktualisiereFb2LaborUebersicht("RX-Suche", Fb2UebertragungsModus.AchtFsk, null, null, null, Fb2AudioRxStatus, "Audioeingang und Testaudio prüfen, dann Suche wiederholen.", modiText, "AUTO");
             FuegeDiagnoseHinzu("FB2-RX-Suche", "Suche", Fb2AudioRxStatus);
             return;
         }

@@ -297,7 +297,7 @@ public partial class MainWindowViewModel
         // A reply counts only if it is an acknowledgement whose header matches the sent frame in
         // sequence, mode, both callsigns (case-insensitive) and both checksums; anything else
         // yields null.
-        return rx.Kopf.Art == Fb2RahmenArt.Quittung
+        return rx.Kopf.Art == Fb2RahmenArt.Steuerung
             && rx.Kopf.Sequenznummer == gesendet.Kopf.Sequenznummer
             && rx.Kopf.Modus == gesendet.Kopf.Modus
             && rx.Kopf.Absender.Equals(gesendet.Kopf.Absender, StringComparison.OrdinalIgnoreCase)

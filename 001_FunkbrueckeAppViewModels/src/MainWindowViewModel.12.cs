@@ -43,8 +43,8 @@ public partial class MainWindowViewModel : ViewModelBase
         {
             fehler.Add("Modus: kein erlaubter FB2-Modus im Profil");
         }
-        else if (AusgewaehlterFb2LaborModus?.Modus == Fb2UebertragungsModus.Mfsk32 &&
-                 ErmittleFb2Betriebsprofil() != Fb2Betriebsprofil.BreiterFmLabor)
+        else if (AusgewaehlterFb2LaborModus?.Modus == Fb2UebertragungsModus.ZweiunddreissigMfsk &&
+                 ErmittleFb2Betriebsprofil() != Fb2Betriebsprofil.FmBreitLabor)
         {
             fehler.Add("Modus: 32-MFSK ist nur im breiten FM-/Laborprofil zulässig");
         }
@@ -303,7 +303,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // A control frame means this instance has just written the reply, which is step 5, so
         // three steps are marked complete. Any other frame is the original message, which is step
         // 3, with one step complete.
-        if (rahmen.Kopf.Art == Fb2RahmenArt.Steuer)
+        if (rahmen.Kopf.Art == Fb2RahmenArt.Steuerung)
         {
             EinfachFb2ZweiInstanzenSchrittStatus = "Schritt 5/6: Antwortdatei geschrieben.";
             EinfachFb2ZweiInstanzenNaechsteAktion = "Die ursprüngliche Sendestation liest die Antwortdatei und prüft, ob das QSO bestätigt ist oder wiederholt werden muss.";
@@ -328,7 +328,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         // Reading a control frame is step 6 on the original sender. Reading any other frame is
         // step 4 on the receiving station.
-        if (rahmen.Kopf.Art == Fb2RahmenArt.Steuer)
+        if (rahmen.Kopf.Art == Fb2RahmenArt.Steuerung)
         {
             EinfachFb2ZweiInstanzenSchrittStatus = "Schritt 6/6: Antwortdatei gelesen.";
             EinfachFb2ZweiInstanzenNaechsteAktion = "QSO-Lage prüfen, Protokoll speichern und erst danach die nächste Nachricht vorbereiten.";

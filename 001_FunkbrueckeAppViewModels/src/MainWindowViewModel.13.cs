@@ -126,11 +126,11 @@ public partial class MainWindowViewModel : ViewModelBase
         Fb2LinkBake linkBake = ErzeugeFb2LinkBake(jetzt, messungen, betriebsprofil);
         string linkBakeText = Fb2LinkBakeCodec.Kodiere(linkBake);
 
-        // The beacon airtime is estimated in the robust FSK45 mode, so the preview shows a
+        // The beacon airtime is estimated in the robust 2-FSK mode, so the preview shows a
         // conservative upper bound rather than the fastest allowed mode.
         Fb2AirtimeSchaetzung linkBakeAirtime = Fb2AirtimeSchaetzer.SchaetzeText(
             linkBakeText,
-            Fb2UebertragungsModus.FSK45,
+            Fb2UebertragungsModus.ZweiFskRobust,
             0,
             96);
 
@@ -278,15 +278,15 @@ public partial class MainWindowViewModel : ViewModelBase
         if (BetriebsartAnzeige.Contains("FM breit", StringComparison.OrdinalIgnoreCase)
             || BetriebsartAnzeige.Contains("FM-Labor", StringComparison.OrdinalIgnoreCase))
         {
-            return Fb2Betriebsprofil.FmSchmalbandExpertDreissigKilohertz;
+            return Fb2Betriebsprofil.FmBreitLabor;
         }
 
         if (BetriebsartAnzeige.Contains("FM", StringComparison.OrdinalIgnoreCase))
         {
-            return Fb2Betriebsprofil.FmIntern;
+            return Fb2Betriebsprofil.FmNormal;
         }
 
-        return Fb2Betriebsprofil.HfSsb;
+        return Fb2Betriebsprofil.SsbSchmal;
     }
 
     private void AktualisiereFb2ModusTabelle(string referenzText, Fb2Betriebsprofil betriebsprofil)

@@ -44,7 +44,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
         // When a profile other than SSB is active, the recommendations are still the SSB ones. The
         // status names the active profile so it is clear they are shown only as a reference.
-        var quelle = betriebsprofil == Fb2Betriebsprofil.Ssb
+        var quelle = betriebsprofil == Fb2Betriebsprofil.SsbSchmal
             ? "aktives SSB-Profil"
             : "Referenz trotz aktivem Profil " + Fb2BetriebsprofilKatalog.Hole(betriebsprofil).AnzeigeName;
 
@@ -250,7 +250,7 @@ public partial class MainWindowViewModel : ViewModelBase
             Fb2SchmalbandKatalog.EmpfohleneSsbStufen.Select(empfehlung => empfehlung.Stufe + " " + empfehlung.Kandidat.Kurzname));
         // The source wording matches the full refresh, so the summary reads the same in both
         // variants apart from its ending.
-        var quelle = betriebsprofil == Fb2Betriebsprofil.Ssb
+        var quelle = betriebsprofil == Fb2Betriebsprofil.SsbSchmal
             ? "aktives SSB-Profil"
             : "Referenz trotz aktivem Profil " + Fb2BetriebsprofilKatalog.Hole(betriebsprofil).AnzeigeName;
 

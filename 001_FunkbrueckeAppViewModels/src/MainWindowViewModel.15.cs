@@ -418,7 +418,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // but still waiting, and 0 when it is invalid.
         AktualisiereFb2LaborUebersicht(
             "WAV-RX",
-            Fb2UebertragungsModus.DateiRoundtrip,
+            Fb2UebertragungsModus.ZweiFskRobust,
             status.Sequenznummer,
             auswertung.IstGueltig ? auswertung.IstAuswertbar ? 1d : 0.5d : 0d,
             auswertung.Aufzeichnung.DauerSekunden,

@@ -43,7 +43,7 @@ public partial class MainWindowViewModel : ViewModelBase
             : ereignis.IstKandidatenVergleichEreignis ? "SB-R-RXS" : "SB-R";
         AktualisiereFb2LaborUebersicht(
             "SB-R-RX",
-            Fb2UebertragungsModus.Bruecke,
+            Fb2UebertragungsModus.ZweiFskRobust,
             ereignis.RxUebergabe.QuellPlan.Sequenznummer,
             qualitaet,
             default,
@@ -152,7 +152,7 @@ public partial class MainWindowViewModel : ViewModelBase
         DateTimeOffset jetzt,
         Fb2Betriebsprofil betriebsprofil)
     {
-        // Mesh jobs follow the primary route mode when a plan exists; beacons always use Bruecke;
+        // Mesh jobs follow the primary route mode when a plan exists; beacons always use robust 2-FSK;
         // otherwise a learned outbound mode wins unless the job is itself a mode negotiation, and
         // only then is the link measurement consulted. Every chosen mode except the beacon's is
         // limited by the operating profile.
@@ -160,7 +160,7 @@ public partial class MainWindowViewModel : ViewModelBase
             return Fb2BetriebsprofilKatalog.BegrenzeModus(betriebsprofil, plan.Primaer.Modus);
 
         if (IstMeshBakeAuftrag(auftrag))
-            return Fb2UebertragungsModus.Bruecke;
+            return Fb2UebertragungsModus.ZweiFskRobust;
 
         if (!IstFb2ModusAushandlungsAuftrag(auftrag)
             && ErmittleGelerntenFb2HinwegModus(auftrag.Ziel) is { } gelernterModus)
@@ -191,10 +191,10 @@ public partial class MainWindowViewModel : ViewModelBase
         var stabilerMaximal = Fb2BetriebsprofilKatalog.BegrenzeModus(
             betriebsprofil,
             wichtigsterNachbar?.StabilerMaximalModus ?? profil.StandardModus);
-        // With no measurements the beacon advertises Bruecke as its default direction, and the
+        // With no measurements the beacon advertises robust 2-FSK as its default direction, and the
         // averages below fall back to 0 % loss and 1000 ms ACK time.
         var standardrichtung = wichtigsterNachbar is null
-            ? Fb2UebertragungsModus.Bruecke
+            ? Fb2UebertragungsModus.ZweiFskRobust
             : Fb2MeshModusPlaner.WaehleSendemodus(wichtigsterNachbar, jetzt, betriebsprofil);
         // One step more robust than the default direction, limited again by the profile because
         // the more robust step may lie outside it.
@@ -284,22 +284,22 @@ public partial class MainWindowViewModel : ViewModelBase
         // Thresholds are tested from the fastest mode down, so the first mode whose reliability,
         // loss and latency limits are all met is returned.
         if (zuverlaessigkeit >= 94 && paketverlust <= 1 && latenz <= 320)
-            return Fb2UebertragungsModus.EmcommPlus;
+            return Fb2UebertragungsModus.ZweiunddreissigMfsk;
         if (zuverlaessigkeit >= MaxNachrichtenAnzeige && paketverlust <= 3 && latenz <= 500)
-            return Fb2UebertragungsModus.Emcomm;
+            return Fb2UebertragungsModus.SechzehnMfsk;
         if (zuverlaessigkeit >= 84 && paketverlust <= 8)
-            return Fb2UebertragungsModus.Zuverlaessig;
+            return Fb2UebertragungsModus.AchtFsk;
         if (zuverlaessigkeit >= 78 && paketverlust <= 12)
-            return Fb2UebertragungsModus.Robust;
+            return Fb2UebertragungsModus.VierFsk;
         if (zuverlaessigkeit >= 70 && paketverlust <= 20)
-            return Fb2UebertragungsModus.Zaeh;
+            return Fb2UebertragungsModus.ZweiFskRobust;
         if (zuverlaessigkeit >= 60 && paketverlust <= 35)
-            return Fb2UebertragungsModus.MaximalZaeh;
-        // Below this threshold the link falls back to Bruecke; anything from it up to the
-        // Zaeh/MaximalZaeh limits that matched no earlier branch gets RobustCw.
+            return Fb2UebertragungsModus.ZweiFskRobust;
+        // Below this threshold, and anything up to the two slowest limits that matched no earlier
+        // branch, the link falls back to robust 2-FSK.
         if (zuverlaessigkeit < Fb2DirektTimeoutSekunden)
-            return Fb2UebertragungsModus.Bruecke;
-        return Fb2UebertragungsModus.RobustCw;
+            return Fb2UebertragungsModus.ZweiFskRobust;
+        return Fb2UebertragungsModus.ZweiFskRobust;
     }
 
     private static string FormatiereFb2Dauer(double sekunden)
@@ -427,7 +427,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // 65535 at 65535 rather than wrapping.
         _rxSequenz++;
         var nutzlast = MeshStatusCodec.Kodiere(status);
-        var paket = new FunkbrueckePaket(1, PaketTyp.MeshStatus, PaketPrioritaet.Routine, (ushort)Math.Clamp(_rxSequenz, 0, 65535), "DF2MESH", BroadcastRufzeichen, DateTimeOffset.UtcNow.ToUnixTimeSeconds(), false, nutzlast, "");
+        var paket = new FunkbrueckePaket(1, PaketTyp.Status, PaketPrioritaet.Routine, (ushort)Math.Clamp(_rxSequenz, 0, 65535), "DF2MESH", BroadcastRufzeichen, DateTimeOffset.UtcNow.ToUnixTimeSeconds(), false, nutzlast, "");
         var kodiert = FunkbrueckePaketCodec.Kodiere(paket);
         // The encoded frame is written to the receive input field and then fed through the normal
         // receive path, as a real reception would be.

@@ -104,7 +104,7 @@ public partial class MainWindowViewModel : ViewModelBase
             Fb2LiveRxAndockAktion.MeshMithoeren => "Mesh mithören",
             Fb2LiveRxAndockAktion.MeshWeiterleiten => "Mesh weiterleiten",
             Fb2LiveRxAndockAktion.MeshLokalZustellen => "Mesh lokal zustellen",
-            Fb2LiveRxAndockAktion.NachbarbakeUebernehmen => "Nachbarbake übernehmen",
+            Fb2LiveRxAndockAktion.LinkBake => "Nachbarbake übernehmen",
             Fb2LiveRxAndockAktion.Ignorieren => "ignorieren",
             _ => aktion.ToString()
         };
@@ -408,11 +408,11 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         // The snapshot is always taken at 48 kHz, and that rate is passed on unchanged to the
-        // audio check.
-        Fb2AudioRxPruefung pruefung = _fb2LaborUebertragung.PruefeAudio(samples, 48000, EigenesRufzeichen, LeitstationRufzeichen, modus);
-        // Without a decoded frame, the result counts as a failure even if the check reported
-        // success.
-        if (!pruefung.Erfolgreich || pruefung.Rahmen is null)
+        // audio receiver.
+        Fb2AudioEmpfangsErgebnis pruefung = _fb2LaborUebertragung.EmpfangeAudioSamples(samples, modus, 48000, ErmittleFb2RxFrequenzKorrekturHz());
+        // Without a decoded frame or beacon, the result counts as a failure even if the receiver
+        // reported success.
+        if (!pruefung.Erfolgreich || (pruefung.Rahmen is null && pruefung.LinkBake is null))
         {
             Fb2AudioRxStatus = "FB2-Audio-RX: " + pruefung.Meldung;
             AudioStatus = Fb2AudioRxStatus;
@@ -421,39 +421,22 @@ public partial class MainWindowViewModel : ViewModelBase
             return;
         }
 
-        // The receive release decides whether the payload is processed. Without it, the frame goes
-        // only to the small RX monitor and never reaches the chat, ACK or direct-QSO path.
-        bool datenverarbeitungZugelassen = Funkbruecke.Core.Messaging.Fb2MvpSichereEmpfangsfreigabe.DarfFrachtVerarbeiten(pruefung.Rahmen);
-        // Direct FB2 frames show their text even without release. Other unreleased frames show
-        // only a placeholder. Text decoding falls back to raw UTF-8 of the datagram.
-        string text = datenverarbeitungZugelassen || pruefung.Klassifizierung.Art == Fb2AudioRxKlassifikationsart.DirektFb2
-            ? Fb2LaborUebertragung.VersucheTextDaten(pruefung.Rahmen, out string t) ? t : System.Text.Encoding.UTF8.GetString(pruefung.Rahmen.Datagramm)
-            : "— verborgene FB2-Fracht —";
-        LetzterPaketRahmen = pruefung.Rahmen.RahmenText;
-        EmpfangsRahmenEingabe = pruefung.Rahmen.RahmenText;
-        if (datenverarbeitungZugelassen)
+        // The frame goes through the normal FB2 receive path, which decides on duplicates, own
+        // echoes and whether the payload reaches chat, ACK or the direct QSO.
+        LetzterPaketRahmen = pruefung.RahmenText;
+        EmpfangsRahmenEingabe = pruefung.RahmenText;
+        if (pruefung.LinkBake is not null)
         {
-            VerarbeiteFb2Rahmen(pruefung.Rahmen, pruefung.Rahmen.RahmenText, "FB2-Audio-RX " + definition.Kurzname, signalQualitaet: pruefung.Pruefung.Synchronisation.Guete);
-            Fb2AudioRxStatus = $"FB2-Audio-RX erfolgreich: {definition.AnzeigeName}, {pruefung.Rahmen.Kopf.Absender} → {pruefung.Rahmen.Kopf.Ziel}, Sequenz {pruefung.Rahmen.Kopf.Sequenznummer}, \"{text}\".";
-            PaketStatus = "FB2-Audio-RX übernommen: " + text + ".";
+            VerarbeiteFb2LinkBake(pruefung.LinkBake, pruefung.RahmenText, "FB2-Audio-RX " + definition.Kurzname);
+            Fb2AudioRxStatus = $"FB2-Audio-RX erfolgreich: {definition.AnzeigeName}, Link-Bake erkannt.";
         }
-        else
+        else if (pruefung.Rahmen is not null)
         {
-            _fb2MvpKleinRxMonitor.Verarbeite(
-                pruefung.Rahmen,
-                _adifMonitor,
-                audioEingangAktiv: AudioEingangAktiv,
-                fb2DauerRxAktiv: Fb2DauerRxAktiv,
-                kanalFreiPruefungAktiv: KanalFreiPruefungAktiv,
-                fb1HorchfensterAktiv: Fb1HorchfensterAktiv,
-                produktiverTxBleibtGesperrt: _fb2MvpProduktiverTxBleibtGesperrt);
-            Fb2AudioRxStatus = pruefung.Klassifizierung.Art == Fb2AudioRxKlassifikationsart.DirektFb2
-                ? $"FB2-Audio-RX protokolliert : {pruefung.Rahmen.Kopf.Absender} → {pruefung.Rahmen.Kopf.Ziel}, Sequenz {pruefung.Rahmen.Kopf.Sequenznummer}, Frachtpayload im Monitor zurückgehalten."
-                : $"FB2-Audio-RX gekoppelt protokolliert : {pruefung.Rahmen.Kopf.Absender} → {pruefung.Rahmen.Kopf.Ziel}, DX {pruefung.Rahmen.Kopf.Sequenznummer}, Frachtpayload im Monitor zurückgehalten — keine Nutzdaten oder Bakenkette gesendet.";
-            PaketStatus = pruefung.Klassifizierung.Art == Fb2AudioRxKlassifikationsart.DirektFb2
-                ? "FB2-Audio-RX protokolliert, Datenverarbeitung gesperrt."
-                : "FB2-Audio-RX gekoppelt protokolliert, keine Nutzdaten oder Bakenkette gesendet.";
+            VerarbeiteFb2Rahmen(pruefung.Rahmen, pruefung.RahmenText, "FB2-Audio-RX " + definition.Kurzname, pruefung.SnrDb, pruefung.FrequenzAbweichungHz);
+            Fb2AudioRxStatus = $"FB2-Audio-RX erfolgreich: {definition.AnzeigeName}, {pruefung.Rahmen.Kopf.Absender} → {pruefung.Rahmen.Kopf.Empfaenger}, Sequenz {pruefung.Rahmen.Kopf.Sequenznummer}, \"{pruefung.Text}\".";
         }
+
+        PaketStatus = "FB2-Audio-RX übernommen: " + pruefung.Text + ".";
 
         AudioStatus = Fb2AudioRxStatus;
         FuegeAudioMonitorHinzu("FB2-Audio-RX", definition.Kurzname, Fb2AudioRxStatus);
@@ -461,11 +444,11 @@ public partial class MainWindowViewModel : ViewModelBase
         AktualisiereFb2LaborUebersicht(
             "RX-Audio",
             modus,
-            pruefung.Rahmen.Kopf.Sequenznummer,
-            pruefung.Pruefung.Synchronisation.Guete,
+            pruefung.Rahmen?.Kopf.Sequenznummer,
+            pruefung.SignalQualitaet,
             meldung: Fb2AudioRxStatus,
             naechsterSchritt: "Rahmen, Overlay oder ADIF-Schnittstellentest prüfen.");
-        await ZeigeInformationAsync("FB2-Audio-RX", Fb2AudioRxStatus + Environment.NewLine + Environment.NewLine + "Nutzdaten: " + text);
+        await Task.CompletedTask;
     }
 
     private double[] ErzeugeFb2AudioRxSnapshot()
@@ -521,7 +504,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         Fb2Betriebsprofil profil = ErmittleFb2Betriebsprofil();
         // Search modes are limited to those the current operating profile allows and ordered from
-        // the lowest raw bit rate up. If none remain, the caller falls back to Mfsk8_25.
+        // the lowest raw bit rate up. If none remain, the caller falls back to robust 2-FSK.
         return UnterstuetzteFb2AudioModi
             .Where(modus => Fb2BetriebsprofilKatalog.IstModusErlaubt(profil, modus))
             .OrderBy(modus => Fb2ModusKatalog.Hole(modus).RohbitrateBitProSekunde)
@@ -538,6 +521,6 @@ public partial class MainWindowViewModel : ViewModelBase
         // Refreshes the lab mode list once, so a selection can be set before the fallback to the
         // slowest allowed mode is used.
         AktualisiereFb2LaborModi();
-        return AusgewaehlterFb2LaborModus?.Modus ?? ErmittleFb2LaborSuchModi().FirstOrDefault(Fb2UebertragungsModus.Mfsk8_25);
+        return AusgewaehlterFb2LaborModus?.Modus ?? ErmittleFb2LaborSuchModi().FirstOrDefault(Fb2UebertragungsModus.ZweiFskRobust);
     }
 }

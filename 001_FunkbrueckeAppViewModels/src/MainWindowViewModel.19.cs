@@ -154,9 +154,9 @@ public partial class MainWindowViewModel : ViewModelBase
         try
         {
             // With no row selected, fall back to the first search mode. If that list is empty too,
-            // use Fsk250Baud750Hz, so the steps can always be built.
+            // use robust 2-FSK, so the steps can always be built.
             var ausgewaehlterModus = AusgewaehlterFb2LaborModus?.Modus
-                ?? ErmittleFb2LaborSuchModi().FirstOrDefault(Fb2UebertragungsModus.Fsk250Baud750Hz);
+                ?? ErmittleFb2LaborSuchModi().FirstOrDefault(Fb2UebertragungsModus.ZweiFskRobust);
             var modusDefinition = Fb2ModusKatalog.Hole(ausgewaehlterModus);
             var betriebsprofil = ErmittleFb2Betriebsprofil();
             var profilDefinition = Fb2BetriebsprofilKatalog.Hole(betriebsprofil);

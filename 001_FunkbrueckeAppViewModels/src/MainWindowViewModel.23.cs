@@ -286,7 +286,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         // Uses the selected lab mode; without one, the first searchable mode, and 4-FSK if that
         // search yields nothing.
-        var modus = AusgewaehlterFb2LaborModus?.Modus ?? ErmittleFb2LaborSuchModi().FirstOrDefault(Fb2UebertragungsModus.FourFsk);
+        var modus = AusgewaehlterFb2LaborModus?.Modus ?? ErmittleFb2LaborSuchModi().FirstOrDefault(Fb2UebertragungsModus.VierFsk);
         return Fb2MvpBetriebsfreigabePruefung.Bewerte(new Fb2MvpBetriebsfreigabeVoraussetzungen(
             ErmittleFb2Betriebsprofil(),
             modus,

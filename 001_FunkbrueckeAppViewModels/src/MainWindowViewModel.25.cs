@@ -228,11 +228,11 @@ public partial class MainWindowViewModel : ViewModelBase
     private void AktualisiereFb2LaborUebersicht(
         string aktion,
         Fb2UebertragungsModus modus,
-        ushort? sequenznummer,
-        double? qualitaet,
-        double? dauerSekunden,
-        string meldung,
-        string naechsteAktion,
+        ushort? sequenznummer = null,
+        double? qualitaet = null,
+        double? dauerSekunden = null,
+        string meldung = "",
+        string naechsterSchritt = "",
         string? modusText = null,
         string? modusKurzname = null)
     {
@@ -257,10 +257,10 @@ public partial class MainWindowViewModel : ViewModelBase
         Fb2LaborLetzteAktion = aktion;
         Fb2LaborLetzteQualitaet = qualitaetAnzeige;
         Fb2LaborLetzteDauer = dauerAnzeige;
-        Fb2LaborNaechsteAktion = naechsteAktion;
+        Fb2LaborNaechsteAktion = naechsterSchritt;
         Fb2LaborUebersichtStatus = $"{aktion}: {modusAnzeige}, Sequenz {sequenzAnzeige}, Qualität {qualitaetAnzeige}.";
 
-        var status = BestimmeFb2LaborEreignisStatus(aktion, meldung, naechsteAktion);
+        var status = BestimmeFb2LaborEreignisStatus(aktion, meldung, naechsterSchritt);
         var ereignis = new Fb2LaborEreignisZeile(
             DateTime.Now.ToString("HH:mm:ss"),
             aktion,
@@ -270,8 +270,8 @@ public partial class MainWindowViewModel : ViewModelBase
             dauerAnzeige,
             status,
             KuerzeText(meldung, 120),
-            KuerzeText(naechsteAktion, 120),
-            $"Aktion {aktion}, Modus {modusAnzeige} ({modusKurz}), Sequenz {sequenzAnzeige}, Qualität {qualitaetAnzeige}, Dauer {dauerAnzeige}. Meldung: {meldung} Nächste Aktion: {naechsteAktion}");
+            KuerzeText(naechsterSchritt, 120),
+            $"Aktion {aktion}, Modus {modusAnzeige} ({modusKurz}), Sequenz {sequenzAnzeige}, Qualität {qualitaetAnzeige}, Dauer {dauerAnzeige}. Meldung: {meldung} Nächste Aktion: {naechsterSchritt}");
 
         // The newest event goes to index 0 and the history is capped at 30 entries by dropping the
         // oldest from the end. The filter view then shows at most 12 of these.
@@ -423,11 +423,11 @@ public partial class MainWindowViewModel : ViewModelBase
         // The counter is clamped before the cast, so a value above 65535 stays at 65535 instead of
         // wrapping to 0. A negative value becomes 0.
         var sequenz = (ushort)Math.Clamp(_sequenz, 0, 65535);
-        const Fb2UebertragungsModus modus = Fb2UebertragungsModus.Dqpsk60kSym3k0;
+        const Fb2UebertragungsModus modus = Fb2UebertragungsModus.AchtFsk;
         var modusDefinition = Fb2ModusKatalog.Hole(modus);
         const string nutztext = "FB2-Praxis-Trockenlauf: Direkt-QSO ohne HF, ohne manuelle PTT.";
         var rahmen = Fb2RahmenCodec.Kodiere(
-            Fb2RahmenArt.DatenMitAntwortanforderung,
+            Fb2RahmenArt.Paket,
             modus,
             sequenz,
             EigenesRufzeichen,

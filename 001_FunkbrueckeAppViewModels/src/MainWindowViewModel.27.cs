@@ -21,28 +21,28 @@ public partial class MainWindowViewModel : ViewModelBase
 
         var bakeZiel = Fb2SendemodusEntscheider.Entscheide(
             new Fb2SendemodusEntscheidungsLage(
-                Fb2Betriebsprofil.FuehlerlinksMitEsp32BaGrenze,
-                Fb2MvpModusStrategie.SnrAbgesicherterMvpAdaptiv,
+                Fb2Betriebsprofil.FmNormal,
+                Fb2MvpModusStrategie.Normal,
                 Fb2MvpBetriebsfreigabePruefung.MvpModi,
                 "BAKE",
-                Fb2UebertragungsModus.Fb2lWeitEembNav,
+                Fb2UebertragungsModus.SechzehnMfsk,
                 true));
         // The beacon must always go out in robust 2-FSK, even though a wide mode is requested.
         FuegeFb2RcModusSchrittHinzu(
             "BAKE",
-            bakeZiel.Modus == Fb2UebertragungsModus.Basis2Fsk,
+            bakeZiel.Modus == Fb2UebertragungsModus.ZweiFskRobust,
             bakeZiel.Begruendung);
 
-        var direktprobeZiel = Fb2ModusKatalog.Hole(Fb2UebertragungsModus.Extended4FskV2SchmalBal);
+        var direktprobeZiel = Fb2ModusKatalog.Hole(Fb2UebertragungsModus.VierFsk);
         FuegeFb2RcModusSchrittHinzu(
             "Direktprobe",
-            direktprobeZiel.Modus == Fb2UebertragungsModus.Extended4FskV2SchmalBal,
+            direktprobeZiel.Modus == Fb2UebertragungsModus.VierFsk,
             "Nach der 2-FSK-BAKE wird " + direktprobeZiel.AnzeigeName + " direkt als Modusprobe gesendet; die Antwort bleibt robust oder nutzt den zuletzt bestätigten Modus.");
 
         // A low SNR (-8 dB) from V3 is expected to step down to the narrow V2 mode.
         var abwaerts = Fb2AdaptiveModusKorrekturPruefung.Bewerte(new Fb2AdaptiveModusKorrekturLage(
-            Fb2Betriebsprofil.FuehlerlinksMitEsp32BaGrenze,
-            Fb2UebertragungsModus.Extended4FskV3,
+            Fb2Betriebsprofil.FmNormal,
+            Fb2UebertragungsModus.AchtFsk,
             Fb2MvpBetriebsfreigabePruefung.MvpModi,
             EinfachStatusAktualisierungVerzoegerungMs,
             97,
@@ -51,12 +51,12 @@ public partial class MainWindowViewModel : ViewModelBase
             -8.0,
             null,
             false));
-        FuegeFb2RcModusSchrittHinzu("SNR runter", abwaerts.Nachher == Fb2UebertragungsModus.Extended4FskV2SchmalBal, abwaerts.Detail);
+        FuegeFb2RcModusSchrittHinzu("SNR runter", abwaerts.Nachher == Fb2UebertragungsModus.VierFsk, abwaerts.Detail);
 
         // A high SNR (11.5 dB) from V3 is expected to step up to V4.
         var aufwaerts = Fb2AdaptiveModusKorrekturPruefung.Bewerte(new Fb2AdaptiveModusKorrekturLage(
-            Fb2Betriebsprofil.FuehlerlinksMitEsp32BaGrenze,
-            Fb2UebertragungsModus.Extended4FskV3,
+            Fb2Betriebsprofil.FmNormal,
+            Fb2UebertragungsModus.AchtFsk,
             Fb2MvpBetriebsfreigabePruefung.MvpModi,
             EinfachStatusAktualisierungVerzoegerungMs,
             96,
@@ -65,35 +65,35 @@ public partial class MainWindowViewModel : ViewModelBase
             11.5,
             null,
             false));
-        FuegeFb2RcModusSchrittHinzu("SNR hoch", aufwaerts.Nachher == Fb2UebertragungsModus.Extended4FskV4, aufwaerts.Detail);
+        FuegeFb2RcModusSchrittHinzu("SNR hoch", aufwaerts.Nachher == Fb2UebertragungsModus.SechzehnMfsk, aufwaerts.Detail);
 
         // Outbound and return directions are decided independently. Each keeps the mode last
         // confirmed for its own station.
         var asymmetrischerHinweg = Fb2SendemodusEntscheider.Entscheide(
             new Fb2SendemodusEntscheidungsLage(
-                Fb2Betriebsprofil.FuehlerlinksMitEsp32BaGrenze,
-                Fb2MvpModusStrategie.MvpAdaptiv,
+                Fb2Betriebsprofil.FmNormal,
+                Fb2MvpModusStrategie.Normal,
                 Fb2MvpBetriebsfreigabePruefung.MvpModi,
                 ziel,
-                Fb2UebertragungsModus.Extended4FskV4));
+                Fb2UebertragungsModus.SechzehnMfsk));
         var asymmetrischerRueckweg = Fb2SendemodusEntscheider.Entscheide(
             new Fb2SendemodusEntscheidungsLage(
-                Fb2Betriebsprofil.FuehlerlinksMitEsp32BaGrenze,
-                Fb2MvpModusStrategie.MvpAdaptiv,
+                Fb2Betriebsprofil.FmNormal,
+                Fb2MvpModusStrategie.Normal,
                 Fb2MvpBetriebsfreigabePruefung.MvpModi,
                 EigenesRufzeichen,
-                Fb2UebertragungsModus.Extended4FskV2SchmalBal));
+                Fb2UebertragungsModus.VierFsk));
         FuegeFb2RcModusSchrittHinzu(
             "Asymmetrie",
-            asymmetrischerHinweg.Modus == Fb2UebertragungsModus.Extended4FskV4
-                && asymmetrischerRueckweg.Modus == Fb2UebertragungsModus.Extended4FskV2SchmalBal,
+            asymmetrischerHinweg.Modus == Fb2UebertragungsModus.SechzehnMfsk
+                && asymmetrischerRueckweg.Modus == Fb2UebertragungsModus.VierFsk,
             $"Hinweg {Fb2ModusKatalog.Hole(asymmetrischerHinweg.Modus).AnzeigeName}, Rückweg {Fb2ModusKatalog.Hole(asymmetrischerRueckweg.Modus).AnzeigeName}.");
 
         var modusmatrix = string.Join(", ", Fb2DirektAudioTransport.UnterstuetzteAutomatikAudioModi.Select(modus => Fb2ModusKatalog.Hole(modus).AnzeigeName));
         FuegeFb2RcModusSchrittHinzu(
             "Modusmatrix",
-            Fb2DirektAudioTransport.UnterstuetzteAutomatikAudioModi.Contains(Fb2UebertragungsModus.Basis2Fsk)
-                && Fb2DirektAudioTransport.UnterstuetzteAutomatikAudioModi.Contains(Fb2UebertragungsModus.Fb2lWeitEembNav),
+            Fb2DirektAudioTransport.UnterstuetzteAutomatikAudioModi.Contains(Fb2UebertragungsModus.ZweiFskRobust)
+                && Fb2DirektAudioTransport.UnterstuetzteAutomatikAudioModi.Contains(Fb2UebertragungsModus.SechzehnMfsk),
             "Automatik-Audiopfad deckt " + modusmatrix + " ab.");
 
         var ok = EinfachFb2RcModusSchritte.All(schritt => schritt.Status == "OK");
@@ -324,7 +324,7 @@ public partial class MainWindowViewModel : ViewModelBase
         _rxSequenz++;
         var paket = new FunkbrueckePaket(
             1,
-            PaketTyp.MeshWeiterleitung,
+            PaketTyp.Weiterleitung,
             prioritaet,
             (ushort)Math.Clamp(_rxSequenz, 0, 65535),
             absender,
@@ -343,7 +343,7 @@ public partial class MainWindowViewModel : ViewModelBase
         _rxSequenz++;
         var paket = new FunkbrueckePaket(
             1,
-            PaketTyp.Text,
+            PaketTyp.Chat,
             PaketPrioritaet.Routine,
             (ushort)Math.Clamp(_rxSequenz, 0, 65535),
             "DL2QRP",
@@ -368,7 +368,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         _rxSequenz++;
         var paket = ErzeugeEmpfangsTestPaket(
-            PaketTyp.Text,
+            PaketTyp.Chat,
             PaketPrioritaet.Wichtig,
             "Bitte Bedarfsmeldung als Formular senden. ACK erwünscht.");
         var kodiertesPaket = FunkbrueckePaketCodec.Kodiere(paket);
@@ -392,7 +392,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         _rxSequenz++;
         var paket = ErzeugeEmpfangsTestPaket(
-            PaketTyp.Text,
+            PaketTyp.Chat,
             PaketPrioritaet.Routine,
             "Dieser Rahmen wird absichtlich beschädigt.");
         var kodiertesPaket = FunkbrueckePaketCodec.Kodiere(paket);

@@ -94,7 +94,7 @@ public partial class MainWindowViewModel
         // Raises the RX sequence counter on every simulation run.
         _rxSequenz++;
         var testPaket = ErzeugeEmpfangsTestPaket(
-            PaketTyp.AesMessageDatenpaket,
+            PaketTyp.Chat,
             PaketPrioritaet.Routine,
             "2-FSK-Empfangstest: Audio wurde demoduliert und als FB1 übernommen.");
         var rahmen = FunkbrueckePaketCodec.Kodiere(testPaket);

@@ -458,7 +458,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 _sequenz++;
                 var paket = new FunkbrueckePaket(
                     version: 1,
-                    typ: PaketTyp.Datei,
+                    typ: PaketTyp.DateiChunk,
                     prioritaet: PaketPrioritaet.Routine,
                     sequenznummer: (ushort)Math.Clamp(_sequenz, 0, ushort.MaxValue),
                     quelle: EigenesRufzeichen,

@@ -50,7 +50,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshLinkAlterMinuten = 30,
                 MeshAusgangskorbWiederholMinuten = 2,
                 MeshAusgangskorbMaximaleSendeversuche = 3,
-                Fb2Betriebsprofil = Fb2Betriebsprofil.WaitMode
+                Fb2Betriebsprofil = Fb2Betriebsprofil.SsbSchmal
             },
             "Notfunk" => basis with
             {
@@ -79,7 +79,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshLinkAlterMinuten = Fb2DirektTimeoutSekunden,
                 MeshAusgangskorbWiederholMinuten = 2,
                 MeshAusgangskorbMaximaleSendeversuche = 5,
-                Fb2Betriebsprofil = Fb2Betriebsprofil.WaitMode
+                Fb2Betriebsprofil = Fb2Betriebsprofil.SsbSchmal
             },
             "Labor" => basis with
             {
@@ -108,7 +108,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshLinkAlterMinuten = 10,
                 MeshAusgangskorbWiederholMinuten = 1,
                 MeshAusgangskorbMaximaleSendeversuche = 2,
-                Fb2Betriebsprofil = Fb2Betriebsprofil.ManualOnly
+                Fb2Betriebsprofil = Fb2Betriebsprofil.FmBreitLabor
             },
             "UKW6m" => basis with
             {
@@ -138,7 +138,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshLinkAlterMinuten = 30,
                 MeshAusgangskorbWiederholMinuten = 2,
                 MeshAusgangskorbMaximaleSendeversuche = 4,
-                Fb2Betriebsprofil = Fb2Betriebsprofil.OmsStandard
+                Fb2Betriebsprofil = Fb2Betriebsprofil.FmNormal
             },
             "UKW4m" => basis with
             {
@@ -168,7 +168,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshLinkAlterMinuten = 25,
                 MeshAusgangskorbWiederholMinuten = 2,
                 MeshAusgangskorbMaximaleSendeversuche = 4,
-                Fb2Betriebsprofil = Fb2Betriebsprofil.OmsStandard
+                Fb2Betriebsprofil = Fb2Betriebsprofil.FmNormal
             },
             "UKW2m" => basis with
             {
@@ -198,7 +198,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshLinkAlterMinuten = 25,
                 MeshAusgangskorbWiederholMinuten = 2,
                 MeshAusgangskorbMaximaleSendeversuche = 4,
-                Fb2Betriebsprofil = Fb2Betriebsprofil.OmsStandard
+                Fb2Betriebsprofil = Fb2Betriebsprofil.FmNormal
             },
             "UKW70cm" => basis with
             {
@@ -228,7 +228,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshLinkAlterMinuten = 25,
                 MeshAusgangskorbWiederholMinuten = 2,
                 MeshAusgangskorbMaximaleSendeversuche = 4,
-                Fb2Betriebsprofil = Fb2Betriebsprofil.OmsStandard
+                Fb2Betriebsprofil = Fb2Betriebsprofil.FmNormal
             },
             _ => basis with
             {
@@ -257,7 +257,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshLinkAlterMinuten = 30,
                 MeshAusgangskorbWiederholMinuten = 3,
                 MeshAusgangskorbMaximaleSendeversuche = 4,
-                Fb2Betriebsprofil = Fb2Betriebsprofil.WaitMode
+                Fb2Betriebsprofil = Fb2Betriebsprofil.SsbSchmal
             }
         };
 
@@ -265,13 +265,13 @@ public partial class MainWindowViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Falls back first to the WaitMode row and then to the first row of the catalog list; only an
+    /// Falls back first to the SSB row and then to the first row of the catalog list; only an
     /// empty list leaves the selection null.
     /// </summary>
     private void SetzeFb2Betriebsprofil(Fb2Betriebsprofil profil)
     {
         Fb2BetriebsprofilZeile? zeile = Fb2Betriebsprofile.FirstOrDefault(zeile => zeile.Profil == profil)
-            ?? Fb2Betriebsprofile.FirstOrDefault(zeile => zeile.Profil == Fb2Betriebsprofil.WaitMode)
+            ?? Fb2Betriebsprofile.FirstOrDefault(zeile => zeile.Profil == Fb2Betriebsprofil.SsbSchmal)
             ?? Fb2Betriebsprofile.FirstOrDefault();
 
         AusgewaehltesFb2Betriebsprofil = zeile;

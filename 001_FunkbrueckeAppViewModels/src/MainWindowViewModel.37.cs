@@ -542,12 +542,12 @@ public partial class MainWindowViewModel : ViewModelBase
             return false;
         }
 
-        if (paket.Typ == PaketTyp.Datei)
+        if (paket.Typ == PaketTyp.DateiChunk)
         {
             return DateiTransferCodec.VersucheDekodieren(paket.Nutzlast, out chunk, out _);
         }
 
-        if (paket.Typ == PaketTyp.Mesh &&
+        if (paket.Typ == PaketTyp.Weiterleitung &&
             MeshWeiterleitungCodec.VersucheDekodieren(paket.Nutzlast, out var mesh, out _) &&
             mesh is not null &&
             DateiMeshTransferCodec.VersucheDateiChunkDekodieren(mesh, out chunk, out _))

@@ -21,7 +21,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         return new Funkbruecke.Core.Kern.FunkbrueckePaket(
             ProtokollVersion: 1,
-            Typ: PaketTyp.Daten,
+            Typ: PaketTyp.Chat,
             Prioritaet: PaketPrioritaet.Routine,
             Sequenz: (ushort)Math.Clamp(_sequenz, 0, ushort.MaxValue),
             Quelle: EigenesRufzeichen,

@@ -203,7 +203,7 @@ public partial class MainWindowViewModel : ViewModelBase
     EinfachQsoFallDetail = $"Gegenstation {paket.Absender}, Ziel {paket.Empfaenger}; Funkziel ist jetzt {MeshZielRufzeichen}.";
     // An ACK or NACK that has been received gets no reply of its own; only reply-capable packets
     // suggest preparing an ACK or NACK.
-    EinfachQsoFallNaechsteAktion = paket.Typ is PaketTyp.AckFb1 or PaketTyp.NackFb1
+    EinfachQsoFallNaechsteAktion = paket.Typ is PaketTyp.Ack or PaketTyp.Nack
       ? "Rückmeldung auswerten und nächste Nutznachricht vorbereiten."
       : IstAntwortfaehigesEmpfangspaket(paket, out _)
         ? "ACK oder NACK bewusst vorbereiten."

@@ -182,13 +182,13 @@ public partial class MainWindowViewModel : ViewModelBase
 
     /// <summary>
     /// This takes the supported mode with the highest raw bitrate whose estimated bandwidth fits
-    /// the limit. If no supported mode fits, or none is supported, it returns Zweifsk9600.
+    /// the limit. If no supported mode fits, or none is supported, it returns robust 2-FSK.
     /// </summary>
     private Fb2UebertragungsModus ErmittleSchnellstenUnterstuetztenFb2Modus(int maximaleBandbreiteHz) =>
         UnterstuetzteFb2AudioModi
             .Where(modus => Fb2ModusKatalog.Hole(modus).GeschaetzteBandbreiteHz <= maximaleBandbreiteHz)
             .OrderByDescending(modus => Fb2ModusKatalog.Hole(modus).RohbitrateBitProSekunde)
-            .FirstOrDefault(Fb2UebertragungsModus.Zweifsk9600);
+            .FirstOrDefault(Fb2UebertragungsModus.ZweiFskRobust);
 
     private static bool VersucheHopsZuLesen(string? text, out int hops)
     {
@@ -203,17 +203,17 @@ public partial class MainWindowViewModel : ViewModelBase
         // The size is measured in UTF-8 bytes, not characters, so umlauts count twice.
         var nutzdatenBytes = Encoding.UTF8.GetByteCount(rahmenText);
         // Larger payloads map to slower target modes. For example, 1000 bytes falls in the 1600
-        // band and gives Zweifsk2400.
+        // band and gives 32-MFSK.
         var zielModus = nutzdatenBytes switch
         {
-            <= 80 => Fb2UebertragungsModus.Zweifsk9600,
-            <= EinfachStatusAktualisierungVerzoegerungMs => Fb2UebertragungsModus.Zweifsk6400,
-            <= 420 => Fb2UebertragungsModus.Zweifsk4800,
-            <= 900 => Fb2UebertragungsModus.Zweifsk3200,
-            <= 1600 => Fb2UebertragungsModus.Zweifsk2400,
-            <= 2600 => Fb2UebertragungsModus.Zweifsk1600,
-            <= 5000 => Fb2UebertragungsModus.Zweifsk1200,
-            _ => Fb2UebertragungsModus.Fsk800
+            <= 80 => Fb2UebertragungsModus.OfdmSchnell,
+            <= EinfachStatusAktualisierungVerzoegerungMs => Fb2UebertragungsModus.OfdmNormal,
+            <= 420 => Fb2UebertragungsModus.OfdmRobust,
+            <= 900 => Fb2UebertragungsModus.VierundsechzigMfsk,
+            <= 1600 => Fb2UebertragungsModus.ZweiunddreissigMfsk,
+            <= 2600 => Fb2UebertragungsModus.SechzehnMfsk,
+            <= 5000 => Fb2UebertragungsModus.AchtFsk,
+            _ => Fb2UebertragungsModus.VierFsk
         };
         var zielBitrate = Fb2ModusKatalog.Hole(zielModus).RohbitrateBitProSekunde;
         var betriebsprofil = ErmittleFb2Betriebsprofil();
@@ -227,10 +227,10 @@ public partial class MainWindowViewModel : ViewModelBase
             .ToArray();
         // This picks the slowest cascade mode that reaches the target bitrate. If none reaches it,
         // it takes the fastest cascade mode. If the cascade is empty, it falls back to
-        // Zweifsk6400, even though that mode may be unsupported.
+        // OFDM normal, even though that mode may be unsupported.
         var gewaehlterModus = modusKaskade.FirstOrDefault(
             modus => Fb2ModusKatalog.Hole(modus).RohbitrateBitProSekunde >= zielBitrate,
-            modusKaskade.LastOrDefault(Fb2UebertragungsModus.Zweifsk6400));
+            modusKaskade.LastOrDefault(Fb2UebertragungsModus.OfdmNormal));
         var definition = Fb2ModusKatalog.Hole(gewaehlterModus);
         var geschaetzteSendezeitSekunden = BerechneEinfachFb2SendezeitSekunden(nutzdatenBytes, definition);
         // Any difference between the chosen mode and the target mode is reported as a profile

@@ -77,7 +77,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         "robust" => Fb2MvpModusStrategie.Robust,
         "schnell" => Fb2MvpModusStrategie.Schnell,
-        _ => Fb2MvpModusStrategie.Ausgewogen
+        _ => Fb2MvpModusStrategie.Normal
     };
 
     private void AktualisiereEinfachModusPlan(EinfachFb2ModusPlan plan)
@@ -101,8 +101,8 @@ public partial class MainWindowViewModel : ViewModelBase
             // This frame is encoded only for the preview and is never queued. It uses the next
             // sequence number without changing _sequenz.
             var fb2Rahmen = Fb2RahmenCodec.Kodiere(
-                Fb2RahmenArt.Nutzdaten,
-                ErmittleEinfachFb2Sendemodus()?.Modus ?? Fb2UebertragungsModus.RaptorqBpskNormal,
+                Fb2RahmenArt.Paket,
+                ErmittleEinfachFb2Sendemodus()?.Modus ?? Fb2UebertragungsModus.AchtFsk,
                 (ushort)Math.Clamp(_sequenz + 1, 0, 65535),
                 EigenesRufzeichen,
                 sendeZiel,
@@ -440,7 +440,7 @@ public partial class MainWindowViewModel : ViewModelBase
             return false;
         }
 
-        if (rahmen.Kopf.Art != Fb2RahmenArt.Nutzdaten)
+        if (rahmen.Kopf.Art != Fb2RahmenArt.Paket)
         {
             EinfachFb2AntwortStatus = "FB2-Antwort: " + antwortTyp + " nicht möglich - letzter FB2-Rahmen ist kein Paket.";
             EinfachFb2AntwortDetail = "Auf ein FB2-Nutzdatenpaket warten.";

@@ -73,12 +73,12 @@ public partial class MainWindowViewModel : ViewModelBase
 
         // Mesh status and forwarding packets return only when their handler reports success.
         // Otherwise they fall through and are listed as ordinary messages.
-        if (paket.Typ == PaketTyp.MeshStatus && VerarbeiteMeshStatusPaket(paket))
+        if (paket.Typ == PaketTyp.Status && VerarbeiteMeshStatusPaket(paket))
         {
             return;
         }
 
-        if (paket.Typ == PaketTyp.MeshWeiterleitung && VerarbeiteMeshWeiterleitung(paket))
+        if (paket.Typ == PaketTyp.Weiterleitung && VerarbeiteMeshWeiterleitung(paket))
         {
             return;
         }
@@ -90,7 +90,7 @@ public partial class MainWindowViewModel : ViewModelBase
             VerarbeiteFormularPaket(paket);
         }
 
-        if (paket.Typ == PaketTyp.Datei)
+        if (paket.Typ == PaketTyp.DateiChunk)
         {
             VerarbeiteDateiChunkPaket(paket);
         }
@@ -255,7 +255,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
     private bool VerarbeiteFb2BakeUmschlag(Fb2Rahmen rahmen, string quelle)
     {
-        if (rahmen.Kopf.Art != Fb2RahmenArt.Umschlag)
+        if (rahmen.Kopf.Art != Fb2RahmenArt.Paket)
         {
             return false;
         }
@@ -325,7 +325,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // from probeDefinition.
         var sendeModus = Fb2BetriebsprofilKatalog.BegrenzeModus(ErmittleFb2Betriebsprofil(), bakeModus);
         var sendeDefinition = Fb2ModusKatalog.Hole(sendeModus);
-        var probeRahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.LinkDaten, sendeModus, sequenz, EigenesRufzeichen, nachbar, Encoding.UTF8.GetBytes(anfrageText));
+        var probeRahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Paket, sendeModus, sequenz, EigenesRufzeichen, nachbar, Encoding.UTF8.GetBytes(anfrageText));
         var kompressionsHinweis = FormatiereKompressionsHinweis(probeRahmen);
         var probeDefinition = Fb2ModusKatalog.Hole(bakeModus);
         Sendewarteschlange.Add(new SendeAuftrag(
@@ -405,7 +405,7 @@ public partial class MainWindowViewModel : ViewModelBase
             HoechsterGemeinsamerModus = Fb2ModusKatalog.SchnellsterGemeinsamerModus(entscheidung.HoechsterGemeinsamerModus, schnellsterErlaubterModus),
         };
         var text = ErzeugeFb2NachbarModusProbeText(entscheidung, antwort);
-        var rahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.LinkDaten, probeModus, sequenz, EigenesRufzeichen, ziel, Encoding.UTF8.GetBytes(text));
+        var rahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Paket, probeModus, sequenz, EigenesRufzeichen, ziel, Encoding.UTF8.GetBytes(text));
         var kompressionsHinweis = FormatiereKompressionsHinweis(rahmen);
         var auftrag = new SendeAuftrag(
             typ,

@@ -198,7 +198,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var modus = Fb2NachbarModusAushandlung.BakeModus;
         var definitionAntwort = Fb2ModusKatalog.Hole(modus);
         var rahmen = Fb2RahmenCodec.Kodiere(
-            Fb2RahmenArt.DataBurst,
+            Fb2RahmenArt.Paket,
             modus,
             sequenz,
             EigenesRufzeichen,
@@ -242,7 +242,7 @@ public partial class MainWindowViewModel : ViewModelBase
         Fb2Rahmen rahmen,
         string quelle)
     {
-        if (rahmen.Kopf.Art != Fb2RahmenArt.DataBurst)
+        if (rahmen.Kopf.Art != Fb2RahmenArt.Paket)
         {
             return false;
         }

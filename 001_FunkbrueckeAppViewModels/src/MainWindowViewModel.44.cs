@@ -33,7 +33,7 @@ public partial class MainWindowViewModel
         PaketStatus = MitKompressionsHinweis("FB2 RX: " + Fb2ModusKatalog.Hole(rahmen.Kopf.Modus).AnzeigeName + ", Kopf- und Nutzdaten-CRC gültig.", kompressionshinweis);
         string rxZiel = BeschreibeFb2RxZiel(rahmen);
         SetzeEinfachRxLage(
-            rahmen.Kopf.Art == Fb2RahmenArt.Steuer ? "RX: FB2-Steuerrahmen erkannt." : "RX: FB2-Paketrahmen erkannt.",
+            rahmen.Kopf.Art == Fb2RahmenArt.Steuerung ? "RX: FB2-Steuerrahmen erkannt." : "RX: FB2-Paketrahmen erkannt.",
             rahmen.Kopf.Art + " Sequenz " + rahmen.Kopf.Sequenznummer + " von " + rahmen.Kopf.Absender + "; " + rxZiel,
             BestimmeFb2RxNaechsteAktion(rahmen));
         AktualisiereEinfachFb2RxHaertung(rahmen);
@@ -81,11 +81,11 @@ public partial class MainWindowViewModel
 
         // Only data packets and control frames are recorded for the MVP counter-station and
         // feedback views; other frame kinds skip both.
-        if (rahmen.Kopf.Art == Fb2RahmenArt.Datenpaket)
+        if (rahmen.Kopf.Art == Fb2RahmenArt.Paket)
         {
             MerkeFb2MvpGegenstationsRxRahmen(rahmen, rahmenText, quelle);
         }
-        else if (rahmen.Kopf.Art == Fb2RahmenArt.Steuer)
+        else if (rahmen.Kopf.Art == Fb2RahmenArt.Steuerung)
         {
             MerkeFb2MvpRueckmeldungRxRahmen(rahmen, rahmenText, quelle);
         }
@@ -140,7 +140,7 @@ public partial class MainWindowViewModel
         Fb2ModusDefinition modus = Fb2ModusKatalog.Hole(rahmen.Kopf.Modus);
         string ziel = BeschreibeFb2RxZiel(rahmen);
         string steuerinfo = "kein Steuerrahmen";
-        if (rahmen.Kopf.Art == Fb2RahmenArt.Steuer)
+        if (rahmen.Kopf.Art == Fb2RahmenArt.Steuerung)
         {
             steuerinfo = Fb2MvpRueckmeldungRxPruefung.VersucheDekodierenRueckmeldung(rahmen, out Fb2MvpRueckmeldungInhalt? inhalt, out string? dekodierungsFehler) && inhalt is not null
                 ? (inhalt.Art == Fb2MvpRueckmeldungArt.Ok ? "OK" : "Wiederholen") + " für Sequenz " + inhalt.Sequenznummer
@@ -181,7 +181,7 @@ public partial class MainWindowViewModel
     /// </summary>
     private string BestimmeFb2RxNaechsteAktion(Fb2Rahmen rahmen)
     {
-        if (rahmen.Kopf.Art == Fb2RahmenArt.Steuer)
+        if (rahmen.Kopf.Art == Fb2RahmenArt.Steuerung)
         {
             return "OK/Wiederholen dem offenen FB2-Auftrag zuordnen oder weiter beobachten.";
         }
@@ -210,7 +210,7 @@ public partial class MainWindowViewModel
     /// </summary>
     private void VerarbeiteEinfachFb2DirektZuordnung(Fb2Rahmen rahmen, double? snrDb = null, double? frequenzAbweichungHz = null)
     {
-        if (rahmen.Kopf.Art == Fb2RahmenArt.Datenpaket)
+        if (rahmen.Kopf.Art == Fb2RahmenArt.Paket)
         {
             bool vonDieserStation = rahmen.Kopf.Absender.Equals(EigenesRufzeichen, StringComparison.OrdinalIgnoreCase);
             bool fuerDieseStation = rahmen.Kopf.Empfaenger.Equals(EigenesRufzeichen, StringComparison.OrdinalIgnoreCase);
@@ -285,7 +285,7 @@ public partial class MainWindowViewModel
             return;
         }
 
-        if (rahmen.Kopf.Art != Fb2RahmenArt.Steuer)
+        if (rahmen.Kopf.Art != Fb2RahmenArt.Steuerung)
         {
             return;
         }
@@ -425,7 +425,7 @@ public partial class MainWindowViewModel
     private static bool VersucheFb2MeshWeiterleitungZuDekodieren(Fb2Rahmen rahmen, out MeshWeiterleitungNutzlast? weiterleitung, out string fehler)
     {
         weiterleitung = null;
-        if (rahmen.Kopf.Art != Fb2RahmenArt.Datenpaket)
+        if (rahmen.Kopf.Art != Fb2RahmenArt.Paket)
         {
             fehler = "FB2-Steuerrahmen tragen keine Mesh-Nutzlast.";
             return false;

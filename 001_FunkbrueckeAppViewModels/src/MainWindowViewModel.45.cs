@@ -194,7 +194,7 @@ public partial class MainWindowViewModel : ViewModelBase
     /// </summary>
     private void AktualisiereEinfachFb2NutzdatenRx(Fb2Rahmen rahmen)
     {
-        if (rahmen.Kopf.Art != Fb2RahmenArt.Datenrahmen)
+        if (rahmen.Kopf.Art != Fb2RahmenArt.Paket)
         {
             EinfachFb2RxNutzdatenStatus = $"FB2-RX: Steuerrahmen Sequenz {rahmen.Kopf.Sequenznummer} erkannt.";
             EinfachFb2RxNutzdatenDetail = $"{rahmen.Kopf.Absender} → {rahmen.Kopf.Empfaenger}, {rahmen.Kopf.NutzdatenBytes} Byte Steuerdaten.";

@@ -187,7 +187,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // ACK flag off, so the normal file-chunk handling can be reused without a second ACK.
         var normalesPaket = new Funkbruecke.Core.Kern.FunkbrueckePaket(
             1,
-            Funkbruecke.Core.Kern.PaketTyp.Daten,
+            Funkbruecke.Core.Kern.PaketTyp.DateiChunk,
             paket.Prioritaet,
             paket.Sequenznummer,
             weiterleitung.UrsprungRufzeichen,

@@ -278,7 +278,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // above 65535 are held at 65535 rather than wrapping.
         var sequenz = (ushort)Math.Clamp(_sequenz, 0, 65535);
         var rohNutzlast = MeshWeiterleitungCodec.Kodiere(retryNutzlast);
-        var rahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.DatenAchtNullZwei, hop.Modus, sequenz, EigenesRufzeichen, hop.NaechsterHop, Encoding.UTF8.GetBytes(rohNutzlast));
+        var rahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Paket, hop.Modus, sequenz, EigenesRufzeichen, hop.NaechsterHop, Encoding.UTF8.GetBytes(rohNutzlast));
         var ersatzText = liveBewertung?.ErsatzrouteBereit == true ? " über Ersatzroute" : string.Empty;
         // Retries are inserted at the head of the queue, so they go out before ordinary queued
         // traffic. The true flag and the ID in the content text are what
@@ -473,7 +473,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var nutzlast = MeshWeiterleitungCodec.Kodiere(weiterleitung);
         return new FunkbrueckePaket(
             Version: 1,
-            Typ: PaketTyp.Mesh,
+            Typ: PaketTyp.Weiterleitung,
             Prioritaet: prioritaet,
             Sequenznummer: (ushort)Math.Clamp(_sequenz, 0, 65535),
             Absender: EigenesRufzeichen,

@@ -70,10 +70,10 @@ public partial class MainWindowViewModel : ViewModelBase
     public ObservableCollection<Fb2SchmalbandZeile> Fb2SchmalbandEmpfehlungen { get; } = [];
     public ObservableCollection<Fb2SchmalbandProfilZeile> Fb2SchmalbandProfile { get; } = [];
     public ObservableCollection<Fb2SendeplanZeile> Fb2Sendeplan { get; } = [];
-    public ObservableCollection<string> Fb2LaborEreignisFilterOptionen { get; } = [Funkbruecke.Core.Kern.Fb2LaborEreignisAnsicht.AlleDetails, Funkbruecke.Core.Kern.Fb2LaborEreignisAnsicht.NurWichtige, Funkbruecke.Core.Kern.Fb2LaborEreignisAnsicht.NurFehler, Funkbruecke.Core.Kern.Fb2LaborEreignisAnsicht.NurEntscheidungen];
-    public ObservableCollection<string> Fb2RxWavWiederanalyseVergleichFilterOptionen { get; } = [Funkbruecke.Core.Kern.Fb2RxWavWiederanalyseVergleichAnsicht.AlleLaeufe, Funkbruecke.Core.Kern.Fb2RxWavWiederanalyseVergleichAnsicht.NurVeraenderte, Funkbruecke.Core.Kern.Fb2RxWavWiederanalyseVergleichAnsicht.NurAutoprofilKandidaten, Funkbruecke.Core.Kern.Fb2RxWavWiederanalyseVergleichAnsicht.NurAktuellerLauf, Funkbruecke.Core.Kern.Fb2RxWavWiederanalyseVergleichAnsicht.NurRouterGeprueft];
+    public ObservableCollection<string> Fb2LaborEreignisFilterOptionen { get; } = ["Alle", "WAV-RX", "deckungsgleich", "wartet", "CRC abweichend", "RXT ungültig", "Sperren/Hinweise"];
+    public ObservableCollection<string> Fb2RxWavWiederanalyseVergleichFilterOptionen { get; } = ["Alle", "Auswahl", "P1 kritisch", "P2 Abweichung", "P3 beobachten", "P4 OK", "RXT ungültig", "CRC abweichend"];
 
-    public ObservableCollection<string> Fb2RxWavRxFeldserienBilanzFilterOptionen { get; } = [Funkbruecke.Core.Kern.Fb2RxWavRxFeldserienBilanzAnsicht.AlleSerien, Funkbruecke.Core.Kern.Fb2RxWavRxFeldserienBilanzAnsicht.NurHandlungsbedarf, Funkbruecke.Core.Kern.Fb2RxWavRxFeldserienBilanzAnsicht.NurSchmalbandKandidaten, Funkbruecke.Core.Kern.Fb2RxWavRxFeldserienBilanzAnsicht.NurUnregelmaessig];
+    public ObservableCollection<string> Fb2RxWavRxFeldserienBilanzFilterOptionen { get; } = ["Alle", "Gemischte Felddaten", "Einheitliche Felddaten", "Gegenstation gemischt", "Testort gemischt", "Frequenz gemischt", "Betriebsart gemischt", "Echte Feldserie", "Abgeleitete Feldserie"];
     public ObservableCollection<Fb2LaborEreignisZeile> Fb2LaborEreignisse { get; } = [];
     public ObservableCollection<Fb2RxMassnahmeZeile> Fb2SchmalbandRxMassnahmen { get; } = [];
     public ObservableCollection<Fb2RxPruefberichtZeile> Fb2RxPruefberichte { get; } = [];

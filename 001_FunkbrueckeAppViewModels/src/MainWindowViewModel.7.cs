@@ -243,7 +243,7 @@ public partial class MainWindowViewModel : ViewModelBase
         _sequenz++;
         var paket = new FunkbrueckePaket(
             1,
-            PaketTyp.Nachricht,
+            PaketTyp.Chat,
             PaketPrioritaet.Wichtig,
             (ushort)Math.Clamp(_sequenz, 0, 65535),
             EigenesRufzeichen,

@@ -142,7 +142,7 @@ public partial class MainWindowViewModel
 
     private string ErmittleArchivStatus(FunkbrueckePaket paket, string basisStatus)
     {
-        if (paket.Typ == PaketTyp.MeshStatus &&
+        if (paket.Typ == PaketTyp.Status &&
             MeshStatusCodec.VersucheDekodieren(paket.Nutzlast, out var status, out _) &&
             status is not null)
         {
@@ -314,7 +314,7 @@ public partial class MainWindowViewModel
         // ARQ rejections are never tracked themselves, which would otherwise lead to acknowledging
         // acknowledgements.
         if (!paket.AckErforderlich ||
-            paket.Typ is PaketTyp.Bestaetigung or PaketTyp.ArqAblehnung)
+            paket.Typ is PaketTyp.Ack or PaketTyp.Nack)
         {
             return;
         }

@@ -64,7 +64,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // so an acknowledgement can be matched to either one.
         string nutzdatenText = Fb2UmschlagCodec.Kodiere(Fb2UmschlagCodec.ErzeugeDirekt("D", sequenznummer, EigenesRufzeichen, sendeziel, text));
         Fb2Rahmen rahmen = Fb2RahmenCodec.Kodiere(
-            Fb2RahmenArt.Datensendung,
+            Fb2RahmenArt.Paket,
             modusZeile.Modus,
             sequenznummer,
             EigenesRufzeichen,

@@ -121,7 +121,7 @@ string ziel,
 string text)
 {
 var nachricht = Fb2RahmenCodec.Kodiere(
-Fb2RahmenArt.Nachricht,
+Fb2RahmenArt.Paket,
 modus,
 sequenznummer,
 absender,
@@ -174,7 +174,7 @@ return false;
 }
 
 var rahmen = empfang.Rahmen;
-if (rahmen.Kopf.Art != Fb2RahmenArt.Nachricht ||
+if (rahmen.Kopf.Art != Fb2RahmenArt.Paket ||
 rahmen.Kopf.Sequenznummer != erwartet.Kopf.Sequenznummer ||
 !rahmen.Kopf.Absender.Equals(erwartet.Kopf.Absender, StringComparison.OrdinalIgnoreCase) ||
 !rahmen.Kopf.Empfaenger.Equals(erwartet.Kopf.Empfaenger, StringComparison.OrdinalIgnoreCase) ||

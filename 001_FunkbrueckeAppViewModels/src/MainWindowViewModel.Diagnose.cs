@@ -21,25 +21,25 @@ public partial class MainWindowViewModel
             Sequenznummer: (ushort)Math.Clamp(_meshStatusSequenz + 5, 0, ushort.MaxValue),
             ErzeugtUnix: now.ToUnixTimeSeconds(),
             GueltigkeitSekunden: 300,
-            ControlModus: Fb2UebertragungsModus.Fb2IqTurbo16,
-            DatenModus: Fb2UebertragungsModus.Fb2IqTurbo8,
-            FallbackModus: Fb2UebertragungsModus.Fb2IqRobust4,
-            NotfallModus: Fb2UebertragungsModus.Fb2IqRobust2,
+            ControlModus: Fb2UebertragungsModus.SechzehnMfsk,
+            DatenModus: Fb2UebertragungsModus.AchtFsk,
+            FallbackModus: Fb2UebertragungsModus.VierFsk,
+            NotfallModus: Fb2UebertragungsModus.ZweiFskRobust,
             MeshFaehigkeiten: 0x04,
             Laenge: 470,
             Nachbarn:
             [
                 new Fb2LinkBakeNachbar(
                     Rufzeichen: "DL1ABC",
-                    AktuellerModus: Fb2UebertragungsModus.Fb2IqTurbo8,
-                    RueckweisungsModus: Fb2UebertragungsModus.Fb2IqRobust4,
+                    AktuellerModus: Fb2UebertragungsModus.AchtFsk,
+                    RueckweisungsModus: Fb2UebertragungsModus.VierFsk,
                     QualitaetAB: 91,
                     Rtt10Ms: 430,
                     Erwartungswert: 12),
                 new Fb2LinkBakeNachbar(
                     Rufzeichen: "DK5XYZ",
-                    AktuellerModus: Fb2UebertragungsModus.Fb2IqTurbo16,
-                    RueckweisungsModus: Fb2UebertragungsModus.Fb2IqTurbo8,
+                    AktuellerModus: Fb2UebertragungsModus.SechzehnMfsk,
+                    RueckweisungsModus: Fb2UebertragungsModus.AchtFsk,
                     QualitaetAB: 94,
                     Rtt10Ms: 360,
                     Erwartungswert: 18)

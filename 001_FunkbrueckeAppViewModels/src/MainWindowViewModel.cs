@@ -83,9 +83,9 @@ public partial class MainWindowViewModel : ViewModelBase
     /// </summary>
     private static readonly IReadOnlyList<Fb2UebertragungsModus> UnterstuetzteFb2AudioModi =
     [
-        Fb2UebertragungsModus.RuhigNoFec,
-        Fb2UebertragungsModus.StandardLight,
-        Fb2UebertragungsModus.ReparaturIr1024
+        Fb2UebertragungsModus.ZweiFskRobust,
+        Fb2UebertragungsModus.VierFsk,
+        Fb2UebertragungsModus.AchtFsk
     ];
     /// <summary>
     /// Mesh map history older than this 30-minute window is due for removal. Changing the value

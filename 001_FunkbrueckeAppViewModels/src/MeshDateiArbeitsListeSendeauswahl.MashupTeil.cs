@@ -193,7 +193,7 @@ public partial class MainWindowViewModel
         AktualisiereMeshDateiDetails(zeile.DateiId);
         // Details are rebuilt before the compound status, because the balance that the
         // recommendation step reads is produced here.
-        AktualisiereMeshDateiVerbundstatus(zeile.DateiId, statusAktualisieren: true);
+        AktualisiereMeshDateiVerbundstatus(zeile.DateiId, auswahlSynchronisieren: true);
         DateiTransferStatus = MeshDateiVerbundStatus;
         FuegeDiagnoseHinzu("Mesh-Datei-Verbund", "Abgleich", MeshDateiVerbundStatus);
     }
@@ -210,7 +210,7 @@ public partial class MainWindowViewModel
         }
 
         AktualisiereMeshDateiDetails(zeile.DateiId);
-        AktualisiereMeshDateiVerbundstatus(zeile.DateiId, statusAktualisieren: true);
+        AktualisiereMeshDateiVerbundstatus(zeile.DateiId, auswahlSynchronisieren: true);
         // The balance is read from the field after the refresh; it can still be null when no
         // balance could be computed for this file.
         var bilanz = _letzteMeshDateiVerbundBilanz;
@@ -563,16 +563,15 @@ public partial class MainWindowViewModel
         var nutzlast = DateiTransferCodec.KodiereAnforderung(anforderung);
 
         var paket = new FunkbrueckePaket(
-            version: 1,
-            typ: PaketTyp.Befehl,
-            prioritaet: PaketPrioritaet.Hoch,
-            sequenznummer: (ushort)Math.Clamp(_sequenz, 0, ushort.MaxValue),
-            quelle: EigenesRufzeichen,
-            ziel: zielruf,
-            zeitstempelUnix: DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
-            ackAngefordert: false,
-            nutzlast: nutzlast,
-            hmac: "");
+            Version: 1,
+            Typ: PaketTyp.Nack,
+            Prioritaet: PaketPrioritaet.Wichtig,
+            Sequenznummer: (ushort)Math.Clamp(_sequenz, 0, ushort.MaxValue),
+            Absender: EigenesRufzeichen,
+            Empfaenger: zielruf,
+            ZeitstempelUnix: DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+            AckErforderlich: false,
+            Nutzlast: nutzlast);
 
         var kodiert = FunkbrueckePaketCodec.Kodiere(paket);
         // Inserting at index 0 puts the NACK ahead of everything already queued, matching its high

@@ -136,7 +136,7 @@ public static class Fb2MeshAutomatik
                 }
 
                 return new Fb2MeshEmpfangsBewertung(
-                    Fb2MeshEmpfangsEntscheid.WeiterleitungBereit,
+                    Fb2MeshEmpfangsEntscheid.Zugestellt,
                     true,
                     true,
                     weiterleitung,
@@ -157,7 +157,7 @@ public static class Fb2MeshAutomatik
             if (IstSteuerNutzlast(weiterleitung))
             {
                 return new Fb2MeshEmpfangsBewertung(
-                    Fb2MeshEmpfangsEntscheid.WeiterleitungBereit,
+                    Fb2MeshEmpfangsEntscheid.Zugestellt,
                     true,
                     false,
                     weiterleitung,
@@ -191,7 +191,7 @@ public static class Fb2MeshAutomatik
             }
 
             return new Fb2MeshEmpfangsBewertung(
-                Fb2MeshEmpfangsEntscheid.WeiterleitungBereit,
+                Fb2MeshEmpfangsEntscheid.Zugestellt,
                 true,
                 true,
                 weiterleitung,

@@ -16,7 +16,8 @@ public class MeshTests
 
         Assert.True(ergebnis.Bestanden, ergebnis.Status + " " + ergebnis.Detail);
         Assert.Equal(Stationen.Relais, ergebnis.Ausgang.Auftrag.NaechsterHop);
-        Assert.True(ergebnis.ZielEmpfang.Zugestellt);
+        Assert.Equal(Fb2MeshEmpfangsEntscheid.Zugestellt, ergebnis.ZielEmpfang.Entscheid);
+        Assert.Equal(Fb2MeshEmpfangsEntscheid.Zugestellt, ergebnis.UrsprungEmpfang.Entscheid);
         Assert.Equal(MeshNutzlastArt.Zustellbestaetigung, ergebnis.UrsprungEmpfang.Weiterleitung?.NutzlastArt);
         Assert.All(ergebnis.Schritte, schritt => Assert.Contains(schritt.Modus, Fb2MeshAutomatik.AutomatikModi));
     }
