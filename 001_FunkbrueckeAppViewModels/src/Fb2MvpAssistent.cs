@@ -31,6 +31,22 @@ public sealed record Fb2MvpQsoProtokollZeile(
     string HtmlPfad)
 {
     /// <summary>
+    /// Zeile aus einem Übersichtseintrag des QSO-Protokollspeichers: Ortszeit, Funkdaten aus
+    /// Frequenz, Modus und Sequenz, Bewertung aus Status und beiden Ampeln.
+    /// </summary>
+    public Fb2MvpQsoProtokollZeile(Funkbruecke.Infrastructure.Speicher.Fb2MvpQsoProtokollUebersichtEintrag eintrag)
+        : this(
+            eintrag.ErstelltAm.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss"),
+            eintrag.ProtokollId,
+            eintrag.Stationspaar,
+            $"{eintrag.FrequenzText} · {eintrag.ModusName} · Sequenz {eintrag.Sequenznummer}",
+            $"{eintrag.Status} · Rundlauf {eintrag.RundlaufAmpel} · Timeout {eintrag.TimeoutAmpel}",
+            eintrag.JsonPfad,
+            eintrag.HtmlPfad)
+    {
+    }
+
+    /// <summary>
     /// Only time, protocol ID, station pair and rating go into the display text; Funkdaten and both
     /// report paths are left out, so list boxes that fall back to ToString show a short line and
     /// the paths must be read from the properties.
@@ -53,6 +69,22 @@ public sealed record Fb2MvpFeldtestAbnahmeProtokollZeile(
     string JsonPfad,
     string HtmlPfad)
 {
+    /// <summary>
+    /// Zeile aus einem Übersichtseintrag des Abnahme-Protokollspeichers, gebaut wie die QSO-Zeile;
+    /// die Bewertung nennt Status und Ampel.
+    /// </summary>
+    public Fb2MvpFeldtestAbnahmeProtokollZeile(Funkbruecke.Infrastructure.Speicher.Fb2MvpFeldtestAbnahmeProtokollUebersichtEintrag eintrag)
+        : this(
+            eintrag.ErstelltAm.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss"),
+            eintrag.ProtokollId,
+            eintrag.Stationspaar,
+            $"{eintrag.FrequenzText} · {eintrag.ModusName} · Sequenz {eintrag.Sequenznummer}",
+            $"{eintrag.Status} · Ampel {eintrag.Ampel}",
+            eintrag.JsonPfad,
+            eintrag.HtmlPfad)
+    {
+    }
+
     /// <summary>
     /// Uses the same field order and separator as the QSO row, so both log kinds read as one
     /// uniform summary line when shown side by side; a change to the format here should be made in

@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Modem;
 
@@ -21,7 +22,7 @@ public partial class MainWindowViewModel : ViewModelBase
     /// Decodes the buffered input audio in one fixed mode. Each early exit leaves a status, an
     /// overview entry with a next step and a diagnostic entry.
     /// </summary>
-    private async Task EmpfangeFb2AudioAsync(Fb2UebertragungsModus modus)
+    private async Task PruefeFb2AudioRx(Fb2UebertragungsModus modus)
     {
         var definition = Fb2ModusKatalog.Hole(modus);
         if (!PruefeFb2LaborModusErlaubt(modus, out var sperrGrund))
@@ -118,9 +119,10 @@ public partial class MainWindowViewModel : ViewModelBase
 
     /// <summary>
     /// Searches the buffered audio across several modes and continues with the best result. Before
-    /// a mode is chosen, the overview is reported under the Standard mode with the marker "AUTO".
+    /// a mode is chosen, the overview is reported under the 8-FSK standard mode with the marker "AUTO".
     /// </summary>
-    private async Task SucheFb2AudioRxAsync()
+    [RelayCommand]
+    private async Task PruefeFb2AudioRxSuche()
     {
         var suchModi = ErmittleFb2LaborSuchModi();
         var modiText = FormatiereFb2LaborModi(suchModi);

@@ -6,7 +6,6 @@ using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Infrastructure;
 using Funkbruecke.Infrastructure.Audio;
 
 namespace Funkbruecke.App.ViewModels;
@@ -36,10 +35,10 @@ public partial class MainWindowViewModel
 
         // The readiness text maps only three stages by name; any other stage, including ones added
         // later, is shown as blocked.
-        EinfachFb2HardwareChecklisteStatus = $"Praxisstart: {praxisstart.PraxisstartStufe switch { Fb2DirektPraxisstartStufe.AutomatischesSendenBereit => "automatisches Senden bereit", Fb2DirektPraxisstartStufe.TrockenlaufBereit => "Trockenlauf bereit", Fb2DirektPraxisstartStufe.EmpfangBereit => "Empfang bereit", _ => "gesperrt" }}; {hardwarepfad.Status}; Geräteprüfung {praxisstart.BereitePunkte}/{praxisstart.GesamtPunkte} Punkte bereit.";
+        EinfachFb2HardwareChecklisteStatus = $"Praxisstart: {praxisstart.PraxisstartStufe switch { Fb2DirektPraxisstartStufe.AutomatikBereit => "automatisches Senden bereit", Fb2DirektPraxisstartStufe.TrockenPruefbar => "Trockenlauf bereit", Fb2DirektPraxisstartStufe.EmpfangBereit => "Empfang bereit", _ => "gesperrt" }}; {hardwarepfad.Status}; Geräteprüfung {praxisstart.BereitePunkte}/{praxisstart.GesamtPunkte} Punkte bereit.";
         EinfachFb2HardwareChecklisteDetail = $"{praxisstart.Sicherheitslinie} {hardwarepfad.Detail} {praxisstart.NormalerBedienhinweis} Nächste Aktion: {hardwarepfad.NaechsteAktion}";
         var geraetezustand = $"Hardware: CAT {(CatVerbunden ? "verbunden" : "offen")}, echte CAT-PTT {(SendemotorEchtePttFreigegeben ? "frei" : "gesperrt")}, PTT {(PttAktiv ? "aktiv" : "aus")}, Audio RX/TX {(AudioEingangAktiv ? "RX aktiv" : "RX offen")}/{(AusgewaehlterAudioAusgang == null ? "TX offen" : "TX gewählt")}, Not-Aus sichtbar prüfen.";
-        EinfachFb2FunkversuchChecklisteStatus = praxisstart.PraxisstartStufe == Fb2DirektPraxisstartStufe.AutomatischesSendenBereit
+        EinfachFb2FunkversuchChecklisteStatus = praxisstart.PraxisstartStufe == Fb2DirektPraxisstartStufe.AutomatikBereit
             ? "Funkversuch-Checkliste: startklar für einen beaufsichtigten FB2-Automatiklauf; " + autoQso.Status
             : $"Funkversuch-Checkliste: {praxisstart.Kurzstatus}; {praxisstart.Sperren} Sperre(n), {praxisstart.Warnungen} Hinweis(e).";
         EinfachFb2FunkversuchChecklisteDetail = $"{geraetezustand} {versuchBewertung.Detail} {autoQso.Detail} Danach nur die Nachricht in die Warteschlange legen; FunkBrücke übernimmt Kanalwache, TX und RX.";
@@ -49,7 +48,7 @@ public partial class MainWindowViewModel
         // it.
         EinfachFeldtestChecklisteStatus = EinfachFb2HardwareChecklisteStatus;
         EinfachFeldtestChecklisteDetail = $"{praxisstart.Sicherheitslinie} {geraetezustand} Rolle: {station}; Profil/Modus: {profil}; Zwei-Stationen: {versuchBewertung.Status}; Auto-QSO: {autoQso.Status}; Feldnachweis: {feldnachweis}";
-        EinfachFeldtestChecklisteNaechsteAktion = praxisstart.PraxisstartStufe == Fb2DirektPraxisstartStufe.AutomatischesSendenBereit
+        EinfachFeldtestChecklisteNaechsteAktion = praxisstart.PraxisstartStufe == Fb2DirektPraxisstartStufe.AutomatikBereit
             ? "Testleitung, Frequenz, Leistung, Not-Aus und Abbruchwort laut bestätigen; danach Nachricht nur in die Warteschlange legen."
             : praxisstart.NaechsteAktion;
         EinfachFb2ZweiStationenLiveStatus = versuchBewertung.Status + " Auto-QSO: " + autoQso.Status;
@@ -149,7 +148,7 @@ public partial class MainWindowViewModel
         var sendemotorBereit = !PttAktiv && !CatBeschaeftigt && !SendemotorLaeuft && !_sendemotorLaeuftIntern && !_automatischeSendemotorPruefungLaeuft;
         var lage = new Ft991aEchterHardwarepfadLage(
             CatVerbunden,
-            frequenz.Herz.HasValue && frequenz.Erkannt,
+            frequenz.FrequenzHz.HasValue && frequenz.Freigegeben,
             frequenz.Text,
             IstFb2DatenBetriebsart(BetriebsartAnzeige),
             BetriebsartAnzeige,
@@ -240,7 +239,7 @@ public partial class MainWindowViewModel
     {
         // The block is ready only when all four ratings agree; one failure lists every next
         // action, joined by spaces.
-        var bereit = praxisstart.PraxisstartStufe == Fb2DirektPraxisstartStufe.AutomatischesSendenBereit
+        var bereit = praxisstart.PraxisstartStufe == Fb2DirektPraxisstartStufe.AutomatikBereit
             && hardwarepfad.IstBereit
             && autoQso.IstLauffaehig
             && automatikablauf.IstBereit;

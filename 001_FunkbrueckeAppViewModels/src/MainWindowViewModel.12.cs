@@ -71,7 +71,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
         // Only the dry-run, receive-ready and locked stages add a point. Any other stage adds
         // nothing here.
-        if (betriebsbereitschaft.PraxisstartStufe == Fb2DirektPraxisstartStufe.TrockenlaufVorbereitet)
+        if (betriebsbereitschaft.PraxisstartStufe == Fb2DirektPraxisstartStufe.TrockenPruefbar)
         {
             fehler.Add("Praxisstart: Trockenlauf möglich; für echte HF zuerst CAT-PTT bewusst freigeben");
         }
@@ -433,7 +433,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
         // Without an error text, an unconfirmed acceptance still marks the last step as failed.
         // This takes priority over the "erledigt" state that the step would otherwise get.
-        if (abnahme.Status == Fb2ZweiFensterAbnahmeStatus.Unbestaetigt && index == Fb2ZweiFensterAblauf.Schritte.Count - 1)
+        if (abnahme.Status == Fb2ZweiFensterAbnahmeStatus.Fehlgeschlagen && index == Fb2ZweiFensterAblauf.Schritte.Count - 1)
         {
             return "Fehler";
         }
@@ -461,7 +461,7 @@ public partial class MainWindowViewModel : ViewModelBase
             return Fb2ZweiFensterAntwort.Offen;
         }
 
-        return rueckmeldung.Art == Fb2MvpRueckmeldungArt.Ok
+        return rueckmeldung.Art == Fb2MvpRueckmeldungArt.Ack
             ? Fb2ZweiFensterAntwort.Ok
             : Fb2ZweiFensterAntwort.Wiederholen;
     }
@@ -474,7 +474,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 out _) &&
             rueckmeldung is not null)
         {
-            var art = rueckmeldung.Art == Fb2MvpRueckmeldungArt.Ok ? "OK" : "Wiederholen";
+            var art = rueckmeldung.Art == Fb2MvpRueckmeldungArt.Ack ? "OK" : "Wiederholen";
             return $"{art} für Sequenz {rueckmeldung.Sequenznummer}, Nutzdaten-CRC {rueckmeldung.NutzdatenPruefsumme:X4}.";
         }
 

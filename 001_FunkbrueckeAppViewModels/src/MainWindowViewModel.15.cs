@@ -351,7 +351,7 @@ public partial class MainWindowViewModel : ViewModelBase
             Fb2SchmalbandAudioRxKandidatenQuelle kandidatenQuelle = Fb2SchmalbandAudioRxKandidatenQuelleCodec.ErzeugeQuelle(
                 aufzeichnung.SampleAnzahl,
                 aufzeichnung.AbtastrateHz,
-                aufzeichnungImLaufMoeglich: true,
+                eingangAktiv: true,
                 quelle);
             Fb2SchmalbandRundlaufStatus rekonstruierterStatus = Fb2SchmalbandRundlauf.ErzeugeStatus(
                 _letzterFb2SchmalbandRundlaufStatus.SamplePlan,

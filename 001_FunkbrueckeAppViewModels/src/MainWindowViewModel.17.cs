@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Infrastructure;
 
 namespace Funkbruecke.App.ViewModels;
 

@@ -377,10 +377,10 @@ public partial class MainWindowViewModel : ViewModelBase
             _fb2MvpLetzterGegenstationsRxRahmen,
             quelle,
             _fb2MvpLetzterGegenstationsRxZeitpunkt,
-            EigenesRufzeichen: string.Empty,
-            AuftragsreferenzKennung: string.Empty,
-            ErwarteterTestmodus: modus,
-            ErwartetesTestrahmenSequenz: sequenz,
+            ErwarteterAbsender: string.Empty,
+            ErwarteterEmpfaenger: string.Empty,
+            ErwarteterModus: modus,
+            ErwarteteSequenznummer: sequenz,
             AudioEingangAktiv,
             Fb2DauerRxAktiv,
             _fb2MvpProduktiverTxBleibtGesperrt,
@@ -440,7 +440,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         return Fb2MvpManuelleAntwortPruefung.Bewerte(new Fb2MvpManuelleAntwortVoraussetzungen(
             _fb2MvpLetzteRueckmeldung,
-            BestaetigteEchtePttFreigabe: false,
+            BedienfreigabeAktiv: false,
             KanalFreiPruefungAktiv,
             Fb1HorchfensterAktiv,
             PttAktiv,

@@ -128,7 +128,7 @@ public partial class MainWindowViewModel : ViewModelBase
         _fb2DirektGeleseneAustauschdateien = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         _letzteFb2DirektAustauschExportDatei = string.Empty;
         _letzteFb2DirektAustauschImportDatei = string.Empty;
-        _letzterBetriebsstartStatus = BetriebsStartStatus.NichtGeprueft;
+        _letzterBetriebsstartStatus = BetriebsStartStatus.Warnung;
         _startNachladungLaeuft = true;
         pttBeschriftung = "PTT bereit";
         catStatus = "CAT bereit: FT-991A an COM3, 38.400 Baud";
@@ -241,11 +241,11 @@ public partial class MainWindowViewModel : ViewModelBase
         einfachFb2ZweiInstanzenNaechsteAktion = "Simulation vorbereiten, dann zwei Fenster mit Station A und Station B starten.";
         einfachFb2ZweiInstanzenKurzablauf = "Kurzablauf: " + Fb2ZweiFensterAblauf.Kurztext();
         einfachFb2ZweiInstanzenBedienhilfe = "Beide Fenster bleiben ohne automatische PTT; Sender ablegen und Empfänger lesen ersetzt nur den Funkweg.";
-        einfachFb2ZweiInstanzenRundlaufStatus = Fb2ZweiFensterAblauf.Status()
+        einfachFb2ZweiInstanzenRundlaufStatus = Fb2ZweiFensterAblauf.Status(0)
             + " · "
-            + Fb2ZweiFensterAblauf.BewerteAbnahme().Kurzstatus;
-        einfachFb2ZweiInstanzenRundlaufDetail = Fb2ZweiFensterAblauf.BewerteAbnahme().Detail + " "
-            + Fb2ZweiFensterAblauf.BewerteAbnahme().NaechsteAktion;
+            + Fb2ZweiFensterAblauf.BewerteAbnahme(0).Kurzstatus;
+        einfachFb2ZweiInstanzenRundlaufDetail = Fb2ZweiFensterAblauf.BewerteAbnahme(0).Detail + " "
+            + Fb2ZweiFensterAblauf.BewerteAbnahme(0).NaechsteAktion;
         einfachFb2ZweiInstanzenOrdner = "noch kein Austauschordner";
         einfachFb2AustauschStatus = "Austausch: noch keine Datei geschrieben oder gelesen.";
         einfachFb2AustauschDatei = "noch keine Austauschdatei";
@@ -1196,10 +1196,10 @@ public partial class MainWindowViewModel : ViewModelBase
         };
         _arqTimer.Tick += (_, _) =>
         {
-            PruefeArqFenster(unterdrueckeSchnellwiederholung: false);
+            PruefeArqFenster(erzwingePruefung: false);
             PruefeKanalwaechterWiederaufnahme();
             PruefeFb2DirektTimeouts();
-            PruefeAutomatischenSendemotorAsync("Automatik-Takt", unterdrueckeWarteanzeige: false);
+            PruefeAutomatischenSendemotorAsync("Automatik-Takt", erzwinge: false);
         };
         _meshTimer = new DispatcherTimer
         {
@@ -1210,7 +1210,7 @@ public partial class MainWindowViewModel : ViewModelBase
             PruefeMeshAusgangskorbWiederholungen();
             PruefeAutomatischeMeshBake();
             var jetzt = DateTimeOffset.UtcNow;
-            PlaneFb2lWebHeartbeat(jetzt, ErzeugeMeshLinks(jetzt), "Mesh-Takt", unterdrueckeWarteanzeige: false);
+            PlaneFb2lWebHeartbeat(jetzt, ErzeugeMeshLinks(jetzt), "Mesh-Takt", erzwingen: false);
         };
 
         _naechsteMeshBake = DateTimeOffset.UtcNow + TimeSpan.FromSeconds(Fb2DirektTimeoutSekunden + Random.Shared.Next(0, MaxNachrichtenAnzeige));
@@ -1241,7 +1241,7 @@ public partial class MainWindowViewModel : ViewModelBase
             PlaneEinfachStatusAktualisierung("Warteschlange geändert; Status wird gebündelt aktualisiert.");
             PlaneAutomatischenSendemotor("Warteschlange geändert");
             var jetzt = DateTimeOffset.UtcNow;
-            PlaneFb2lWebHeartbeat(jetzt, ErzeugeMeshLinks(jetzt), "Warteschlange geändert", unterdrueckeWarteanzeige: false);
+            PlaneFb2lWebHeartbeat(jetzt, ErzeugeMeshLinks(jetzt), "Warteschlange geändert", erzwingen: false);
         };
 
         CatStatus = "FunkBrücke startet: Oberfläche wird angezeigt, Gerätedaten werden nachgeladen.";

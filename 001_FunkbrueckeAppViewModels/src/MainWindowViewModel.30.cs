@@ -9,6 +9,31 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
+    /// <summary>
+    /// Collects the current station state for the start check: profile, checked frequency, send
+    /// safety, CAT, audio, live RX, channel check, listening window and whether a send job waits.
+    /// </summary>
+    private BetriebsStartErgebnis BewerteBetriebsstart()
+    {
+        var (frequenzHz, frequenzText, _) = ErmittlePruefbareFrequenz();
+        var sendesicherheitOk = PruefeSendesicherheit(out _);
+        return BetriebsStartAssistent.Bewerte(new BetriebsStartVoraussetzungen(
+            ProfilName: string.IsNullOrWhiteSpace(ProfilName) ? null : ProfilName,
+            FrequenzHz: frequenzHz,
+            FrequenzBeschreibung: frequenzText,
+            FrequenzImAmateurfunkbereich: frequenzHz is { } hz && AmateurfunkBandplan.IstAmateurfunkFrequenz(hz),
+            SendesicherheitOk: sendesicherheitOk,
+            CatVerbunden: CatVerbunden,
+            EchtePttFreigegeben: SendemotorEchtePttFreigegeben,
+            AudioAusgangVorhanden: AusgewaehlterAudioAusgang is not null,
+            AudioEingangVorhanden: AusgewaehlterAudioEingang is not null,
+            AudioEingangAktiv: AudioEingangAktiv,
+            LiveRxAktiv: LiveZweiFskRxAktiv,
+            KanalPruefungAktiv: KanalFreiPruefungAktiv,
+            HorchfensterAktiv: Fb1HorchfensterAktiv,
+            SendeauftragVorhanden: Sendewarteschlange.Count > 0));
+    }
+
     [RelayCommand]
     private void PruefeBetriebsstart()
     {
@@ -251,7 +276,7 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         // A warning status still allows the trial run; it is only logged.
-        if (freigabe.Status == BetriebsStartStatus.LaeuftMitWarnung)
+        if (freigabe.Status == BetriebsStartStatus.Warnung)
         {
             FuegeDiagnoseHinzu("Probelauf", "Warnung", freigabe.Meldung);
         }
@@ -308,7 +333,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 await LeseCatStatusInternAsync();
             }
 
-            var catStatus = bewertung.Bereitschaft == BetriebsProbelaufBereitschaft.Echt ? "OK" : "Simulation";
+            var catStatus = bewertung.Bereitschaft == BetriebsProbelaufBereitschaft.Bereit ? "OK" : "Simulation";
             var catMeldung = CatVerbunden
                 ? bewertung.Meldung
                 : "CAT ist nicht verbunden; der Probelauf nutzt simulierte PTT.";
@@ -457,16 +482,16 @@ public partial class MainWindowViewModel : ViewModelBase
                 var chunk = chunks[i];
                 _sequenz++;
                 var paket = new FunkbrueckePaket(
-                    version: 1,
-                    typ: PaketTyp.DateiChunk,
-                    prioritaet: PaketPrioritaet.Routine,
-                    sequenznummer: (ushort)Math.Clamp(_sequenz, 0, ushort.MaxValue),
-                    quelle: EigenesRufzeichen,
-                    ziel: LeitstationRufzeichen,
-                    zeitstempel: DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
-                    ackAnfordern: true,
-                    nutzlast: DateiTransferCodec.KodiereNutzlast(chunk),
-                    pruefsumme: "");
+                    Version: 1,
+                    Typ: PaketTyp.DateiChunk,
+                    Prioritaet: PaketPrioritaet.Routine,
+                    Sequenznummer: (ushort)Math.Clamp(_sequenz, 0, ushort.MaxValue),
+                    Absender: EigenesRufzeichen,
+                    Empfaenger: LeitstationRufzeichen,
+                    ZeitstempelUnix: DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
+                    AckErforderlich: true,
+                    Nutzlast: DateiTransferCodec.KodiereNutzlast(chunk),
+                    PaketId: "");
                 var kodiert = FunkbrueckePaketCodec.Kodiere(paket);
                 Sendewarteschlange.Insert(0, new SendeAuftrag(
                     "Datei",

@@ -55,9 +55,9 @@ public partial class MainWindowViewModel : ViewModelBase
                 Prioritaet: PaketPrioritaet.Routine,
                 Sequenznummer: (ushort)Math.Clamp(_sequenz, 0, 65535),
                 Absender: EigenesRufzeichen,
-                Ziel: ziel,
+                Empfaenger: ziel,
                 ZeitstempelUnix: DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
-                MussQuittiert: true,
+                AckErforderlich: true,
                 Nutzlast: DateiTransferCodec.KodiereNutzlast(chunk));
             var rahmen = FunkbrueckePaketCodec.Kodiere(paket);
             Sendewarteschlange.Insert(0, new SendeAuftrag(

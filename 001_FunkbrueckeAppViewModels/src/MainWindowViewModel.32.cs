@@ -91,7 +91,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // id. This keeps files with the same name in a stable order. The result is put into an
         // array before the bound collection is filled.
         foreach (MeshDateiArbeitsZeile zeile in zeilen.Values
-                     .Where(zeile => MeshDateiArbeitsFilterPasst(zeile, filter))
+                     .Where(zeile => PasstMeshDateiArbeitsZeileZuFilter(zeile, filter))
                      .OrderBy(MeldungAktionRang)
                      .ThenBy(zeile => $"{zeile.Dateiname} {zeile.DateiId}", StringComparer.OrdinalIgnoreCase)
                      .ToArray())
@@ -115,6 +115,28 @@ public partial class MainWindowViewModel : ViewModelBase
         AktualisiereMeshDateiWiederanlaufStatus(uebersichten);
         AktualisiereMeshDateiDetails(AusgewaehlteMeshDateiArbeitsZeile?.DateiId);
         AktualisiereFeldtestKurzstart();
+    }
+
+    /// <summary>
+    /// Sort rank of a work row: failures and resume cases first, then NACK work, then open
+    /// deliveries, and delivered files last.
+    /// </summary>
+    private static int MeldungAktionRang(MeshDateiArbeitsZeile zeile)
+    {
+        if (zeile.Status.Contains("Fehler", StringComparison.OrdinalIgnoreCase)
+            || zeile.Status.Contains("fehlgeschlagen", StringComparison.OrdinalIgnoreCase)
+            || zeile.Aktion.Contains("Resume", StringComparison.OrdinalIgnoreCase))
+        {
+            return 0;
+        }
+
+        if (zeile.Status.Contains("NACK", StringComparison.OrdinalIgnoreCase)
+            || zeile.Aktion.Contains("NACK", StringComparison.OrdinalIgnoreCase))
+        {
+            return 1;
+        }
+
+        return IstMeshDateiArbeitsZeileErledigt(zeile) ? 3 : 2;
     }
 
     private void AktualisiereMeshDateiWiederanlaufStatus(

@@ -38,7 +38,7 @@ public partial class MainWindowViewModel : ViewModelBase
             // for both success and failure.
             ergebnis = new Fb2lWebKartenSendeErgebnis(
                 Erfolgreich: false,
-                HttpStatus: 0,
+                Statuscode: 0,
                 Meldung: "FB2L-Webkarte nicht gesendet: " + ausnahme.Message);
         }
 
@@ -238,7 +238,7 @@ public partial class MainWindowViewModel : ViewModelBase
             MeshAusgangskorb.Add(new MeshAusgangskorbZeile(
                 PaketId: eintrag.PaketId,
                 Ziel: eintrag.ZielRufzeichen,
-                Hop: eintrag.LetzterNaechsterHop,
+                NaechsterHop: eintrag.LetzterNaechsterHop,
                 Status: eintrag.Status,
                 Versuche: $"{eintrag.Sendeversuche}/{eintrag.MaximaleSendeversuche}",
                 NaechsterVersuch: FormatiereNaechstenMeshVersuch(eintrag, jetzt),
@@ -458,15 +458,15 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         return new StationsProfil(
             Rufzeichen: EigenesRufzeichen,
-            Name: OperatorName.Trim(),
-            StandortQth: StationsQth.Trim(),
+            OperatorName: OperatorName.Trim(),
+            Standort: StationsQth.Trim(),
             Locator: StationsProfilPruefung.NormalisiereLocator(StationsLocator),
-            Trx: StationsTrxBeschreibung.Trim(),
-            Audio: AusgewaehlterAudioEingang is null && AusgewaehlterAudioAusgang is null
+            GeraeteProfil: StationsTrxBeschreibung.Trim(),
+            AudioProfil: AusgewaehlterAudioEingang is null && AusgewaehlterAudioAusgang is null
                 ? "Audio offen"
                 : $"Eingang {AusgewaehlterAudioEingang?.AnzeigeName ?? "offen"}, Ausgang {AusgewaehlterAudioAusgang?.AnzeigeName ?? "offen"}",
-            Antenne: StationsAntenneBeschreibung.Trim(),
-            OeffentlichSichtbar: true,
+            AntennenProfil: StationsAntenneBeschreibung.Trim(),
+            AutomatischeKennungAktiv: true,
             Zusatzangaben: StationsZusatzangaben.Trim());
     }
 
@@ -747,23 +747,23 @@ public partial class MainWindowViewModel : ViewModelBase
             : ProfilName.Trim();
         ProfilName = profilName;
         return new FunkbrueckeProfil(
-            Schema: 1,
-            Name: profilName,
-            Rufzeichen: EigenesRufzeichen,
-            Leitstation: LeitstationRufzeichen,
+            SchemaVersion: 1,
+            ProfilName: profilName,
+            EigenesRufzeichen: EigenesRufzeichen,
+            LeitstationRufzeichen: LeitstationRufzeichen,
             CatPort: AusgewaehlterCatPort,
             CatBaudrate: AusgewaehlteBaudrate,
-            Frequenz: FrequenzEingabe,
+            FrequenzEingabe: FrequenzEingabe,
             SendeleistungWatt: SendeleistungWatt,
-            MaximalLeistungWatt: MaximaleProfilLeistungWatt,
+            MaximaleProfilLeistungWatt: MaximaleProfilLeistungWatt,
             MaximaleSendezeitSekunden: MaximaleSendezeitSekunden,
             PttSperreBeiWarnung: PttSperreBeiWarnung,
             FrequenzwarnungAktiv: FrequenzwarnungAktiv,
             AudioProfilPruefungAktiv: AudioProfilPruefungAktiv,
-            AudioEingangIndex: AusgewaehlterAudioEingang?.Nummer,
-            AudioAusgangIndex: AusgewaehlterAudioAusgang?.Nummer,
+            AudioEingangNummer: AusgewaehlterAudioEingang?.Nummer,
+            AudioAusgangNummer: AusgewaehlterAudioAusgang?.Nummer,
             AudioGain: AudioGain,
-            WasserfallGain: WasserfallAnzeigeGain,
+            WasserfallAnzeigeGain: WasserfallAnzeigeGain,
             AudioAgcAktiv: AudioAgcAktiv,
             LiveZweiFskRxAktiv: LiveZweiFskRxAktiv,
             LiveRxPufferSekunden: LiveRxPufferSekunden,
@@ -785,12 +785,12 @@ public partial class MainWindowViewModel : ViewModelBase
             MeshAusgangskorbMaximaleSendeversuche: MeshAusgangskorbMaximaleSendeversuche,
             Fb2Betriebsprofil: ErmittleFb2Betriebsprofil(),
             OperatorName: OperatorName.Trim(),
-            Locator: StationsProfilPruefung.NormalisiereLocator(StationsLocator),
-            StandortQth: StationsQth.Trim(),
-            TrxBeschreibung: string.IsNullOrWhiteSpace(StationsTrxBeschreibung)
+            StationsLocator: StationsProfilPruefung.NormalisiereLocator(StationsLocator),
+            StationsStandortQth: StationsQth.Trim(),
+            StationsTrxBeschreibung: string.IsNullOrWhiteSpace(StationsTrxBeschreibung)
                 ? "Yaesu FT-991A"
                 : StationsTrxBeschreibung.Trim(),
-            AntenneBeschreibung: StationsAntenneBeschreibung.Trim(),
-            Zusatzangaben: StationsZusatzangaben.Trim());
+            StationsAntennenBeschreibung: StationsAntenneBeschreibung.Trim(),
+            StationsZusatzangaben: StationsZusatzangaben.Trim());
     }
 }

@@ -617,8 +617,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
         StationsAbnahmeMeldung = meldung + " " + ergebnis.Meldung;
         int sperren = ergebnis.Eintraege.Count(eintrag => eintrag.Status == StationsAbnahmeStatus.Sperre);
-        // Approval-required entries count as warnings on the tile, not as locks.
-        int warnungen = ergebnis.Eintraege.Count(eintrag => eintrag.Status is StationsAbnahmeStatus.Warnung or StationsAbnahmeStatus.FreigabePflicht);
+        int warnungen = ergebnis.Eintraege.Count(eintrag => eintrag.Status == StationsAbnahmeStatus.Warnung);
         AktualisiereStatusKachel("Abnahme", StationsAbnahmeStatusKurztext(ergebnis.Gesamtstatus), $"{warnungen} Warn · {sperren} Sperre");
         return ergebnis;
     }

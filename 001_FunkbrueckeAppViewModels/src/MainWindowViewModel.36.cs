@@ -560,7 +560,7 @@ public partial class MainWindowViewModel : ViewModelBase
         if (!AudioEingangAktiv)
         {
             var meldung = FunkbrueckeFeldtestDiagnose.ErzeugeKurzmeldung(
-                FeldtestDiagnoseStoerung.AudioNichtVerbunden,
+                FeldtestDiagnoseStoerung.KanalNichtPruefbar,
                 "");
             Fb1HorchfensterStatus = meldung;
             return new KanalPruefungErgebnis(false, meldung);
@@ -593,7 +593,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var suchschrittHz = RxFrequenzSuchschrittHz;
         var demodulation = await Task.Run(() => _modem
             .DemoduliereFb1RahmenMitTaktsuche(buffer, baudrate, markHz, spaceHz, 48000,
-                suchbereichHz: suchbereichHz, suchschrittHz: suchschrittHz));
+                frequenzSuchbereichHz: suchbereichHz, frequenzSchrittHz: suchschrittHz));
 
         // A failed FB1 decode still gets a chance as an FB2 or FB2L signal from the decoded text;
         // only if that also finds nothing is the channel reported free. The RX level alone never

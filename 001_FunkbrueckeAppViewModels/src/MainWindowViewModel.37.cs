@@ -31,7 +31,7 @@ public partial class MainWindowViewModel : ViewModelBase
             var meldung = eigene
                 ? $"FB2-/FB2L-Horchfenster frei: eigene FB2L-Bake Sequenz {fb2lBake.Sequenznummer} ignoriert."
                 : FunkbrueckeFeldtestDiagnose.ErzeugeKurzmeldung(
-                    FeldtestDiagnoseStoerung.Keine,
+                    FeldtestDiagnoseStoerung.KanalBelegt,
                     $"FB2L-Bake Sequenz {fb2lBake.Sequenznummer} von {fb2lBake.Rufzeichen} gehört.");
             Fb1HorchfensterStatus = meldung;
             ergebnis = new KanalPruefungErgebnis(eigene, meldung);
@@ -51,7 +51,7 @@ public partial class MainWindowViewModel : ViewModelBase
             var meldung = eigenesEcho
                 ? $"FB2-/FB2L-Horchfenster frei: eigenes FB2-Echo Sequenz {rahmen.Kopf.Sequenznummer} ignoriert."
                 : FunkbrueckeFeldtestDiagnose.ErzeugeKurzmeldung(
-                    FeldtestDiagnoseStoerung.Keine,
+                    FeldtestDiagnoseStoerung.KanalBelegt,
                     $"FB2-Rahmen Sequenz {rahmen.Kopf.Sequenznummer} von {rahmen.Kopf.Absender} gehört.");
             Fb1HorchfensterStatus = meldung;
             ergebnis = new KanalPruefungErgebnis(eigenesEcho, meldung);
@@ -116,7 +116,7 @@ public partial class MainWindowViewModel : ViewModelBase
             probleme.Add(fb2AuftragBewertung.Detail);
         }
 
-        if (fb2Praxisstart is not null && fb2Praxisstart.PraxisstartStufe != Fb2DirektPraxisstartStufe.Bereit)
+        if (fb2Praxisstart is not null && fb2Praxisstart.PraxisstartStufe != Fb2DirektPraxisstartStufe.AutomatikBereit)
         {
             probleme.Add($"Praxisstart: {fb2Praxisstart.Kurzstatus}; {fb2Praxisstart.NaechsteAktion}");
         }

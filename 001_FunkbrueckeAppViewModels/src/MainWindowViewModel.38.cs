@@ -20,16 +20,16 @@ public partial class MainWindowViewModel : ViewModelBase
     private Funkbruecke.Core.Kern.FunkbrueckePaket ErzeugeChatPaket(string text, string empfaenger)
     {
         return new Funkbruecke.Core.Kern.FunkbrueckePaket(
-            ProtokollVersion: 1,
+            Version: 1,
             Typ: PaketTyp.Chat,
             Prioritaet: PaketPrioritaet.Routine,
-            Sequenz: (ushort)Math.Clamp(_sequenz, 0, ushort.MaxValue),
-            Quelle: EigenesRufzeichen,
-            Ziel: empfaenger,
+            Sequenznummer: (ushort)Math.Clamp(_sequenz, 0, ushort.MaxValue),
+            Absender: EigenesRufzeichen,
+            Empfaenger: empfaenger,
             ZeitstempelUnix: DateTimeOffset.UtcNow.ToUnixTimeSeconds(),
-            Quittungspflichtig: true,
-            Daten: text,
-            Signatur: string.Empty);
+            AckErforderlich: true,
+            Nutzlast: text,
+            PaketId: string.Empty);
     }
 
     /// <summary>
@@ -122,12 +122,12 @@ public partial class MainWindowViewModel : ViewModelBase
     private Fb2AudioIoPfadLage ErzeugeFb2AudioIoPfadLage()
     {
         return new Fb2AudioIoPfadLage(
-            eingangGewaehlt: AusgewaehlterAudioEingang is not null,
-            ausgangGewaehlt: AusgewaehlterAudioAusgang is not null,
-            eingangAktiv: AudioEingangAktiv,
-            ausgangBereit: AusgewaehlterAudioAusgang is not null,
-            rxAktiv: Fb2DauerRxAktiv,
-            abtastrateHz: 48000);
+            AudioEingangGewaehlt: AusgewaehlterAudioEingang is not null,
+            AudioAusgangGewaehlt: AusgewaehlterAudioAusgang is not null,
+            AudioEingangAktiv: AudioEingangAktiv,
+            AudioAusgangBereit: AusgewaehlterAudioAusgang is not null,
+            DauerRxAktiv: Fb2DauerRxAktiv,
+            Abtastrate: 48000);
     }
 
     /// <summary>
@@ -235,7 +235,7 @@ public partial class MainWindowViewModel : ViewModelBase
             : "Audioeingang und FB2-Dauer-RX aktivieren, bevor die nächste Automatiksendung freigegeben wird.";
 
         FuegeFb2LiveEreignisHinzu(
-            titel: "RX nach TX",
+            quelle: "RX nach TX",
             status: bereitFuerRxNachTx ? "bereit" : "prüfen",
             detail: EinfachRxDetail);
         // The channel status and the automatic sequence are refreshed after the texts are set, so
@@ -271,7 +271,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // not succeed.
         if (Fb2DauerRxAktiv)
         {
-            PlaneFb2DauerRxAuswertung(sofortDurchlauf: true);
+            PlaneFb2DauerRxAuswertung(erzwinge: true);
         }
     }
 

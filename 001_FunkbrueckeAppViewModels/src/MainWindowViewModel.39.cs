@@ -477,7 +477,7 @@ public partial class MainWindowViewModel : ViewModelBase
   {
     switch (_einfachFb2QsoBedienphase)
     {
-      case Fb2EinfachQsoBedienphase.EigeneNachrichtBereit:
+      case Fb2EinfachQsoBedienphase.NachrichtVorbereiten:
         if (primaer)
         {
           SendeNachricht();
@@ -488,7 +488,7 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         break;
-      case Fb2EinfachQsoBedienphase.NachrichtAnZielBereit:
+      case Fb2EinfachQsoBedienphase.Sendebereit:
         if (primaer)
         {
           // The primary button does not transmit directly. It prepares reception and the channel,
@@ -503,7 +503,7 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         break;
-      case Fb2EinfachQsoBedienphase.SendeVorbereitung:
+      case Fb2EinfachQsoBedienphase.Sendet:
         if (primaer)
         {
           EinfachFb2QsoEinfachNaechsteAktion = "Sendung läuft bereits; PTT-Aus und Rückkehr zum Empfang abwarten.";
@@ -516,7 +516,7 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         break;
-      case Fb2EinfachQsoBedienphase.EmpfangLaeuft:
+      case Fb2EinfachQsoBedienphase.WartetAufAntwort:
         if (primaer)
         {
           StarteEinfachFb2Rx();
@@ -552,7 +552,7 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         break;
-      case Fb2EinfachQsoBedienphase.AntwortAngekommen:
+      case Fb2EinfachQsoBedienphase.Bestaetigt:
         if (primaer)
         {
           ZeigeEinfachFb2Texthinweis("QSO abgeschlossen. Nächste Nachricht im Textfeld schreiben und Zielstation prüfen.");
@@ -563,7 +563,7 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         break;
-      case Fb2EinfachQsoBedienphase.Wiederholung:
+      case Fb2EinfachQsoBedienphase.Wiederholen:
         if (primaer)
         {
           BereiteFb2DirektWiederholungVor();
@@ -575,7 +575,7 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         break;
-      case Fb2EinfachQsoBedienphase.WiederholungAckOffen:
+      case Fb2EinfachQsoBedienphase.Beobachten:
         if (primaer)
         {
           StarteEinfachFb2Rx();
@@ -586,7 +586,7 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         break;
-      case Fb2EinfachQsoBedienphase.AckVerloren:
+      case Fb2EinfachQsoBedienphase.Fehler:
         if (primaer)
         {
           PruefeFb2DirektFehlerfaelle();

@@ -269,21 +269,21 @@ public partial class MainWindowViewModel : ViewModelBase
         // whether the retry time has passed. The channel and hardware fields are fixed to passing
         // values so they cannot block this stage.
         var sendebewertung = Fb2DirektSendeautomatikPruefung.Bewerte(new Fb2DirektSendeautomatikLage(
-            Faellig: kandidat.HasValue,
-            AutomatikPruefungLaeuft: _automatischeSendemotorPruefungLaeuft,
-            StartarbeitenLaufen: _startNachladungLaeuft,
+            HatFaelligenAuftrag: kandidat.HasValue,
+            PruefungLaeuft: _automatischeSendemotorPruefungLaeuft,
+            StartNachladungLaeuft: _startNachladungLaeuft,
             SendemotorLaeuft: _sendemotorLaeuftIntern || SendemotorLaeuft,
             BetriebsProbelaufLaeuft: _betriebsProbelaufLaeuftIntern,
             PttAktiv: PttAktiv,
             CatBeschaeftigt: CatBeschaeftigt,
-            ErneuerungNochNichtFaellig: !erzwinge && jetzt < _naechsterAutomatischerSendeversuch,
-            AktiverSendewunsch: true,
-            QsyHinweisBestaethigt: true,
-            Fb1HorchfensterBereit: true,
-            PttSicherheitsfreigabeAktiv: true,
-            VerbleibendeFb1Wartezeit: 0,
-            HardwareSendesicherheitFrei: true,
-            HardwareSendesicherheitDetail: ""));
+            Gedrosselt: !erzwinge && jetzt < _naechsterAutomatischerSendeversuch,
+            AudioAusgangVorhanden: true,
+            AudioEingangAktiv: true,
+            KanalFreiPruefungAktiv: true,
+            Fb1HorchfensterAktiv: true,
+            Fb1HorchfensterRestSekunden: 0,
+            SendesicherheitOk: true,
+            Sendesicherheitswarnung: ""));
         if (!sendebewertung.DarfStarten)
         {
             UebernehmeSendeautomatikBewertung(sendebewertung, jetzt, erzwinge);
@@ -310,21 +310,21 @@ public partial class MainWindowViewModel : ViewModelBase
         // audio output, audio input, the channel-free check, the listening window, the pre-TX wait
         // and the hardware result.
         var bereitschaft = Fb2DirektSendeautomatikPruefung.Bewerte(new Fb2DirektSendeautomatikLage(
-            Faellig: true,
-            AutomatikPruefungLaeuft: false,
-            StartarbeitenLaufen: false,
+            HatFaelligenAuftrag: true,
+            PruefungLaeuft: false,
+            StartNachladungLaeuft: false,
             SendemotorLaeuft: false,
             BetriebsProbelaufLaeuft: false,
             PttAktiv: PttAktiv,
             CatBeschaeftigt: CatBeschaeftigt,
-            ErneuerungNochNichtFaellig: false,
-            AktiverSendewunsch: !(AusgewaehlterAudioAusgang is null),
-            QsyHinweisBestaethigt: AudioEingangAktiv,
-            Fb1HorchfensterBereit: KanalFreiPruefungAktiv,
-            PttSicherheitsfreigabeAktiv: Fb1HorchfensterAktiv,
-            VerbleibendeFb1Wartezeit: vorTxWartezeit,
-            HardwareSendesicherheitFrei: hardwareFrei,
-            HardwareSendesicherheitDetail: hardwareDetail));
+            Gedrosselt: false,
+            AudioAusgangVorhanden: !(AusgewaehlterAudioAusgang is null),
+            AudioEingangAktiv: AudioEingangAktiv,
+            KanalFreiPruefungAktiv: KanalFreiPruefungAktiv,
+            Fb1HorchfensterAktiv: Fb1HorchfensterAktiv,
+            Fb1HorchfensterRestSekunden: vorTxWartezeit,
+            SendesicherheitOk: hardwareFrei,
+            Sendesicherheitswarnung: hardwareDetail));
         if (!bereitschaft.DarfStarten)
         {
             // A readiness block is always shown, unlike a scheduling block, so the user sees why a
@@ -340,8 +340,8 @@ public partial class MainWindowViewModel : ViewModelBase
         var auftrag = Sendewarteschlange[kandidat.Value];
         if (IstFb2Sendeauftrag(auftrag))
         {
-            var praxisBetriebsbereitschaft = BewerteFb2DirektPraxisstart(auftrag.Ziel, ErmittlePruefbareFrequenz(), berichtSchreiben: true);
-            if (praxisBetriebsbereitschaft.PraxisstartStufe != Fb2DirektPraxisstartStufe.BetriebsbereitFuerProbelauf)
+            var praxisBetriebsbereitschaft = BewerteFb2DirektPraxisstart(auftrag.Ziel, ErmittlePruefbareFrequenz(), hatSendetextOderAuftrag: true);
+            if (praxisBetriebsbereitschaft.PraxisstartStufe != Fb2DirektPraxisstartStufe.AutomatikBereit)
             {
                 SendemotorStatus = $"Sendeautomatik wartet: {praxisBetriebsbereitschaft.Kurzstatus}.";
                 SendeplanStatus = $"Zurückgestellt: {auftrag.Typ} an {auftrag.Ziel} · {praxisBetriebsbereitschaft.Kurzstatus}.";
@@ -385,20 +385,20 @@ public partial class MainWindowViewModel : ViewModelBase
             AudioEingangAktiv: AudioEingangAktiv,
             DauerRxAktiv: Fb2DauerRxAktiv,
             KanalFreiPruefungAktiv: KanalFreiPruefungAktiv,
-            FensterAktiv: Fb1HorchfensterAktiv,
-            Faellig: fb2Faellig,
-            AckFaellig: ackFaellig,
-            TimeoutOffen: _fb2DirektOffeneAuftraege.Count > 0,
-            FrischeTimeoutIndikation: timeoutEntgegen,
-            OberflaecheTxArbeitLaeuft: _sendemotorLaeuftIntern || SendemotorLaeuft,
-            OberflaecheTxObergrenzeHartAktiv: PttAktiv,
+            FbHorchfensterAktiv: Fb1HorchfensterAktiv,
+            HatFaelligenAuftrag: fb2Faellig,
+            HatAntwortAuftrag: ackFaellig,
+            HatOffenesQso: _fb2DirektOffeneAuftraege.Count > 0,
+            HatTimeoutFaelligeWiederholung: timeoutEntgegen,
+            SendemotorLaeuft: _sendemotorLaeuftIntern || SendemotorLaeuft,
+            PttAktiv: PttAktiv,
             CatBeschaeftigt: CatBeschaeftigt,
             AudioAusgangVorhanden: AusgewaehlterAudioAusgang is not null));
         EinfachFb2SendemotorPraxisStatus = ablauf.Status;
         EinfachFb2SendemotorPraxisDetail = $"{ablauf.Detail} {ablauf.NaechsteAktion} Auslöser: {grund}.";
-        if (ablauf.Phase is Fb2DirektAutomatikPhase.RxLaeuft
-            or Fb2DirektAutomatikPhase.WartetAufFb2AckZeitfenster
-            or Fb2DirektAutomatikPhase.WartetAufTimeoutZeitfenster)
+        if (ablauf.Phase is Fb2DirektAutomatikPhase.EmpfangAktiv
+            or Fb2DirektAutomatikPhase.WartetAufAntwort
+            or Fb2DirektAutomatikPhase.WiederholungFaellig)
             EinfachFb2QsoEinfachNaechsteAktion = ablauf.NaechsteAktion;
     }
 
@@ -417,10 +417,10 @@ public partial class MainWindowViewModel : ViewModelBase
         // display. Any other block, or a call with statusImmerAnzeigen, is shown.
         var wartestatusAnzeigen = statusImmerAnzeigen
                                   || bewertung.Blockade is not (
-                                      Fb2DirektSendeautomatikBlockade.KeinAuftragFaellig
-                                      or Fb2DirektSendeautomatikBlockade.AutomatikPruefungLaeuft
+                                      Fb2DirektSendeautomatikBlockade.KeinAuftrag
+                                      or Fb2DirektSendeautomatikBlockade.PruefungLaeuft
                                       or Fb2DirektSendeautomatikBlockade.CatBeschaeftigt
-                                      or Fb2DirektSendeautomatikBlockade.ErneuerungNochNichtFaellig);
+                                      or Fb2DirektSendeautomatikBlockade.Gedrosselt);
         if (!wartestatusAnzeigen) return;
 
         SendemotorStatus = bewertung.Status;
@@ -429,8 +429,7 @@ public partial class MainWindowViewModel : ViewModelBase
         {
             FuegeDiagnoseHinzu(
                 "Sendeautomatik",
-                bewertung.Blockade is Fb2DirektSendeautomatikBlockade.HardwareSendesicherheitNichtFrei
-                    or Fb2DirektSendeautomatikBlockade.SicherheitsabschaltungAktiv
+                bewertung.Blockade is Fb2DirektSendeautomatikBlockade.Sendesicherheit
                     ? "Sperre"
                     : "Wartet",
                 bewertung.Status);
@@ -518,7 +517,7 @@ public partial class MainWindowViewModel : ViewModelBase
             {
                 LadeMeshTabelleBeimStart();
                 LadeMeshKartenDatenBeimStart();
-                AktualisiereLokalesMeshStationsProfil(DateTimeOffset.UtcNow, berichtSchreiben: false);
+                AktualisiereLokalesMeshStationsProfil(DateTimeOffset.UtcNow, speichern: false);
                 MeshStatus = "Mesh-Speicher leicht geladen; Routen und Datei-/Ausgangskorbdetails werden bei Bedarf aktualisiert.";
                 DateiSendePufferStatus = "Datei-Sendepuffer wird nicht mehr beim Programmstart rekonstruiert, damit die Oberfläche sofort bedienbar bleibt.";
                 MeshAusgangskorbStatus = "Mesh-Ausgangskorb wird bei Bedarf geladen; automatische Wiederholungen starten erst nach der Bedienprüfung.";
@@ -535,7 +534,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 AktualisiereEinfachQsoLage();
                 AktualisiereEinfachModusPlanVorschau();
                 AktualisiereEinfachHauptfluss();
-                SetzeFb2ZweiFensterAbnahme();
+                SetzeFb2ZweiFensterAbnahme(0);
                 AktualisiereFb2LiveRxPraxisstatus("Startnachladung");
                 AktualisiereFb2ZweiStationenLivePraxis("Startnachladung");
                 AktualisiereFb2MvpBetriebsfreigabe();

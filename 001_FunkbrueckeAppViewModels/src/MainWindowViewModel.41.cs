@@ -21,7 +21,7 @@ public partial class MainWindowViewModel : ViewModelBase
             eintrag.NachbarRufzeichen.Equals(ziel, StringComparison.OrdinalIgnoreCase));
         // The neighbour table is keyed by the normalised call sign. A lookup with the raw string
         // could miss entries.
-        _fb2NachbarModi.TryGetValue(NormalisiereRufzeichen(ziel), out var stand);
+        _fb2NachbarModi.TryGetValue(NormalisiereRufzeichen(ziel, string.Empty), out var stand);
 
         // The live link measurement is used first, then the stored neighbour state. If neither
         // exists, fixed defaults apply: 85 % reliability, 5 % loss and 0 ms ACK time.
@@ -67,6 +67,28 @@ public partial class MainWindowViewModel : ViewModelBase
             : Fb2LaborModi.FirstOrDefault(eintrag => eintrag.Modus == auswahl.Definition.Modus));
         EinfachFb2ModusPraxisStatus = ErzeugeEinfachFb2ModusPraxisStatus(passendeZeile);
         EinfachFb2ModusPraxisDetail = ErzeugeEinfachFb2ModusPraxisDetail(passendeZeile);
+    }
+
+    /// <summary>
+    /// Short practice limit of the chosen simple-view mode: name, raw bitrate and estimated signal
+    /// width, or a lock note when no FB2 audio mode fits the profile.
+    /// </summary>
+    private static string ErzeugeEinfachFb2ModusPraxisStatus(Fb2LaborModusZeile? zeile)
+        => zeile is null
+            ? "Praxisgrenze: kein FB2-Audiomodus passt zu Profil und Strategie."
+            : $"Praxisgrenze: {zeile.Definition.AnzeigeName}, {zeile.Definition.RohbitrateBitProSekunde:N0} bit/s, ca. {zeile.Definition.GeschaetzteBandbreiteHz:N0} Hz ({zeile.Status}).";
+
+    /// <summary>
+    /// Lists every lab mode with bitrate and signal width so the chosen mode can be compared with
+    /// the others; the chosen row is marked.
+    /// </summary>
+    private string ErzeugeEinfachFb2ModusPraxisDetail(Fb2LaborModusZeile? zeile)
+    {
+        var modi = string.Join(", ", Fb2LaborModi.Select(eintrag =>
+            $"{(eintrag.Modus == zeile?.Modus ? "→ " : string.Empty)}{eintrag.Definition.Kurzname} {eintrag.Definition.RohbitrateBitProSekunde:N0} bit/s/{eintrag.Definition.GeschaetzteBandbreiteHz:N0} Hz"));
+        return string.IsNullOrEmpty(modi)
+            ? "Keine FB2-Audiomodi in der Oberfläche verfügbar."
+            : $"Verfügbare FB2-Audiomodi: {modi}.";
     }
 
     /// <summary>
@@ -140,7 +162,7 @@ public partial class MainWindowViewModel : ViewModelBase
                     EigenesRufzeichen,
                     fb2Produktivpaket.Kopf.Empfaenger,
                     plan.Definition.Modus,
-                    _fb2NachbarModi.TryGetValue(NormalisiereRufzeichen(fb2Produktivpaket.Kopf.Empfaenger), out var nachbarnachweis) ? nachbarnachweis : null,
+                    _fb2NachbarModi.TryGetValue(NormalisiereRufzeichen(fb2Produktivpaket.Kopf.Empfaenger, string.Empty), out var nachbarnachweis) ? nachbarnachweis : null,
                     _fb2StationsProduktivNachweise,
                     _fb2ProduktivNachweise)).Kurztext
             : "";
@@ -299,12 +321,12 @@ public partial class MainWindowViewModel : ViewModelBase
         string grund,
         Fb2Rahmen? vorbereiteterSteuerRahmen = null)
     {
-        var steuerTyp = art == Fb2MvpRueckmeldungArt.Ok ? "ACK" : "NACK";
-        var anzeigeTyp = art == Fb2MvpRueckmeldungArt.Ok ? "OK" : "Wiederholen";
+        var steuerTyp = art == Fb2MvpRueckmeldungArt.Ack ? "ACK" : "NACK";
+        var anzeigeTyp = art == Fb2MvpRueckmeldungArt.Ack ? "OK" : "Wiederholen";
         // The check looks for the opposite reply type. Before an OK is queued it searches for a
         // pending FB2-NACK, and before a Wiederholen for a pending FB2-ACK, so one sequence never
         // holds both answers at once.
-        var auftragsTyp = art == Fb2MvpRueckmeldungArt.Ok ? "FB2-NACK" : "FB2-ACK";
+        var auftragsTyp = art == Fb2MvpRueckmeldungArt.Ack ? "FB2-NACK" : "FB2-ACK";
         if (FindeFb2AntwortAuftrag(paketRahmen, auftragsTyp) is not null)
         {
             EinfachFb2AntwortStatus = $"FB2-Antwort: {anzeigeTyp} für Sequenz {paketRahmen.Kopf.Sequenznummer} nicht vorbereitet - Gegenantwort liegt bereits bereit.";
@@ -370,7 +392,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // it is not answerable; the FB2 check returns false without messages when no frame exists.
         if (PruefeEinfachFb2AntwortMoeglich("OK", out var fb2Paket) && fb2Paket is not null)
         {
-            if (BereiteFb2RueckmeldungFuerRahmen(fb2Paket, Fb2MvpRueckmeldungArt.Ok, "OK"))
+            if (BereiteFb2RueckmeldungFuerRahmen(fb2Paket, Fb2MvpRueckmeldungArt.Ack, "OK"))
             {
                 EinfachAntwortStatus = $"Antwort: OK für Sequenz {fb2Paket.Kopf.Sequenznummer} an {fb2Paket.Kopf.Absender} vorbereitet.";
                 EinfachAntwortNaechsteAktion = "OK-Antwort liegt in der Warteschlange; die Sendeautomatik übernimmt nach freiem Kanal.";
@@ -510,12 +532,12 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         // The status checks run in priority order: a received NACK, then a queued repeat with no
         // deadline (MaxValue), then repeats already sent, then a pending timeout.
-        if (eintrag.Status == ArqSendeStatus.NackErhalten)
+        if (eintrag.Status == ArqSendeStatus.Nack)
         {
             return $"Wiederholung: Wiederholen empfangen; die nächste Wiederholung {eintrag.Wiederholungen + 1}/{eintrag.MaximaleWiederholungen} wird vorbereitet.";
         }
 
-        if (eintrag.Status == ArqSendeStatus.Wartend && eintrag.NaechstePruefung == DateTimeOffset.MaxValue)
+        if (eintrag.Status == ArqSendeStatus.Wartet && eintrag.NaechstePruefung == DateTimeOffset.MaxValue)
         {
             return $"Wiederholung: {eintrag.Wiederholungen}/{eintrag.MaximaleWiederholungen} vorbereitet; Sendeautomatik übernimmt nach Kanalprüfung.";
         }

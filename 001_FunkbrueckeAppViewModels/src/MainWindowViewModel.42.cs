@@ -325,7 +325,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // from probeDefinition.
         var sendeModus = Fb2BetriebsprofilKatalog.BegrenzeModus(ErmittleFb2Betriebsprofil(), bakeModus);
         var sendeDefinition = Fb2ModusKatalog.Hole(sendeModus);
-        var probeRahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Paket, sendeModus, sequenz, EigenesRufzeichen, nachbar, Encoding.UTF8.GetBytes(anfrageText));
+        var probeRahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Steuerung, sendeModus, sequenz, EigenesRufzeichen, nachbar, Encoding.UTF8.GetBytes(anfrageText));
         var kompressionsHinweis = FormatiereKompressionsHinweis(probeRahmen);
         var probeDefinition = Fb2ModusKatalog.Hole(bakeModus);
         Sendewarteschlange.Add(new SendeAuftrag(
@@ -405,7 +405,7 @@ public partial class MainWindowViewModel : ViewModelBase
             HoechsterGemeinsamerModus = Fb2ModusKatalog.SchnellsterGemeinsamerModus(entscheidung.HoechsterGemeinsamerModus, schnellsterErlaubterModus),
         };
         var text = ErzeugeFb2NachbarModusProbeText(entscheidung, antwort);
-        var rahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Paket, probeModus, sequenz, EigenesRufzeichen, ziel, Encoding.UTF8.GetBytes(text));
+        var rahmen = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Steuerung, probeModus, sequenz, EigenesRufzeichen, ziel, Encoding.UTF8.GetBytes(text));
         var kompressionsHinweis = FormatiereKompressionsHinweis(rahmen);
         var auftrag = new SendeAuftrag(
             typ,
@@ -433,7 +433,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
     private string ErzeugeFb2NachbarModusProbeText(Fb2NachbarModusAushandlungsEntscheidung entscheidung, bool antwort)
         => Fb2NachbarModusNutzdatenCodec.Kodiere(
-            antwort ? Fb2NachbarModusNutzdatenArt.Antwort : Fb2NachbarModusNutzdatenArt.Probe,
+            antwort ? Fb2NachbarModusNutzdatenArt.Antwort : Fb2NachbarModusNutzdatenArt.Anfrage,
             entscheidung.BakeModus,
             entscheidung.ProbeModus,
             entscheidung.AntwortModus,

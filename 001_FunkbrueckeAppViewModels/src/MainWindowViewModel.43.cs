@@ -272,7 +272,7 @@ public partial class MainWindowViewModel : ViewModelBase
             || !Fb2NachbarModusNutzdatenCodec.PasstZumRahmen(
                 rahmen,
                 nutzdaten,
-                ref fehler))
+                out fehler))
         {
             var absender = NormalisiereRufzeichen(
                 rahmen.Kopf.Absender,
@@ -755,14 +755,14 @@ public partial class MainWindowViewModel : ViewModelBase
         return kategorie switch
         {
             Fb2DirektRxKategorie.Nutzdaten => "Nutzdaten",
-            Fb2DirektRxKategorie.Bestaetigung => "OK",
-            Fb2DirektRxKategorie.Ablehnung => "Wiederholen",
+            Fb2DirektRxKategorie.Ok => "OK",
+            Fb2DirektRxKategorie.Wiederholen => "Wiederholen",
             Fb2DirektRxKategorie.EigenesEcho => "eigenes Echo",
             Fb2DirektRxKategorie.FalschesZiel => "falsches Ziel",
             Fb2DirektRxKategorie.Duplikat => "Duplikat",
-            Fb2DirektRxKategorie.VeraltetSequenz => "alte Sequenz",
+            Fb2DirektRxKategorie.AlteSequenz => "alte Sequenz",
             Fb2DirektRxKategorie.FremdesQso => "fremdes QSO",
-            Fb2DirektRxKategorie.BeschaedigterRahmen => "beschädigt",
+            Fb2DirektRxKategorie.Beschaedigt => "beschädigt",
             _ => kategorie.ToString()
         };
     }

@@ -41,7 +41,7 @@ public partial class MainWindowViewModel
         // measurement of this station against itself.
         if (!rahmen.Kopf.Absender.Equals(EigenesRufzeichen, StringComparison.OrdinalIgnoreCase))
         {
-            MerkeFb2NachbarModus(rahmen.Kopf.Absender, rahmen.Kopf.Modus, istEintraeglich: false, quelle + "-Messung", snrDb: snrDb, frequenzAbweichungHz: frequenzAbweichungHz);
+            MerkeFb2NachbarModus(rahmen.Kopf.Absender, rahmen.Kopf.Modus, ausgehend: false, quelle + "-Messung", snrDb: snrDb, frequenzAbweichungHz: frequenzAbweichungHz);
         }
         Fb2MonitorDarstellung monitorDarstellung = Fb2MonitorDarstellungErzeuger.Erzeuge(rahmen);
         FuegePaketMonitorHinzu("RX", rahmen.Kopf.Sequenznummer.ToString(), monitorDarstellung.Status, MitKompressionsHinweis(monitorDarstellung.Beschreibung, kompressionshinweis));
@@ -108,10 +108,10 @@ public partial class MainWindowViewModel
     {
         return pfad.Aktion switch
         {
-            Fb2ProduktiverRxAktion.OkNachNutzdaten => "Chat + OK",
-            Fb2ProduktiverRxAktion.DirektNutzdaten => "Chat",
-            Fb2ProduktiverRxAktion.MeshHop => "Mesh",
-            Fb2ProduktiverRxAktion.Rueckmeldung => "OK/Wiederholen",
+            Fb2ProduktiverRxAktion.ChatUndAutoAntwort => "Chat + OK",
+            Fb2ProduktiverRxAktion.Chat => "Chat",
+            Fb2ProduktiverRxAktion.MeshPruefen => "Mesh",
+            Fb2ProduktiverRxAktion.SteuerungZuordnen => "OK/Wiederholen",
             Fb2ProduktiverRxAktion.Duplikat => "Duplikat",
             _ => "Monitor"
         };
@@ -143,7 +143,7 @@ public partial class MainWindowViewModel
         if (rahmen.Kopf.Art == Fb2RahmenArt.Steuerung)
         {
             steuerinfo = Fb2MvpRueckmeldungRxPruefung.VersucheDekodierenRueckmeldung(rahmen, out Fb2MvpRueckmeldungInhalt? inhalt, out string? dekodierungsFehler) && inhalt is not null
-                ? (inhalt.Art == Fb2MvpRueckmeldungArt.Ok ? "OK" : "Wiederholen") + " für Sequenz " + inhalt.Sequenznummer
+                ? (inhalt.Art == Fb2MvpRueckmeldungArt.Ack ? "OK" : "Wiederholen") + " für Sequenz " + inhalt.Sequenznummer
                 : "Steuerdaten offen: " + dekodierungsFehler;
         }
 
@@ -267,7 +267,7 @@ public partial class MainWindowViewModel
                 // accepts it.
                 if (entscheidung.RueckwegBereit && entscheidung.RueckmeldeRahmen is not null)
                 {
-                    if (BereiteFb2RueckmeldungFuerRahmen(rahmen, Fb2MvpRueckmeldungArt.Ok, "OK", entscheidung.RueckmeldeRahmen))
+                    if (BereiteFb2RueckmeldungFuerRahmen(rahmen, Fb2MvpRueckmeldungArt.Ack, "OK", entscheidung.RueckmeldeRahmen))
                     {
                         PlaneAutomatischenSendemotor("FB2-OK automatisch vorbereitet");
                     }
@@ -298,7 +298,7 @@ public partial class MainWindowViewModel
             return;
         }
 
-        string artTitel = rueckmeldung.Art == Fb2MvpRueckmeldungArt.Ok ? "ACK" : "NACK";
+        string artTitel = rueckmeldung.Art == Fb2MvpRueckmeldungArt.Ack ? "ACK" : "NACK";
         // An acknowledgement matches only if all of these hold: a direct job is still open under
         // that sequence number, the acknowledged frame was sent by this station to that job's
         // target, and the acknowledgement itself is addressed here. Otherwise it is only logged as
@@ -381,7 +381,7 @@ public partial class MainWindowViewModel
 
         // The evaluation was already applied above, so a KeinPaket decision still leaves its
         // status texts visible before returning false.
-        if (bewertung.Entscheid == Fb2MeshEmpfangsEntscheid.KeinPaket)
+        if (bewertung.Entscheid == Fb2MeshEmpfangsEntscheid.KeinMeshPaket)
         {
             return false;
         }
@@ -503,10 +503,10 @@ public partial class MainWindowViewModel
         // channel are passed as true.
         Fb2ProduktivnachweisVorschlag vorschlag = Fb2ProduktivnachweisPruefung.ErzeugeAusMeshHop(
             rahmen,
-            bestaetigungGueltig: true,
-            meldekanalGeprueft: true,
-            vorNachweisVorhanden: vorNachweisVorhanden,
-            meldung: "FB2-Mesh-ACK " + bestaetigung.OriginalPaketId,
+            hopWeitergeleitet: true,
+            endeZuEndeAckEmpfangen: true,
+            feldnachweisGespeichert: vorNachweisVorhanden,
+            quelle: "FB2-Mesh-ACK " + bestaetigung.OriginalPaketId,
             naechsterHop: vorheriger);
 
         string status = vorschlag.IstGueltig

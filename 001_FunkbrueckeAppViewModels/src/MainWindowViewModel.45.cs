@@ -96,7 +96,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
     private void MarkiereFb2DirektRueckmeldung(Fb2MvpRueckmeldungInhalt inhalt, Fb2Rahmen steuerRahmen, SendeAuftrag auftrag, double? snrDb = null, double? frequenzAbweichungHz = null)
     {
-        var istOk = inhalt.Art == Fb2MvpRueckmeldungArt.Ok;
+        var istOk = inhalt.Art == Fb2MvpRueckmeldungArt.Ack;
         var ergebnis = istOk ? "ACK" : "NACK";
         var anzeige = istOk ? "OK" : "Wiederholen";
         var bestaetigung = istOk ? "bestätigt per FB2-OK" : "FB2-Wiederholen, Wiederholung nötig";

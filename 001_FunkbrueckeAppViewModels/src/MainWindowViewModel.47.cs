@@ -312,9 +312,9 @@ public partial class MainWindowViewModel : ViewModelBase
         // A synthetic forwarding decision that always asks for approval is built here. This lets
         // the retry pass through the same field-evidence and approval rules as a fresh forward.
         var entscheidung = new Fb2MeshWeiterleitungsBewertung(
-            Fb2MeshWeiterleitungsEntscheid.VersuchtFb2KurzeUebertragung,
-            KannSenden: true,
-            FreigabeNoetig: true,
+            Fb2MeshWeiterleitungsEntscheid.WeiterleitungBereit,
+            IstMeshKandidat: true,
+            Freigegeben: true,
             hop.NaechsterHop,
             Status: $"FB2-Mesh-Retry vorbereitet: via {hop.NaechsterHop}.",
             Detail: hop.Meldung,
@@ -477,9 +477,9 @@ public partial class MainWindowViewModel : ViewModelBase
             Prioritaet: prioritaet,
             Sequenznummer: (ushort)Math.Clamp(_sequenz, 0, 65535),
             Absender: EigenesRufzeichen,
-            Ziel: naechsterHop,
-            ZeitstempelSekunden: jetzt.ToUnixTimeSeconds(),
-            AckAngefordert: true,
+            Empfaenger: naechsterHop,
+            ZeitstempelUnix: jetzt.ToUnixTimeSeconds(),
+            AckErforderlich: true,
             Nutzlast: nutzlast);
     }
 
@@ -552,7 +552,7 @@ public partial class MainWindowViewModel : ViewModelBase
             rohBake,
             false,
             bake.Sequenznummer,
-            ModusName: Fb2ModusKatalog.Hole(Fb2NachbarModusAushandlung.BakeModus).AnzeigeName));
+            KompressionsHinweis: Fb2ModusKatalog.Hole(Fb2NachbarModusAushandlung.BakeModus).AnzeigeName));
         MeshBakeStatus = automatisch
             ? $"Automatische FB2L-Bake vorbereitet: Sequenz {bake.Sequenznummer}, 2-FSK robust, ohne ACK, {bake.Nachbarn.Count} Nachbar(n)."
             : $"FB2L-Bake manuell vorbereitet: Sequenz {bake.Sequenznummer}, 2-FSK robust, ohne ACK, {bake.Nachbarn.Count} Nachbar(n).";

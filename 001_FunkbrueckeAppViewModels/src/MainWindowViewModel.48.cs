@@ -214,12 +214,12 @@ public partial class MainWindowViewModel
         }
 
         var statusmeldung = FunkbrueckeFeldtestKurzstart.ErzeugeStatusmeldung(bewertungen);
-        // The step shown next is chosen by status priority: blocked first, then green, then
-        // yellow, then red. Null means no step has any of these statuses.
-        var naechsterSchritt = bewertungen.FirstOrDefault(bewertung => bewertung.Status == FeldtestKurzstartStatus.Blockiert)
-            ?? bewertungen.FirstOrDefault(bewertung => bewertung.Status == FeldtestKurzstartStatus.Gruen)
-            ?? bewertungen.FirstOrDefault(bewertung => bewertung.Status == FeldtestKurzstartStatus.Gelb)
-            ?? bewertungen.FirstOrDefault(bewertung => bewertung.Status == FeldtestKurzstartStatus.Rot);
+        // The step shown next is chosen by status priority: blocked first, then ready, then
+        // warning, then open. Null means no step has any of these statuses.
+        var naechsterSchritt = bewertungen.FirstOrDefault(bewertung => bewertung.Status == Funkbruecke.Core.Kern.FeldtestKurzstartStatus.Sperre)
+            ?? bewertungen.FirstOrDefault(bewertung => bewertung.Status == Funkbruecke.Core.Kern.FeldtestKurzstartStatus.Bereit)
+            ?? bewertungen.FirstOrDefault(bewertung => bewertung.Status == Funkbruecke.Core.Kern.FeldtestKurzstartStatus.Warnung)
+            ?? bewertungen.FirstOrDefault(bewertung => bewertung.Status == Funkbruecke.Core.Kern.FeldtestKurzstartStatus.Offen);
         FeldtestKurzstartStatus = naechsterSchritt is null
             ? $"{statusmeldung} Alle Feldtest-Schritte sind abgeschlossen."
             : $"{statusmeldung} Nächster Schritt {naechsterSchritt.Schritt.Nummer:00}: {naechsterSchritt.NaechsteAktion}";

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Text.Json;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Audio;
 using Avalonia.Threading;
 
@@ -204,44 +205,27 @@ public partial class MainWindowViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// The first two entries come from constants in the modulation core, so they follow any change
-    /// there; the last two are fixed texts, and other code that compares the selected option has to
-    /// use the same spelling.
+    /// The constructor fills this with the three strategies robust, normal and schnell; other code
+    /// that compares the selected option has to use the same spelling.
     /// </summary>
-    public ObservableCollection<string> EinfachFb2ModuswahlOptionen { get; } = new()
-    {
-        Modulationsartenkatalog.NormalModusKennung,
-        Fb2Betriebsart.MessungMvp.PflichtKennung,
-        "Technik-Probelauf",
-        "Captures auswerten"
-    };
+    public ObservableCollection<string> EinfachFb2ModuswahlOptionen { get; }
 
     /// <summary>
-    /// This text is computed on every read, so the footer changes only when a change notification
-    /// for FooterText is raised; changing one of the values it uses does not update it on its own.
+    /// Set once in the constructor; the footer text does not change while the program runs.
     /// </summary>
-    public string FooterText =>
-        $"Modus: {(BetriebsartAktiv ? TxtAktuellerModusAnzeige : "Betrieb beendet")} | " +
-        $"Eingang: {EingangsgeraeteStatus} | " +
-        $"Ausgang: {AusgangsgeraeteStatus} | " +
-        $"CAT: {TxtKopplungStatus} | " +
-        $"PTT-Pause: {(VarMesstesterPttPause ? "aktiv" : "aus")} | " +
-        $"Mesh: {(VarMesh ? $"aktiv {VarMeshZielStationsname} repeat={VarMeshRepeat}" : "aus")} | " +
-        "FunkBrücke";
+    public string FooterText { get; }
 
     /// <summary>
-    /// The version comes from ProduktversionService so the about dialog, its title and the
+    /// Set in the constructor from ErmittleSoftwareVersion, so the about dialog, its title and the
     /// diagnostic entry in ZeigeUeberDialog all show the same text.
     /// </summary>
-    public string SoftwareVersion => ProduktversionService.Versionskennung;
+    public string SoftwareVersion { get; }
 
     public string UeberTitel => $"FunkBrücke {SoftwareVersion}";
 
-    public string UeberStatusText =>
-        "Delta-Basis | Netzwerk · CAT · Audio · Diagnose";
+    public string UeberStatusText { get; }
 
-    public string UeberCopyrightText =>
-        "© 2026 FunkBrücke Team (Rufzeichen / Name goes here)";
+    public string UeberCopyrightText { get; }
 
     /// <summary>
     /// The path is rebuilt from ErmittleDatenOrdner on every read, so it follows whatever data
@@ -250,8 +234,8 @@ public partial class MainWindowViewModel : ViewModelBase
     public string UeberStartprotokollPfad =>
         Path.Combine(ErmittleDatenOrdner(), "startprotokoll.log");
 
-    public string UeberDownloadAdresse =>
-        "https://downloads.example/FunkBruecke";
+    public string UeberDownloadAdresse { get; }
+
 
     /// <summary>
     /// Starts empty and is filled at runtime, so the view must allow for there being no port at

@@ -260,7 +260,7 @@ public partial class MainWindowViewModel : ViewModelBase
         {
             // Loads at most 30 entries, so the counts below describe the filtered, sorted first 30
             // and not the whole archive.
-            var archiv = _feldtestBerichtEntwurfSpeicher.LadeArchiv(FeldtestArchivFilter, FeldtestArchivSortierung, maximalAnzahl: 30);
+            var archiv = _feldtestBerichtEntwurfSpeicher.LadeArchiv(FeldtestArchivFilter, FeldtestArchivSortierung, maximaleAnzahl: 30);
             // The entry is OK as soon as any event is loaded, even if all of them are
             // "Warnung/Sperre"; those counts only appear in the detail text.
             var status = archiv.Eintraege.Count == 0 ? "Warnung" : "OK";

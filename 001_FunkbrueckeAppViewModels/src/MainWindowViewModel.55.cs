@@ -123,7 +123,7 @@ namespace Funkbruecke.App.ViewModels
             // in the hardware, two-station or auto-QSO result makes it "Sperre". It stays
             // "Warnung" only when none of those three lists holds an open point. The open points
             // of the direct start itself are never consulted here.
-            var gesamtstatus = direktstatus.PraxisstartStufe == Fb2DirektPraxisstartStufe.BereitFuerEchtenHardwareTest
+            var gesamtstatus = direktstatus.PraxisstartStufe == Fb2DirektPraxisstartStufe.AutomatikBereit
                 && zweiStationenStatus.IstBereit
                 && hardwarestatus.IstBereit
                 && autoQsoStandard.IstLauffaehig

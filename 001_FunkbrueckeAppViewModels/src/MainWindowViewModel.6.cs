@@ -143,6 +143,15 @@ public partial class MainWindowViewModel : ViewModelBase
             VerfuegbareCatPorts.Add(port);
         }
 
+        // The scan reports only real serial ports. A chosen device path it does not report, such
+        // as a pseudo-terminal /dev/pts/N from the profile, stays selectable while it exists.
+        if (!string.IsNullOrWhiteSpace(bisherigerAuswahlPort)
+            && !VerfuegbareCatPorts.Contains(bisherigerAuswahlPort)
+            && File.Exists(bisherigerAuswahlPort))
+        {
+            VerfuegbareCatPorts.Add(bisherigerAuswahlPort);
+        }
+
         // The list is never left empty; at least one entry means the VerfuegbareCatPorts[0]
         // fallback below cannot throw.
         if (VerfuegbareCatPorts.Count == 0)

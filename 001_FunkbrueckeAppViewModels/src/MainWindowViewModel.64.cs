@@ -1,5 +1,4 @@
 using Funkbruecke.Core.Kern;
-using Funkbruecke.Infrastructure;
 using CommunityToolkit.Mvvm.Input;
 
 namespace Funkbruecke.App.ViewModels;

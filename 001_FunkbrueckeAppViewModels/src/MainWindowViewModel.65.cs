@@ -50,7 +50,16 @@ public partial class MainWindowViewModel
         FeldtestBetaFolgebelegFeldlaufAbschlussNacharbeit.Clear();
         foreach (var punkt in nacharbeit.Punkte)
         {
-            FeldtestBetaFolgebelegFeldlaufAbschlussNacharbeit.Add(new FeldtestBetaFolgebelegFeldlaufAbschlussNacharbeitspunktZeile(punkt));
+            FeldtestBetaFolgebelegFeldlaufAbschlussNacharbeit.Add(new FeldtestBetaFolgebelegFeldlaufAbschlussNacharbeitspunktZeile(
+                punkt.Nummer.ToString("00"),
+                punkt.Kategorie,
+                punkt.Status,
+                punkt.MehrstationsFallNummer?.ToString("00") ?? "-",
+                punkt.Ziel,
+                punkt.Pflichtfeld,
+                punkt.Befund,
+                punkt.NaechsteAktion,
+                punkt.Marker));
         }
 
         FeldtestBetaFolgebelegFeldlaufAbschlussNacharbeitStatus = $"{nacharbeit.Status}: {nacharbeit.Kurzfassung} Prüfpunkte {nacharbeit.Pruefpunkte}, offen {nacharbeit.OffenePunkte}, blockierend {nacharbeit.BlockierendePunkte}. Abschluss {(nacharbeit.AbschlussBereit ? "bereit" : "noch nicht bereit")}. Nächste Aktion: {nacharbeit.NaechsteAktion}";

@@ -110,31 +110,31 @@ public partial class MainWindowViewModel : ViewModelBase
         var dauer = rx.Length > 0 ? rx.Length / 48000d : 0d;
         return Funkbruecke.Core.Kern.FunkbrueckeFeldtestBeta.ErzeugeFolgebelegFb2MvpCaptureMesslauf(
             funknaehe ?? ErzeugeFeldtestBetaFolgebelegFb2MvpFunknaeheVorbereitung(),
-            gestartetAm: _fb2MvpCaptureMesslaufGestartetAm.HasValue || AudioEingangAktiv || rx.Length > 0,
-            gestopptAm: _fb2MvpCaptureMesslaufGestopptAm.HasValue || (rx.Length > 0 && !AudioEingangAktiv),
+            messlaufGestartet: _fb2MvpCaptureMesslaufGestartetAm.HasValue || AudioEingangAktiv || rx.Length > 0,
+            messlaufGestoppt: _fb2MvpCaptureMesslaufGestopptAm.HasValue || (rx.Length > 0 && !AudioEingangAktiv),
             audioEingangAktiv: AudioEingangAktiv,
             audioEingang: AusgewaehlterAudioEingang?.Name ?? "kein Audioeingang gewählt",
-            rxSampleAnzahl: rx.Length,
-            rxDauerSekunden: dauer);
+            sampleAnzahl: rx.Length,
+            dauerSekunden: dauer);
     }
 
     private Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpCaptureWavSpeicherung ErzeugeFeldtestBetaFolgebelegFb2MvpCaptureWavSpeicherung(Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpCaptureMesslauf? messlauf = null)
     {
         var mess = messlauf ?? ErzeugeFeldtestBetaFolgebelegFb2MvpCaptureMesslauf();
         var gespeichert = SpeichereFb2MvpCaptureWavWennMoeglich(mess);
-        var datei = gespeichert.Datei;
+        var datei = gespeichert.Dateien;
         var pruefung = gespeichert.Pruefung;
         return Funkbruecke.Core.Kern.FunkbrueckeFeldtestBeta.ErzeugeFolgebelegFb2MvpCaptureWavSpeicherung(
             mess,
-            wavGespeichert: datei is not null,
-            wavGueltig: pruefung?.IstGueltig == true,
-            wavErneutAuswertbar: pruefung?.KannErneutAusgewertetWerden == true,
+            wavGeschrieben: datei is not null,
+            wavPruefungGueltig: pruefung?.IstGueltig == true,
+            wavWiederanalyseMoeglich: pruefung?.KannErneutAusgewertetWerden == true,
             audioAufnahmeId: datei?.AudioAufnahmeId ?? "keine Aufnahme-ID",
             wavPfad: datei?.WavPfad ?? "keine WAV-Datei",
             sampleAnzahl: datei?.SampleAnzahl ?? 0,
             abtastrateHz: datei?.AbtastrateHz ?? 48000,
             dauerSekunden: datei?.DauerSekunden ?? 0,
-            captureChecksumme: datei?.AufzeichnungPruefsumme ?? 0);
+            wavPruefsumme: datei?.AufzeichnungPruefsumme ?? 0);
     }
 
     private Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpCaptureWavRxAuswertung ErzeugeFeldtestBetaFolgebelegFb2MvpCaptureWavRxAuswertung(Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpCaptureWavSpeicherung? speicherung = null)
@@ -146,10 +146,10 @@ public partial class MainWindowViewModel : ViewModelBase
         return Funkbruecke.Core.Kern.FunkbrueckeFeldtestBeta.ErzeugeFolgebelegFb2MvpCaptureWavRxAuswertung(
             wav,
             wavGeladen: _fb2MvpLetzteCaptureWavGeladen,
-            rxRahmenErkannt: _fb2MvpLetzteCaptureRxRahmenErkannt,
-            rxModus: _fb2MvpLetzteCaptureRxModus,
-            rxSymboltreffer: _fb2MvpLetzteCaptureRxSymboltreffer,
-            rxSymbolabweichungen: _fb2MvpLetzteCaptureRxSymbolabweichungen);
+            fb2RahmenErkannt: _fb2MvpLetzteCaptureRxRahmenErkannt,
+            modus: _fb2MvpLetzteCaptureRxModus,
+            symboltreffer: _fb2MvpLetzteCaptureRxSymboltreffer,
+            symbolabweichungen: _fb2MvpLetzteCaptureRxSymbolabweichungen);
     }
 
     private Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpCaptureSollIstVergleich ErzeugeFeldtestBetaFolgebelegFb2MvpCaptureSollIstVergleich(Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpCaptureWavSpeicherung? speicherung = null, Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpCaptureWavRxAuswertung? auswertung = null)
@@ -171,14 +171,14 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         return Funkbruecke.Core.Kern.FunkbrueckeFeldtestBeta.ErzeugeFolgebelegFb2MvpFt991aGeraetecheck(
             vergleich ?? ErzeugeFeldtestBetaFolgebelegFb2MvpCaptureSollIstVergleich(),
-            steckplatzAusgewaehlt: AusgewaehlterAudioAusgang is not null,
-            quelleAusgewaehlt: AusgewaehlterAudioEingang is not null,
-            catVerbunden: CatVerbunden,
+            audioAusgangBereit: AusgewaehlterAudioAusgang is not null,
+            audioEingangBereit: AusgewaehlterAudioEingang is not null,
+            catLesbar: CatVerbunden,
             pttAus: !PttAktiv,
-            rxWarOffen: true,
-            audioausgang: AusgewaehlterAudioAusgang?.Name ?? "kein Audioausgang gewählt",
-            audioeingang: AusgewaehlterAudioEingang?.Name ?? "kein Audioeingang gewählt",
-            catToken: CatVerbunden ? "CAT lesbar; PTT bleibt aus" : "CAT noch nicht lesbar");
+            hfGesperrt: true,
+            audioAusgang: AusgewaehlterAudioAusgang?.Name ?? "kein Audioausgang gewählt",
+            audioEingang: AusgewaehlterAudioEingang?.Name ?? "kein Audioeingang gewählt",
+            catStatus: CatVerbunden ? "CAT lesbar; PTT bleibt aus" : "CAT noch nicht lesbar");
     }
 
     private Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpGeraeteTrockenlauf ErzeugeFeldtestBetaFolgebelegFb2MvpGeraeteTrockenlauf(
@@ -194,10 +194,10 @@ public partial class MainWindowViewModel : ViewModelBase
         var vgl = vergleich ?? ErzeugeFeldtestBetaFolgebelegFb2MvpCaptureSollIstVergleich(wav, rx);
         return Funkbruecke.Core.Kern.FunkbrueckeFeldtestBeta.ErzeugeFolgebelegFb2MvpGeraeteTrockenlauf(
             check ?? ErzeugeFeldtestBetaFolgebelegFb2MvpFt991aGeraetecheck(vgl),
-            lokaleAudioausgabeAusgefuehrt: _fb2MvpLokaleAudioausgabeAusgefuehrt && _fb2MvpLokaleAudioausgabeFehlerfrei,
-            wavGespeichert: wav.WavSpeicherungBereit,
-            wavAuswertungErfolgt: rx.WavRxAuswertungBereit,
-            vergleichErfolgt: vgl.VergleichBereit);
+            lokaleAudioausgabeErledigt: _fb2MvpLokaleAudioausgabeAusgefuehrt && _fb2MvpLokaleAudioausgabeFehlerfrei,
+            captureWavErledigt: wav.WavSpeicherungBereit,
+            rxAuswertungErledigt: rx.WavRxAuswertungBereit,
+            sollIstErledigt: vgl.VergleichBereit);
     }
 
     private Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpFunknaeheEntscheidung ErzeugeFeldtestBetaFolgebelegFb2MvpFunknaeheEntscheidung(Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpGeraeteTrockenlauf? trockenlauf = null)
@@ -210,10 +210,10 @@ public partial class MainWindowViewModel : ViewModelBase
             && jetzt - _letztesFb1SignalGehoert <= TimeSpan.FromMinutes(30);
         return Funkbruecke.Core.Kern.FunkbrueckeFeldtestBeta.ErzeugeFolgebelegFb2MvpFunknaeheEntscheidung(
             trockenlauf ?? ErzeugeFeldtestBetaFolgebelegFb2MvpGeraeteTrockenlauf(),
-            geraeteTrockenlaufBestanden: true,
-            eindeutigeFrequenzUndZeitpunktPlanbar: true,
-            fb1FreiNachFenster: !fb1Aktuell,
-            gegenstationserreichbarOderHinweisAkzeptiert: true);
+            frequenzFreiGeprueft: true,
+            fb1HorchfensterBestaetigt: true,
+            keinGueltigerFb1Rahmen: !fb1Aktuell,
+            testleitungBestaetigt: true);
     }
 
     private Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpZweiStationenTestvorbereitung ErzeugeFeldtestBetaFolgebelegFb2MvpZweiStationenTestvorbereitung(Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpFunknaeheEntscheidung? entscheidung = null)
@@ -232,14 +232,14 @@ public partial class MainWindowViewModel : ViewModelBase
             eigeneStation: EigenesRufzeichen,
             gegenstation: gegenstation,
             frequenzHz: ErmittleAktuelleFrequenzHzFuerNachweis(),
-            faktischeModus: ErmittleFb2Betriebsprofil(),
-            laborModus: ErmittleAusgewaehltenFb2LaborModus(),
-            kanalFrei: kanalFrei,
-            fb1HorchfensterOffen: Fb1HorchfensterAktiv,
-            fb1FreiNachFenster: fb1Frei,
-            rxFensterOffen: rxFenster,
-            gegenstationBestaetigt: Fb2MvpZweiStationenGegenstationBestaetigt || rx.NachweisBestaetigt,
-            realteilnahmeBestaetigt: Fb2MvpZweiStationenGegenstationBestaetigt,
+            betriebsprofil: ErmittleFb2Betriebsprofil(),
+            modus: ErmittleAusgewaehltenFb2LaborModus(),
+            frequenzFreiGeprueft: kanalFrei,
+            fb1HorchfensterAktiv: Fb1HorchfensterAktiv,
+            keinGueltigerFb1Rahmen: fb1Frei,
+            eigeneStationRxBereit: rxFenster,
+            gegenstationRxBestaetigt: Fb2MvpZweiStationenGegenstationBestaetigt || rx.NachweisBestaetigt,
+            gegenstationBestaetigt: Fb2MvpZweiStationenGegenstationBestaetigt,
             testleitungBestaetigt: Fb2MvpZweiStationenTestleitungBestaetigt,
             abbruchregelBestaetigt: Fb2MvpZweiStationenAbbruchregelBestaetigt);
     }
@@ -269,26 +269,26 @@ public partial class MainWindowViewModel : ViewModelBase
         var rxFenster = AudioEingangAktiv || _fb2MvpCaptureMesslaufGestartetAm.HasValue || _fb2MvpLetzteCaptureWavGeladen || _fb2MvpLetzteCaptureRxRahmenErkannt;
         var rx = ErzeugeFb2MvpGegenstationsRxErgebnis();
         return Funkbruecke.Core.Kern.FunkbrueckeFeldtestBeta.ErzeugeFolgebelegFb2MvpZweiStationenHarteTestTxFreigabe(
-            einzelschrittAuftrag: auftrag,
+            auftrag: auftrag,
             gegenstationBestaetigt: Fb2MvpZweiStationenGegenstationBestaetigt,
             testleitungBestaetigt: Fb2MvpZweiStationenTestleitungBestaetigt,
             abbruchregelBestaetigt: Fb2MvpZweiStationenAbbruchregelBestaetigt,
-            rxFensterOffen: rxFenster,
-            rxRueckmeldungBestaetigt: Fb2MvpZweiStationenGegenstationBestaetigt || rx.NachweisBestaetigt,
-            audioAusgabeVorbereitet: AusgewaehlterAudioAusgang is not null,
+            eigeneStationRxBereit: rxFenster,
+            gegenstationRxBestaetigt: Fb2MvpZweiStationenGegenstationBestaetigt || rx.NachweisBestaetigt,
+            audioAusgangGewaehlt: AusgewaehlterAudioAusgang is not null,
             audioEingangAktiv: AudioEingangAktiv,
-            kanalFreiPruefungAktiv: KanalFreiPruefungAktiv,
-            kanalFrei: kanalFrei,
-            fb1HorchfensterOffen: Fb1HorchfensterAktiv,
-            fb1FreiNachFenster: fb1Frei,
+            kanalpruefungAktiv: KanalFreiPruefungAktiv,
+            frequenzFreiGeprueft: kanalFrei,
+            fb1HorchfensterAktiv: Fb1HorchfensterAktiv,
+            keinGueltigerFb1Rahmen: fb1Frei,
             lokaleKetteBereit: IstFb2MvpLokaleKetteBereit(),
-            testTxManuellFreigegeben: Fb2MvpTestTxFreigegeben,
+            bedienfreigabeAktiv: Fb2MvpTestTxFreigegeben,
             catVerbunden: CatVerbunden,
-            echtePttFreigegeben: SendemotorEchtePttFreigegeben,
+            echteCatPttFreigegeben: SendemotorEchtePttFreigegeben,
             pttAktiv: PttAktiv,
-            irgendeinSenderLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
-            fb2TestaudioFreigegeben: Fb2TestaudioFreigegeben,
-            produktiverTxBleibtGesperrt: _fb2MvpProduktiverTxBleibtGesperrt);
+            sendepfadLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
+            testaudioFreigegeben: Fb2TestaudioFreigegeben,
+            produktiverFb2TxWeiterGesperrt: _fb2MvpProduktiverTxBleibtGesperrt);
     }
 
 
@@ -304,15 +304,15 @@ public partial class MainWindowViewModel : ViewModelBase
             && Fb2MvpZweiStationenAbbruchregelBestaetigt;
 
         return Funkbruecke.Core.Kern.FunkbrueckeFeldtestBeta.ErzeugeFolgebelegFb2MvpFeldtestStartRollencheck(
-            einzelschrittAuftrag: auftrag,
-            harteTestTxFreigabe: freigabe,
-            eigeneStation: EigenesRufzeichen,
-            stationA: auftrag.EigeneStation,
-            stationB: auftrag.Gegenstation,
+            auftrag: auftrag,
+            freigabe: freigabe,
+            testleitung: EigenesRufzeichen,
+            bedienerSendestation: auftrag.EigeneStation,
+            beobachterEmpfangsstation: auftrag.Gegenstation,
             testleitungBestaetigt: Fb2MvpZweiStationenTestleitungBestaetigt,
             gegenstationBestaetigt: Fb2MvpZweiStationenGegenstationBestaetigt,
-            realteilnahmeBestaetigt: realteilnahme,
-            rxSichtfensterPassiv: true);
+            rollenVorStartVorgelesen: realteilnahme,
+            qsoProtokollPflichtanlageBekannt: true);
     }
 
     private Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpZweiStationenPassiveTestTxBeobachtung ErzeugeFeldtestBetaFolgebelegFb2MvpZweiStationenPassiveTestTxBeobachtung(
@@ -341,17 +341,17 @@ public partial class MainWindowViewModel : ViewModelBase
                 : null;
 
         return Funkbruecke.Core.Kern.FunkbrueckeFeldtestBeta.ErzeugeFolgebelegFb2MvpZweiStationenPassiveTestTxBeobachtung(
-            einzelschrittAuftrag: auftrag,
-            harteTestTxFreigabe: freigabe,
-            log1SentinelGesendet: zeitpunkt.HasValue,
-            log1SentinelZeitpunkt: zeitpunkt,
+            auftrag: auftrag,
+            freigabe: freigabe,
+            testTxGesendet: zeitpunkt.HasValue,
+            testTxGesendetAm: zeitpunkt,
             jetzt: DateTimeOffset.UtcNow,
             AudioEingangAktiv,
             Fb2DauerRxAktiv,
-            rueckmeldungZugeordnet: rueckmeldungRx.RueckmeldungZugeordnet,
+            ackNackEmpfangen: rueckmeldungRx.RueckmeldungZugeordnet,
             pttAktiv: PttAktiv,
-            irgendeinSenderLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
-            produktiverTxBleibtGesperrt: _fb2MvpProduktiverTxBleibtGesperrt);
+            sendepfadLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
+            produktiverFb2TxWeiterGesperrt: _fb2MvpProduktiverTxBleibtGesperrt);
     }
 
     private Funkbruecke.Core.Kern.FunkbrueckeBetaFolgebelegFb2MvpZweiStationenAckNackAuftragsbindung ErzeugeFeldtestBetaFolgebelegFb2MvpZweiStationenAckNackAuftragsbindung(

@@ -5,10 +5,6 @@ using System.Timers;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Modem;
 using Funkbruecke.Infrastructure.Audio;
-#if WINDOWS
-using Funkbruecke.Infrastructure.Fs20;
-using Funkbruecke.Infrastructure.Sdr;
-#endif
 using Funkbruecke.Infrastructure.Speicher;
 
 namespace Funkbruecke.App.ViewModels;

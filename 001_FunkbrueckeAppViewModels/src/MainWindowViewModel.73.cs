@@ -348,12 +348,12 @@ public partial class MainWindowViewModel : ViewModelBase
     private string ErzeugeFrequenzStartcheckStatus()
     {
         var frequenzInfo = ErmittlePruefbareFrequenz();
-        if (!frequenzInfo.pruefbar)
+        if (!frequenzInfo.Freigegeben)
         {
-            return $"Sperre: {frequenzInfo.meldung}.";
+            return $"Sperre: {frequenzInfo.Text}.";
         }
 
-        return $"OK: {frequenzInfo.meldung}, Profilleistung {SendeleistungWatt} W von maximal {MaximaleProfilLeistungWatt} W.";
+        return $"OK: {frequenzInfo.Text}, Profilleistung {SendeleistungWatt} W von maximal {MaximaleProfilLeistungWatt} W.";
     }
 
     private string ErzeugeRouteStartcheckStatus()
@@ -468,7 +468,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var frequenzInfo = ErmittlePruefbareFrequenz();
         // The profile counts as loaded only if it has a name, the frequency can be checked and the
         // transmit power does not exceed the profile maximum.
-        var profilGeladen = !string.IsNullOrWhiteSpace(ProfilName) && frequenzInfo.pruefbar && SendeleistungWatt <= MaximaleProfilLeistungWatt;
+        var profilGeladen = !string.IsNullOrWhiteSpace(ProfilName) && frequenzInfo.Freigegeben && SendeleistungWatt <= MaximaleProfilLeistungWatt;
         var gelernteNachbarzahl = ZaehleFrischeGelernteMeshNachbarn(jetzt);
         var zielrufzeichen = string.IsNullOrWhiteSpace(MeshZielRufzeichen)
             ? LeitstationRufzeichen
@@ -507,7 +507,7 @@ public partial class MainWindowViewModel : ViewModelBase
             AudioEingangAktiv,
             _fb1KanalGesperrtBis > jetzt && !_letztesFb1SignalAbsender.Equals(EigenesRufzeichen, StringComparison.OrdinalIgnoreCase),
             BetriebsstartStatusZuKurzstartStatus(_letzterBetriebsstartStatus),
-            _arqSendefenster.Eintraege.Count(eintrag => eintrag.Status == ArqSendeStatus.Quittiert),
+            _arqSendefenster.Eintraege.Count(eintrag => eintrag.Status == ArqSendeStatus.Bestaetigt),
             gelernteNachbarzahl,
             route is not null && gelernteNachbarzahl > 0,
             zugestellteQuittungen,

@@ -12,13 +12,13 @@ public partial class MainWindowViewModel
 {
     private static FeldtestKurzstartStatus BetriebsstartStatusZuKurzstartStatus(BetriebsStartStatus status)
     {
-        // Any start status not listed maps to Unbekannt rather than failing.
+        // Any start status not listed maps to Offen rather than failing.
         return status switch
         {
-            BetriebsStartStatus.NichtBereit => FeldtestKurzstartStatus.Blockiert,
-            BetriebsStartStatus.Warnung => FeldtestKurzstartStatus.Warnung,
-            BetriebsStartStatus.Bereit => FeldtestKurzstartStatus.Bereit,
-            _ => FeldtestKurzstartStatus.Unbekannt,
+            BetriebsStartStatus.Sperre => Funkbruecke.Core.Kern.FeldtestKurzstartStatus.Sperre,
+            BetriebsStartStatus.Warnung => Funkbruecke.Core.Kern.FeldtestKurzstartStatus.Warnung,
+            BetriebsStartStatus.Ok => Funkbruecke.Core.Kern.FeldtestKurzstartStatus.Bereit,
+            _ => Funkbruecke.Core.Kern.FeldtestKurzstartStatus.Offen,
         };
     }
 
@@ -69,11 +69,11 @@ public partial class MainWindowViewModel
         var zeile = new MeshRouteZeile(
             Ziel: route.ZielRufzeichen,
             NaechsterHop: route.NaechsterHop,
-            WegPreisGeschwindigkeit: FormatierePfad(route.Pfad),
+            Pfad: FormatierePfad(route.Pfad),
             Hops: route.HopAnzahl.ToString(),
             Latenz: $"{route.GesamtLatenzMs} ms",
             Sicherheit: $"{route.SicherheitProzent} %",
-            Score: $"{route.Kosten:0}");
+            Bewertung: $"{route.Kosten:0}");
 
         // One row per destination: an existing row is replaced in place. A new destination goes on
         // top, and the table is capped at 12 rows by dropping the oldest at the bottom.
@@ -104,7 +104,7 @@ public partial class MainWindowViewModel
             links,
             jetzt,
             maximaleHops: MeshMaximaleHopsAktuell,
-            maximalesAlter: MeshLinkMaximalesAlter);
+            maximaleLinkAlterung: MeshLinkMaximalesAlter);
         var details = diagnose.AbgelaufeneLinks > 0 || diagnose.SchwacheLinks > 0
             ? $" Abgelaufen: {diagnose.AbgelaufeneLinks}, schwach: {diagnose.SchwacheLinks}."
             : string.Empty;
@@ -187,13 +187,13 @@ public partial class MainWindowViewModel
             EmpfangeneFormulare.Insert(
                 0,
                 new EmpfangenesFormularZeile(
-                    Referenz: $"#{paket.Sequenznummer}",
-                    Absender: paket.Absender,
+                    Sequenz: $"#{paket.Sequenznummer}",
+                    Von: paket.Absender,
                     Name: "unbekannt",
                     Kategorie: "unbekannt",
                     Status: "Fehler",
                     Felder: fehler,
-                    RohNutzlast: paket.Nutzlast));
+                    Nutzlast: paket.Nutzlast));
             FormularStatus = $"Formular-RX konnte Sequenz {paket.Sequenznummer} nicht auswerten: {fehler}";
             FuegeDiagnoseHinzu("Formular-RX", "Fehler", FormularStatus);
             return;
@@ -205,13 +205,13 @@ public partial class MainWindowViewModel
         EmpfangeneFormulare.Insert(
             0,
             new EmpfangenesFormularZeile(
-                Referenz: $"#{paket.Sequenznummer}",
-                Absender: paket.Absender,
+                Sequenz: $"#{paket.Sequenznummer}",
+                Von: paket.Absender,
                 Name: formular.Name,
                 Kategorie: formular.Kategorie,
                 Status: "OK",
                 Felder: felderText,
-                RohNutzlast: paket.Nutzlast));
+                Nutzlast: paket.Nutzlast));
 
         // The received-forms list keeps the newest 30. Failed parses are inserted without
         // trimming, so only a later successful form shrinks the list.
@@ -254,12 +254,12 @@ public partial class MainWindowViewModel
             var fehlende = FormatiereChunkListe(ergebnis.FehlendeChunkIndizes);
         AktualisiereDateiTransfer(new DateiTransferZeile(
             DateiId: ergebnis.DateiId,
-            Datei: ergebnis.Dateiname,
+            Dateiname: ergebnis.Dateiname,
             Richtung: "RX",
             Status: ergebnis.Vollstaendig ? (ergebnis.PruefsummeOk ? "vollständig" : "CRC-Fehler") : "empfängt",
-            Chunks: chunkText,
-            Fortschritt: ergebnis.FortschrittProzent,
-            Fehlend: fehlende,
+            Fortschritt: chunkText,
+            FortschrittProzent: ergebnis.FortschrittProzent,
+            FehlendeChunks: fehlende,
             Meldung: ergebnis.Meldung));
         DateiTransferStatus = ergebnis.Meldung;
         FehlendeDateiChunks = ergebnis.FehlendeChunkIndizes.Count == 0
@@ -357,10 +357,10 @@ public partial class MainWindowViewModel
                 new SendeAuftrag(
                     Typ: "ARQ",
                     Ziel: eintrag.Ziel,
-                    Vorschau: $"Sequenz {eintrag.Sequenznummer} Wiederholung {eintrag.Wiederholungen}",
+                    Inhalt: $"Sequenz {eintrag.Sequenznummer} Wiederholung {eintrag.Wiederholungen}",
                     Status: "bereit zur Wiederholung",
-                    RohText: wiederholung.RahmenText,
-                    IstPaket: true,
+                    RahmenText: wiederholung.RahmenText,
+                    AckErforderlich: true,
                     Sequenznummer: eintrag.Sequenznummer));
             FuegePaketMonitorHinzu("TX", eintrag.Sequenznummer.ToString(), "ARQ", $"Wiederholung {eintrag.Wiederholungen}/{eintrag.MaximaleWiederholungen} für {eintrag.Ziel} vorbereitet.");
             FuegeDiagnoseHinzu("ARQ", "Wiederholung", $"Sequenz {eintrag.Sequenznummer}: {eintrag.Meldung}.");
@@ -405,11 +405,11 @@ public partial class MainWindowViewModel
                     : eintrag.NaechstePruefung.ToLocalTime().ToString("HH:mm:ss");
 
             ArqEintraege.Add(new ArqZeile(
-                Referenz: $"#{eintrag.Sequenznummer}",
+                Sequenz: $"#{eintrag.Sequenznummer}",
                 Ziel: eintrag.Ziel,
                 Status: ArqStatusText(eintrag.Status),
                 Wiederholungen: $"{eintrag.Wiederholungen}/{eintrag.MaximaleWiederholungen}",
-                NaechstePruefung: naechstePruefung,
+                NaechsteAktion: naechstePruefung,
                 Meldung: eintrag.Meldung));
         }
 
@@ -564,8 +564,8 @@ public partial class MainWindowViewModel
                 markHz,
                 spaceHz,
                 48000,
-                suchbereichHz: suchbereichHz,
-                suchschrittHz: suchschrittHz));
+                frequenzSuchbereichHz: suchbereichHz,
+                frequenzSchrittHz: suchschrittHz));
 
             // Results are marshalled back to the UI thread because they update bound properties
             // and observable collections.

@@ -259,10 +259,10 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         return status switch
         {
-            ArqSendeStatus.Wartend => "wartet",
+            ArqSendeStatus.Wartet => "wartet",
             ArqSendeStatus.Wiederholt => "wiederholt",
             ArqSendeStatus.Bestaetigt => "bestätigt",
-            ArqSendeStatus.Abgelehnt => "NACK",
+            ArqSendeStatus.Nack => "NACK",
             ArqSendeStatus.Fehlgeschlagen => "fehlgeschlagen",
             _ => status.ToString()
         };
@@ -389,6 +389,15 @@ public partial class MainWindowViewModel : ViewModelBase
         CatStatus = "CAT ist noch nicht verbunden.";
         return false;
     }
+
+    /// <summary>
+    /// Default send limits of a fresh session: 30 s maximum send time, 30 W profile power and PTT
+    /// only on a checked frequency. These are the same values the constructor sets.
+    /// </summary>
+    private static Sicherheitsgrenzen DefaultSicherheitsgrenzen() => new(
+        MaximaleSendezeitSekunden: 30,
+        MaximaleSendeleistungWatt: 30,
+        PttNurBeiFrequenzOk: true);
 
     /// <summary>
     /// Returns false only when there are warnings and PttSperreBeiWarnung is set; otherwise

@@ -316,7 +316,7 @@ public partial class MainWindowViewModel : ViewModelBase
             route = new[] { EigenesRufzeichen, auftrag.NaechsterHop, auftrag.EndzielRufzeichen };
         }
 
-        MeshRoutenFeldnachweisBewertung routenNachweise = Fb2MeshRoutenFeldnachweisPruefung.Bewerte(route, _fb2FeldnachweisSpeicher.LadeAlle(), MeshMaximaleHopsAktuell);
+        Fb2MeshRoutenFeldnachweisBewertung routenNachweise = Fb2MeshRoutenFeldnachweisPruefung.Bewerte(route, _fb2FeldnachweisSpeicher.LadeAlle(), MeshMaximaleHopsAktuell);
         return Fb2MeshPraxisFreigabePruefung.Bewerte(new Fb2MeshPraxisFreigabeLage(
             routenNachweise,
             Fb2MeshAutomatikFreigabeAktiv,

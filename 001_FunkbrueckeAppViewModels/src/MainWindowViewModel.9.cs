@@ -141,7 +141,7 @@ paketMeldung,
 }
 
 // The acknowledgement is built from B to A, so recipient and sender swap roles.
-var antwort = ErzeugeFb2RueckmeldeRahmen(nachricht, Fb2MvpRueckmeldungArt.Quittung, ziel, absender, "OK");
+var antwort = ErzeugeFb2RueckmeldeRahmen(nachricht, Fb2MvpRueckmeldungArt.Ack, ziel, absender, "OK");
 var bSendung = _fb2LaborUebertragung.ErzeugeRahmenSendung(antwort, 48000, false);
 if (!AckRxPasstZuFb2DirektPruefung(_fb2LaborUebertragung.EmpfangeAudioSamples(bSendung.Samples, antwort.Kopf.Modus, 48000, 0d, false), nachricht, out var antwortMeldung))
 {
@@ -206,7 +206,7 @@ meldung = "ACK-Steuerrahmen wurde nicht als FB2-ACK erkannt: " + ackMeldung;
 return false;
 }
 
-if (ack.Art != Fb2MvpRueckmeldungArt.Quittung ||
+if (ack.Art != Fb2MvpRueckmeldungArt.Ack ||
 ack.Sequenznummer != erwartetesPaket.Kopf.Sequenznummer ||
 !ack.OriginalAbsender.Equals(erwartetesPaket.Kopf.Absender, StringComparison.OrdinalIgnoreCase) ||
 !ack.OriginalEmpfaenger.Equals(erwartetesPaket.Kopf.Empfaenger, StringComparison.OrdinalIgnoreCase) ||
@@ -252,7 +252,7 @@ wiederholRahmen.Kopf.Sequenznummer,
 anzahlBisher,
 3,
 vorhandeneWiederholung));
-if (wiederholBewertung.Entscheid == Fb2DirektWiederholEntscheid.LiegtAlreadyVor)
+if (wiederholBewertung.Entscheid == Fb2DirektWiederholEntscheid.BereitsBereit)
 {
 EinfachFb2DirektQsoStatus = $"QSO: Wiederholung Sequenz {wiederholRahmen.Kopf.Sequenznummer} liegt bereits bereit.";
 EinfachFb2DirektQsoDetail = wiederholBewertung.Detail;
@@ -263,7 +263,7 @@ return;
 
 // At the limit every record of the sequence is dropped so neither the timeout scan nor a later
 // command picks it up again; the queued sends are only marked, not removed.
-if (wiederholBewertung.Entscheid == Fb2DirektWiederholEntscheid.LimitAbgeschlossen)
+if (wiederholBewertung.Entscheid == Fb2DirektWiederholEntscheid.LimitErreicht)
 {
 MarkiereSendungenZuSequenz(wiederholRahmen.Kopf.Sequenznummer, "FB2-Wiederholungslimit erreicht");
 _fb2DirektOffeneAuftraege.Remove(wiederholRahmen.Kopf.Sequenznummer);
@@ -284,11 +284,15 @@ return;
 }
 
 var aktuellerModus = wiederholRahmen.Kopf.Modus;
-var naechsterModus = Fb2DirektWiederholregel.WaehleWiederholmodus(
-aktuellerModus,
+// Each further retry steps one mode more robust, limited by the profile; a mode outside the
+// audio chain keeps the current one.
+var naechsterModus = Fb2BetriebsprofilKatalog.BegrenzeModus(
 ErmittleFb2Betriebsprofil(),
-UnterstuetzteFb2AudioModi,
-wiederholBewertung.NaechsteWiederholung);
+Fb2ModusKatalog.NaechstRobuster(aktuellerModus, wiederholBewertung.NaechsteWiederholung));
+if (!UnterstuetzteFb2AudioModi.Contains(naechsterModus))
+{
+naechsterModus = aktuellerModus;
+}
 // The frame is re-encoded only when the rule picks another mode; sequence number, sender,
 // recipient and payload stay the same, so the payload CRC shown to the user is expected to stay
 // the same too.

@@ -20,31 +20,30 @@ public partial class MainWindowViewModel
             Rufzeichen: "DF2FB2",
             Sequenznummer: (ushort)Math.Clamp(_meshStatusSequenz + 5, 0, ushort.MaxValue),
             ErzeugtUnix: now.ToUnixTimeSeconds(),
-            GueltigkeitSekunden: 300,
-            ControlModus: Fb2UebertragungsModus.SechzehnMfsk,
-            DatenModus: Fb2UebertragungsModus.AchtFsk,
-            FallbackModus: Fb2UebertragungsModus.VierFsk,
-            NotfallModus: Fb2UebertragungsModus.ZweiFskRobust,
-            MeshFaehigkeiten: 0x04,
-            Laenge: 470,
+            GueltigSekunden: 300,
+            ProfilMaximalModus: Fb2UebertragungsModus.SechzehnMfsk,
+            StabilerMaximalModus: Fb2UebertragungsModus.AchtFsk,
+            AktuellerModus: Fb2UebertragungsModus.AchtFsk,
+            RueckfallModus: Fb2UebertragungsModus.VierFsk,
+            FehlerrateProzent: 6,
+            AckZeitMs: 430,
             Nachbarn:
             [
                 new Fb2LinkBakeNachbar(
                     Rufzeichen: "DL1ABC",
-                    AktuellerModus: Fb2UebertragungsModus.AchtFsk,
-                    RueckweisungsModus: Fb2UebertragungsModus.VierFsk,
-                    QualitaetAB: 91,
-                    Rtt10Ms: 430,
-                    Erwartungswert: 12),
+                    MaximalModus: Fb2UebertragungsModus.AchtFsk,
+                    StabilerModus: Fb2UebertragungsModus.VierFsk,
+                    ZuverlaessigkeitProzent: 91,
+                    AckZeitMs: 430,
+                    AlterSekunden: 12),
                 new Fb2LinkBakeNachbar(
                     Rufzeichen: "DK5XYZ",
-                    AktuellerModus: Fb2UebertragungsModus.SechzehnMfsk,
-                    RueckweisungsModus: Fb2UebertragungsModus.AchtFsk,
-                    QualitaetAB: 94,
-                    Rtt10Ms: 360,
-                    Erwartungswert: 18)
-            ],
-            "");
+                    MaximalModus: Fb2UebertragungsModus.SechzehnMfsk,
+                    StabilerModus: Fb2UebertragungsModus.AchtFsk,
+                    ZuverlaessigkeitProzent: 94,
+                    AckZeitMs: 360,
+                    AlterSekunden: 18)
+            ]);
 
         // The beacon is encoded into the receive input field and decoded from there, just as a
         // manually pasted frame would be.
@@ -68,73 +67,6 @@ public partial class MainWindowViewModel
     private async Task PruefeFb2LaborAudioRx()
     {
         await PruefeFb2AudioRx(ErmittleAusgewaehltenFb2LaborModus());
-    }
-
-    [RelayCommand]
-    private async Task PruefeFb2AudioRxSuche()
-    {
-        var suchModi = ErmittleFb2LaborSuchModi();
-        FuehreFb2LaborModusAus("FB2-RX-Suche", async modus =>
-        {
-            var samples = ErzeugeFb2DauerRxSnapshot();
-            var puffer = Funkbruecke.Core.Kern.AudioPufferPruefung.Bewerte(samples);
-            if (!puffer.IstAuswertbar)
-            {
-                Fb2DauerRxLetzterTreffer = puffer.Status;
-                FuegeDiagnoseHinzu("FB2-RX-Suche", "Puffer", puffer.Detail);
-                FuegeAudioMonitorHinzu("FB2-RX", "RX-Puffer", $"{puffer.Status} · {puffer.Detail}");
-                FuegeMonitorHinzu("Empfang", $"{puffer.Status} {puffer.Detail}", $"{puffer.SilentWindowRatio:P0} stumm");
-                EinfachFb2DauerRxStatus = "FB2-RX-Suche: kein passendes Signal im Puffer.";
-                EinfachFb2DauerRxDetail = puffer.Detail;
-                return;
-            }
-
-            var suche = await Task.Run(() =>
-            {
-                // The buffer length is clamped to 5–60 seconds and then capped at 30. For example,
-                // a setting of 45 gives 30 seconds, and a setting of 2 gives 5 seconds.
-                var livePuffer = new Fb2LiveRxAudioPuffer(48000, Math.Min(Math.Clamp(LiveRxPufferSekunden, 5, 60), 30), _fb2LaborUebertragung);
-                livePuffer.FuegeSamplesHinzu(samples);
-                return livePuffer.SucheRahmen(suchModi, _fb2LaborRxErwartung, ErmittleFb2RxFrequenzKorrekturHz()).Suche;
-            });
-
-            // A search counts as a hit only if it reports success and its best result also reports
-            // success.
-            if (!suche.Erfolgreich || suche.BestesErgebnis is not { Erfolgreich: true } ergebnis)
-            {
-                var versuchMeldung = FormatiereFb2RxSuchVersuche(suche.Ergebnisse);
-                // Free audio is left out of the count of searched modes because it carries no
-                // frame.
-                Fb2DauerRxLetzterTreffer = $"kein gültiger Rahmen in {suche.AngegebeneModi.Count(modus => modus != Fb2UebertragungsModus.FreiesAudio):N0} Modi";
-                FuegeDiagnoseHinzu("FB2-RX-Suche", "Kein Treffer", $"{FormatiereFb2LaborModi(suchModi)} direkt/nach OFDM, Einschaltlatenz im Payload und ohne Präambelkopie; downsampling ×2/×3; kalibrieren 0/100/200 Hz; erzwingen 0/±3 Bins; 1000 Hz Hintergrund; Phase 21, ±200/400/800 Hz; 180/183/185/190/195/210/220 Hz, 700–903 Hz; Wert-/Phasenjitter; CRC; Fensterlänge/Offset; 180–195 Hz Refine; EQ; Parameterversuche 0–38; RRC; SampleRate; Link-Bake, LDPC und Raw-Soft-Bit-Fallback. Versuche: {versuchMeldung}.");
-                FuegeAudioMonitorHinzu("FB2-RX", "RX-Suche", $"kein Treffer in {FormatiereFb2LaborModi(suchModi)} direkt/nach OFDM, Einschaltlatenz und ohne Präambelkopie; Phasen ±200/400/800 Hz; Bin-Jitter, Refine; EQ; Versuche {versuchMeldung}; Konfiguration {FormatiereFb2RxKonfigurationsdiagnose()}.");
-                FuegeFb2LiveEreignisHinzu("FB2-RX", "Suche", $"kein Treffer in {FormatiereFb2LaborModi(suchModi)}.", $"Versuche {versuchMeldung}; Konfig {FormatiereFb2RxKonfigurationsdiagnose()}");
-                EinfachFb2DauerRxStatus = "FB2-RX-Suche: kein Treffer im aktuellen Puffer.";
-                EinfachFb2DauerRxDetail = $"Die Suche probiert alle FB2-Bereiche direkt/nach OFDM durch, inklusive Einschaltlatenz im Payload, 180–195 Hz, +44 Hz Audio-Mitte, 100–200/100–3000 Hz, Wert-/Phasenjitter, Fensterlängen, Fensteroffsets, downsampling ×2/×3, 0/100/200 Hz, 0/±3/95 und 1000 Hz Hintergrund, Einschaltlatenz, mehrere 200–900-Hz-Köpfe, fein von 180 bis 195 Hz, 700–903 Hz, erzwungene/getestete Carrier-Bins, Phase 21, ±200/400/800 Hz, Phase 20/12, SampleRate-ppm-Schätzung, downsampling ×2/×3, CRC-Prüfsum-/Preamble-Reparatur, RRC, EQ, 200×/150×/180 Hz, ±100 Hz, 360 Hz, ohne Goertzel-Refine, mit und ohne 4-Symbol-Zeitversatz, Parameterversuche 0 bis 38 und LDPC-Fallback; mehrere Treffer derselben Quelle gehen nicht doppelt in QSO, RX, LinkAB, Peer-QSY, FB2L oder wird-gesehen-Paket-Aktualisierung. Versuche: {versuchMeldung}.";
-                return;
-            }
-
-            Fb2DauerRxLetzterTreffer = $"{ergebnis.Meldung}, Startsample {ergebnis.StartSample}";
-            FuegeDiagnoseHinzu("FB2-RX-Suche", "Treffer", $"{ergebnis.Meldung}; Startsample {ergebnis.StartSample}");
-            FuegeAudioMonitorHinzu("FB2-RX", "RX-Treffer", $"{ergebnis.Meldung}, Startsample {ergebnis.StartSample}.");
-            EinfachFb2DauerRxStatus = "FB2-RX-Suche: Treffer im Puffer gefunden.";
-            EinfachFb2DauerRxDetail = $"{ergebnis.Meldung}; Startsample {ergebnis.StartSample}.";
-            // The manual search also sets the duplicate reference. As a result, continuous RX
-            // treats the same frame as already accepted.
-            _letzterFb2DauerRxRahmen = ergebnis.RahmenText ?? "";
-            VerarbeiteFb2MehrfachRxTreffer(suche, "FB2-RX-Suche", ergebnis);
-
-            // A link beacon takes priority: when one is present, the frame path is not used for
-            // that result.
-            if (ergebnis.LinkBake is not null)
-            {
-                VerarbeiteFb2LinkBake(ergebnis.LinkBake, ergebnis.RahmenText, "FB2-RX-Suche");
-            }
-            else if (ergebnis.Rahmen is not null)
-            {
-                VerarbeiteFb2Rahmen(ergebnis.Rahmen, ergebnis.RahmenText, "FB2-RX-Suche", ergebnis.SnrDb, ergebnis.FrequenzAbweichungHz);
-            }
-        });
     }
 
     [RelayCommand]

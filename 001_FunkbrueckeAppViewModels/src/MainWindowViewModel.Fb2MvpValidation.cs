@@ -24,20 +24,20 @@ public partial class MainWindowViewModel
 
         return Fb2MvpManuellerAntwortSendeauftragPruefung.Bewerte(
             new Fb2MvpManuellerAntwortSendeauftragVoraussetzungen(
-                TxBetriebsprofil: ErmittleFb2Betriebsprofil(),
-                ManuelleAntwort: antwort,
-                VorschauRahmen: vorschau,
-                ManuelleFreigabeAktiv: Fb2MvpManuellerAntwortSendeauftragFreigegeben,
-                KanalFreiPruefungAktiv: KanalFreiPruefungAktiv,
-                Horchfenster1Aktiv: Fb1HorchfensterAktiv,
+                Betriebsprofil: ErmittleFb2Betriebsprofil(),
+                Vormerkung: antwort,
+                AntwortRahmen: vorschau,
+                BedienfreigabeAktiv: Fb2MvpManuellerAntwortSendeauftragFreigegeben,
+                KanalpruefungAktiv: KanalFreiPruefungAktiv,
+                Fb1HorchfensterAktiv: Fb1HorchfensterAktiv,
                 KanalAktuellFrei: IstFb2MvpAntwortKanalAktuellFrei(),
                 PttAktiv: PttAktiv,
                 CatVerbunden: CatVerbunden,
-                SendemotorEchtePttFreigegeben: SendemotorEchtePttFreigegeben,
-                AndererTxLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
-                HardwareProduktivesTxFreigabeAktiv: _fb2MvpProduktiverTxBleibtGesperrt,
-                LokalesRufzeichen: EigenesRufzeichen,
-                GegenstelleRufzeichen: empfaenger));
+                EchteCatPttFreigegeben: SendemotorEchtePttFreigegeben,
+                SendemotorLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
+                ProduktiverTxBleibtGesperrt: _fb2MvpProduktiverTxBleibtGesperrt,
+                EigeneStation: EigenesRufzeichen,
+                Gegenstation: empfaenger));
     }
 
     /// <summary>
@@ -217,7 +217,7 @@ public partial class MainWindowViewModel
 
         // Sample rate 48000 with no appended frame length. The test-TX frame path below uses the
         // same settings.
-        return _fb2LaborUebertragung.ErzeugeRahmenSendung(rueckmeldung, nutzdatenSampleRate: 48000, haengeRahmenLaengeAn: false);
+        return _fb2LaborUebertragung.ErzeugeRahmenSendung(rueckmeldung, abtastrate: 48000, nutzeZufaelligenKollisionsversatz: false);
     }
 
     private Fb2MvpManuellerAntwortEinzelschussErgebnis ErzeugeFb2MvpAntwortEinzelschussErgebnis(
@@ -227,18 +227,18 @@ public partial class MainWindowViewModel
         return Fb2MvpManuellerAntwortEinzelschussPruefung.Bewerte(
             new Fb2MvpManuellerAntwortEinzelschussVoraussetzungen(
                 Sendeauftrag: sendeauftrag,
-                AudioausgangAusgewaehlt: AusgewaehlterAudioAusgang is not null,
-                KanalFreiPruefungAktiv: KanalFreiPruefungAktiv,
-                Horchfenster1Aktiv: Fb1HorchfensterAktiv,
+                AudioAusgangGewaehlt: AusgewaehlterAudioAusgang is not null,
+                KanalpruefungAktiv: KanalFreiPruefungAktiv,
+                Fb1HorchfensterAktiv: Fb1HorchfensterAktiv,
                 KanalAktuellFrei: IstFb2MvpAntwortKanalAktuellFrei(),
-                AntwortSendeauftragBewusstFreigegeben: Fb2MvpManuellerAntwortSendeauftragFreigegeben,
-                AntwortEinzelschussBewusstFreigegeben: Fb2MvpAntwortEinzelschussFreigegeben,
+                BedienfreigabeAktiv: Fb2MvpManuellerAntwortSendeauftragFreigegeben,
+                EinzelschussFreigegeben: Fb2MvpAntwortEinzelschussFreigegeben,
                 PttAktiv: PttAktiv,
                 CatVerbunden: CatVerbunden,
-                SendemotorEchtePttFreigegeben: SendemotorEchtePttFreigegeben,
-                AndererTxLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
-                Fb2TestaudioFreigegeben: Fb2TestaudioFreigegeben,
-                HardwareProduktivesTxFreigabeAktiv: _fb2MvpProduktiverTxBleibtGesperrt,
+                EchteCatPttFreigegeben: SendemotorEchtePttFreigegeben,
+                SendemotorLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
+                TestaudioFreigegeben: Fb2TestaudioFreigegeben,
+                ProduktiverTxBleibtGesperrt: _fb2MvpProduktiverTxBleibtGesperrt,
                 NutzdatenBytes: sendung.NutzdatenBytes,
                 SampleAnzahl: sendung.SampleAnzahl,
                 DauerSekunden: sendung.DauerSekunden));
@@ -249,32 +249,56 @@ public partial class MainWindowViewModel
     /// min after an answer is sent without a reply, 2 min for ACK/NACK, 1 min without order
     /// binding, and 15 min before an ACK/NACK anchor counts as stale. All times are in UTC.
     /// </summary>
+    /// <summary>
+    /// Reads the round-trip steps from the last stored results: a step counts as done once its
+    /// result is stored and, where it has one, its own release flag is set. The binding flags come
+    /// from the last ACK/NACK order binding, as in the timeout check below.
+    /// </summary>
+    private Fb2MvpRundlaufstatusErgebnis ErzeugeFb2MvpRundlaufstatusErgebnis()
+    {
+        return Fb2MvpRundlaufstatusPruefung.Bewerte(
+            new Fb2MvpRundlaufstatusVoraussetzungen(
+                TestTxGesendet: _fb2MvpLetzterTestTxGesendetZeitpunkt.HasValue,
+                GegenstationsRxBestaetigt: _fb2MvpLetzterGegenstationsRxZeitpunkt.HasValue,
+                AckNackVorschauBereit: _fb2MvpLetzteRueckmeldung?.DarfRueckmeldungVormerken ?? false,
+                ManuelleAntwortVorgemerkt: _fb2MvpLetzteManuelleAntwort?.AntwortauftragVorgemerkt ?? false,
+                AntwortSendeauftragPruefbar: _fb2MvpLetzterAntwortSendeauftrag?.SendeauftragPruefbar ?? false,
+                AntwortEinzelschussBereit: _fb2MvpLetzterAntwortEinzelschuss?.DarfEinzelschussStarten ?? false,
+                AntwortEinzelschussGesendet: _fb2MvpLetzterAntwortEinzelschussGesendet,
+                AckNackRxZugeordnet: _fb2MvpLetzterRueckmeldungRxZeitpunkt.HasValue,
+                AckNackAuftragsbindungBestaetigt: _fb2MvpLetzteAckNackAuftragsbindung?.AuftragsbindungBestaetigt ?? false,
+                AckNackAuftragsbindungGesperrt: _fb2MvpLetzteAckNackAuftragsbindung?.Status.Equals("Sperre", StringComparison.OrdinalIgnoreCase) ?? false,
+                PttAktiv: PttAktiv,
+                SendepfadLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
+                ProduktiverTxBleibtGesperrt: _fb2MvpProduktiverTxBleibtGesperrt));
+    }
+
     private Fb2MvpRundlaufTimeoutErgebnis ErzeugeFb2MvpRundlaufTimeoutErgebnis()
     {
         return Fb2MvpRundlaufTimeoutPruefung.Bewerte(
             new Fb2MvpRundlaufTimeoutVoraussetzungen(
                 Jetzt: DateTimeOffset.UtcNow,
-                TestTxGesendetZeitpunkt: _fb2MvpLetzterTestTxGesendetZeitpunkt,
-                GegenstationsRxZeitpunkt: _fb2MvpLetzterGegenstationsRxZeitpunkt,
-                RueckmeldungZeitpunkt: _fb2MvpLetzteRueckmeldungZeitpunkt,
-                ManuelleAntwortZeitpunkt: _fb2MvpLetzteManuelleAntwortZeitpunkt,
-                AntwortSendeauftragZeitpunkt: _fb2MvpLetzterAntwortSendeauftragZeitpunkt,
-                AntwortEinzelschussBereitZeitpunkt: _fb2MvpLetzterAntwortEinzelschussBereitZeitpunkt,
-                AntwortEinzelschussGesendetZeitpunkt: _fb2MvpLetzterAntwortEinzelschussGesendetZeitpunkt,
-                RueckmeldungRxZeitpunkt: _fb2MvpLetzterRueckmeldungRxZeitpunkt,
-                AckNackAuftragsbindungZeitpunkt: _fb2MvpLetzteAckNackAuftragsbindungZeitpunkt,
+                TestTxGesendetAm: _fb2MvpLetzterTestTxGesendetZeitpunkt,
+                GegenstationsRxAm: _fb2MvpLetzterGegenstationsRxZeitpunkt,
+                AckNackVorschauAm: _fb2MvpLetzteRueckmeldungZeitpunkt,
+                ManuelleAntwortAm: _fb2MvpLetzteManuelleAntwortZeitpunkt,
+                AntwortSendeauftragAm: _fb2MvpLetzterAntwortSendeauftragZeitpunkt,
+                AntwortEinzelschussBereitAm: _fb2MvpLetzterAntwortEinzelschussBereitZeitpunkt,
+                AntwortEinzelschussGesendetAm: _fb2MvpLetzterAntwortEinzelschussGesendetZeitpunkt,
+                AckNackRxAm: _fb2MvpLetzterRueckmeldungRxZeitpunkt,
+                AckNackAuftragsbindungAm: _fb2MvpLetzteAckNackAuftragsbindungZeitpunkt,
                 AckNackAuftragsbindungBestaetigt: _fb2MvpLetzteAckNackAuftragsbindung?.AuftragsbindungBestaetigt ?? false,
-                AckNackAuftragsbindungStatusSperre: _fb2MvpLetzteAckNackAuftragsbindung?.Status.Equals("Sperre", StringComparison.OrdinalIgnoreCase) ?? false,
-                GegenstationsRxTimeout: TimeSpan.FromMinutes(2),
-                RueckmeldungTimeout: TimeSpan.FromMinutes(1),
-                AntwortGesendetKeineRueckmeldungTimeout: TimeSpan.FromMinutes(2),
-                AckNackTimeout: TimeSpan.FromMinutes(2),
-                AckNackKeineAuftragsbindungTimeout: TimeSpan.FromMinutes(1),
-                AckNackAnkerVeraltetTimeout: TimeSpan.FromMinutes(15),
+                AckNackAuftragsbindungGesperrt: _fb2MvpLetzteAckNackAuftragsbindung?.Status.Equals("Sperre", StringComparison.OrdinalIgnoreCase) ?? false,
+                GegenstationsRxFrist: TimeSpan.FromMinutes(2),
+                AckNackAntwortFrist: TimeSpan.FromMinutes(1),
+                AntwortTxFrist: TimeSpan.FromMinutes(2),
+                AckNackRxFrist: TimeSpan.FromMinutes(2),
+                AckNackAuftragsbindungFrist: TimeSpan.FromMinutes(1),
+                MaxRundlaufAlter: TimeSpan.FromMinutes(15),
                 PttAktiv: PttAktiv,
-                Fb2MvpSendemotorLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
-                HardwareProduktivesTxFreigabeAktiv: _fb2MvpProduktiverTxBleibtGesperrt,
-                Fb2MvpModusIstManuellFreigegeben: true));
+                SendepfadLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
+                ProduktiverTxBleibtGesperrt: _fb2MvpProduktiverTxBleibtGesperrt,
+                AutomatischeWiederholungBleibtGesperrt: true));
     }
 
     /// <summary>
@@ -336,12 +360,12 @@ public partial class MainWindowViewModel
             : SendeText.Trim();
 
         return _fb2LaborUebertragung.ErzeugeTextSendung(
-            eigenesRufzeichen: EigenesRufzeichen,
-            gegenstellenRufzeichen: LeitstationRufzeichen,
-            nutzdaten: nutzdaten,
+            absender: EigenesRufzeichen,
+            empfaenger: LeitstationRufzeichen,
+            text: nutzdaten,
             modus: modus,
             sequenznummer: sequenznummer,
-            nutzdatenSampleRate: 48000);
+            abtastrate: 48000);
     }
 
     /// <summary>
@@ -369,7 +393,7 @@ public partial class MainWindowViewModel
             throw new InvalidOperationException("Der erwartete FB2-Test-TX-Rahmen passt nicht zum Auftrag " + auftrag.Auftragskennung + ".");
         }
 
-        return _fb2LaborUebertragung.ErzeugeRahmenSendung(rahmen, nutzdatenSampleRate: 48000, haengeRahmenLaengeAn: false);
+        return _fb2LaborUebertragung.ErzeugeRahmenSendung(rahmen, abtastrate: 48000, nutzeZufaelligenKollisionsversatz: false);
     }
 
     private Fb2MvpTestTxErgebnis ErzeugeFb2MvpTestTxErgebnis(
@@ -387,22 +411,22 @@ public partial class MainWindowViewModel
 
         return Fb2MvpTestTxPruefung.Bewerte(
             new Fb2MvpTestTxVoraussetzungen(
-                TxBetriebsprofil: ErmittleFb2Betriebsprofil(),
+                Betriebsprofil: ErmittleFb2Betriebsprofil(),
                 Modus: modus,
-                ModusFreigegeben: UnterstuetzteFb2AudioModi.Contains(modus),
-                LokaleFb2MvpKetteBereit: IstFb2MvpLokaleKetteBereit(),
-                AudioausgangAusgewaehlt: AusgewaehlterAudioAusgang is not null,
+                ModemImplementiert: UnterstuetzteFb2AudioModi.Contains(modus),
+                LokaleKetteBereit: IstFb2MvpLokaleKetteBereit(),
+                AudioAusgangGewaehlt: AusgewaehlterAudioAusgang is not null,
                 AudioEingangAktiv: AudioEingangAktiv,
-                KanalFreiPruefungAktiv: KanalFreiPruefungAktiv,
-                Horchfenster1Aktiv: Fb1HorchfensterAktiv,
-                Horchfenster2FeldtestStartRollencheckBereit: startRollencheckBereit,
-                Horchfenster2FeldtestStartRollencheckDetail: startRollencheckDetail,
-                TestTxManuellFreigegeben: Fb2MvpTestTxFreigegeben,
+                KanalpruefungAktiv: KanalFreiPruefungAktiv,
+                Fb1HorchfensterAktiv: Fb1HorchfensterAktiv,
+                StartRollencheckBereit: startRollencheckBereit,
+                StartRollencheckNachweis: startRollencheckDetail,
+                BedienfreigabeAktiv: Fb2MvpTestTxFreigegeben,
                 PttAktiv: PttAktiv,
                 CatVerbunden: CatVerbunden,
-                SendemotorEchtePttFreigegeben: SendemotorEchtePttFreigegeben,
-                AndererTxLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
-                Fb2TestaudioFreigegeben: Fb2TestaudioFreigegeben,
+                EchteCatPttFreigegeben: SendemotorEchtePttFreigegeben,
+                SendemotorLaeuft: _fb2MvpTestTxLaeuft || _fb2MvpAntwortEinzelschussLaeuft || _sendemotorLaeuftIntern || _betriebsProbelaufLaeuftIntern,
+                TestaudioFreigegeben: Fb2TestaudioFreigegeben,
                 NutzdatenBytes: sendung.NutzdatenBytes,
                 SampleAnzahl: sendung.SampleAnzahl,
                 DauerSekunden: sendung.DauerSekunden));

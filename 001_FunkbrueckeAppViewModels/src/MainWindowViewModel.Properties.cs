@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Audio;
 using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
@@ -37,7 +38,7 @@ public partial class MainWindowViewModel : ViewModelBase
     private int _audioModusVorlagenQuellenUnveraendertAnzahl;
     private int _audioModusVorlagenQuellenFehlendAnzahl;
     private string _audioModusVorlagenQuellenFortschrittStatus = "Vorlagen-Sammelabgleich noch nicht geprüft";
-    private string _projektPfad = AnwendungsdatenSpeicher.StandardprojektPfad;
+    private string _projektPfad = ErmittleDatenOrdner();
     private string _zuletztExportierterFeldtestBerichtPfad = string.Empty;
     private string _zuletztExportierteFeldtestJsonAnalyzePfad = string.Empty;
     private string _zuletztExportierteFeldtestBerichtDateien = string.Empty;
@@ -89,7 +90,13 @@ public partial class MainWindowViewModel : ViewModelBase
         AntenneBeschreibung: string.Empty,
         Locator: string.Empty,
         Qth: string.Empty);
-    private readonly ObservableCollection<FeldtestMehrstationsFallZeile> _feldtestMehrstationsFaelle = new(FeldtestMehrstationsLog.StandardFaelleErzeugen());
+    /// <summary>
+    /// The standard multi-station cases of the field-test protocol, rated without any stored
+    /// result, so every case starts open.
+    /// </summary>
+    private readonly ObservableCollection<FeldtestMehrstationsFallZeile> _feldtestMehrstationsFaelle = new(
+        FunkbrueckeFeldtestKurzstart.BewerteMehrstationsTestfaelle(FunkbrueckeFeldtestKurzstart.ErzeugeMehrstationsTestfaelle(), [])
+            .Select(bewertung => new FeldtestMehrstationsFallZeile(bewertung)));
     private readonly ObservableCollection<AnwendungsprotokollZeile> _anwendungsprotokoll = new();
     private readonly object _anwendungsprotokollSperre = new();
     private readonly ObservableCollection<Fb2MvpTrockenlaufProtokollZeile> _fb2MvpTrockenlaufProtokolle = new();

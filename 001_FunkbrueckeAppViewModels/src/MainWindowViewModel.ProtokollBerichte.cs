@@ -407,12 +407,12 @@ public partial class MainWindowViewModel
     private FunkbrueckeFeldtestExportUebersicht ErzeugeFeldtestExportUebersicht()
     {
         return ErzeugeFeldtestExportUebersicht(
-            projektExportVorhanden: true,
-            releasenotizenExportVorhanden: true,
-            feldtestpaketExportVorhanden: true,
-            releasepaketExportVorhanden: true,
-            abschlusspaketExportVorhanden: true,
-            enfpExportVorhanden: true,
-            kompaktenExportVorhanden: true);
+            betaStartentscheidungEinschliessen: true,
+            testleiterStartprotokollEinschliessen: true,
+            feldversuchsStartfreigabeEinschliessen: true,
+            testmodusStartfreigabeKoppeln: true,
+            naechsterFunkarbeitspunktEinschliessen: true,
+            feldversuchsAblaufEinschliessen: true,
+            v090StartkandidatEinschliessen: true);
     }
 }

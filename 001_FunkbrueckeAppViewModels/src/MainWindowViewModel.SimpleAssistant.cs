@@ -100,19 +100,19 @@ public partial class MainWindowViewModel : ViewModelBase
 
             Fb2EinfachQsoAblaufStatus ablauf = Fb2EinfachQsoAblaufPruefung.Bewerte(new Fb2EinfachQsoAblaufLage(
                 EigeneStation: EigenesRufzeichen,
-                Ziel: ziel,
+                Zielstation: ziel,
                 TextVorhanden: !string.IsNullOrWhiteSpace(SendeText),
-                ZielOk: zielOk,
-                HatFb2Auftrag: fb2Auftrag is not null,
-                HatOffenenAntwortauftrag: offenerAuftrag is not null,
-                HatRxRahmen: letzterRx is not null,
-                RxAnEigen: rxAnEigene,
-                HatAntwortBereit: antwort is not null,
-                SenderLaeuft: !txFrei,
+                ZielGueltig: zielOk,
+                Fb2SendebereiterAuftragVorhanden: fb2Auftrag is not null,
+                Fb2OffenerAuftragVorhanden: offenerAuftrag is not null,
+                Fb2EmpfangenerPaketrahmenVorhanden: letzterRx is not null,
+                Fb2EmpfangenerPaketrahmenAnEigeneStation: rxAnEigene,
+                Fb2AntwortAuftragVorhanden: antwort is not null,
+                SendepfadLaeuft: !txFrei,
                 PttAktiv: PttAktiv,
                 AudioEingangAktiv: AudioEingangAktiv,
-                KanalGeprueft: kanalGeprueft,
-                MvpZustand: _fb2DirektQsoZustand,
+                KanalBereit: kanalGeprueft,
+                QsoZustand: _fb2DirektQsoZustand,
                 Gegenstation: gegenstation,
                 Sequenznummer: sequenz));
 
@@ -262,7 +262,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 EinfachQsoEmpfangserwartung =
                     $"Empfangserwartung: letzte TX-Sequenz {letzteQuittung.Sequenznummer} an {letzteQuittung.Ziel} abgeschlossen.";
                 EinfachQsoAckNackStatus = $"OK/Wiederholen: {ArqStatusText(letzteQuittung.Status)} · {letzteQuittung.Meldung}.";
-                EinfachQsoWiederholungHinweis = letzteQuittung.Status == ArqSendeStatus.Abgelaufen
+                EinfachQsoWiederholungHinweis = letzteQuittung.Status == ArqSendeStatus.Fehlgeschlagen
                     ? "Wiederholung: Versuchslimit erreicht; Nachricht prüfen oder neu senden."
                     : "Wiederholung: nicht aktiv.";
                 return;

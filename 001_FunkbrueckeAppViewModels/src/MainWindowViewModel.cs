@@ -177,31 +177,18 @@ public partial class MainWindowViewModel : ViewModelBase
     private FunkbrueckePaket? _letztesEmpfangenesPaket;
     private CatMomentaufnahme? _letzteCatMomentaufnahme;
     /// <summary>
-    /// This initializer and the next one build empty draft notes from
-    /// FeldtestBerichtProtokollDaten.Leer. The fields are therefore never null before a draft has
-    /// been loaded.
+    /// Snapshot of the last saved report draft. Both fields stay null until a draft has been saved
+    /// or loaded, and the unsaved-changes check then compares against the defaults only.
     /// </summary>
-    private FunkbrueckeFeldtestNotizen _gespeicherteFeldtestBerichtEntwurfNotizen =
-        FunkbrueckeArbeitsstandSpeicher.FeldtestBerichtEntwurfAusVorlage(FeldtestBerichtProtokollDaten.Leer);
-    private FunkbrueckeFeldteamNotizen _gespeicherteFeldtestBerichtEntwurfFeldteam =
-        FunkbrueckeArbeitsstandSpeicher.FeldteamAusFeldtestBerichtProtokollDaten(
-            FeldtestBerichtProtokollDaten.Leer);
+    private FunkbrueckeFeldtestNotizen? _gespeicherteFeldtestBerichtEntwurfNotizen;
+    private FunkbrueckeFeldteamNotizen? _gespeicherteFeldtestBerichtEntwurfFeldteam;
     private DateTimeOffset? _gespeicherterFeldtestBerichtEntwurfZeitpunkt;
     private DateTimeOffset? _feldtestBetaStartprotokollBestaetigtAm;
     /// <summary>
-    /// Initial start release, evaluated from an empty compatibility result. Both function chains
-    /// are HauptablaufV1 and the status is BereitFuerHardwareversuch, so the field has a defined
-    /// value before the first real evaluation replaces it.
+    /// Last evaluated start release. It stays null until the first real evaluation; its readers
+    /// treat null as "not yet computed".
     /// </summary>
-    private FunkbrueckeBetaFeldversuchsStartfreigabe _letzteFeldtestBetaFeldversuchsStartfreigabe =
-        ModemKompatibilitaetsPruefung.FeldversuchsStartfreigabeAuswerten(
-            new ModemKompatibilitaetsErgebnis(
-                [],
-                [],
-                []),
-            ModemFunktionskette.HauptablaufV1,
-            ModemFunktionskette.HauptablaufV1,
-            ModemStartlaufstatus.BereitFuerHardwareversuch);
+    private FunkbrueckeBetaFeldversuchsStartfreigabe? _letzteFeldtestBetaFeldversuchsStartfreigabe;
     /// <summary>
     /// Starts as an empty list rather than null, so code reading it can enumerate it without a null
     /// check.
@@ -1170,11 +1157,11 @@ public partial class MainWindowViewModel : ViewModelBase
     private AudioGeraet? ausgewaehlterAudioAusgang;
 
     /// <summary>
-    /// Starts as the empty colour strip, so the waterfall has data to draw before the first
-    /// spectrum arrives.
+    /// Starts as an empty strip of the 128 spectrum bins the audio service delivers, so the
+    /// waterfall has data to draw before the first spectrum arrives.
     /// </summary>
     [ObservableProperty]
-    private double[] wasserfallSpektrum = WasserfallKodierer.LeereFarbleiste;
+    private double[] wasserfallSpektrum = new double[128];
 
     [ObservableProperty]
     private int wasserfallMarkBin;

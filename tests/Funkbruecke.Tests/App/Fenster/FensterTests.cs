@@ -1,28 +1,24 @@
 using Avalonia;
 using Avalonia.Automation.Peers;
 using Avalonia.Controls;
-using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
 using Avalonia.Threading;
 using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
+using Xunit;
 
 namespace Funkbruecke.Tests.App;
 
 public class FensterTests
 {
     /// <summary>
-    /// Runs the program's start step (App.OnFrameworkInitializationCompleted) under a desktop
-    /// lifetime, as Program.Main does, and returns the main window it builds.
+    /// The main window that App.OnFrameworkInitializationCompleted built at the start of the test
+    /// application (see TestAnwendung), shown and with its start jobs run.
     /// </summary>
     private static MainWindow StarteHauptfenster()
     {
-        var anwendung = (Funkbruecke.App.App)Application.Current!;
-        var desktop = new ClassicDesktopStyleApplicationLifetime();
-        anwendung.ApplicationLifetime = desktop;
-        anwendung.OnFrameworkInitializationCompleted();
-        var hauptfenster = Assert.IsType<MainWindow>(desktop.MainWindow);
+        var hauptfenster = Assert.IsType<MainWindow>(TestAnwendung.Desktop.MainWindow);
         hauptfenster.Show();
         Dispatcher.UIThread.RunJobs();
         return hauptfenster;
@@ -63,7 +59,6 @@ public class FensterTests
         var datenOrdner = Path.Combine(TestAnwendung.DatenOrdner, "FunkBruecke");
         Assert.True(File.Exists(Path.Combine(datenOrdner, "startprotokoll.log")));
         Assert.True(File.Exists(Path.Combine(datenOrdner, "funkbruecke.db")));
-        hauptfenster.Close();
     }
 
     [AvaloniaFact]
@@ -98,6 +93,5 @@ public class FensterTests
         {
             offen.Close();
         }
-        hauptfenster.Close();
     }
 }
