@@ -20,6 +20,27 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
+    /// <summary>
+    /// Sets the four static readonly fields before any instance uses them. The two patterns are
+    /// the ones the field-test short start uses for packet IDs ("Paket-ID 4711", "M-002") and call
+    /// signs ("DL1ABC", "N0CALL/P"); profile JSON is written like ProfilSpeicher writes it.
+    /// </summary>
+    static MainWindowViewModel()
+    {
+        NachversuchPaketkennungRegex = new Regex(
+            @"\b(?:Paket[- ]?ID|Paketkennung|Sequenz|Seq|Datei[- ]?ID)\s*[:#=]?\s*[-A-Z0-9._/]{1,32}\b|\b(?:M|F|K|P)-\d+\b",
+            RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+        NachversuchRufzeichenRegex = new Regex(
+            @"\b[A-Z]{1,3}\d[A-Z]{1,4}(?:/[A-Z0-9]+)?\b",
+            RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+        ProfilJsonOptionen = new System.Text.Json.JsonSerializerOptions(System.Text.Json.JsonSerializerDefaults.Web)
+        {
+            Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping,
+            WriteIndented = true
+        };
+        FeldtestKurzstartPlan = FunkbrueckeFeldtestKurzstart.ErzeugeStandardplan();
+    }
+
     public MainWindowViewModel()
     {
         _catSteuerung = new YaesuCatSteuerung();

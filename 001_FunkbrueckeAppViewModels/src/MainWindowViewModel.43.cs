@@ -198,7 +198,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var modus = Fb2NachbarModusAushandlung.BakeModus;
         var definitionAntwort = Fb2ModusKatalog.Hole(modus);
         var rahmen = Fb2RahmenCodec.Kodiere(
-            Fb2RahmenArt.Paket,
+            Fb2RahmenArt.Steuerung,
             modus,
             sequenz,
             EigenesRufzeichen,
@@ -235,14 +235,14 @@ public partial class MainWindowViewModel : ViewModelBase
     }
 
     /// <summary>
-    /// Handles mode-negotiation control frames. Only DataBurst frames are considered, and false
+    /// Handles mode-negotiation control frames. Only control frames are considered, and false
     /// means another handler may process the frame.
     /// </summary>
     private bool VerarbeiteFb2NachbarModusSteuerrahmen(
         Fb2Rahmen rahmen,
         string quelle)
     {
-        if (rahmen.Kopf.Art != Fb2RahmenArt.Paket)
+        if (rahmen.Kopf.Art != Fb2RahmenArt.Steuerung)
         {
             return false;
         }
