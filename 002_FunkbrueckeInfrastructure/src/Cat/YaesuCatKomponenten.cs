@@ -59,7 +59,6 @@ public sealed class SerielleYaesuCatSchnittstelle : IDisposable
         // Stale bytes from an earlier unanswered or timed-out command are dropped, so the read
         // below pairs with this command only.
         _port.DiscardInBuffer();
-        _port.DiscardOutBuffer();
         _port.Write(befehl);
 
         if (!antwortErwarten)
