@@ -40,6 +40,23 @@ public sealed class SpeicherTests : IDisposable
     }
 
     [Fact]
+    public void Fb1_Archiv_ersetzt_dieselbe_Id_und_findet_ueber_das_Rufzeichen()
+    {
+        var speicher = new Fb1MeldungsArchivSpeicher(Path.Combine(_ordner, "funkbruecke.db"));
+        var zeit = new DateTimeOffset(2026, 6, 20, 12, 0, 0, TimeSpan.Zero);
+        var eintrag = new Fb1ArchivEintrag("fb1-7", zeit, "RX", "Chat", "Normal", 7, "DL1ABC", "DK2XYZ", "empfangen", "Hallo", "FB1|7|Hallo", "7.042.500 Hz", "DATA-USB");
+
+        speicher.Speichere(eintrag);
+        speicher.Speichere(eintrag with { Status = "bestätigt" });
+        speicher.Speichere(eintrag with { Id = "fb1-8", Absender = "OE3QRS", Zeitpunkt = zeit.AddMinutes(1) });
+
+        Assert.Equal(2, speicher.Zaehle());
+        Assert.Equal(eintrag with { Status = "bestätigt" }, Assert.Single(speicher.Suche("dl1abc")));
+        // Without a search text the newest entry comes first.
+        Assert.Equal(["fb1-8", "fb1-7"], speicher.Suche(" ").Select(e => e.Id));
+    }
+
+    [Fact]
     public void Profil_wird_benannt_und_aktiv_gespeichert_und_wieder_gelesen()
     {
         var speicher = new ProfilSpeicher(_ordner);
