@@ -329,7 +329,7 @@ public sealed class Fb2MvpSendeauftragSpeicher
         return danach;
     }
 
-    private static void SchreibeWav(string wavPfad, byte[] sampleBytes, int abtastrateHz)
+    internal static void SchreibeWav(string wavPfad, byte[] sampleBytes, int abtastrateHz)
     {
         using var stream = File.Create(wavPfad);
         using var writer = new BinaryWriter(stream, Encoding.ASCII, false);

@@ -55,7 +55,7 @@ public sealed class Fb2RxAudioAufnahmeSpeicher
                 (short)Math.Round(wert * short.MaxValue));
         }
 
-        SchreibeWav(wavPfad, sampleBytes, aufzeichnung.AbtastrateHz);
+        Fb2MvpSendeauftragSpeicher.SchreibeWav(wavPfad, sampleBytes, aufzeichnung.AbtastrateHz);
         return new Fb2RxAudioAufnahmeDateien(
             aufnahmeId,
             wavPfad,
@@ -224,26 +224,6 @@ public sealed class Fb2RxAudioAufnahmeSpeicher
     private static string LeseKennung(BinaryReader leser)
     {
         return Encoding.ASCII.GetString(leser.ReadBytes(4));
-    }
-
-    private static void SchreibeWav(string wavPfad, byte[] sampleBytes, int abtastrateHz)
-    {
-        using var strom = File.Create(wavPfad);
-        using var schreiber = new BinaryWriter(strom, Encoding.ASCII, leaveOpen: false);
-        schreiber.Write(Encoding.ASCII.GetBytes("RIFF"));
-        schreiber.Write(36 + sampleBytes.Length);
-        schreiber.Write(Encoding.ASCII.GetBytes("WAVE"));
-        schreiber.Write(Encoding.ASCII.GetBytes("fmt "));
-        schreiber.Write(16);
-        schreiber.Write((short)1);
-        schreiber.Write((short)1);
-        schreiber.Write(abtastrateHz);
-        schreiber.Write(abtastrateHz * sizeof(short));
-        schreiber.Write((short)sizeof(short));
-        schreiber.Write((short)16);
-        schreiber.Write(Encoding.ASCII.GetBytes("data"));
-        schreiber.Write(sampleBytes.Length);
-        schreiber.Write(sampleBytes);
     }
 
     private sealed record WavDaten(short AudioFormat, short Kanaele, int AbtastrateHz, short BitsProSample, byte[] SampleBytes);
