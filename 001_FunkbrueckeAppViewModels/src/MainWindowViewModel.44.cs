@@ -499,8 +499,8 @@ public partial class MainWindowViewModel
             && nachweis.Gegenstation.Equals(vorheriger, StringComparison.OrdinalIgnoreCase)
             && nachweis.FeldnachweisVorhanden);
 
-        // The receipt has already been decoded at this point, so confirmation validity and report
-        // channel are passed as true.
+        // The receipt has already been decoded at this point, so hop forwarding and the end-to-end
+        // ACK are passed as true.
         Fb2ProduktivnachweisVorschlag vorschlag = Fb2ProduktivnachweisPruefung.ErzeugeAusMeshHop(
             rahmen,
             hopWeitergeleitet: true,

@@ -552,7 +552,7 @@ public partial class MainWindowViewModel : ViewModelBase
             rohBake,
             false,
             bake.Sequenznummer,
-            KompressionsHinweis: Fb2ModusKatalog.Hole(Fb2NachbarModusAushandlung.BakeModus).AnzeigeName));
+            Modus: Fb2ModusKatalog.Hole(Fb2NachbarModusAushandlung.BakeModus).AnzeigeName));
         MeshBakeStatus = automatisch
             ? $"Automatische FB2L-Bake vorbereitet: Sequenz {bake.Sequenznummer}, 2-FSK robust, ohne ACK, {bake.Nachbarn.Count} Nachbar(n)."
             : $"FB2L-Bake manuell vorbereitet: Sequenz {bake.Sequenznummer}, 2-FSK robust, ohne ACK, {bake.Nachbarn.Count} Nachbar(n).";

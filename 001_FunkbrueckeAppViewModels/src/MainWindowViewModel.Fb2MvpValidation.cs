@@ -245,11 +245,6 @@ public partial class MainWindowViewModel
     }
 
     /// <summary>
-    /// The timeout windows are fixed here: 2 min for the other station's RX, 1 min for a reply, 2
-    /// min after an answer is sent without a reply, 2 min for ACK/NACK, 1 min without order
-    /// binding, and 15 min before an ACK/NACK anchor counts as stale. All times are in UTC.
-    /// </summary>
-    /// <summary>
     /// Reads the round-trip steps from the last stored results: a step counts as done once its
     /// result is stored and, where it has one, its own release flag is set. The binding flags come
     /// from the last ACK/NACK order binding, as in the timeout check below.
@@ -273,6 +268,11 @@ public partial class MainWindowViewModel
                 ProduktiverTxBleibtGesperrt: _fb2MvpProduktiverTxBleibtGesperrt));
     }
 
+    /// <summary>
+    /// The timeout windows are fixed here: 2 min for the other station's RX, 1 min for a reply, 2
+    /// min after an answer is sent without a reply, 2 min for ACK/NACK, 1 min without order
+    /// binding, and 15 min before an ACK/NACK anchor counts as stale. All times are in UTC.
+    /// </summary>
     private Fb2MvpRundlaufTimeoutErgebnis ErzeugeFb2MvpRundlaufTimeoutErgebnis()
     {
         return Fb2MvpRundlaufTimeoutPruefung.Bewerte(

@@ -246,7 +246,7 @@ public static class Fb2NachbarModusAushandlung
                 "FB2-Modusantwort RX",
                 antwort.SoftwareVersion)
             : null;
-        // The second learner call builds on the state from the first call, marked as an answer.
+        // The second learner call builds on the state from the first call, marked as outgoing.
         // The direction split depends on both calls running in this order.
         var nachbarSiehtEgo = nachbarSiehtEgoVorAntwort is not null && antwort is not null
             ? Fb2NachbarModusLerner.UebernehmeRahmen(

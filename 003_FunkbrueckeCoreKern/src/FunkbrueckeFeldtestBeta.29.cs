@@ -104,7 +104,7 @@ public static partial class FunkbrueckeFeldtestBeta
         }
 
         // With no match at all it returns null, which makes the work item use the plain next
-        // action and leaves MehrstationsfallGesetzt false.
+        // action and leaves KannMehrstationsfallOeffnen false.
         return fundstelle.Contains("Routing", StringComparison.OrdinalIgnoreCase)
             || fundstelle.Contains("Route", StringComparison.OrdinalIgnoreCase)
             || fundstelle.Contains("Hop", StringComparison.OrdinalIgnoreCase)

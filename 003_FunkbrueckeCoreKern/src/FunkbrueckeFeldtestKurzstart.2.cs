@@ -293,8 +293,7 @@ public static class FunkbrueckeFeldtestKurzstart
     public static FunkbrueckeMehrstationsPlatzhalterPruefung PruefeMehrstationsPlatzhalter(
         FunkbrueckeMehrstationsFeldtestErgebnis ergebnis)
     {
-        // Only the three free-text fields are checked for copied template text. The station field
-        // ErfassteStationen is not checked.
+        // Only the three free-text fields are checked for copied template text.
         var treffer = new[]
             {
                 ("Beobachtung", ergebnis.Beobachtung),

@@ -536,8 +536,9 @@ public static partial class Fb2DirektAudioTransport
             Fb2DirektRxKategorie.Beschaedigt => Fb2TxRxAntwortereignis.Nack,
             _ => Fb2TxRxAntwortereignis.Timeout
         };
-        // The state machine receives a fixed, uninterrupted situation with no exclusive mode and
-        // no external operator action. Only the option flags and the outcome of the run vary.
+        // The state machine receives a fixed situation with one due job, an idle send engine, no
+        // FB2 signal before TX and no earlier repeats. Only the option flags and the outcome of the
+        // run vary.
         var zustandsmaschine = Fb2TxRxZustandsmaschine.Pruefe(new Fb2TxRxZustandsmaschinenLage(
             sequenznummer,
             new Fb2DirektAutomatikAblaufLage(
