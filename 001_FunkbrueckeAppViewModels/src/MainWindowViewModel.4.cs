@@ -563,6 +563,8 @@ public partial class MainWindowViewModel : ViewModelBase
                 FeldtestMehrstationsStatus = "Mehrstations-Testfälle werden bei Bedarf geladen.";
                 FeldtestBerichtEntwurfStatus = "Feldtestbericht-Entwurf wird bei Bedarf geladen.";
                 FeldtestBerichtEntwurfZeitachseStatus = "Entwurfs-Zeitachse wird bei Bedarf geladen.";
+                LadeMehrstationsFeldtestErgebnisseBeimStart();
+                LadeFeldtestBerichtEntwurfBeimStart();
             });
 
             await FuehreStartschrittAsync("Feldtest- und FB2-Schnellhinweise", () =>

@@ -411,10 +411,13 @@ public partial class MainWindowViewModel : ViewModelBase
             // throws into the catch below.
             _letzteFeldtestExportNebenaktualisierung = DateTimeOffset.UtcNow;
             var uebersicht = ErzeugeFeldtestExportUebersicht();
-            // Side areas are only marked stale here instead of rebuilt, so a manual refresh
-            // recomputes the export overview alone.
+            // The report template is only marked stale here instead of rebuilt. The Beta overview
+            // is rebuilt, because its stale message sends the user to this refresh; it alone
+            // computes the next radio work point and the radio track rework. The multi-station
+            // test cases, loaded on demand, are listed here as well.
             UebernehmeFeldtestExportUebersicht(uebersicht, aktualisiereNebenbereiche: false);
-            MarkiereFeldtestBetaUebersichtVeraltet("Feldtest-Exportübersicht aktualisiert.");
+            AktualisiereFeldtestBetaUebersicht();
+            AktualisiereMehrstationsTestfaelle();
             MarkiereFeldtestBerichtVorlageVeraltet("Feldtest-Exportübersicht aktualisiert.");
         }
         catch (Exception ex)
