@@ -582,6 +582,11 @@ public partial class MainWindowViewModel : ViewModelBase
         }
     }
 
+    /// <summary>
+    /// The preset names that ErzeugeProfilVorlage knows; any other name gives the portable preset.
+    /// </summary>
+    public System.Collections.ObjectModel.ObservableCollection<string> ProfilVorlageOptionen { get; } = ["Heimstation", "Notfunk", "Labor", "UKW6m", "UKW4m", "UKW2m", "UKW70cm", "Portabel"];
+
     [RelayCommand]
     private void WendeProfilVorlageAn(string vorlage)
     {

@@ -602,16 +602,20 @@ public partial class MainWindowViewModel : ViewModelBase
 
     /// <summary>
     /// The action runs synchronously; only the yield after it is awaited. A throwing action skips
-    /// the finish log and passes the exception to the caller.
+    /// the finish log and passes the exception to the caller. The loading text stays in CatStatus
+    /// only for the step; unless the action or the user wrote another status meanwhile, the status
+    /// from before the step comes back.
     /// </summary>
     private async Task FuehreStartschrittAsync(string name, Action aktion)
     {
         var zeit = System.Diagnostics.Stopwatch.StartNew();
+        var bisherigerCatStatus = CatStatus;
         CatStatus = "FunkBrücke lädt: " + name + " ...";
         StartFehlerProtokoll.NotiereHinweis("ViewModel-Nachladung", "Startschritt beginnt: " + name);
         aktion();
         StartFehlerProtokoll.NotiereHinweis("ViewModel-Nachladung", $"Startschritt fertig: {name} nach {zeit.ElapsedMilliseconds} ms.");
         await GibOberflaecheFreiAsync();
+        if (CatStatus == "FunkBrücke lädt: " + name + " ...") CatStatus = bisherigerCatStatus;
     }
 
     /// <summary>
