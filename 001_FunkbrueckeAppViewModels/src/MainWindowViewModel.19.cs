@@ -9,8 +9,18 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
+    private bool _fb2LaborModiWerdenAktualisiert;
+
     private void AktualisiereFb2LaborModi()
     {
+        // Clear empties the selection of the bound mode box, and the status refresh that follows
+        // asks for the lab mode again, which would refill the list inside this call and leave
+        // every mode listed twice. That nested call is skipped.
+        if (_fb2LaborModiWerdenAktualisiert)
+        {
+            return;
+        }
+
         var betriebsprofil = ErmittleFb2Betriebsprofil();
         var profilDefinition = Fb2BetriebsprofilKatalog.Hole(betriebsprofil);
         var bisherigeAuswahl = AusgewaehlterFb2LaborModus?.Modus;
@@ -27,11 +37,14 @@ public partial class MainWindowViewModel : ViewModelBase
         // Clear and refill the existing collection instead of replacing it, so bindings to
         // Fb2LaborModi stay attached. The rows are built into an array first, so the lookup below
         // uses a complete set.
+        _fb2LaborModiWerdenAktualisiert = true;
         Fb2LaborModi.Clear();
         foreach (var eintrag in eintraege)
         {
             Fb2LaborModi.Add(eintrag);
         }
+
+        _fb2LaborModiWerdenAktualisiert = false;
 
         // Keep the operator's previous mode if it is still listed, even when the new profile
         // blocks it. Otherwise fall back to the first allowed mode, then to the slowest listed
