@@ -1,4 +1,3 @@
-using Avalonia.Automation.Peers;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
@@ -6,6 +5,8 @@ using Avalonia.Threading;
 using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
 using Xunit;
+
+using static Funkbruecke.Tests.App.Bedienung;
 
 namespace Funkbruecke.Tests.App;
 
@@ -26,15 +27,10 @@ public class DateienTests
         return (hauptfenster, ansichtModell);
     }
 
-    // Only the open side tab is searched: the main tabs have buttons of the same name.
-    private static Button Knopf(Window fenster, string beschriftung) =>
-        fenster.FindControl<TabControl>("SeitenTabs")!.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
-
     private static void Klicke(Window fenster, string beschriftung)
     {
-        // The automation peer clicks like a user: the bound command runs.
-        ((ButtonAutomationPeer)ControlAutomationPeer.CreatePeerForElement(Knopf(fenster, beschriftung))).Invoke();
-        Dispatcher.UIThread.RunJobs();
+        // Only the open side tab is searched: the main tabs have buttons of the same name.
+        Bedienung.Klicke(Knopf(fenster.FindControl<TabControl>("SeitenTabs")!, beschriftung));
     }
 
     [AvaloniaFact]

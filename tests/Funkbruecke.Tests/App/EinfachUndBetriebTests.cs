@@ -1,6 +1,4 @@
 using System.Diagnostics;
-using System.Windows.Input;
-using Avalonia.Automation.Peers;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
@@ -8,6 +6,8 @@ using Avalonia.Threading;
 using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
 using Xunit;
+
+using static Funkbruecke.Tests.App.Bedienung;
 
 namespace Funkbruecke.Tests.App;
 
@@ -17,40 +17,6 @@ namespace Funkbruecke.Tests.App;
 /// </summary>
 public class EinfachUndBetriebTests
 {
-    private static MainWindow StarteHauptfenster()
-    {
-        var hauptfenster = Assert.IsType<MainWindow>(TestAnwendung.Desktop.MainWindow);
-        hauptfenster.Show();
-        Dispatcher.UIThread.RunJobs();
-        return hauptfenster;
-    }
-
-    private static Button Knopf(Window fenster, string beschriftung) =>
-        fenster.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
-
-    private static Button Knopf(Window fenster, ICommand befehl) =>
-        fenster.GetLogicalDescendants().OfType<Button>().First(knopf => ReferenceEquals(knopf.Command, befehl));
-
-    private static void Klicke(Button knopf)
-    {
-        // The automation peer clicks like a user: Click handlers and the bound command both run.
-        ((ButtonAutomationPeer)ControlAutomationPeer.CreatePeerForElement(knopf)).Invoke();
-        Dispatcher.UIThread.RunJobs();
-    }
-
-    /// <summary>Lets the UI thread run (CAT replies, delayed start steps) until the condition holds.</summary>
-    private static void WarteBis(Func<bool> bedingung, int sekunden = 15)
-    {
-        var uhr = Stopwatch.StartNew();
-        while (!bedingung() && uhr.Elapsed < TimeSpan.FromSeconds(sekunden))
-        {
-            Dispatcher.UIThread.RunJobs();
-            Thread.Sleep(20);
-        }
-
-        Assert.True(bedingung());
-    }
-
     [AvaloniaFact]
     public void Einfach_Fb2_Qso_koppelt_Auftrag_und_prueft_Pfad()
     {

@@ -1,4 +1,3 @@
-using Avalonia.Automation.Peers;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
@@ -7,6 +6,8 @@ using Funkbruecke.Core.Kern;
 using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
 using Xunit;
+
+using static Funkbruecke.Tests.App.Bedienung;
 
 namespace Funkbruecke.Tests.App;
 
@@ -26,16 +27,6 @@ public class Fb2DirektTests
         ansichtModell.SeitenTabIndex = 6;
         Dispatcher.UIThread.RunJobs();
         return (hauptfenster, details, ansichtModell);
-    }
-
-    private static Button Knopf(Window fenster, string beschriftung) =>
-        fenster.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
-
-    private static void Klicke(Button knopf)
-    {
-        // The automation peer clicks like a user: Click handlers and the bound command both run.
-        ((ButtonAutomationPeer)ControlAutomationPeer.CreatePeerForElement(knopf)).Invoke();
-        Dispatcher.UIThread.RunJobs();
     }
 
     [AvaloniaFact]

@@ -1,5 +1,4 @@
 using System.Text;
-using Avalonia.Automation.Peers;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
@@ -9,6 +8,8 @@ using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
 using Funkbruecke.Core.Kern;
 using Xunit;
+
+using static Funkbruecke.Tests.App.Bedienung;
 
 namespace Funkbruecke.Tests.App;
 
@@ -26,16 +27,6 @@ public class Fb2MvpBetriebTests
         Dispatcher.UIThread.RunJobs();
         Klicke(Knopf(hauptfenster, "Details"));
         return ((MainWindowViewModel)hauptfenster.DataContext!, hauptfenster.OwnedWindows.OfType<BetriebsDetailsFenster>().Single());
-    }
-
-    private static Button Knopf(Window fenster, string beschriftung) =>
-        fenster.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
-
-    private static void Klicke(Button knopf)
-    {
-        // The automation peer clicks like a user: Click handlers and the bound command both run.
-        ((ButtonAutomationPeer)ControlAutomationPeer.CreatePeerForElement(knopf)).Invoke();
-        Dispatcher.UIThread.RunJobs();
     }
 
     /// <summary>Clicks and waits until the bound asynchronous command has finished.</summary>

@@ -1,4 +1,3 @@
-using Avalonia.Automation.Peers;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
@@ -9,6 +8,8 @@ using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Modem;
 using Funkbruecke.Infrastructure.Speicher;
 using Xunit;
+
+using static Funkbruecke.Tests.App.Bedienung;
 
 namespace Funkbruecke.Tests.App;
 
@@ -32,16 +33,6 @@ public class Fb2MvpProtokollTests
         ansichtModell.SeitenTabIndex = 6;
         Dispatcher.UIThread.RunJobs();
         return (fenster, ansichtModell);
-    }
-
-    private static Button Knopf(Window fenster, string beschriftung) =>
-        fenster.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
-
-    private static void Klicke(Button knopf)
-    {
-        // The automation peer clicks like a user: Click handlers and the bound command both run.
-        ((ButtonAutomationPeer)ControlAutomationPeer.CreatePeerForElement(knopf)).Invoke();
-        Dispatcher.UIThread.RunJobs();
     }
 
     /// <summary>

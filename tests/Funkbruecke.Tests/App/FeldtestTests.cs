@@ -1,4 +1,3 @@
-using Avalonia.Automation.Peers;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
@@ -8,6 +7,8 @@ using Funkbruecke.App.Views;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Speicher;
 using Xunit;
+
+using static Funkbruecke.Tests.App.Bedienung;
 
 namespace Funkbruecke.Tests.App;
 
@@ -32,29 +33,12 @@ public class FeldtestTests
         return (hauptfenster, ansichtModell);
     }
 
-    private static void WarteBis(Func<bool> bedingung)
-    {
-        for (var versuch = 0; versuch < 300 && !bedingung(); versuch++)
-        {
-            Dispatcher.UIThread.RunJobs();
-            Thread.Sleep(50);
-        }
-
-        Assert.True(bedingung());
-    }
-
     private static Expander Bereich(Window fenster, string kopf) =>
         fenster.GetLogicalDescendants().OfType<Expander>().First(bereich => Equals(bereich.Header, kopf));
 
-    private static Button Knopf(Expander bereich, string beschriftung) =>
-        bereich.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
-
     private static void Klicke(Expander bereich, string beschriftung)
     {
-        // The automation peer clicks like a user: the bound command runs with its parameter.
-        var knopf = Knopf(bereich, beschriftung);
-        ((ButtonAutomationPeer)ControlAutomationPeer.CreatePeerForElement(knopf)).Invoke();
-        Dispatcher.UIThread.RunJobs();
+        Bedienung.Klicke(Knopf(bereich, beschriftung));
     }
 
     private static ListBox Liste(Expander bereich, string name) =>

@@ -1,4 +1,3 @@
-using Avalonia.Automation.Peers;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
@@ -7,6 +6,8 @@ using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
 using Funkbruecke.Core.Kern;
 using Xunit;
+
+using static Funkbruecke.Tests.App.Bedienung;
 
 namespace Funkbruecke.Tests.App;
 
@@ -29,35 +30,9 @@ public class TestUndDiagnoseTests
         return hauptfenster;
     }
 
-    private static Button Knopf(Window fenster, string beschriftung) =>
-        fenster.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
-
     /// <summary>The tab of the main window whose controls a job uses ("Einfach" also has a "Nächster Schritt").</summary>
     private static TabItem Reiter(Window fenster, string kopf) =>
         fenster.GetLogicalDescendants().OfType<TabItem>().First(reiter => Equals(reiter.Header, kopf));
-
-    private static Button Knopf(TabItem reiter, string beschriftung) =>
-        reiter.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
-
-    private static void Klicke(Button knopf)
-    {
-        // The automation peer clicks like a user: Click handlers and the bound command both run.
-        ((ButtonAutomationPeer)ControlAutomationPeer.CreatePeerForElement(knopf)).Invoke();
-        Dispatcher.UIThread.RunJobs();
-    }
-
-    /// <summary>Waits on the UI thread until an async command has finished.</summary>
-    private static void WarteBis(Func<bool> bedingung)
-    {
-        var ende = DateTime.UtcNow.AddSeconds(60);
-        while (!bedingung() && DateTime.UtcNow < ende)
-        {
-            Dispatcher.UIThread.RunJobs();
-            Thread.Sleep(20);
-        }
-
-        Assert.True(bedingung());
-    }
 
     [AvaloniaFact]
     public void Simulierter_Formularempfang_landet_in_Formularen_Verlauf_und_Logbuch_ein_beschaedigter_Rahmen_nicht()

@@ -1,5 +1,4 @@
 using Avalonia;
-using Avalonia.Automation.Peers;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
@@ -8,32 +7,12 @@ using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
 using Xunit;
 
+using static Funkbruecke.Tests.App.Bedienung;
+
 namespace Funkbruecke.Tests.App;
 
 public class FensterTests
 {
-    /// <summary>
-    /// The main window that App.OnFrameworkInitializationCompleted built at the start of the test
-    /// application (see TestAnwendung), shown and with its start jobs run.
-    /// </summary>
-    private static MainWindow StarteHauptfenster()
-    {
-        var hauptfenster = Assert.IsType<MainWindow>(TestAnwendung.Desktop.MainWindow);
-        hauptfenster.Show();
-        Dispatcher.UIThread.RunJobs();
-        return hauptfenster;
-    }
-
-    private static Button Knopf(Window fenster, string beschriftung) =>
-        fenster.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
-
-    private static void Klicke(Button knopf)
-    {
-        // The automation peer clicks like a user: Click handlers and the bound command both run.
-        ((ButtonAutomationPeer)ControlAutomationPeer.CreatePeerForElement(knopf)).Invoke();
-        Dispatcher.UIThread.RunJobs();
-    }
-
     [AvaloniaFact]
     public void Start_verbindet_Hauptfenster_mit_Ansichtmodell_und_zeigt_die_Reiter()
     {
