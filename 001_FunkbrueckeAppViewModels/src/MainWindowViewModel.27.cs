@@ -39,7 +39,7 @@ public partial class MainWindowViewModel : ViewModelBase
             direktprobeZiel.Modus == Fb2UebertragungsModus.VierFsk,
             "Nach der 2-FSK-BAKE wird " + direktprobeZiel.AnzeigeName + " direkt als Modusprobe gesendet; die Antwort bleibt robust oder nutzt den zuletzt bestätigten Modus.");
 
-        // A low SNR (-8 dB) from V3 is expected to step down to the narrow V2 mode.
+        // A low SNR (-8 dB) from 8-FSK is expected to step down to 4-FSK.
         var abwaerts = Fb2AdaptiveModusKorrekturPruefung.Bewerte(new Fb2AdaptiveModusKorrekturLage(
             Fb2Betriebsprofil.FmNormal,
             Fb2UebertragungsModus.AchtFsk,
@@ -53,7 +53,7 @@ public partial class MainWindowViewModel : ViewModelBase
             false));
         FuegeFb2RcModusSchrittHinzu("SNR runter", abwaerts.Nachher == Fb2UebertragungsModus.VierFsk, abwaerts.Detail);
 
-        // A high SNR (11.5 dB) from V3 is expected to step up to V4.
+        // A high SNR (11.5 dB) from 8-FSK is expected to step up to 16-MFSK.
         var aufwaerts = Fb2AdaptiveModusKorrekturPruefung.Bewerte(new Fb2AdaptiveModusKorrekturLage(
             Fb2Betriebsprofil.FmNormal,
             Fb2UebertragungsModus.AchtFsk,

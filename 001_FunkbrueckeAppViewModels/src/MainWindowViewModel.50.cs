@@ -435,8 +435,8 @@ public partial class MainWindowViewModel : ViewModelBase
         }
 
         FeldtestExportStatus = $"{uebersicht.Gesamtstatus}: {uebersicht.Kurzfassung} Nächster Schritt: {uebersicht.NaechsteAktion}";
-        // With false, the Beta overview and report template are left alone; callers then mark them
-        // stale instead.
+        // With false, the Beta overview and report template are left alone; the caller rebuilds or
+        // marks them stale itself.
         if (!aktualisiereNebenbereiche)
         {
             return;

@@ -144,13 +144,7 @@ public partial class MainWindowViewModel
 
             foreach (var eintrag in eintraege)
             {
-                FeldtestBetaFb2MvpArtefakte.Add(new FeldtestBetaFb2MvpArtefaktZeile(
-                    eintrag.Ereigniskennung,
-                    eintrag.ErstelltAm.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss"),
-                    eintrag.MvpModus,
-                    $"{Path.GetFileName(eintrag.JsonPfad)} · {Path.GetFileName(eintrag.WavPfad)}",
-                    $"{eintrag.Status}: {eintrag.Kurzfassung}",
-                    eintrag.JsonPfad));
+                FeldtestBetaFb2MvpArtefakte.Add(new FeldtestBetaFb2MvpArtefaktZeile(eintrag));
             }
 
             // The previous selection is matched by JSON path, ignoring case; if it is no longer

@@ -41,8 +41,8 @@ public sealed class SerielleYaesuCatSchnittstelle : IDisposable
             }
             catch (IOException) when (_port.DtrEnable || _port.RtsEnable)
             {
-                // A pseudo-terminal (such as the FT-991A stand-in in stubs/) has no DTR/RTS lines,
-                // so setting them fails with "Inappropriate ioctl for device"; open it without.
+                // A port without DTR/RTS lines (e.g. a pseudo-terminal) fails to set them with
+                // "Inappropriate ioctl for device"; open it without.
                 _port.DtrEnable = false;
                 _port.RtsEnable = false;
                 _port.Open();

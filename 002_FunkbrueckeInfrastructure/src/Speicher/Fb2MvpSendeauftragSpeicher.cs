@@ -311,7 +311,7 @@ public sealed class Fb2MvpSendeauftragSpeicher
         }
     }
 
-    private static byte[] SamplesNachPcm16(IReadOnlyList<double> samples)
+    internal static byte[] SamplesNachPcm16(IReadOnlyList<double> samples)
     {
         var danach = new byte[samples.Count * sizeof(short)];
         for (var index = 0; index < samples.Count; index++)
@@ -353,7 +353,7 @@ public sealed class Fb2MvpSendeauftragSpeicher
         writer.Write(sampleBytes);
     }
 
-    private static GeleseneWavDaten LesePcm16MonoWav(string wavPfad)
+    internal static GeleseneWavDaten LesePcm16MonoWav(string wavPfad)
     {
         using var stream = File.OpenRead(wavPfad);
         using var reader = new BinaryReader(stream, Encoding.ASCII, false);
@@ -504,7 +504,7 @@ public sealed class Fb2MvpSendeauftragSpeicher
             });
     }
 
-    private sealed record GeleseneWavDaten(
+    internal sealed record GeleseneWavDaten(
         double[] Samples,
         byte[] PcmBytes,
         int AbtastrateHz,

@@ -87,7 +87,11 @@ public partial class MainWindow : Window
         UebernehmeHauptbereichAusUmgebung(ansichtModell);
         // App may have asked for the settings dialog before this window subscribed to the view
         // model; that request is answered now that the window is open.
-        if (ansichtModell.EinstellungenDialogSichtbar) AnsichtModell_PropertyChanged(ansichtModell, new(nameof(MainWindowViewModel.EinstellungenDialogSichtbar)));
+        if (ansichtModell.EinstellungenDialogSichtbar)
+        {
+            OeffneEinstellungenFenster(ansichtModell);
+            ansichtModell.EinstellungenDialogSichtbar = false;
+        }
         if (Environment.GetEnvironmentVariable("FUNKBRUECKE_SCREENSHOT_DETAIL_FENSTER") == "1") OeffneDetailFenster(ansichtModell);
         if (Environment.GetEnvironmentVariable("FUNKBRUECKE_SCREENSHOT_GERAETE_FENSTER") == "1") OeffneGeraeteFenster(ansichtModell);
 
