@@ -18,9 +18,7 @@ public class DateienTests
 {
     private static (MainWindow Fenster, MainWindowViewModel Modell) StarteSeitenTab(string bereich)
     {
-        var hauptfenster = Assert.IsType<MainWindow>(TestAnwendung.Desktop.MainWindow);
-        hauptfenster.Show();
-        Dispatcher.UIThread.RunJobs();
+        var hauptfenster = StarteHauptfenster();
         var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
         ansichtModell.OeffneBereichCommand.Execute(bereich);
         Dispatcher.UIThread.RunJobs();

@@ -1,10 +1,5 @@
-using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using Avalonia.LogicalTree;
-using Avalonia.Threading;
 using Funkbruecke.Core.Kern;
-using Funkbruecke.App.ViewModels;
-using Funkbruecke.App.Views;
 using Xunit;
 
 using static Funkbruecke.Tests.App.Bedienung;
@@ -16,34 +11,16 @@ namespace Funkbruecke.Tests.App;
 /// </summary>
 public class Fb2DirektTests
 {
-    private static (MainWindow Hauptfenster, BetriebsDetailsFenster Details, MainWindowViewModel AnsichtModell) OeffneTestReiter()
-    {
-        var hauptfenster = Assert.IsType<MainWindow>(TestAnwendung.Desktop.MainWindow);
-        hauptfenster.Show();
-        Dispatcher.UIThread.RunJobs();
-        Klicke(Knopf(hauptfenster, "Details"));
-        var details = hauptfenster.OwnedWindows.OfType<BetriebsDetailsFenster>().First();
-        var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
-        ansichtModell.SeitenTabIndex = 6;
-        Dispatcher.UIThread.RunJobs();
-        return (hauptfenster, details, ansichtModell);
-    }
-
     [AvaloniaFact]
     public void Test_ohne_Funk_und_Funkversuch_fuehren_laufen_fuer_eine_Gegenstation()
     {
-        var (_, details, ansichtModell) = OeffneTestReiter();
+        var (_, details, ansichtModell) = OeffneDetails();
         ansichtModell.MeshZielRufzeichen = "DB2XYZ";
         ansichtModell.SendeText = "Hallo Bernd, Test ohne Funk";
 
         Klicke(Knopf(details, "Test ohne Funk"));
         // The modem round trip runs on a worker thread; the window keeps answering meanwhile.
-        var ende = DateTime.UtcNow.AddSeconds(120);
-        while (ansichtModell.PruefeFb2DirektLokalCommand.IsRunning && DateTime.UtcNow < ende)
-        {
-            Thread.Sleep(50);
-            Dispatcher.UIThread.RunJobs();
-        }
+        WarteBis(() => !ansichtModell.PruefeFb2DirektLokalCommand.IsRunning, 120);
 
         Assert.StartsWith("Test ohne Funk bestanden", ansichtModell.EinfachFb2DirektPruefungStatus);
         Klicke(Knopf(details, "Funkversuch führen"));
@@ -55,7 +32,7 @@ public class Fb2DirektTests
     [AvaloniaFact]
     public void Zwei_Instanzen_tauschen_Nachricht_und_OK_ueber_den_Austauschordner()
     {
-        var (hauptfenster, details, ansichtModell) = OeffneTestReiter();
+        var (hauptfenster, details, ansichtModell) = OeffneDetails();
         // Station A prepares the practice run and lays down its message.
         ansichtModell.StationsRufzeichen = "DL1ABC";
         ansichtModell.MeshZielRufzeichen = "DB2XYZ";
@@ -85,7 +62,7 @@ public class Fb2DirektTests
     [AvaloniaFact]
     public void Feldnachweis_und_Feldtestprotokoll_werden_geprueft_geladen_und_gespeichert()
     {
-        var (_, details, ansichtModell) = OeffneTestReiter();
+        var (_, details, ansichtModell) = OeffneDetails();
 
         // Without a matching OK from a real radio contact there is nothing to confirm.
         Klicke(Knopf(details, "Feldnachweis speichern"));
@@ -102,7 +79,7 @@ public class Fb2DirektTests
     [AvaloniaFact]
     public void RX_Pruefbericht_wird_gespeichert_ausgewertet_und_seine_Feldserie_exportiert()
     {
-        var (_, details, ansichtModell) = OeffneTestReiter();
+        var (_, details, ansichtModell) = OeffneDetails();
         // The narrowband lab run of the FB2 planning is the run a report is made from.
         Klicke(Knopf(details, "FB2-Planung"));
         ansichtModell.Fb2RxFeldserienKennung = "SB-R-Testserie";

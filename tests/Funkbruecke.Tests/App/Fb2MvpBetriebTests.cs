@@ -1,11 +1,9 @@
 using System.Text;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using Avalonia.LogicalTree;
 using Avalonia.Threading;
 using CommunityToolkit.Mvvm.Input;
 using Funkbruecke.App.ViewModels;
-using Funkbruecke.App.Views;
 using Funkbruecke.Core.Kern;
 using Xunit;
 
@@ -20,28 +18,11 @@ namespace Funkbruecke.Tests.App;
 /// </summary>
 public class Fb2MvpBetriebTests
 {
-    private static (MainWindowViewModel AnsichtModell, BetriebsDetailsFenster Details) OeffneDetails()
-    {
-        var hauptfenster = Assert.IsType<MainWindow>(TestAnwendung.Desktop.MainWindow);
-        hauptfenster.Show();
-        Dispatcher.UIThread.RunJobs();
-        Klicke(Knopf(hauptfenster, "Details"));
-        return ((MainWindowViewModel)hauptfenster.DataContext!, hauptfenster.OwnedWindows.OfType<BetriebsDetailsFenster>().Single());
-    }
-
     /// <summary>Clicks and waits until the bound asynchronous command has finished.</summary>
     private static void KlickeUndWarte(Button knopf)
     {
         Klicke(knopf);
-        var befehl = (IAsyncRelayCommand)knopf.Command!;
-        var ende = DateTime.UtcNow.AddSeconds(60);
-        while (befehl.IsRunning && DateTime.UtcNow < ende)
-        {
-            Thread.Sleep(20);
-            Dispatcher.UIThread.RunJobs();
-        }
-
-        Assert.False(befehl.IsRunning);
+        WarteBis(() => !((IAsyncRelayCommand)knopf.Command!).IsRunning);
     }
 
     /// <summary>
@@ -66,7 +47,7 @@ public class Fb2MvpBetriebTests
     [AvaloniaFact]
     public void Betriebsfreigabe_und_Kettenstatus_sperren_bei_abgeschalteter_Kanalpruefung()
     {
-        var (ansichtModell, details) = OeffneDetails();
+        var (_, details, ansichtModell) = OeffneDetails();
         ansichtModell.KanalFreiPruefungAktiv = false;
 
         Klicke(Knopf(details, "Betriebsfreigabe aktualisieren"));
@@ -82,7 +63,7 @@ public class Fb2MvpBetriebTests
     [AvaloniaFact]
     public void Ack_und_Nack_Regel_leiten_aus_dem_Gegenstationsrahmen_einen_Steuerrahmen_ab()
     {
-        var (ansichtModell, details) = OeffneDetails();
+        var (_, details, ansichtModell) = OeffneDetails();
 
         // Without a counter-station frame the ACK rule stays open and builds no frame.
         Klicke(Knopf(details, "ACK-Regel prüfen"));
@@ -107,7 +88,7 @@ public class Fb2MvpBetriebTests
     [AvaloniaFact]
     public void Manuelle_Antwort_wird_vorgemerkt_und_der_Einzelschuss_bleibt_ohne_Cat_gesperrt()
     {
-        var (ansichtModell, details) = OeffneDetails();
+        var (_, details, ansichtModell) = OeffneDetails();
         // The device scan the program runs shortly after its start selects the audio output.
         ansichtModell.AktualisiereAudioGeraeteCommand.Execute(null);
         EmpfangeGegenstationsRahmen(ansichtModell);
@@ -137,7 +118,7 @@ public class Fb2MvpBetriebTests
     [AvaloniaFact]
     public void Sendeauftrag_Artefakt_wird_per_WAV_RX_rueckgeprueft()
     {
-        var (ansichtModell, details) = OeffneDetails();
+        var (_, details, ansichtModell) = OeffneDetails();
         ansichtModell.AktualisiereAudioGeraeteCommand.Execute(null);
 
         KlickeUndWarte(Knopf(details, "Sendeauftrag prüfen"));
@@ -153,7 +134,7 @@ public class Fb2MvpBetriebTests
     [AvaloniaFact]
     public void Zwei_Stationen_Test_liest_Gegenstation_Sequenz_und_Fenster_und_setzt_Bestaetigungen_zurueck()
     {
-        var (ansichtModell, details) = OeffneDetails();
+        var (_, details, ansichtModell) = OeffneDetails();
         ansichtModell.Fb2MvpZweiStationenGegenstation = "DB0NFB";
         ansichtModell.Fb2MvpZweiStationenEinzelschrittSequenznummer = 12;
         ansichtModell.Fb2MvpZweiStationenEinzelschrittBeobachtungsfensterSekunden = 90;

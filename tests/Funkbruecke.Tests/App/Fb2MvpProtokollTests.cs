@@ -1,9 +1,4 @@
-using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using Avalonia.LogicalTree;
-using Avalonia.Threading;
-using Funkbruecke.App.ViewModels;
-using Funkbruecke.App.Views;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Modem;
 using Funkbruecke.Infrastructure.Speicher;
@@ -20,20 +15,6 @@ namespace Funkbruecke.Tests.App;
 public class Fb2MvpProtokollTests
 {
     private static string DatenOrdner => Path.Combine(TestAnwendung.DatenOrdner, "FunkBruecke");
-
-    /// <summary>Opens the Details window from the main window that App built, on its Test tab.</summary>
-    private static (BetriebsDetailsFenster Fenster, MainWindowViewModel AnsichtModell) OeffneDetailsFenster()
-    {
-        var hauptfenster = Assert.IsType<MainWindow>(TestAnwendung.Desktop.MainWindow);
-        hauptfenster.Show();
-        Dispatcher.UIThread.RunJobs();
-        Klicke(Knopf(hauptfenster, "Details"));
-        var fenster = hauptfenster.OwnedWindows.OfType<BetriebsDetailsFenster>().Last();
-        var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
-        ansichtModell.SeitenTabIndex = 6;
-        Dispatcher.UIThread.RunJobs();
-        return (fenster, ansichtModell);
-    }
 
     /// <summary>
     /// Stores a complete QSO record and its acceptance record the way the program's save commands
@@ -61,7 +42,7 @@ public class Fb2MvpProtokollTests
     [AvaloniaFact]
     public void Protokoll_Historien_listen_laden_und_pruefen_gespeicherte_Protokolle()
     {
-        var (fenster, ansichtModell) = OeffneDetailsFenster();
+        var (_, fenster, ansichtModell) = OeffneDetails();
         Klicke(Knopf(fenster, "Abnahme-Protokoll prüfen"));
         Assert.Equal("Abnahme-Protokoll-Prüfung: keine Datei ausgewählt.", ansichtModell.Fb2MvpFeldtestAbnahmeProtokollPruefung);
 
@@ -85,7 +66,7 @@ public class Fb2MvpProtokollTests
     [AvaloniaFact]
     public void Capture_WAV_wird_gelistet_und_ohne_Soundkarte_analysiert()
     {
-        var (fenster, ansichtModell) = OeffneDetailsFenster();
+        var (_, fenster, ansichtModell) = OeffneDetails();
         // Without a sound card there is no audio input, so a measuring run cannot start.
         Klicke(Knopf(fenster, "Messlauf starten"));
         Assert.Equal("FB2-MVP-Capture-Messlauf nicht gestartet: kein Audioeingang ausgewählt.", ansichtModell.Fb2MvpCaptureBedienungStatus);
@@ -110,7 +91,7 @@ public class Fb2MvpProtokollTests
     [AvaloniaFact]
     public void Geraete_Trockenlauf_speichert_Protokoll_und_Funknaehe_Beleg()
     {
-        var (fenster, ansichtModell) = OeffneDetailsFenster();
+        var (_, fenster, ansichtModell) = OeffneDetails();
 
         Klicke(Knopf(fenster, "Trockenlauf-Protokoll speichern"));
         Assert.StartsWith("FB2-MVP-Geräte-Trockenlauf-Protokoll gespeichert: ", ansichtModell.Fb2MvpGeraeteTrockenlaufProtokollStatus);

@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
-using Avalonia.Threading;
 using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
 using Funkbruecke.Core.Kern;
@@ -26,11 +25,8 @@ public class FeldtestTests
     /// </summary>
     private static (MainWindow Fenster, MainWindowViewModel AnsichtModell) StarteHauptfenster()
     {
-        var hauptfenster = Assert.IsType<MainWindow>(TestAnwendung.Desktop.MainWindow);
-        hauptfenster.Show();
-        var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
-        WarteBis(() => ansichtModell.EinfachFb2ReaktionsStatus == "Oberfläche: bereit.");
-        return (hauptfenster, ansichtModell);
+        var hauptfenster = StarteHauptfensterBereit();
+        return (hauptfenster, (MainWindowViewModel)hauptfenster.DataContext!);
     }
 
     private static Expander Bereich(Window fenster, string kopf) =>

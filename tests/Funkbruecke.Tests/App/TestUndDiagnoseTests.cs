@@ -1,9 +1,7 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
-using Avalonia.Threading;
 using Funkbruecke.App.ViewModels;
-using Funkbruecke.App.Views;
 using Funkbruecke.Core.Kern;
 using Xunit;
 
@@ -17,19 +15,6 @@ namespace Funkbruecke.Tests.App;
 /// </summary>
 public class TestUndDiagnoseTests
 {
-    /// <summary>
-    /// The main window as App built it, shown, once the start data has been loaded after the
-    /// window start (which rebuilds the lists the jobs use).
-    /// </summary>
-    private static MainWindow StarteHauptfenster()
-    {
-        var hauptfenster = Assert.IsType<MainWindow>(TestAnwendung.Desktop.MainWindow);
-        hauptfenster.Show();
-        var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
-        WarteBis(() => ansichtModell.EinfachFb2ReaktionsStatus == "Oberfläche: bereit.");
-        return hauptfenster;
-    }
-
     /// <summary>The tab of the main window whose controls a job uses ("Einfach" also has a "Nächster Schritt").</summary>
     private static TabItem Reiter(Window fenster, string kopf) =>
         fenster.GetLogicalDescendants().OfType<TabItem>().First(reiter => Equals(reiter.Header, kopf));
@@ -37,7 +22,7 @@ public class TestUndDiagnoseTests
     [AvaloniaFact]
     public void Simulierter_Formularempfang_landet_in_Formularen_Verlauf_und_Logbuch_ein_beschaedigter_Rahmen_nicht()
     {
-        var hauptfenster = StarteHauptfenster();
+        var hauptfenster = StarteHauptfensterBereit();
         var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
         var formulareVorher = ansichtModell.EmpfangeneFormulare.Count;
 
@@ -60,7 +45,7 @@ public class TestUndDiagnoseTests
     [AvaloniaFact]
     public void Rahmen_dekodieren_meldet_ein_leeres_Feld_und_reiht_fuer_einen_gueltigen_Empfang_ein_Nack_ein()
     {
-        var hauptfenster = StarteHauptfenster();
+        var hauptfenster = StarteHauptfensterBereit();
         var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
 
         ansichtModell.EmpfangsRahmenEingabe = "";
@@ -83,7 +68,7 @@ public class TestUndDiagnoseTests
     [AvaloniaFact]
     public void Zweifsk_Modemtest_sperrt_ohne_Audioausgang_und_demoduliert_den_Empfangstest()
     {
-        var hauptfenster = StarteHauptfenster();
+        var hauptfenster = StarteHauptfensterBereit();
         var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
         ansichtModell.ModemBaudrate = 300;
 
@@ -102,7 +87,7 @@ public class TestUndDiagnoseTests
     [AvaloniaFact]
     public void Fb2_Labor_fuehrt_den_Loopback_im_gewaehlten_Modus_aus_und_sperrt_Testaudio_ohne_Freigabe()
     {
-        var hauptfenster = StarteHauptfenster();
+        var hauptfenster = StarteHauptfensterBereit();
         var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
 
         // The start rebuilt the mode list under the bound mode box; each mode is listed once.
@@ -128,7 +113,7 @@ public class TestUndDiagnoseTests
     [AvaloniaFact]
     public void Hardwaretest_erreicht_mit_Audiofreigabe_die_Audioausgabe_und_listet_das_gespeicherte_Protokoll()
     {
-        var hauptfenster = StarteHauptfenster();
+        var hauptfenster = StarteHauptfensterBereit();
         var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
 
         var test = Reiter(hauptfenster, "Test");

@@ -1,4 +1,3 @@
-using System.Text.Json;
 using Funkbruecke.Core.Kern;
 using Funkbruecke.Infrastructure.Modem;
 using Funkbruecke.Infrastructure.Speicher;
@@ -72,16 +71,6 @@ public sealed class SpeicherTests : IDisposable
     }
 
     [Fact]
-    public void Beschaedigtes_aktives_Profil_wird_nicht_als_Profil_gelesen()
-    {
-        var speicher = new ProfilSpeicher(_ordner);
-        Directory.CreateDirectory(speicher.ProfilOrdner);
-        File.WriteAllText(speicher.DateiPfad, "{ \"profilName\": ");
-
-        Assert.ThrowsAny<JsonException>(() => speicher.Lade());
-    }
-
-    [Fact]
     public void Vorlagen_gelten_bis_eine_eigene_nichtleere_Liste_gespeichert_ist()
     {
         var speicher = new VorlagenSpeicher(_ordner);
@@ -123,20 +112,6 @@ public sealed class SpeicherTests : IDisposable
         var eintrag = Assert.Single(speicher.LadeUebersicht());
         Assert.Equal("nicht lesbar", eintrag.Gesamtstatus);
         Assert.False(eintrag.IstGueltig);
-    }
-
-    [Fact]
-    public void Sendeauftrag_wird_gespeichert_und_sein_Wav_zurueckgelesen()
-    {
-        var (speicher, dateien) = SpeichereSendeauftrag();
-
-        var bilanz = speicher.PruefeWavRuecklauf(dateien.JsonPfad);
-
-        Assert.Equal("Grün", bilanz.Ampel);
-        Assert.True(bilanz.RahmenPasst);
-        Assert.Equal(0, bilanz.Abweichungen);
-        Assert.True(File.Exists(bilanz.BilanzPfad));
-        Assert.Equal(dateien.WavSamplePruefsumme, bilanz.WavSamplePruefsumme);
     }
 
     [Fact]

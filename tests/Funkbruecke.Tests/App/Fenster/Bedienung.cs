@@ -3,6 +3,7 @@ using Avalonia.Automation.Peers;
 using Avalonia.Controls;
 using Avalonia.LogicalTree;
 using Avalonia.Threading;
+using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
 using Xunit;
 
@@ -21,6 +22,27 @@ public static class Bedienung
         hauptfenster.Show();
         Dispatcher.UIThread.RunJobs();
         return hauptfenster;
+    }
+
+    /// <summary>The main window, shown, once the start data has been loaded after the window start.</summary>
+    public static MainWindow StarteHauptfensterBereit()
+    {
+        var hauptfenster = StarteHauptfenster();
+        var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
+        WarteBis(() => ansichtModell.EinfachFb2ReaktionsStatus == "Oberfläche: bereit.");
+        return hauptfenster;
+    }
+
+    /// <summary>The Details window, opened with the main window's button, on its Test tab.</summary>
+    public static (MainWindow Hauptfenster, BetriebsDetailsFenster Details, MainWindowViewModel AnsichtModell) OeffneDetails()
+    {
+        var hauptfenster = StarteHauptfenster();
+        Klicke(Knopf(hauptfenster, "Details"));
+        var details = hauptfenster.OwnedWindows.OfType<BetriebsDetailsFenster>().Single();
+        var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
+        ansichtModell.SeitenTabIndex = 6;
+        Dispatcher.UIThread.RunJobs();
+        return (hauptfenster, details, ansichtModell);
     }
 
     /// <summary>The first button with this text in the area (a window, tab or expander).</summary>

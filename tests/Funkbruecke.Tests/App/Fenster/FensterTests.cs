@@ -1,8 +1,5 @@
-using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
-using Avalonia.LogicalTree;
-using Avalonia.Threading;
 using Funkbruecke.App.ViewModels;
 using Funkbruecke.App.Views;
 using Xunit;

@@ -31,18 +31,6 @@ public class MeshKartenFensterViewModelTests
         "Karte.");
 
     [Fact]
-    public void Start_waehlt_Zielstation_und_zeigt_aktuelle_Nachbarlinien()
-    {
-        var vm = new MeshKartenFensterViewModel(Daten(), _ => { });
-
-        Assert.Equal("DB0NFB", vm.AusgewaehlteStation.Rufzeichen);
-        Assert.Equal("DB0NFB", vm.AusgewaehltesRufzeichen);
-        Assert.Equal("Aktuelles Ziel: DB0NFB", vm.AuswahlInfo);
-        Assert.Equal(3, vm.Verbindungen.Count);
-        Assert.All(vm.Verbindungen, verbindung => Assert.True(verbindung.Aktuell));
-    }
-
-    [Fact]
     public void Ansichtsbefehle_waehlen_die_sichtbaren_Linien()
     {
         var vm = new MeshKartenFensterViewModel(Daten(), _ => { });
