@@ -35,11 +35,7 @@ public static partial class FunkbrueckeFeldtestBeta
         // A frame in the reverse direction fails here.
         var txDekodiert = Fb2RahmenCodec.VersucheDekodieren(auftrag.ErwarteterRxRahmen, out var erwarteterAckNack, out var ackNackFehler)
             && erwarteterAckNack is not null
-            && erwarteterAckNack.Kopf.Art == Fb2RahmenArt.Steuerung
-            && erwarteterAckNack.Kopf.Modus == auftrag.MvpModus
-            && erwarteterAckNack.Kopf.Sequenznummer == auftrag.Sequenznummer
-            && string.Equals(erwarteterAckNack.Kopf.Absender, auftrag.Gegenstation, StringComparison.OrdinalIgnoreCase)
-            && string.Equals(erwarteterAckNack.Kopf.Empfaenger, auftrag.EigeneStation, StringComparison.OrdinalIgnoreCase);
+            && IstAckNackRahmenDesAuftrags(erwarteterAckNack, auftrag);
 
         // A send time later than now counts as no TX at all. It never produces a negative
         // observation time.

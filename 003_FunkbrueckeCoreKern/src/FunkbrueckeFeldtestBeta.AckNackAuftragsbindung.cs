@@ -30,12 +30,7 @@ public static partial class FunkbrueckeFeldtestBeta
         // The received frame must be a control frame from the counterpart to our own station in
         // the order's mode and sequence.
         var rahmenVorhanden = empfangenerRueckmeldungsRahmen is not null;
-        var steuerrahmenPasst = empfangenerRueckmeldungsRahmen is { } rahmen
-            && rahmen.Kopf.Art == Fb2RahmenArt.Steuerung
-            && rahmen.Kopf.Modus == auftrag.MvpModus
-            && rahmen.Kopf.Sequenznummer == auftrag.Sequenznummer
-            && string.Equals(rahmen.Kopf.Absender, auftrag.Gegenstation, StringComparison.OrdinalIgnoreCase)
-            && string.Equals(rahmen.Kopf.Empfaenger, auftrag.EigeneStation, StringComparison.OrdinalIgnoreCase);
+        var steuerrahmenPasst = empfangenerRueckmeldungsRahmen is { } rahmen && IstAckNackRahmenDesAuftrags(rahmen, auftrag);
 
         // The window starts at the test TX and lasts as long as the observation allows (5 to 300
         // s); a reception time in the future never counts.
@@ -157,5 +152,18 @@ public static partial class FunkbrueckeFeldtestBeta
             bindungszeile,
             naechsteAktion,
             punkte);
+    }
+
+    /// <summary>
+    /// An ACK/NACK of the order is a control frame in the order's mode and sequence, sent from the
+    /// counterpart station to our own station; a frame in the reverse direction does not fit.
+    /// </summary>
+    private static bool IstAckNackRahmenDesAuftrags(Fb2Rahmen rahmen, FunkbrueckeBetaFolgebelegFb2MvpZweiStationenEinzelschrittTestauftrag auftrag)
+    {
+        return rahmen.Kopf.Art == Fb2RahmenArt.Steuerung
+            && rahmen.Kopf.Modus == auftrag.MvpModus
+            && rahmen.Kopf.Sequenznummer == auftrag.Sequenznummer
+            && string.Equals(rahmen.Kopf.Absender, auftrag.Gegenstation, StringComparison.OrdinalIgnoreCase)
+            && string.Equals(rahmen.Kopf.Empfaenger, auftrag.EigeneStation, StringComparison.OrdinalIgnoreCase);
     }
 }
