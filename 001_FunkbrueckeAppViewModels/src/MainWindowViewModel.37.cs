@@ -240,7 +240,7 @@ public partial class MainWindowViewModel : ViewModelBase
             // same moment.
             var wartesekunden = Random.Shared.Next(4, 13);
             _naechsterAutomatischerSendeversuch = DateTimeOffset.UtcNow.AddSeconds(wartesekunden);
-            AktualisiereSendeauftragStatus(auftrag, "wartet auf freien FB2-Kanal");
+            AktualisiereSendeauftragStatus(auftrag, "wartet auf FB2-/FB2L-freien Kanal");
             SendemotorStatus = $"Sendemotor wartet: {kanalFrei.Meldung} Neuer Versuch nach zufälligem Backoff in {wartesekunden} s.";
             SendeplanStatus = $"Zurückgestellt: {auftrag.Typ} an {auftrag.Ziel} · {auftrag.ModusAnzeige} · {prioritaet.AnzeigeText} · Backoff {wartesekunden} s.";
             if (istFb2)

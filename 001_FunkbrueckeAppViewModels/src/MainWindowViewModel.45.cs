@@ -388,12 +388,13 @@ public partial class MainWindowViewModel : ViewModelBase
 
         _fb1KanalGesperrtBis = DateTimeOffset.MinValue;
         KanalwaechterStatus = "Kanalwächter frei: Wartezeit nach fremdem FB2-/FB2L-/Legacy-FB1-Rahmen abgelaufen.";
+        Fb1HorchfensterStatus = KanalwaechterStatus;
         AktualisiereEinfachSendefreigabe();
 
         // Restarts only if auto-continue is on, the engine is idle, at least 10 s have passed
         // since the last attempt, and a queued job waits for a free channel (matched by its status
         // text).
-        if (!KanalwaechterAutoFortsetzen || _sendemotorLaeuftIntern || DateTimeOffset.UtcNow < _naechsterKanalwaechterSendeversuch || !Sendewarteschlange.Any(auftrag => auftrag.Status.Contains("FB1-freien Kanal", StringComparison.OrdinalIgnoreCase)))
+        if (!KanalwaechterAutoFortsetzen || _sendemotorLaeuftIntern || DateTimeOffset.UtcNow < _naechsterKanalwaechterSendeversuch || !Sendewarteschlange.Any(auftrag => auftrag.Status.Contains("freien Kanal", StringComparison.OrdinalIgnoreCase)))
         {
             return;
         }
