@@ -49,7 +49,7 @@ public class DateienTests
 
         modell.AusgewaehlterDateiSendePuffer = pufferA;
         Klicke(fenster, "Puffer prüfen");
-        Assert.DoesNotContain("Bitte zuerst", modell.DateiSendePufferStatus);
+        Assert.Equal($"Resume unvollständig: Für puffer-a-{kennung}.txt gibt es keinen Mesh-Ausgangskorbstatus.", modell.DateiSendePufferStatus);
 
         modell.DateiSendePufferChunkAuswahl = "1";
         Klicke(fenster, "Zur Wiederaufnahme vorbereiten");

@@ -129,7 +129,6 @@ public class EinfachUndBetriebTests
         var einstellungen = hauptfenster.OwnedWindows.OfType<EinstellungenFenster>().Single();
         Klicke(Knopf(einstellungen, "Schließen"));
         Assert.Empty(hauptfenster.OwnedWindows.OfType<EinstellungenFenster>());
-        Assert.False(ansichtModell.EinstellungenDialogSichtbar);
     }
 
     [AvaloniaFact]

@@ -147,12 +147,17 @@ public class Fb2MvpBetriebTests
         Assert.Contains("Testleitung bestätigt.", ansichtModell.Fb2MvpZweiStationenTestvorbereitungStatus);
         Klicke(Knopf(details, "Einzelschritt-Testauftrag aktualisieren"));
         Assert.Contains("Sequenz 12. Fenster 90 s.", ansichtModell.Fb2MvpZweiStationenEinzelschrittTestauftragStatus);
+        // The order refresh has already filled the next three checks: each status is cleared so
+        // that only its own command can write it again.
+        ansichtModell.Fb2MvpFeldtestStartRollencheckStatus = "";
         Klicke(Knopf(details, "Start-/Rollencheck"));
         Assert.Contains("Rollen vorgelesen.", ansichtModell.Fb2MvpFeldtestStartRollencheckStatus);
+        ansichtModell.Fb2MvpZweiStationenPassiveTestTxBeobachtungStatus = "";
         Klicke(Knopf(details, "Passive Test-TX-Beobachtung"));
-        Assert.NotEmpty(ansichtModell.Fb2MvpZweiStationenPassiveTestTxBeobachtungPunkte);
+        Assert.Contains("Fenster offen. ACK/NACK offen.", ansichtModell.Fb2MvpZweiStationenPassiveTestTxBeobachtungStatus);
+        ansichtModell.Fb2MvpZweiStationenAckNackAuftragsbindungStatus = "";
         Klicke(Knopf(details, "ACK/NACK-Auftragsbindung prüfen"));
-        Assert.NotEmpty(ansichtModell.Fb2MvpZweiStationenAckNackAuftragsbindungPunkte);
+        Assert.Contains("Typ offen. Fenster offen/abgelaufen. Rahmen offen/gesperrt.", ansichtModell.Fb2MvpZweiStationenAckNackAuftragsbindungStatus);
 
         Klicke(Knopf(details, "Bestätigungen zurücksetzen"));
         Assert.False(ansichtModell.Fb2MvpZweiStationenGegenstationBestaetigt);

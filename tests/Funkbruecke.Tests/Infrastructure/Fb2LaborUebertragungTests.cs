@@ -79,4 +79,26 @@ public sealed class Fb2LaborUebertragungTests
         Assert.True(suche.Erfolgreich, suche.Meldung);
         Assert.Equal(rahmen.RahmenText, suche.BestesErgebnis.RahmenText);
     }
+
+    [Fact]
+    public void Automatischer_Audio_Realpfad_schliesst_das_Qso_ab()
+    {
+        var abnahme = Fb2DirektAudioTransport.PruefeAudioRealpfad("DO9QRT", "DK5XYZ", Fb2UebertragungsModus.VierFsk, 40, "Lage ruhig", labor: _labor);
+
+        Assert.True(abnahme.IstBestanden, abnahme.Status + " " + string.Join(" | ", abnahme.Lauf.Schritte));
+        Assert.Equal(Fb2DirektRxKategorie.Ok, abnahme.Lauf.StationARueckweg.Kategorie);
+        Assert.True(abnahme.Lauf.StationARueckweg.Zustand.Abgeschlossen);
+    }
+
+    [Fact]
+    public void Ohne_Rx_nach_Tx_bleibt_das_Qso_offen()
+    {
+        var optionen = new Fb2DirektAutomatikPraxisoptionen(RxNachTxWiederAktiv: false);
+
+        var abnahme = Fb2DirektAudioTransport.PruefeAudioRealpfad("DO9QRT", "DK5XYZ", Fb2UebertragungsModus.VierFsk, 41, "Lage ruhig", optionen, _labor);
+
+        Assert.False(abnahme.IstBestanden);
+        Assert.Equal("FB2-Audio-Realpfad gesperrt: RX nach TX und Abschluss.", abnahme.Status);
+        Assert.Null(abnahme.Lauf.StationARueckweg);
+    }
 }
