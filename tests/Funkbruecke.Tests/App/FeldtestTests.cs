@@ -12,7 +12,7 @@ using static Funkbruecke.Tests.App.Bedienung;
 namespace Funkbruecke.Tests.App;
 
 /// <summary>
-/// The field-test jobs of the side tab Protokoll, run through the buttons of its expanders as a
+/// The field-test jobs of the side tab Protokoll, run through the buttons of its panels as a
 /// user would, on the main window that App builds.
 /// </summary>
 public class FeldtestTests
@@ -29,15 +29,15 @@ public class FeldtestTests
         return (hauptfenster, (MainWindowViewModel)hauptfenster.DataContext!);
     }
 
-    private static Expander Bereich(Window fenster, string kopf) =>
-        fenster.GetLogicalDescendants().OfType<Expander>().First(bereich => Equals(bereich.Header, kopf));
+    private static Border Bereich(Window fenster, string kopf) =>
+        fenster.GetLogicalDescendants().OfType<Border>().First(bereich => bereich.Child is StackPanel { Children: [TextBlock titel, ..] } && titel.Text == kopf);
 
-    private static void Klicke(Expander bereich, string beschriftung)
+    private static void Klicke(Border bereich, string beschriftung)
     {
         Bedienung.Klicke(Knopf(bereich, beschriftung));
     }
 
-    private static ListBox Liste(Expander bereich, string name) =>
+    private static ListBox Liste(Border bereich, string name) =>
         bereich.GetLogicalDescendants().OfType<ListBox>().First(liste => liste.Name == name);
 
     private static void AktualisiereExportuebersicht(Window fenster) =>
