@@ -86,11 +86,12 @@ public class Fb2MvpBetriebTests
     }
 
     [AvaloniaFact]
-    public void Manuelle_Antwort_wird_vorgemerkt_und_der_Einzelschuss_bleibt_ohne_Cat_gesperrt()
+    public async Task Manuelle_Antwort_wird_vorgemerkt_und_der_Einzelschuss_wartet_den_Kanalwaechter_ab_und_bleibt_ohne_Cat_gesperrt()
     {
         var (_, details, ansichtModell) = OeffneDetails();
         // The device scan the program runs shortly after its start selects the audio output.
         ansichtModell.AktualisiereAudioGeraeteCommand.Execute(null);
+        ansichtModell.KanalwaechterWartezeitSekunden = 5;
         EmpfangeGegenstationsRahmen(ansichtModell);
         Klicke(Knopf(details, "ACK-Regel prüfen"));
 
@@ -107,6 +108,12 @@ public class Fb2MvpBetriebTests
         KlickeUndWarte(Knopf(details, "Einzelschuss prüfen"));
         Assert.StartsWith("Rahmen: FB2|", ansichtModell.Fb2MvpAntwortEinzelschussRahmen);
         Assert.Equal("Sperre", ansichtModell.Fb2MvpAntwortEinzelschussPunkte.Single(punkt => punkt.Bereich == "CAT/PTT").Status);
+        // The counter station was just heard: the channel guard waits, and once its wait has run
+        // out on the program's timer, guard and listening window report the channel free again.
+        Assert.Equal("Sperre", ansichtModell.Fb2MvpAntwortEinzelschussPunkte.Single(punkt => punkt.Bereich == "Kanalwache").Status);
+        await WarteBisAsync(() => ansichtModell.KanalwaechterStatus.StartsWith("Kanalwächter frei"), 10);
+        KlickeUndWarte(Knopf(details, "Einzelschuss prüfen"));
+        Assert.Equal("OK", ansichtModell.Fb2MvpAntwortEinzelschussPunkte.Single(punkt => punkt.Bereich == "Kanalwache").Status);
 
         // CAT is not connected: the start stays locked and both releases are taken back.
         KlickeUndWarte(Knopf(details, "ACK/NACK-Einzelschuss senden"));

@@ -1,6 +1,7 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
+using Avalonia.Threading;
 using Funkbruecke.App.ViewModels;
 using Funkbruecke.Core.Kern;
 using Xunit;
@@ -63,6 +64,50 @@ public class TestUndDiagnoseTests
         Assert.Equal("NACK an DK5XYZ vorbereitet.", ansichtModell.EmpfangsStatus);
         Assert.Equal("NACK", ansichtModell.Sendewarteschlange[0].Typ);
         Assert.StartsWith("FB1|", ansichtModell.LetztesAckRahmen);
+    }
+
+    [AvaloniaFact]
+    public void Ein_bei_belegtem_Kanal_zurueckgestellter_Auftrag_bleibt_faellig()
+    {
+        var hauptfenster = StarteHauptfensterBereit();
+        var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
+        ansichtModell.AktualisiereAudioGeraeteCommand.Execute(null);
+        ansichtModell.AudioEingangAktiv = true;
+
+        // Foreign traffic starts the guard's wait; the NACK to it is an FB1 job ready to send.
+        Klicke(Knopf(hauptfenster, "Fremden FB1-Verkehr simulieren"));
+        Klicke(Knopf(hauptfenster, "NACK für letzten Empfang"));
+        Klicke(Knopf(hauptfenster, ansichtModell.StarteSendemotorCommand));
+        WarteBis(() => !ansichtModell.StarteSendemotorCommand.IsRunning);
+        Assert.Contains(ansichtModell.Diagnose, zeile => zeile.Bereich == "FB2-Vor-TX-Horchfenster" && zeile.Status == "Wartet");
+
+        // The listen window set the job back; the send plan still names it as the next job.
+        WarteBis(() => ansichtModell.SendeplanStatus.StartsWith("Nächster Auftrag: NACK"), 5);
+    }
+
+    [AvaloniaFact]
+    public async Task Kanalwaechter_setzt_den_wartenden_Auftrag_nach_der_Wartezeit_nur_mit_Haken_fort()
+    {
+        var hauptfenster = StarteHauptfensterBereit();
+        var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
+        ansichtModell.MeshAutomatikAktiv = false;
+        // What FUNKBRUECKE_SCREENSHOT_AKTION=Senden queues: a job waiting for a free channel.
+        ansichtModell.BereiteBedienungsScreenshotVor("Senden");
+        ansichtModell.KanalwaechterWartezeitSekunden = 5;
+        int Sendemotorlaeufe() => ansichtModell.Diagnose.Count(zeile => zeile.Bereich == "Sendemotor");
+
+        // The guard's wait runs on the program's one-second timer.
+        ansichtModell.KanalwaechterAutoFortsetzen = false;
+        var laeufe = Sendemotorlaeufe();
+        Klicke(Knopf(hauptfenster, "Fremden FB1-Verkehr simulieren"));
+        await WarteBisAsync(() => ansichtModell.KanalwaechterStatus.StartsWith("Kanalwächter frei"), 10);
+        await Task.Delay(1500);
+        Assert.Equal(laeufe, Sendemotorlaeufe());
+
+        ansichtModell.KanalwaechterAutoFortsetzen = true;
+        Klicke(Knopf(hauptfenster, "Fremden FB1-Verkehr simulieren"));
+        await WarteBisAsync(() => Sendemotorlaeufe() > laeufe, 10);
+        Assert.StartsWith("Kanalwächter frei", ansichtModell.KanalwaechterStatus);
     }
 
     [AvaloniaFact]

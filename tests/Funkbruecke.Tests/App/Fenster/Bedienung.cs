@@ -11,7 +11,7 @@ namespace Funkbruecke.Tests.App;
 
 /// <summary>
 /// What the window tests do as a user: show the main window that App built, find a button in a
-/// window, tab or expander, click it, and let the UI thread run until a result is there.
+/// window, tab or panel, click it, and let the UI thread run until a result is there.
 /// </summary>
 public static class Bedienung
 {
@@ -45,7 +45,7 @@ public static class Bedienung
         return (hauptfenster, details, ansichtModell);
     }
 
-    /// <summary>The first button with this text in the area (a window, tab or expander).</summary>
+    /// <summary>The first button with this text in the area (a window, tab or panel).</summary>
     public static Button Knopf(ILogical bereich, string beschriftung) =>
         bereich.GetLogicalDescendants().OfType<Button>().First(knopf => Equals(knopf.Content, beschriftung));
 
@@ -68,6 +68,18 @@ public static class Bedienung
         {
             Dispatcher.UIThread.RunJobs();
             Thread.Sleep(20);
+        }
+
+        Assert.True(bedingung());
+    }
+
+    /// <summary>Waits while the UI thread runs on its own, so the program's timers tick as they do in use.</summary>
+    public static async Task WarteBisAsync(Func<bool> bedingung, int sekunden = 60)
+    {
+        var ende = DateTime.UtcNow.AddSeconds(sekunden);
+        while (!bedingung() && DateTime.UtcNow < ende)
+        {
+            await Task.Delay(100);
         }
 
         Assert.True(bedingung());
