@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
 using Avalonia.LogicalTree;
-using Avalonia.Threading;
 using Funkbruecke.App.ViewModels;
 using Funkbruecke.Core.Kern;
 using Xunit;
