@@ -296,7 +296,7 @@ public partial class MainWindowViewModel : ViewModelBase
             return Fb2UebertragungsModus.ZweiFskRobust;
         // Below this threshold, and anything up to the two slowest limits that matched no earlier
         // branch, the link falls back to robust 2-FSK.
-        if (zuverlaessigkeit < Fb2DirektTimeoutSekunden)
+        if (zuverlaessigkeit < 60)
             return Fb2UebertragungsModus.ZweiFskRobust;
         return Fb2UebertragungsModus.ZweiFskRobust;
     }
