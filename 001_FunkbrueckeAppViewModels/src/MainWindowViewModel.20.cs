@@ -228,8 +228,8 @@ public partial class MainWindowViewModel : ViewModelBase
 
     /// <summary>
     /// Builds the QSO record from the current state. Unlike the acceptance check, the hard release
-    /// is always derived anew, and the ACK/NACK binding is taken from the cache without comparing
-    /// its order ID.
+    /// is always derived anew, and the ACK/NACK binding is taken from the cache only when its
+    /// order ID matches the test-TX order.
     /// </summary>
     private Funkbruecke.Infrastructure.Speicher.Fb2MvpQsoProtokoll ErzeugeFb2MvpQsoProtokoll()
     {
@@ -237,7 +237,10 @@ public partial class MainWindowViewModel : ViewModelBase
         var testTxAuftrag = _fb2MvpLetzterTestTxAuftrag ?? ErzeugeFeldtestBetaFolgebelegFb2MvpZweiStationenEinzelschrittTestauftrag(null);
         var harteFreigabe = ErzeugeFeldtestBetaFolgebelegFb2MvpZweiStationenHarteTestTxFreigabe(testTxAuftrag);
         var testTxBeobachtung = ErzeugeFeldtestBetaFolgebelegFb2MvpZweiStationenPassiveTestTxBeobachtung(testTxAuftrag, harteFreigabe);
-        var ruecklauf = _fb2MvpLetzteAckNackAuftragsbindung ?? ErzeugeFeldtestBetaFolgebelegFb2MvpZweiStationenAckNackAuftragsbindung(testTxAuftrag, harteFreigabe, testTxBeobachtung, null);
+        var ruecklauf = _fb2MvpLetzteAckNackAuftragsbindung is not null &&
+                        string.Equals(_fb2MvpLetzteAckNackAuftragsbindung.Auftragskennung, testTxAuftrag.Auftragskennung, StringComparison.OrdinalIgnoreCase)
+            ? _fb2MvpLetzteAckNackAuftragsbindung
+            : ErzeugeFeldtestBetaFolgebelegFb2MvpZweiStationenAckNackAuftragsbindung(testTxAuftrag, harteFreigabe, testTxBeobachtung, null);
         var rundlauf = ErzeugeFb2MvpRundlaufstatusErgebnis();
         var timeout = ErzeugeFb2MvpRundlaufTimeoutErgebnis();
         var schritte = ErmittleFb2MvpQsoNachweisschritte();
