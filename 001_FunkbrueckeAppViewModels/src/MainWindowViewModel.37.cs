@@ -331,17 +331,26 @@ public partial class MainWindowViewModel : ViewModelBase
         // returns before the transmitter is ever keyed. If this step moves earlier, an exception
         // would leave PTT on.
         await SetzePttFuerSendemotorAsync(true);
-        // The 250 ms pause gives the transmitter time to switch to send before audio starts.
-        // Without it, the start of the frame could be cut off.
-        await Task.Delay(250);
-        AudioStatus = $"{audioLabel}-TX läuft: {auftrag.Typ} an {auftrag.Ziel}, {txStatusDetail}.";
-        FuegeAudioMonitorHinzu("TX", audioLabel, AudioStatus);
-        // If playback throws, the PTT-off call below is skipped, because no try/finally wraps this
-        // block. Any stop path has to release PTT itself.
-        await _audioDienst.SpieleSamplesAsync(audioAusgangNummer, samples);
-        // The 120 ms tail lets the last samples leave the output before PTT drops, so the end of
-        // the frame is not clipped.
-        await Task.Delay(120);
+        try
+        {
+            // The 250 ms pause gives the transmitter time to switch to send before audio starts.
+            // Without it, the start of the frame could be cut off.
+            await Task.Delay(250);
+            AudioStatus = $"{audioLabel}-TX läuft: {auftrag.Typ} an {auftrag.Ziel}, {txStatusDetail}.";
+            FuegeAudioMonitorHinzu("TX", audioLabel, AudioStatus);
+            // If playback throws, the PTT-off call below is skipped; every caller releases PTT in
+            // its own finally block.
+            await _audioDienst.SpieleSamplesAsync(audioAusgangNummer, samples);
+            // The 120 ms tail lets the last samples leave the output before PTT drops, so the end of
+            // the frame is not clipped.
+            await Task.Delay(120);
+        }
+        catch
+        {
+            AktualisiereSendeauftragStatus(auftrag, "TX abgebrochen");
+            throw;
+        }
+
         await SetzePttFuerSendemotorAsync(false);
 
         AktualisiereSendeauftragStatus(auftrag, auftrag.AckErforderlich ? "wartet auf ACK" : "gesendet");
