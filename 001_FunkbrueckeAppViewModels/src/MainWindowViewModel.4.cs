@@ -250,6 +250,10 @@ public partial class MainWindowViewModel : ViewModelBase
                 // does not hold back a check the code requested explicitly.
                 await PruefeAutomatischenSendemotorAsync(grund, true);
             }
+            catch (Exception ex)
+            {
+                FuegeDiagnoseHinzu("Sendeautomatik", "Hinweis", "Automatische Sendeprüfung fehlgeschlagen: " + ex.Message);
+            }
             finally
             {
                 _automatischerSendemotorGeplant = false;
