@@ -45,7 +45,10 @@ public partial class MainWindowViewModel : ViewModelBase
         // automatic ACK. This keeps replies from being acknowledged again.
         if (paket.Typ == PaketTyp.Ack)
         {
-            MarkiereSendungBestaetigt(paket.Sequenznummer);
+            if (IstAnEigeneStation(paket.Empfaenger))
+            {
+                MarkiereSendungBestaetigt(paket.Sequenznummer);
+            }
             Nachrichten.Insert(0, new NachrichtenZeile(DateTime.Now.ToString("HH:mm:ss"), "RX", paket.Absender, paket.Empfaenger, prioritaetText, paket.Nutzlast, "ACK übernommen", ""));
             LetztesAckRahmen = "ACK empfangen, keine Antwort nötig.";
             AktualisiereEinfachQsoLage();
@@ -64,7 +67,10 @@ public partial class MainWindowViewModel : ViewModelBase
                 return;
             }
 
-            MarkiereSendungAbgelehnt(paket.Sequenznummer);
+            if (IstAnEigeneStation(paket.Empfaenger))
+            {
+                MarkiereSendungAbgelehnt(paket.Sequenznummer);
+            }
             Nachrichten.Insert(0, new NachrichtenZeile(DateTime.Now.ToString("HH:mm:ss"), "RX", paket.Absender, paket.Empfaenger, prioritaetText, paket.Nutzlast, "NACK übernommen", ""));
             LetztesAckRahmen = "NACK empfangen, Wiederholung prüfen.";
             AktualisiereEinfachQsoLage();
