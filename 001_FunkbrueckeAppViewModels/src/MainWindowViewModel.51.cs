@@ -106,9 +106,17 @@ public partial class MainWindowViewModel : ViewModelBase
     [RelayCommand]
     private void SetzeFeldtestBerichtEntwurfZurueck()
     {
-        // The stored draft is deleted before any field is touched and outside a try block. If
-        // deletion throws, the fields and snapshot stay as they were.
-        _feldtestBerichtEntwurfSpeicher.Loesche();
+        // The stored draft is deleted before any field is touched. If deletion throws, the
+        // fields and snapshot stay as they were and only the status reports it.
+        try
+        {
+            _feldtestBerichtEntwurfSpeicher.Loesche();
+        }
+        catch (Exception ex)
+        {
+            FeldtestBerichtEntwurfStatus = $"Feldtestbericht-Entwurf nicht zurückgesetzt: {ex.Message}";
+            return;
+        }
         // While this flag is set, AktualisiereFeldtestBerichtEntwurfAenderungsstatus returns
         // early. Setting the nine fields one by one therefore does not recompute the change status
         // against a half-reset state.
