@@ -9,7 +9,7 @@ using MeshFarben = Funkbruecke.App.Text.MeshKartenPerspektivenFarben;
 
 namespace Funkbruecke.App.ViewModels;
 
-public partial class MeshKartenFensterViewModel : ObservableObject
+public partial class MeshKartenFensterViewModel
 {
     /// <summary>
     /// The generated Suchtext property raises change notification on each edit, so a binding can
