@@ -111,6 +111,7 @@ public sealed class WindowsAudioDienst : IDisposable
             DiscardOnBufferOverflow = true
         };
         _ausgang = ErzeugeAusgang(geraeteNummer);
+        var ausgang = _ausgang;
         var bytes = SamplesNachPcm16(samples);
         _ausgabePuffer.AddSamples(bytes, 0, bytes.Length);
         _ausgang.Init(_ausgabePuffer);
@@ -118,7 +119,10 @@ public sealed class WindowsAudioDienst : IDisposable
         // Waits the signal length plus 150 ms before stopping; e.g. 72,000 samples give 1500 + 150
         // = 1650 ms.
         await Task.Delay((int)Math.Ceiling(samples.Count * 1000.0 / Abtastrate) + 150);
-        StoppeAusgang();
+        if (ReferenceEquals(_ausgang, ausgang))
+        {
+            StoppeAusgang();
+        }
     }
 
     public void StoppeAusgang()
