@@ -151,7 +151,8 @@ public sealed class Fb1MeldungsArchivSpeicher
   /// </summary>
   private SqliteConnection OeffneVerbindung()
   {
-    Directory.CreateDirectory(Path.GetDirectoryName(_datenbankPfad) ?? ".");
+    var verzeichnis = Path.GetDirectoryName(_datenbankPfad);
+    Directory.CreateDirectory(string.IsNullOrEmpty(verzeichnis) ? "." : verzeichnis);
     var verbindung = new SqliteConnection($"Data Source={_datenbankPfad}");
     verbindung.Open();
     return verbindung;
