@@ -420,7 +420,7 @@ public sealed class FeldtestBerichtEntwurfSpeicher
     {
         // Encoding runs first so the inserted <br> tags are not escaped. Only "\n" is replaced,
         // and any "\r" stays in the text.
-        return Html(wert).Replace("\n", "<br>", StringComparison.Ordinal);
+        return Html(wert ?? "").Replace("\n", "<br>", StringComparison.Ordinal);
     }
 
     private static string FormatiereFeldteam(FunkbrueckeFeldteamNotizen feldteam)
