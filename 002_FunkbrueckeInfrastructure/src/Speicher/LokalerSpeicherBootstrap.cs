@@ -10,7 +10,8 @@ public sealed class LokalerSpeicherBootstrap
     {
         // A bare file name has no directory part, so the fallback creates "." (already present)
         // and the database lands in the working directory.
-        Directory.CreateDirectory(Path.GetDirectoryName(datenbankPfad) ?? ".");
+        var verzeichnis = Path.GetDirectoryName(datenbankPfad);
+        Directory.CreateDirectory(string.IsNullOrEmpty(verzeichnis) ? "." : verzeichnis);
         using var verbindung = new SqliteConnection($"Data Source={datenbankPfad}");
         verbindung.Open();
         using var befehl = verbindung.CreateCommand();
