@@ -81,7 +81,7 @@ public sealed class ArqSendefenster
 
     public ArqSendeEintrag? MarkiereNack(ushort sequenznummer, DateTimeOffset jetzt)
     {
-        if (!_eintraege.TryGetValue(sequenznummer, out var eintrag))
+        if (!_eintraege.TryGetValue(sequenznummer, out var eintrag) || eintrag.Status == ArqSendeStatus.Bestaetigt)
         {
             return null;
         }
