@@ -158,10 +158,12 @@ public static class Fb2DirektQsoPruefung
             return new Fb2DirektRxBewertung(Fb2DirektRxKategorie.FalschesZiel, falsch, false, false, false, falsch.Kurzstatus, falsch.Detail);
         }
 
-        // Only an older sequence from the current peer is ignored; the same number from another
+        // Only an older sequence from the current peer, when the open sequence was received from
+        // that peer, is ignored; the same number from another
         // station, or a higher one, starts a new reception. The comparison is a plain ushort
         // comparison with no wrap-around handling.
         if (basis.Sequenznummer is ushort offeneSequenz
+            && basis.GesendetAm is null
             && rahmen.Kopf.Sequenznummer < offeneSequenz
             && absender.Equals(basis.Gegenstation, StringComparison.OrdinalIgnoreCase))
         {
