@@ -38,13 +38,14 @@ public static class Fb2NachbarModusNutzdatenCodec
     {
         // Every art other than Antwort is sent with the request tag.
         var kennung = art == Fb2NachbarModusNutzdatenArt.Antwort ? "MP!" : "MP?";
-        return string.Join(';',
+        var version = BereinigeText(softwareVersion);
+        var text = string.Join(';',
             kennung,
             $"B={Fb2ModusKatalog.Hole(bakeModus).Kurzname}",
             $"P={Fb2ModusKatalog.Hole(probeModus).Kurzname}",
             $"A={Fb2ModusKatalog.Hole(antwortModus).Kurzname}",
-            $"M={Fb2ModusKatalog.Hole(hoechsterGemeinsamerModus).Kurzname}",
-            $"V={BereinigeText(softwareVersion)}");
+            $"M={Fb2ModusKatalog.Hole(hoechsterGemeinsamerModus).Kurzname}");
+        return version.Length == 0 ? text : $"{text};V={version}";
     }
 
     public static bool VersucheDekodieren(
