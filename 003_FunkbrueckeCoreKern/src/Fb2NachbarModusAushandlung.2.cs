@@ -101,7 +101,7 @@ public static class Fb2NachbarModusAushandlung
             antwortModus,
             hoechsterModus,
             antwortTimeout,
-            naechstePruefung,
+            BerechneNaechstePruefung(lage with { LetzteAushandlung = lage.Jetzt }),
             "FB2-Nachbarmodus: Probe einplanen",
             $"Bake bleibt 2-FSK; danach wird {probeName} bis maximal {maxName} direkt getestet. Die erste Antwort nutzt {Fb2ModusKatalog.Hole(antwortModus).AnzeigeName}; Timeout {antwortTimeout.TotalSeconds:0} s.",
             "Kompakte Modusprobe in die Warteschlange legen und Antwort der Nachbarstation auswerten.");
