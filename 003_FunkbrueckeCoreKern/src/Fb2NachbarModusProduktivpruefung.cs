@@ -192,8 +192,8 @@ public static class Fb2NachbarModusLerner
         return stand with
         {
             Rufzeichen = normalisiert,
-            HinwegModus = modus,
-            HinwegBestaetigtAm = stand.HinwegBestaetigtAm ?? jetzt,
+            HinwegModus = stand.HinwegModus,
+            HinwegBestaetigtAm = stand.HinwegBestaetigtAm,
             StabilerMaximalModus = Fb2ModusKatalog.NaechstRobuster(modus, 2),
             ZuverlaessigkeitProzent = erfolg,
             PaketverlustProzent = verlust,
@@ -241,10 +241,10 @@ public static class Fb2NachbarModusLerner
     /// </summary>
     static int BegrenzeAckZeit(int ackZeitMs) => ackZeitMs <= 0 ? 0 : Math.Clamp(ackZeitMs, 1, 60_000);
 
-    // Ein leerer Stand (0 % Zuverlässigkeit, 100 % Verlust) gilt als frischer Ausgangspunkt
-    // und wird mit einer neutralen Messbasis bewertet.
+    // Ein noch nie gehörter leerer Stand (0 % Zuverlässigkeit, 100 % Verlust) gilt als frischer
+    // Ausgangspunkt und wird mit einer neutralen Messbasis bewertet.
     static (int Zuverlaessigkeit, int Paketverlust) ErmittleMessbasis(Fb2NachbarModusStand stand)
-        => stand.ZuverlaessigkeitProzent == 0 && stand.PaketverlustProzent >= 100
+        => stand.ZuletztGehoert is null && stand.ZuverlaessigkeitProzent == 0 && stand.PaketverlustProzent >= 100
             ? (76, 20)
             : (stand.ZuverlaessigkeitProzent, stand.PaketverlustProzent);
 
