@@ -340,11 +340,13 @@ public static class Fb2lWebHeartbeatPruefung
             .Where(station => !string.IsNullOrWhiteSpace(station.Rufzeichen))
             .GroupBy(station => StationsProfilPruefung.NormalisiereRufzeichen(station.Rufzeichen), StringComparer.OrdinalIgnoreCase)
             .ToDictionary(gruppe => gruppe.Key, gruppe => gruppe.First(), StringComparer.OrdinalIgnoreCase);
-        // Each distinct link target must have a profile with a valid locator. Link sources are not
-        // checked here.
+        // Each distinct link target other than our own station must have a profile with a valid
+        // locator. Link sources are not checked here.
+        var eigenesRufzeichen = StationsProfilPruefung.NormalisiereRufzeichen(heartbeat.Station.Rufzeichen);
         var fehlendeProfile = heartbeat.Links
             .Select(link => StationsProfilPruefung.NormalisiereRufzeichen(link.Nach))
             .Where(rufzeichen => !string.IsNullOrWhiteSpace(rufzeichen))
+            .Where(rufzeichen => !rufzeichen.Equals(eigenesRufzeichen, StringComparison.OrdinalIgnoreCase))
             .Distinct(StringComparer.OrdinalIgnoreCase)
             .Where(rufzeichen => !profile.TryGetValue(rufzeichen, out var station) || !MaidenheadLocator.IstGueltigerLocator(station.Locator))
             .ToArray();
