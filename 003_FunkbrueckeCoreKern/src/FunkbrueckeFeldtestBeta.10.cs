@@ -365,9 +365,9 @@ namespace Funkbruecke.Core.Kern
             FunkbrueckeBetaFolgebelegFb2FeldlaufStartpruefung startpruefung)
         {
             // The start is blocked when the protocol is not released, when its status counts as
-            // Sperre, or when the start check reports Fb1MeshFeldlaufErlaubt as false. That flag
-            // is set from darfMitfuehren, so it is false both for an incomplete lab attachment and
-            // when no attachment exists.
+            // Sperre, or when the start check reports Fb1MeshFeldlaufErlaubt as false. The start
+            // check built above always sets that flag to true, so the FB2 lab state never blocks
+            // here.
             var startSperre = !startprotokoll.FeldversuchFreigegeben
                 || IstSperre(startprotokoll.Status)
                 || !startpruefung.Fb1MeshFeldlaufErlaubt;
