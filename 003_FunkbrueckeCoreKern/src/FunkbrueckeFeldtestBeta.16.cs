@@ -126,7 +126,7 @@ public static partial class FunkbrueckeFeldtestBeta
             : catStatus.Trim();
         bool pttHfSicher = pttAus && hfGesperrt;
         bool checkBereit = vergleich.VergleichBereit && audioAusgangBereit && audioEingangBereit && catLesbar && pttHfSicher;
-        int blockierendePunkte = Math.Max(0, vergleich.BlockierendePunkte);
+        int blockierendePunkte = Math.Max(0, vergleich.BlockierendePunkte) + (pttHfSicher ? 0 : 1);
         string status = blockierendePunkte > 0 ? "Sperre" : checkBereit ? "OK" : "Warnung";
         ushort pruefsumme = BerechneFb2MvpFolgePruefsumme("FT991A-CHECK", new[]
         {
@@ -305,7 +305,8 @@ public static partial class FunkbrueckeFeldtestBeta
         bool trockenlaufGruen = trockenlauf.TrockenlaufBereit && trockenlauf.Status == "OK";
         bool horchfensterFrei = fb1HorchfensterBestaetigt && keinGueltigerFb1Rahmen;
         bool entscheidungBereit = trockenlaufGruen && frequenzFreiGeprueft && horchfensterFrei && testleitungBestaetigt;
-        int blockierendePunkte = Math.Max(0, trockenlauf.BlockierendePunkte);
+        int blockierendePunkte = Math.Max(0, trockenlauf.BlockierendePunkte)
+            + (fb1HorchfensterBestaetigt && !keinGueltigerFb1Rahmen ? 1 : 0);
         // Auch eine bereite Matrix bleibt Warnung, da keine automatische Sendefreigabe erteilt wird.
         string status = blockierendePunkte > 0 ? "Sperre" : "Warnung";
         string entscheidung = entscheidungBereit
