@@ -376,25 +376,25 @@ public static partial class FunkbrueckeFeldtestBeta
                 pruefpunkt.Bereich,
                 pruefpunkt.Status,
                 IstFunkspurBezogenerReleasepunkt(pruefpunkt.Bereich) ? "vollständige Funkspur ist bereits verwertet" : "kein offener Funkspurbezug",
-                IstFunkspurBezogenerReleasepunkt(pruefpunkt.Bereich) && funkdatenPruefung!.Status.Equals("OK", StringComparison.OrdinalIgnoreCase) ? "gelöst" : "frei",
+                IstFunkspurBezogenerReleasepunkt(pruefpunkt.Bereich) && funkdatenPruefung?.Status.Equals("OK", StringComparison.OrdinalIgnoreCase) == true ? "gelöst" : "frei",
                 "Der Releasecheck-Punkt blockiert aktuell nicht.",
                 "Nachweis im Feldtestpaket belassen.");
         }
 
         // Only these three Bereich names get a Funkspur-based resolution; every other blocking
-        // point is "bleibt manuell". The null-forgiving funkdatenPruefung! assumes a
-        // Funkspur-related point only reaches here when Funkdaten were passed in.
+        // point is "bleibt manuell". Without passed-in Funkdaten, a Funkspur-related point also
+        // falls through to "bleibt manuell".
         return pruefpunkt.Bereich switch
         {
-            "Echte Funknachweise" => ErzeugeDirekteFunkspurAufloesung(pruefpunkt, funkdatenPruefung!),
-            "Funkspur-Nacharbeit" => ErzeugeNacharbeitsAufloesung(pruefpunkt, funkdatenPruefung!),
-            "Feldteamfreigabe" => ErzeugeTeilweiseFunkspurAufloesung(
+            "Echte Funknachweise" when funkdatenPruefung is not null => ErzeugeDirekteFunkspurAufloesung(pruefpunkt, funkdatenPruefung!),
+            "Funkspur-Nacharbeit" when funkdatenPruefung is not null => ErzeugeNacharbeitsAufloesung(pruefpunkt, funkdatenPruefung!),
+            "Feldteamfreigabe" when funkdatenPruefung is not null => ErzeugeTeilweiseFunkspurAufloesung(
                 pruefpunkt,
                 funkdatenPruefung!,
                 "Feldteamfreigabe enthält den Prüfschritt Echte Funkdaten.",
                 "Vollständige Funkspuren lösen den Funkdaten-Anteil; Teilnehmer, Standort, Antenne und Testfreigabe bleiben Feldteam-Aufgaben.",
                 "Funkspuren vervollständigen und danach Feldteamfreigabe erneut prüfen."),
-            "Nachweispaket" => ErzeugeTeilweiseFunkspurAufloesung(
+            "Nachweispaket" when funkdatenPruefung is not null => ErzeugeTeilweiseFunkspurAufloesung(
                 pruefpunkt,
                 funkdatenPruefung!,
                 "Nachweispaket enthält Mehrstationsdaten und echte Funkspuren.",
