@@ -226,6 +226,8 @@ public static partial class FunkbrueckeFeldtestBeta
             sperren == 0
             && startpaket.FeldversuchStartklar
             && feldteam.FeldteamStartklar
+            && durchlauf.DurchlaufBereit
+            && organisationscheck.V090Bereit
             && releasecheck.BetaStartBereit
             && (technischeStartfreigabe == null || technischeStartfreigabe.DarfSenden)
             && (technikVorstartProbelauf == null || technikVorstartProbelauf.Status.Equals("OK", StringComparison.OrdinalIgnoreCase))
