@@ -236,12 +236,11 @@ public static partial class FunkbrueckeFeldtestBeta
         };
 
         var gesamt = StrengsterStatus(schritte.Select(schritt => schritt.Status).ToArray());
-        // The release flag repeats the acceptance conditions but has no exception for the target
-        // case. If the work point cannot open a case and no target case is selected, step 5 can
-        // show "OK" while this flag is false.
+        // The release flag repeats the acceptance conditions, including the exception for the
+        // target case: a target case is required only when the work point can open a case.
         var ergebnisuebernahmeFreigegeben = startfreigabe.StartFreigegeben
             && vorstartProbelaufStatus == "OK"
-            && zielFallAusgewaehlt
+            && (!arbeitspunkt.KannMehrstationsfallOeffnen || zielFallAusgewaehlt)
             && pflichtfelderVollstaendig
             && !platzhalterBlockiert;
         // A non-OK pre-start run is reported as the bottleneck even when step 1 (start approval)
