@@ -659,10 +659,11 @@ public static class FunkbrueckeFeldtestKurzstart
         var hatBeobachtung = !IstLeerOderPlatzhalter(ergebnis.Beobachtung);
         var hatNachweis = !IstLeerOderPlatzhalter(ergebnis.Nachweis);
         var hatAbweichung = !IstLeerOderPlatzhalter(ergebnis.Abweichung);
-        // A lock word in the observation is treated like one in the deviation. A plain substring
-        // is enough, so "kein Fehler" also locks.
-        var abweichungGesperrt = IstSperreText(ergebnis.Abweichung) || IstSperreText(ergebnis.Beobachtung);
-        var nachweisGesperrt = IstSperreText(ergebnis.Nachweis);
+        // A lock word in the observation is treated like one in the deviation. Negated phrases such
+        // as "kein Fehler" do not lock, and in case 5 a named TX lock is the expected effect.
+        var sperreIstWirkung = fall.Nummer == 5;
+        var abweichungGesperrt = IstSperreText(ergebnis.Abweichung) || IstSperreText(ergebnis.Beobachtung, sperreIstWirkung);
+        var nachweisGesperrt = IstSperreText(ergebnis.Nachweis, sperreIstWirkung);
 
         // A lock takes precedence. Confirmed success alone is not enough without a real
         // observation. For example, ErfolgBestaetigt with an empty observation but a filled proof
@@ -780,17 +781,28 @@ public static class FunkbrueckeFeldtestKurzstart
     }
 
     /// <summary>
-    /// Null or whitespace never counts as a lock. A substring match is enough; "Sicherheitsfehler"
-    /// is already covered by "Fehler".
+    /// Null or whitespace never counts as a lock. Negated phrases are removed first, then a
+    /// substring match is enough; "Sicherheitsfehler" is already covered by "Fehler".
     /// </summary>
-    private static bool IstSperreText(string text)
+    private static bool IstSperreText(string text) => IstSperreText(text, false);
+
+    private static bool IstSperreText(string text, bool sperreIstWirkung)
     {
-        return !string.IsNullOrWhiteSpace(text) &&
-               (text.Contains("Sperre", StringComparison.OrdinalIgnoreCase) ||
+        if (string.IsNullOrWhiteSpace(text))
+        {
+            return false;
+        }
+
+        text = VerneinteSperreRegex.Replace(text, " ");
+        return (!sperreIstWirkung && text.Contains("Sperre", StringComparison.OrdinalIgnoreCase)) ||
                 text.Contains("Fehler", StringComparison.OrdinalIgnoreCase) ||
                 text.Contains("fehlgeschlagen", StringComparison.OrdinalIgnoreCase) ||
-                text.Contains("Sicherheitsfehler", StringComparison.OrdinalIgnoreCase));
+                text.Contains("Sicherheitsfehler", StringComparison.OrdinalIgnoreCase);
     }
+
+    private static readonly Regex VerneinteSperreRegex = new(
+        @"\b(?:kein(?:e|en|er|em)?|ohne|nicht)\s+[\w-]*(?:Sperre|Fehler|fehlgeschlagen)[\w-]*",
+        RegexOptions.Compiled | RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
 
     /// <summary>
     /// Order of strictness: any lock wins over any warning, a warning over open, and only when none
