@@ -116,10 +116,10 @@ public static class MeshHopBestaetigungCodec
                 Hole(werte, "v"),
                 Hole(werte, "b"),
                 ParseLong(Hole(werte, "t"), "Bestätigt-Zeit"),
-                Hole(werte, "p"),
-                DekodiereText(Hole(werte, "m")));
-            // The time must be greater than zero. Hole has already rejected blank fields,
-            // including "m", so an empty message cannot be decoded from the short form.
+                HoleVorhanden(werte, "p"),
+                DekodiereText(HoleVorhanden(werte, "m")));
+            // The time must be greater than zero. Hole has already rejected blank fields; path
+            // and message only need to be present, so an empty message can be decoded.
             if (!IstVollstaendig(nutzlast))
             {
                 fehler = "Die Mesh-Hop-Bestätigung enthält unvollständige Daten.";
@@ -156,6 +156,16 @@ public static class MeshHopBestaetigungCodec
     private static string Hole(Dictionary<string, string> werte, string kuerzel)
     {
         if (!werte.TryGetValue(kuerzel, out var wert) || string.IsNullOrWhiteSpace(wert))
+        {
+            throw new ArgumentException($"Mesh-Hop-Kurzformat: Pflichtfeld {kuerzel} fehlt.");
+        }
+
+        return wert;
+    }
+
+    private static string HoleVorhanden(Dictionary<string, string> werte, string kuerzel)
+    {
+        if (!werte.TryGetValue(kuerzel, out var wert))
         {
             throw new ArgumentException($"Mesh-Hop-Kurzformat: Pflichtfeld {kuerzel} fehlt.");
         }
