@@ -86,10 +86,10 @@ namespace Funkbruecke.Core.Kern
             return null;
         }
 
-        public static IReadOnlyList<MeshErreichbarkeit> ErzeugeErreichbarkeiten(string melderRufzeichen, IEnumerable<MeshLink> links, DateTimeOffset jetzt)
+        public static IReadOnlyList<MeshErreichbarkeit> ErzeugeErreichbarkeiten(string melderRufzeichen, IEnumerable<MeshLink> links, DateTimeOffset jetzt, int maximaleHops = 6, TimeSpan? maximaleLinkAlterung = null)
         {
             // Every call sign seen on either end of a link becomes a candidate target except the
-            // reporter itself; each gets its own full route search with default hop limit and age
+            // reporter itself; each gets its own full route search with the given hop limit and age
             // window.
             var ziele = links
                 .SelectMany(link => new[] { link.VonRufzeichen, link.NachRufzeichen })
@@ -98,7 +98,7 @@ namespace Funkbruecke.Core.Kern
                 .OrderBy(rufzeichen => rufzeichen, StringComparer.OrdinalIgnoreCase);
 
             return ziele
-                .Select(ziel => BerechneRoute(melderRufzeichen, ziel, links, jetzt))
+                .Select(ziel => BerechneRoute(melderRufzeichen, ziel, links, jetzt, maximaleHops, maximaleLinkAlterung))
                 .Where(route => route is not null)
                 .Select(route => new MeshErreichbarkeit(melderRufzeichen, route!.ZielRufzeichen, route.NaechsterHop, route.HopAnzahl, route.GesamtLatenzMs, route.SicherheitProzent, jetzt))
                 .ToArray();
@@ -123,7 +123,7 @@ namespace Funkbruecke.Core.Kern
                 && (link.SignalQualitaetProzent < 10 || link.PaketverlustProzent >= 80));
             // Targets are already distinct case-insensitively; DistinctBy on the trimmed form also
             // merges call signs that differ only in surrounding spaces.
-            var erreichbarkeiten = ErzeugeErreichbarkeiten(eigenesRufzeichen, gueltigeLinks, jetzt)
+            var erreichbarkeiten = ErzeugeErreichbarkeiten(eigenesRufzeichen, gueltigeLinks, jetzt, maximaleHops, alterungsfenster)
                 .DistinctBy(eintrag => Normalisiere(eintrag.ZielRufzeichen))
                 .ToArray();
 
