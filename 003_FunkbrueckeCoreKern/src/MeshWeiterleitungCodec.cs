@@ -158,7 +158,7 @@ public static class MeshWeiterleitungCodec
             var ziel = Hole(werte, "z");
             var ursprung = Hole(werte, "u");
             var nutzlastText = DekodiereText(Hole(werte, "n"));
-            var pfad = Hole(werte, "p").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var pfad = (werte.TryGetValue("p", out var pfadText) ? pfadText : throw new ArgumentException("Mesh-Kurzformat: Pflichtfeld p fehlt.")).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             var hops = ParseInt(Hole(werte, "h"), "Rest-Hops");
             var erzeugt = ParseLong(Hole(werte, "t"), "Erzeugt-Zeit");
             var gueltig = ParseInt(Hole(werte, "g"), "Gültigkeit");
