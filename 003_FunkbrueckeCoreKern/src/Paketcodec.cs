@@ -88,6 +88,7 @@ public static class FunkbrueckePaketCodec
         // Ungültige Komprimate werden abgelehnt; die JSON-Deserialisierung erfolgt erst danach.
         var geschuetzteJsonBytes = NutzdatenKompression.EntpackeUmschlagWennVorhanden(nutzdatenBytes, out var kompression, out var originalBytes, out var übertrageneBytes);
         var paket = JsonSerializer.Deserialize<FunkbrueckePaket>(geschuetzteJsonBytes, JsonOptionen) ?? throw new FormatException("Das Paket konnte nicht gelesen werden.");
+        if (paket.Absender is null || paket.Empfaenger is null) throw new FormatException("Das Paket konnte nicht gelesen werden.");
         // The ID is normalised again after reading, so a frame without an ID gets the same derived
         // ID the sender would compute.
         return new DekodiertesFunkbrueckePaket(NormalisierePaketId(paket), kompression, originalBytes, übertrageneBytes);
