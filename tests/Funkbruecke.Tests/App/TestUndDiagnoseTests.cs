@@ -43,7 +43,7 @@ public class TestUndDiagnoseTests
     }
 
     [AvaloniaFact]
-    public void Rahmen_dekodieren_meldet_ein_leeres_Feld_und_reiht_fuer_einen_gueltigen_Empfang_ein_Nack_ein()
+    public void Rahmen_dekodieren_meldet_ein_leeres_Feld_reiht_ein_Nack_ein_und_nimmt_nur_ein_Ack_an_diese_Station_als_Bestaetigung()
     {
         var hauptfenster = StarteHauptfensterBereit();
         var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
@@ -63,6 +63,17 @@ public class TestUndDiagnoseTests
         Assert.Equal("NACK an DK5XYZ vorbereitet.", ansichtModell.EmpfangsStatus);
         Assert.Equal("NACK", ansichtModell.Sendewarteschlange[0].Typ);
         Assert.StartsWith("FB1|", ansichtModell.LetztesAckRahmen);
+
+        // An ACK heard between two other stations confirms none of this station's jobs of the
+        // same sequence; an ACK to this station does.
+        foreach (var (absender, empfaenger) in new[] { ("DL2XYZ", "DB0ABC"), ("DK5XYZ", "JALDAVAN/P") })
+        {
+            var ack = new FunkbrueckePaket(1, PaketTyp.Ack, PaketPrioritaet.Routine, 4711, absender,
+                empfaenger, DateTimeOffset.UtcNow.ToUnixTimeSeconds(), false, "ACK 4711");
+            ansichtModell.EmpfangsRahmenEingabe = FunkbrueckePaketCodec.Kodiere(ack).RahmenText;
+            Klicke(Knopf(hauptfenster, "Rahmen dekodieren"));
+            Assert.Equal(empfaenger == "JALDAVAN/P", ansichtModell.Sendewarteschlange[0].Status == "bestätigt per ACK");
+        }
     }
 
     [AvaloniaFact]

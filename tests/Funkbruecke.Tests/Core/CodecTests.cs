@@ -65,6 +65,16 @@ public class CodecTests
         Assert.StartsWith("FB1-", gelesen.PaketId);
     }
 
+    // A frame with a valid checksum whose JSON names no callsigns is refused, not thrown.
+    [Fact]
+    public void Fb1Paket_ohne_Rufzeichen_wird_abgelehnt()
+    {
+        var json = Encoding.UTF8.GetBytes("{\"version\":1,\"sequenznummer\":5,\"nutzlast\":\"x\"}");
+        var rahmen = $"FB1|{Convert.ToBase64String(json)}|{FunkbrueckePaketCodec.Crc16Ccitt(json):X4}";
+
+        Assert.False(FunkbrueckePaketCodec.VersucheDekodieren(rahmen, out _, out _));
+    }
+
     [Fact]
     public void Datei_wird_in_Chunks_zerlegt_und_ueber_die_Nutzlast_wieder_zusammengesetzt()
     {

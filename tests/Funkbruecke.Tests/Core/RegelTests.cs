@@ -84,4 +84,33 @@ public class RegelTests
         var veraendert = block with { Gruppen = [.. block.Gruppen.SkipLast(1), gruppe with { Symbolwerte = werte }] };
         Assert.False(Fb2SchmalbandSymbolPlaner.PruefeSymbolblock(profil, veraendert));
     }
+
+    // Both stations count their sequences on their own, so the peer's new message may carry a lower
+    // number than the one this station just sent; it must still be taken as a new message.
+    [Fact]
+    public void Nachricht_der_Gegenstation_mit_kleinerer_eigener_Sequenz_wird_nach_eigenem_Senden_angenommen()
+    {
+        var gesendet = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Paket, Fb2UebertragungsModus.VierFsk, 40, "DO9QRT", "DK5XYZ", Encoding.UTF8.GetBytes("Lage ruhig"));
+        var zustand = Fb2DirektQsoPruefung.BeginneAusgehendesQso(gesendet, DateTimeOffset.UtcNow);
+        var antwort = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Paket, Fb2UebertragungsModus.VierFsk, 7, "DK5XYZ", "DO9QRT", Encoding.UTF8.GetBytes("Hier auch"));
+
+        var bewertung = Fb2DirektQsoPruefung.BewerteRx(zustand, antwort, "DO9QRT");
+
+        Assert.Equal(Fb2DirektRxKategorie.Nutzdaten, bewertung.Kategorie);
+    }
+
+    // A probe planned now must move the next check into the future, or the coupling check
+    // "Frequenzschonung" fails after every repeat negotiation.
+    [Fact]
+    public void Wiederholte_Modusaushandlung_legt_die_naechste_Pruefung_in_die_Zukunft()
+    {
+        var jetzt = DateTimeOffset.UtcNow;
+        var lage = new Fb2NachbarModusAushandlungsLage("DO9QRT", "DK5XYZ", Fb2UebertragungsModus.AchtFsk, Fb2UebertragungsModus.AchtFsk, Fb2UebertragungsModus.VierFsk,
+            jetzt.AddMinutes(-20), jetzt, KanalFrei: true, Fb1HorchfensterBereit: true, BereitsInWarteschlange: false);
+
+        var entscheidung = Fb2NachbarModusAushandlung.Bewerte(lage);
+
+        Assert.True(entscheidung.SollProbeEinplanen);
+        Assert.Equal(jetzt.AddMinutes(15), entscheidung.NaechstePruefung);
+    }
 }

@@ -45,13 +45,26 @@ public sealed class Fb2lWebKartenPublisherTests : IClassFixture<Fb2lWebKartenPub
         Assert.Equal("FB2L-Webkarte abgelehnt: HTTP 401, Ingest-Token fehlt oder ist falsch.", ergebnis.Meldung);
     }
 
-    private static Fb2lWebHeartbeat ErzeugeHeartbeat()
+    // The neighbour's link towards this station names the own callsign as target; the own station
+    // has no neighbour profile, and the heartbeat may still be sent.
+    [Fact]
+    public void Heartbeat_mit_Link_des_Nachbarn_zur_eigenen_Station_darf_gesendet_werden()
+    {
+        var jetzt = DateTimeOffset.UtcNow;
+        var heartbeat = ErzeugeHeartbeat(new MeshLink("DL2XYZ", "DL1ABC", 75, 300, 8, 85, jetzt.AddSeconds(-20)));
+
+        var pruefung = Fb2lWebHeartbeatPruefung.Bewerte(heartbeat);
+
+        Assert.True(pruefung.DarfSenden, pruefung.Detail);
+    }
+
+    private static Fb2lWebHeartbeat ErzeugeHeartbeat(params MeshLink[] weitereLinks)
     {
         var jetzt = DateTimeOffset.UtcNow;
         var eigenesProfil = new MeshStationsProfilKurzpaket("DL1ABC", "Anna", "JO62QM", "Berlin", "FT-991A", "Dipol", "", jetzt.ToUnixTimeSeconds(), SoftwareVersion: "1.0");
         var nachbar = new MeshStationsProfilKurzpaket("DL2XYZ", "Bernd", "JO62RN", "Potsdam", "IC-7300", "Vertikal", "", jetzt.ToUnixTimeSeconds());
         var link = new MeshLink("DL1ABC", "DL2XYZ", 80, 250, 5, 90, jetzt.AddSeconds(-30));
-        return Fb2lWebHeartbeatErzeuger.Erzeuge(eigenesProfil, [nachbar], [link], jetzt, TimeSpan.FromMinutes(5), "2-FSK", "14.074 MHz", "Standard");
+        return Fb2lWebHeartbeatErzeuger.Erzeuge(eigenesProfil, [nachbar], [link, .. weitereLinks], jetzt, TimeSpan.FromMinutes(5), "2-FSK", "14.074 MHz", "Standard");
     }
 
     /// <summary>
