@@ -1,5 +1,0 @@
-namespace Funkbruecke.Core.Kern;
-
-public static partial class FunkbrueckeFeldtestBeta
-{
-}
