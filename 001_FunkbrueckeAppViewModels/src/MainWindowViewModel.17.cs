@@ -284,7 +284,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // loss and latency limits are all met is returned.
         if (zuverlaessigkeit >= 94 && paketverlust <= 1 && latenz <= 320)
             return Fb2UebertragungsModus.ZweiunddreissigMfsk;
-        if (zuverlaessigkeit >= MaxNachrichtenAnzeige && paketverlust <= 3 && latenz <= 500)
+        if (zuverlaessigkeit >= 90 && paketverlust <= 3 && latenz <= 500)
             return Fb2UebertragungsModus.SechzehnMfsk;
         if (zuverlaessigkeit >= 84 && paketverlust <= 8)
             return Fb2UebertragungsModus.AchtFsk;
@@ -402,7 +402,7 @@ public partial class MainWindowViewModel : ViewModelBase
             new[]
             {
                 new MeshStatusNachbar("DL1ABC", 78, 420, 6, 82, 25, "4-FSK"),
-                new MeshStatusNachbar(LeitstationRufzeichen, 74, 640, 8, 80, MaxHauptRxTxAnzeige, "2-FSK")
+                new MeshStatusNachbar(LeitstationRufzeichen, 74, 640, 8, 80, 40, "2-FSK")
             },
             new[]
             {

@@ -858,7 +858,7 @@ public partial class MainWindowViewModel : ViewModelBase
         meshBakeIntervallMinuten = 5;
         meshTtlMinuten = 30;
         meshMaximaleHops = 6;
-        meshDuplikatMerkerMinuten = Fb2DirektTimeoutSekunden;
+        meshDuplikatMerkerMinuten = 45;
         meshLinkAlterMinuten = 30;
         meshAusgangskorbWiederholMinuten = 2;
         meshAusgangskorbMaximaleSendeversuche = 3;
@@ -1234,7 +1234,7 @@ public partial class MainWindowViewModel : ViewModelBase
             PlaneFb2lWebHeartbeat(jetzt, ErzeugeMeshLinks(jetzt), "Mesh-Takt", erzwingen: false);
         };
 
-        _naechsteMeshBake = DateTimeOffset.UtcNow + TimeSpan.FromSeconds(Fb2DirektTimeoutSekunden + Random.Shared.Next(0, MaxNachrichtenAnzeige));
+        _naechsteMeshBake = DateTimeOffset.UtcNow + TimeSpan.FromSeconds(45 + Random.Shared.Next(0, 90));
         SetzeFb2Betriebsprofil(Fb2Betriebsprofil.SsbSchmal);
         AktualisiereStationskennungAusProfil();
         Fb2LaborModusStatus = "FB2-Labormodus wird nach dem sichtbaren Fensterstart geladen.";

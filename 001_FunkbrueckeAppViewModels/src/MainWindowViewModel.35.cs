@@ -27,8 +27,8 @@ public partial class MainWindowViewModel : ViewModelBase
             {
                 ProfilName = "Heimstation DN0XYZ",
                 SendeleistungWatt = 25,
-                MaximaleProfilLeistungWatt = MaxDateiTransfersAnzeige,
-                MaximaleSendezeitSekunden = Fb2DirektTimeoutSekunden,
+                MaximaleProfilLeistungWatt = 50,
+                MaximaleSendezeitSekunden = 45,
                 PttSperreBeiWarnung = true,
                 FrequenzwarnungAktiv = true,
                 AudioProfilPruefungAktiv = true,
@@ -46,7 +46,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshBakeIntervallMinuten = 5,
                 MeshTtlMinuten = 30,
                 MeshMaximaleHops = 8,
-                MeshDuplikatMerkerMinuten = Fb2DirektTimeoutSekunden,
+                MeshDuplikatMerkerMinuten = 45,
                 MeshLinkAlterMinuten = 30,
                 MeshAusgangskorbWiederholMinuten = 2,
                 MeshAusgangskorbMaximaleSendeversuche = 3,
@@ -70,13 +70,13 @@ public partial class MainWindowViewModel : ViewModelBase
                 ArqMaximaleWiederholungen = 6,
                 ArqAutomatischAktiv = true,
                 LiveZweiFskRxAktiv = true,
-                LiveRxPufferSekunden = Fb2DirektTimeoutSekunden,
+                LiveRxPufferSekunden = 45,
                 SendemotorEchtePttFreigegeben = false,
                 MeshBakeIntervallMinuten = 4,
-                MeshTtlMinuten = Fb2DirektTimeoutSekunden,
+                MeshTtlMinuten = 45,
                 MeshMaximaleHops = 10,
                 MeshDuplikatMerkerMinuten = 60,
-                MeshLinkAlterMinuten = Fb2DirektTimeoutSekunden,
+                MeshLinkAlterMinuten = 45,
                 MeshAusgangskorbWiederholMinuten = 2,
                 MeshAusgangskorbMaximaleSendeversuche = 5,
                 Fb2Betriebsprofil = Fb2Betriebsprofil.SsbSchmal
@@ -134,7 +134,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshBakeIntervallMinuten = 4,
                 MeshTtlMinuten = 25,
                 MeshMaximaleHops = 6,
-                MeshDuplikatMerkerMinuten = MaxHauptRxTxAnzeige,
+                MeshDuplikatMerkerMinuten = 40,
                 MeshLinkAlterMinuten = 30,
                 MeshAusgangskorbWiederholMinuten = 2,
                 MeshAusgangskorbMaximaleSendeversuche = 4,
@@ -253,7 +253,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 MeshBakeIntervallMinuten = 6,
                 MeshTtlMinuten = 30,
                 MeshMaximaleHops = 8,
-                MeshDuplikatMerkerMinuten = Fb2DirektTimeoutSekunden,
+                MeshDuplikatMerkerMinuten = 45,
                 MeshLinkAlterMinuten = 30,
                 MeshAusgangskorbWiederholMinuten = 3,
                 MeshAusgangskorbMaximaleSendeversuche = 4,
@@ -355,7 +355,7 @@ public partial class MainWindowViewModel : ViewModelBase
         MeshBakeIntervallMinuten = Math.Clamp(profil.MeshBakeIntervallMinuten <= 0 ? 5 : profil.MeshBakeIntervallMinuten, 1, 30);
         MeshTtlMinuten = Math.Clamp(profil.MeshTtlMinuten <= 0 ? 30 : profil.MeshTtlMinuten, 1, 1440);
         MeshMaximaleHops = Math.Clamp(profil.MeshMaximaleHops <= 0 ? 6 : profil.MeshMaximaleHops, 1, 20);
-        MeshDuplikatMerkerMinuten = Math.Clamp(profil.MeshDuplikatMerkerMinuten <= 0 ? Fb2DirektTimeoutSekunden : profil.MeshDuplikatMerkerMinuten, 5, 240);
+        MeshDuplikatMerkerMinuten = Math.Clamp(profil.MeshDuplikatMerkerMinuten <= 0 ? 45 : profil.MeshDuplikatMerkerMinuten, 5, 240);
         MeshLinkAlterMinuten = Math.Clamp(profil.MeshLinkAlterMinuten <= 0 ? 30 : profil.MeshLinkAlterMinuten, 5, 240);
         MeshAusgangskorbWiederholMinuten = Math.Clamp(profil.MeshAusgangskorbWiederholMinuten <= 0 ? 2 : profil.MeshAusgangskorbWiederholMinuten, 1, 60);
         MeshAusgangskorbMaximaleSendeversuche = Math.Clamp(profil.MeshAusgangskorbMaximaleSendeversuche <= 0 ? 3 : profil.MeshAusgangskorbMaximaleSendeversuche, 1, 10);

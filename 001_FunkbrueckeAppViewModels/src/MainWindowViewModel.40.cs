@@ -207,7 +207,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var zielModus = nutzdatenBytes switch
         {
             <= 80 => Fb2UebertragungsModus.OfdmSchnell,
-            <= EinfachStatusAktualisierungVerzoegerungMs => Fb2UebertragungsModus.OfdmNormal,
+            <= 180 => Fb2UebertragungsModus.OfdmNormal,
             <= 420 => Fb2UebertragungsModus.OfdmRobust,
             <= 900 => Fb2UebertragungsModus.VierundsechzigMfsk,
             <= 1600 => Fb2UebertragungsModus.ZweiunddreissigMfsk,

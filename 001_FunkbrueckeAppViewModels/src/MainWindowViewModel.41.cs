@@ -177,7 +177,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         // An empty payload is counted as 1 byte, so the estimate is never based on zero bits.
         var bits = Math.Max(1, nutzdatenBytes) * 8;
-        var faktor = definition.RobustheitProzent >= MaxNachrichtenAnzeige
+        var faktor = definition.RobustheitProzent >= 90
             ? 2.2
             : definition.RobustheitProzent >= 75 ? 1.8 : 1.55;
         // Estimated air time is bits times the robustness factor, divided by the raw bitrate, plus
@@ -301,7 +301,7 @@ public partial class MainWindowViewModel : ViewModelBase
         {
             var nutzlast = string.IsNullOrWhiteSpace(paket.Nutzlast)
                 ? "keine lesbare Nutzlast"
-                : KuerzeText(paket.Nutzlast, MaxNachrichtenAnzeige);
+                : KuerzeText(paket.Nutzlast, 90);
             // The byte count is the UTF-8 length of the payload, not its character count.
             return $"{System.Text.Encoding.UTF8.GetByteCount(paket.Nutzlast):N0} Nutzdatenbyte(s), {nutzlast}";
         }
@@ -309,7 +309,7 @@ public partial class MainWindowViewModel : ViewModelBase
         if (Fb2RahmenCodec.VersucheDekodieren(auftrag.RahmenText, out var rahmen, out _) && rahmen is not null)
         {
             var nutzlast = System.Text.Encoding.UTF8.GetString(rahmen.Nutzdaten);
-            return $"{rahmen.Kopf.NutzdatenBytes:N0} FB2-Nutzdatenbyte(s), {(string.IsNullOrWhiteSpace(nutzlast) ? "keine lesbare Nutzlast" : KuerzeText(nutzlast, MaxNachrichtenAnzeige))}";
+            return $"{rahmen.Kopf.NutzdatenBytes:N0} FB2-Nutzdatenbyte(s), {(string.IsNullOrWhiteSpace(nutzlast) ? "keine lesbare Nutzlast" : KuerzeText(nutzlast, 90))}";
         }
 
         return $"{System.Text.Encoding.UTF8.GetByteCount(auftrag.RahmenText):N0} Rahmenbyte(s)";

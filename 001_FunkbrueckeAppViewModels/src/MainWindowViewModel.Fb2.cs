@@ -433,7 +433,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // The sample links are timestamped 2 to 12 minutes before now so that they count as
         // recent. The list is cleared first, which keeps repeated calls from piling up duplicate
         // links.
-        _meshGelernteLinks.Add(new MeshLink(EigenesRufzeichen, "DL1ABC", 94, EinfachStatusAktualisierungVerzoegerungMs, 1, 96, letzterLernlauf.AddMinutes(-2), true, "16-MFSK"));
+        _meshGelernteLinks.Add(new MeshLink(EigenesRufzeichen, "DL1ABC", 94, 180, 1, 96, letzterLernlauf.AddMinutes(-2), true, "16-MFSK"));
         _meshGelernteLinks.Add(new MeshLink("DL1ABC", LeitstationRufzeichen, 89, 230, 2, 91, letzterLernlauf.AddMinutes(-4), true, "8-MFSK"));
         _meshGelernteLinks.Add(new MeshLink(EigenesRufzeichen, "DK5XYZ", 68, 640, 8, 73, letzterLernlauf.AddMinutes(-9), true, "4-FSK"));
         _meshGelernteLinks.Add(new MeshLink("DK5XYZ", LeitstationRufzeichen, 74, 510, 6, 80, letzterLernlauf.AddMinutes(-12), true, "4-FSK"));
