@@ -83,9 +83,9 @@ public partial class MainWindowViewModel : ViewModelBase
                 }
             }
 
-            // The fallback only sees the first MaxDateiTransfersAnzeige (50) overview entries; a
-            // log outside them is not found.
-            foreach (var eintrag in _fb2MvpQsoProtokollSpeicher.LadeUebersicht(MaxDateiTransfersAnzeige))
+            // The fallback only sees the first 50 overview entries; a log outside them is not
+            // found.
+            foreach (var eintrag in _fb2MvpQsoProtokollSpeicher.LadeUebersicht(50))
             {
                 if (!string.Equals(eintrag.ProtokollId, protokoll.QsoProtokollId, StringComparison.OrdinalIgnoreCase))
                 {

@@ -622,11 +622,11 @@ public partial class MainWindowViewModel : ViewModelBase
             return;
         }
 
-        // New transfers go to the top, and the oldest rows at the bottom are dropped beyond
-        // MaxHauptRxTxAnzeige. An existing selection is kept.
+        // New transfers go to the top, and the oldest rows at the bottom are dropped beyond 40.
+        // An existing selection is kept.
         DateiTransfers.Insert(0, zeile);
         AusgewaehlterDateiTransfer ??= zeile;
-        while (DateiTransfers.Count > MaxHauptRxTxAnzeige)
+        while (DateiTransfers.Count > 40)
         {
             DateiTransfers.RemoveAt(DateiTransfers.Count - 1);
         }

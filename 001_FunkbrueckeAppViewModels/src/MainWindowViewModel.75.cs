@@ -727,7 +727,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         LetzterCatBefehl = $"{befehl} → {ergebnis}";
         CatMonitor.Insert(0, new CatMonitorZeile(DateTime.Now.ToString("HH:mm:ss"), richtung, befehl, antwort + " · " + ergebnis));
-        while (CatMonitor.Count > MaxHauptRxTxAnzeige)
+        while (CatMonitor.Count > 40)
         {
             CatMonitor.RemoveAt(CatMonitor.Count - 1);
         }
@@ -736,7 +736,7 @@ public partial class MainWindowViewModel : ViewModelBase
     private void FuegeAudioMonitorHinzu(string richtung, string aktion, string ergebnis)
     {
         AudioMonitor.Insert(0, new AudioMonitorZeile(DateTime.Now.ToString("HH:mm:ss"), richtung, aktion, ergebnis));
-        while (AudioMonitor.Count > MaxHauptRxTxAnzeige)
+        while (AudioMonitor.Count > 40)
         {
             AudioMonitor.RemoveAt(AudioMonitor.Count - 1);
         }
@@ -756,9 +756,8 @@ public partial class MainWindowViewModel : ViewModelBase
         {
             FuegeFb2LiveEreignisHinzu($"Paket {richtung}", status, "Seq " + sequenz + ": " + beschreibung);
         }
-        // The packet monitor is capped by MaxDateiTransfersAnzeige, not by the RX/TX display
-        // limit.
-        while (PaketMonitor.Count > MaxDateiTransfersAnzeige)
+        // The packet monitor is capped at 50 here, not by the RX/TX display limit.
+        while (PaketMonitor.Count > 50)
         {
             PaketMonitor.RemoveAt(PaketMonitor.Count - 1);
         }
@@ -790,7 +789,7 @@ public partial class MainWindowViewModel : ViewModelBase
             detail));
         FuegeFb2LiveEreignisHinzu(schritt, status, detail);
 
-        while (Fb2DirektFeldtestEreignisse.Count > MaxHauptRxTxAnzeige)
+        while (Fb2DirektFeldtestEreignisse.Count > 40)
         {
             Fb2DirektFeldtestEreignisse.RemoveAt(Fb2DirektFeldtestEreignisse.Count - 1);
         }
