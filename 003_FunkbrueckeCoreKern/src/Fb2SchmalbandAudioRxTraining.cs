@@ -148,10 +148,9 @@ public static class Fb2SchmalbandAudioRxTraining
         var phasenKorrektur = RundeWert(-frequenzAbweichung * Math.Max(0.001, fenster.DauerSekunden) * 36.0);
         var taktKorrektur = RundeWert(-syncTreffer.TimingAbweichungSamples / (double)Math.Max(1, syncTreffer.QuellSnapshot.SamplesProSymbol));
         // Each 1 % of the target residual costs one quality point, e.g. 2 Hz with a 20 Hz target
-        // costs 10 points. The upper bound of 100 comes from the search-range constant, not the
-        // parameter.
+        // costs 10 points. The result is a percentage between 0 and 100.
         var qualitaet = syncTreffer.IstGefunden
-            ? Math.Clamp(syncTreffer.QualitaetProzent - (int)Math.Round(restAbweichung * 100.0 / Math.Max(1, zielRestabweichungHz)), 0, StandardFrequenzSuchbereichHz)
+            ? Math.Clamp(syncTreffer.QualitaetProzent - (int)Math.Round(restAbweichung * 100.0 / Math.Max(1, zielRestabweichungHz)), 0, 100)
             : 0;
         var istGueltig = syncTreffer.IstGefunden
             && Math.Abs(frequenzAbweichung) <= frequenzSuchbereichHz
