@@ -401,7 +401,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // Dauer-RX analysis uses at most 30 s, even when the live buffer is set longer:
         // LiveRxPufferSekunden = 60 gives a 30 s window (1,440,000 samples at 48 kHz), and 3 gives
         // 5 s (240,000).
-        int fensterSekunden = Math.Min(Math.Clamp(LiveRxPufferSekunden, 5, 60), 30);
+        int fensterSekunden = Math.Min(Math.Clamp(LiveRxPufferSekunden, 5, 60), Fb2DauerRxMaxAuswertefensterSekunden);
         return AudioPufferPruefung.ErzeugeLetztesFenster(_liveRxSamples, 48000, fensterSekunden);
     }
 

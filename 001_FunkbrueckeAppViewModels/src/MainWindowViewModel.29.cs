@@ -366,7 +366,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         // Each call moves the due time 450 ms ahead, so a burst of calls ends in a single archive
         // reload about 450 ms after the last call.
-        _meldungsarchivAktualisierungFaelligAb = DateTimeOffset.UtcNow + TimeSpan.FromMilliseconds(450);
+        _meldungsarchivAktualisierungFaelligAb = DateTimeOffset.UtcNow + TimeSpan.FromMilliseconds(ArchivAnzeigeVerzoegerungMs);
         MeldungsarchivStatus = status;
         // Only one loop is ever posted at a time. Later calls only move the due time, and the
         // running loop reads the new value on its next pass.

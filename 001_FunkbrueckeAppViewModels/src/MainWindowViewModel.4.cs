@@ -107,16 +107,16 @@ public partial class MainWindowViewModel : ViewModelBase
             // appended at the end. The other lists drop entries from the end, which removes their
             // oldest items only if new entries go at the front.
             BegrenzeAnzeigeListeVonVorn(HauptChatVerlauf, MaxHauptRxTxAnzeige);
-            BegrenzeAnzeigeListe(Sendewarteschlange, 80);
-            BegrenzeAnzeigeListe(Logbuch, 80);
-            BegrenzeAnzeigeListe(Teilnehmer, 60);
-            BegrenzeAnzeigeListe(Diagnose, 60);
-            BegrenzeAnzeigeListe(CatMonitor, 30);
-            BegrenzeAnzeigeListe(AudioMonitor, 30);
-            BegrenzeAnzeigeListe(PaketMonitor, 30);
+            BegrenzeAnzeigeListe(Sendewarteschlange, MaxSendewarteschlangeAnzeige);
+            BegrenzeAnzeigeListe(Logbuch, MaxLogbuchAnzeige);
+            BegrenzeAnzeigeListe(Teilnehmer, MaxTeilnehmerAnzeige);
+            BegrenzeAnzeigeListe(Diagnose, MaxDiagnoseAnzeige);
+            BegrenzeAnzeigeListe(CatMonitor, MaxMonitorAnzeige);
+            BegrenzeAnzeigeListe(AudioMonitor, MaxMonitorAnzeige);
+            BegrenzeAnzeigeListe(PaketMonitor, MaxMonitorAnzeige);
             BegrenzeAnzeigeListe(HauptRxMonitor, MaxHauptRxTxAnzeige);
             BegrenzeAnzeigeListe(HauptTxMonitor, MaxHauptRxTxAnzeige);
-            BegrenzeAnzeigeListe(KanalwaechterEreignisse, 20);
+            BegrenzeAnzeigeListe(KanalwaechterEreignisse, MaxKanalwaechterAnzeige);
             BegrenzeAnzeigeListe(DateiTransfers, MaxDateiTransfersAnzeige);
             BegrenzeAnzeigeListe(EmpfangeneFormulare, 30);
         }

@@ -359,7 +359,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         KanalwaechterEreignisse.Insert(0, new KanalwaechterZeile(DateTime.Now.ToString("HH:mm:ss"), status, absender, empfaenger, sequenz, typ, meldung));
         // The event list is capped at the 20 newest entries; the oldest are dropped from the end.
-        while (KanalwaechterEreignisse.Count > 20)
+        while (KanalwaechterEreignisse.Count > MaxKanalwaechterAnzeige)
         {
             KanalwaechterEreignisse.RemoveAt(KanalwaechterEreignisse.Count - 1);
         }

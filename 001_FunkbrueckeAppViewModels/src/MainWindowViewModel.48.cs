@@ -252,7 +252,7 @@ public partial class MainWindowViewModel
 
         var jetzt = DateTimeOffset.UtcNow;
         // Changes within 20 seconds of the last marking are dropped without updating the status.
-        if (jetzt - _letzteFeldtestExportNebenaktualisierung < TimeSpan.FromSeconds(20))
+        if (jetzt - _letzteFeldtestExportNebenaktualisierung < TimeSpan.FromSeconds(FeldtestExportNebenaktualisierungIntervallSekunden))
         {
             return;
         }

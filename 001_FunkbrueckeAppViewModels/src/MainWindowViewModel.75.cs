@@ -610,7 +610,7 @@ public partial class MainWindowViewModel : ViewModelBase
             {
                 // Throttles UI updates to at most one every 200 ms. If the last update was 80 ms
                 // ago, this waits 120 ms; a negative remainder means no wait.
-                var wartezeit = _letzteAudioUiAktualisierung + TimeSpan.FromMilliseconds(200) - DateTimeOffset.UtcNow;
+                var wartezeit = _letzteAudioUiAktualisierung + TimeSpan.FromMilliseconds(AudioUiAktualisierungIntervallMs) - DateTimeOffset.UtcNow;
                 if (wartezeit > TimeSpan.Zero)
                 {
                     await Task.Delay(wartezeit);

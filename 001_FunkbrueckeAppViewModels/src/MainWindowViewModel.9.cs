@@ -245,12 +245,13 @@ auftrag.RahmenText.Equals(wiederholRahmen.RahmenText, StringComparison.Ordinal) 
 IstSendeauftragFaellig(auftrag));
 var anzahlBisher = _fb2DirektWiederholungen.TryGetValue(wiederholRahmen.Kopf.Sequenznummer, out var gespeicherteAnzahl)
 ? gespeicherteAnzahl : 0;
-// The limit of 3 is passed here and also written into the user hints below; changing one without
-// the others makes the displayed count disagree with the rule.
+// The limit Fb2DirektMaximaleWiederholungen (3) is passed here and is also written as 3 into the
+// user hints below; changing one without the others makes the displayed count disagree with the
+// rule.
 var wiederholBewertung = Fb2DirektWiederholregel.Bewerte(new Fb2DirektWiederholLage(
 wiederholRahmen.Kopf.Sequenznummer,
 anzahlBisher,
-3,
+Fb2DirektMaximaleWiederholungen,
 vorhandeneWiederholung));
 if (wiederholBewertung.Entscheid == Fb2DirektWiederholEntscheid.BereitsBereit)
 {

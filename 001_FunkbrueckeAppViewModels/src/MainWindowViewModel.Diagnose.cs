@@ -214,7 +214,7 @@ public partial class MainWindowViewModel
         {
             var pufferErgebnis = await Task.Run(() =>
             {
-                var puffer = new Fb2LiveRxAudioPuffer(48000, Math.Min(Math.Clamp(LiveRxPufferSekunden, 5, 60), 30), _fb2LaborUebertragung);
+                var puffer = new Fb2LiveRxAudioPuffer(48000, Math.Min(Math.Clamp(LiveRxPufferSekunden, 5, 60), Fb2DauerRxMaxAuswertefensterSekunden), _fb2LaborUebertragung);
                 puffer.FuegeSamplesHinzu(samples);
                 return puffer.SucheRahmen(suchModi, _fb2LaborRxErwartung, ErmittleFb2RxFrequenzKorrekturHz());
             });
