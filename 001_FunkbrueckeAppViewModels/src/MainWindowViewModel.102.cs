@@ -62,7 +62,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
         // The maximum file size shown is the fixed 24576 bytes (24 KiB) and does not depend on the
         // chunk size.
-        DateiTransferStatus = $"Dateiübertragung bereit: Chunkgröße {normalisiert} Byte, maximale Datei {DateiTransferCodec.FormatiereDateigroesse(24576L)}.";
+        DateiTransferStatus = $"Dateiübertragung bereit: Chunkgröße {normalisiert} Byte, maximale Datei {DateiTransferCodec.FormatiereDateigroesse(DateiTransferCodec.MaximaleDateigroesseBytes)}.";
         AktualisiereFeldtestGrenzen();
     }
 

@@ -311,7 +311,7 @@ public partial class MainWindowViewModel : ViewModelBase
                 gruppe.Status,
                 gruppe.Detail));
         }
-        const int grauerNachlaufSekunden = 3600;
+        const int grauerNachlaufSekunden = Fb2MeshZeitregeln.WebInaktivNachlaufSekunden;
         // The check compares the constant with itself, so darfGrauenNachlauf is always true here;
         // changing grauerNachlaufSekunden away from 3600 turns the step into "Sperre" and blocks
         // the web sync.
@@ -354,7 +354,7 @@ public partial class MainWindowViewModel : ViewModelBase
             && darfGrauenNachlauf
             && vollstaendigeModusinfos
             && vollstaendigeVersionInfos
-            && heartbeat.Station.TtlSekunden == 300;
+            && heartbeat.Station.TtlSekunden == Fb2MeshZeitregeln.WebHeartbeatTtlSekunden;
         EinfachFb2RcFb2lSchritte.Add(new Fb2RcFb2lSchrittZeile(
             (EinfachFb2RcFb2lSchritte.Count + 1).ToString("00", CultureInfo.InvariantCulture),
             "Webabgleich",

@@ -666,8 +666,8 @@ public partial class MainWindowViewModel : ViewModelBase
         dateiPfadEingabe = string.Empty;
         dateiNameEingabe = "lagebericht.txt";
         dateiTextEingabe = "FunkBrücke Dateiübertragung: kurzer Lagebericht für den ersten Chunk-Test.";
-        dateiChunkGroesse = 120;
-        dateiTransferStatus = $"Dateiübertragung bereit: maximal {DateiTransferCodec.FormatiereDateigroesse(24576L)}, Chunks {MaxHauptRxTxAnzeige}-{240} Byte.";
+        dateiChunkGroesse = DateiTransferCodec.StandardChunkGroesse;
+        dateiTransferStatus = $"Dateiübertragung bereit: maximal {DateiTransferCodec.FormatiereDateigroesse(DateiTransferCodec.MaximaleDateigroesseBytes)}, Chunks {DateiTransferCodec.MinimaleChunkGroesse}-{DateiTransferCodec.MaximaleChunkGroesse} Byte.";
         dateiSendePufferStatus = "Datei-Sendepuffer bereit.";
         dateiSendePufferChunkAuswahl = string.Empty;
         meshDateiArbeitsStatus = "Mesh-Datei-Arbeitsliste bereit.";
