@@ -24,7 +24,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // ushort.MaxValue the +1 is clamped back to 65535 rather than wrapping to 0. It is only
         // used for the display if creating the order fails, because it is replaced by the order's
         // own sequence number further down.
-        var fb2Sequenznummer = (ushort)Math.Clamp((int)_sequenz + 1, 0, ushort.MaxValue);
+        var fb2Sequenznummer = (ushort)Math.Clamp(_sequenz + 1, 0, ushort.MaxValue);
 
         try
         {
@@ -106,7 +106,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var definition = Fb2ModusKatalog.Hole(gewaehlterModus);
         // This is the provisional sequence number for displays on the early blocking paths. Once
         // the release has been granted, the value from the release replaces it.
-        var fb2Sequenznummer = (ushort)Math.Clamp((int)_sequenz + 1, 0, ushort.MaxValue);
+        var fb2Sequenznummer = (ushort)Math.Clamp(_sequenz + 1, 0, ushort.MaxValue);
         FunkbrueckeBetaFolgebelegFb2MvpZweiStationenEinzelschrittTestauftrag? beobachteterTestTxAuftrag = null;
         Fb2LaborSendung? sendung = null;
 
