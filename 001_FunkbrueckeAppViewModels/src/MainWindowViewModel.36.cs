@@ -20,7 +20,6 @@ public partial class MainWindowViewModel : ViewModelBase
         var sendesicherheit = PruefeSendesicherheit(out _);
         var catVerbunden = CatVerbunden;
         var sendemotorFreigegeben = SendemotorEchtePttFreigegeben;
-        var sendesicherheitFreigegeben = sendesicherheit;
         var virtuellerAudioausgangGewaehlt = AusgewaehlterAudioAusgang is not null;
         var eingangGewaehlt = AusgewaehlterAudioEingang is not null;
         var sendeleistungWatt = SendeleistungWatt;
@@ -33,7 +32,7 @@ public partial class MainWindowViewModel : ViewModelBase
         return new StationsAbnahmeMesswerte(
             catVerbunden,
             sendemotorFreigegeben,
-            sendesicherheitFreigegeben,
+            sendesicherheit,
             virtuellerAudioausgangGewaehlt,
             eingangGewaehlt,
             sendeleistungWatt,
