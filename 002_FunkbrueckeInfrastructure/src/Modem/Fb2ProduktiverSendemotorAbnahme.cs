@@ -4,7 +4,7 @@ using Funkbruecke.Infrastructure.Audio;
 namespace Funkbruecke.Infrastructure.Modem;
 
 /// <summary>
-/// Der produktive Sendemotor (Punkt 6 der Paket-Liste): ein echter Lauf über
+/// Der produktive Sendemotor: ein echter Lauf über
 /// Transite, Audio-Plan, 8FSK mit Nutzbytes, S3-Gerätesprache, CAT und
 /// Audio-I/O — mit Empfangsfläche, ACK-Warten, Wiedersenden und Abbruch.
 /// </summary>
@@ -19,7 +19,7 @@ public sealed record Fb2ProduktiverSendemotorAbnahme(
     IReadOnlyList<Fb2ProduktiverSendemotorPunkt> Punkte);
 
 /// <summary>
-/// Ein Prüfpunkt des produktiven Empfangspfads (Punkt 7).
+/// Ein Prüfpunkt des produktiven Empfangspfads.
 /// </summary>
 public sealed record Fb2ProduktiverRxPfadPunkt(
     string Nummer,
@@ -29,7 +29,7 @@ public sealed record Fb2ProduktiverRxPfadPunkt(
     string NaechsteAktion);
 
 /// <summary>
-/// Acceptance result for the productive receive path (point 7 of the package list). It carries the
+/// Acceptance result for the productive receive path. It carries the
 /// pass verdict with status, detail and next step, the run it was judged on, and its individual
 /// check points. Unlike the transmit engine result, it holds no TX/RX state machine or audio I/O
 /// results of its own.
@@ -43,7 +43,7 @@ public sealed record Fb2ProduktiverRxPfadAbnahme(
     IReadOnlyList<Fb2ProduktiverRxPfadPunkt> Punkte);
 
 /// <summary>
-/// Ein Prüfpunkt der logischen Sendepaket-Aushandlung (Punkt 2 der Paket-Liste).
+/// Ein Prüfpunkt der logischen Sendepaket-Aushandlung.
 /// </summary>
 public sealed record Fb2AushandlungNutzpaketPunkt(
     string Nummer,

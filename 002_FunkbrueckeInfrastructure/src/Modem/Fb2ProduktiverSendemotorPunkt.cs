@@ -1,7 +1,7 @@
 namespace Funkbruecke.Infrastructure.Modem;
 
 /// <summary>
-/// Ein Prüfpunkt des produktiven Sendemotors (Punkt 6).
+/// Ein Prüfpunkt des produktiven Sendemotors.
 /// </summary>
 public sealed record Fb2ProduktiverSendemotorPunkt(
     string Nummer,
