@@ -4,9 +4,9 @@ namespace Funkbruecke.App.ViewModels;
 
 public partial class MainWindowViewModel : ViewModelBase
 {
-    async void kx(object? a, System.EventArgs b) => await PruefeTxWatchdogAsync();
+    async void TxWatchdogTimer_Tick(object? sender, System.EventArgs e) => await PruefeTxWatchdogAsync();
 
-    void ky(object? a, System.EventArgs b)
+    void ArqTimer_Tick(object? sender, System.EventArgs e)
     {
         PruefeArqFenster(false);
         PruefeKanalwaechterWiederaufnahme();
@@ -15,7 +15,7 @@ public partial class MainWindowViewModel : ViewModelBase
         _ = PruefeAutomatischenSendemotorAsync("Automatik-Takt", false);
     }
 
-    void kz(object? a, System.EventArgs b)
+    void MeshTimer_Tick(object? sender, System.EventArgs e)
     {
         PruefeMeshAusgangskorbWiederholungen();
         PruefeAutomatischeMeshBake();
@@ -29,7 +29,7 @@ public partial class MainWindowViewModel : ViewModelBase
             false);
     }
 
-    void la(object? a, System.Collections.Specialized.NotifyCollectionChangedEventArgs b)
+    void Sendewarteschlange_CollectionChanged(object? sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
     {
         // Changes made while the startup reload runs or while the live lists are being trimmed
         // schedule nothing here.
