@@ -148,12 +148,12 @@ public partial class MainWindowViewModel : ViewModelBase
       : modusPasst
         ? $"Modus {modus.Definition.Kurzname}"
         : $"Modus {modus.Definition.Kurzname} gesperrt";
-    var ckleText = kanalBeobachtungBereit ? "PTT bereit" : "PTT blockiert";
+    var pttText = kanalBeobachtungBereit ? "PTT bereit" : "PTT blockiert";
     var auftragText = sendeauftragFaellig ? "Auftrag bereit" : "Auftrag offen";
     var audioText = audioIoPfadBereit
       ? "Audio-I/O bereit"
       : $"Audio-I/O offen: Eingang {(audioIoPfad.AudioEingangAktiv ? "aktiv" : "aus")}, Ausgang {(audioIoPfad.AudioAusgangBereit ? "bereit" : "offen")}, Dauer-RX {(audioIoPfad.DauerRxAktiv ? "aktiv" : "aus")}";
-    EinfachSendefreigabePruefpunkte = $"{kanal} · {zielText} · {routeText} · {modusText} · {audioText} · {ckleText} · {auftragText}";
+    EinfachSendefreigabePruefpunkte = $"{kanal} · {zielText} · {routeText} · {modusText} · {audioText} · {pttText} · {auftragText}";
 
     // With no blockers, this only reports readiness. Sending still depends on the listening-window
     // check that the send automation runs right before TX.

@@ -382,15 +382,15 @@ public partial class MainWindowViewModel : ViewModelBase
             return true;
         }
 
-        // ownSlow takes the fastest mode the current operating profile allows. ownProfile then
-        // asks for the profile again, so both rely on ErmittleFb2Betriebsprofil returning the same
-        // profile both times.
-        var ownSlow = Fb2BetriebsprofilKatalog.Hole(
+        // eigenerSchnellsterModus takes the fastest mode the current operating profile allows.
+        // eigenesProfil then asks for the profile again, so both rely on ErmittleFb2Betriebsprofil
+        // returning the same profile both times.
+        var eigenerSchnellsterModus = Fb2BetriebsprofilKatalog.Hole(
             ErmittleFb2Betriebsprofil()).SchnellsterErlaubterModus;
-        var ownProfile = ErmittleFb2Betriebsprofil();
+        var eigenesProfil = ErmittleFb2Betriebsprofil();
         var gelernterHinweg = ErmittleGelerntenFb2HinwegModus(nachbar);
         var erlaubt = Fb2BetriebsprofilKatalog.BegrenzeModus(
-            ownProfile,
+            eigenesProfil,
             nutzdaten.ProbeModus);
         // The return mode reuses the learned outbound mode only when it is not faster than the
         // profile-limited probe mode. Otherwise it falls back to the beacon mode. For example,
@@ -400,11 +400,11 @@ public partial class MainWindowViewModel : ViewModelBase
                              hinweg,
                              erlaubt)
             ? Fb2BetriebsprofilKatalog.BegrenzeModus(
-                ownProfile,
+                eigenesProfil,
                 hinweg)
             : Fb2NachbarModusAushandlung.BakeModus;
         var antwort = Fb2ModusKatalog.SchnellsterGemeinsamerModus(
-            ownSlow,
+            eigenerSchnellsterModus,
             nutzdaten.HoechsterGemeinsamerModus);
         // The decision holds for 15 minutes and uses a 15-second timeout. These values are fixed
         // here and do not depend on the neighbour.

@@ -353,10 +353,10 @@ public partial class MainWindowViewModel : ViewModelBase
             ziel = ziel.Trim().ToUpperInvariant();
         }
 
-        var mhtmlQuelle = ErmittleSoftwareVersion();
-        var berichtsquelle = $"Software {mhtmlQuelle}, eigene Station {EigenesRufzeichen}, Ziel {ziel}, Berichtsstationen {FeldtestBerichtBeteiligteStationen}.";
+        var softwareVersion = ErmittleSoftwareVersion();
+        var berichtsquelle = $"Software {softwareVersion}, eigene Station {EigenesRufzeichen}, Ziel {ziel}, Berichtsstationen {FeldtestBerichtBeteiligteStationen}.";
         var betriebsart = ErzeugeFrequenzStartcheckStatus();
-        var profilatemDiagnose = $"{betriebsart} Betriebsart {BetriebsartAnzeige}, Profil {ProfilName}, Leistung {SendeleistungWatt} W.";
+        var frequenzUndProfil = $"{betriebsart} Betriebsart {BetriebsartAnzeige}, Profil {ProfilName}, Leistung {SendeleistungWatt} W.";
         // Fixed safety text placed in every start package regardless of profile or power.
         var sicherheit = "Abbruchwort STOPP, Not-Aus sichtbar, PTT-Sicherheit aktiv, Kanalprüfung und FB1-Horchfenster vor jeder Aussendung.";
         var zeitplan = ErzeugeBetaStartpaketZeitplan(testmodus);
@@ -368,7 +368,7 @@ public partial class MainWindowViewModel : ViewModelBase
             wiederaufnahme,
             testmodus,
             berichtsquelle,
-            profilatemDiagnose,
+            frequenzUndProfil,
             sicherheit,
             zeitplan,
             exportpfade);
@@ -414,8 +414,8 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         // Unlike the start package, which uses the software version, the release check passes the
         // field report status in this position.
-        var mhtmlQuelle = FeldtestBerichtStatus;
-        var exportfetzen = ErzeugeBetaStartpaketExportpfade();
+        var berichtStatus = FeldtestBerichtStatus;
+        var exportpfade = ErzeugeBetaStartpaketExportpfade();
         return FunkbrueckeFeldtestBeta.ErzeugeReleasecheck(
             eingang,
             startpaket,
@@ -423,8 +423,8 @@ public partial class MainWindowViewModel : ViewModelBase
             paket,
             startcheck,
             testmodus,
-            mhtmlQuelle,
-            exportfetzen,
+            berichtStatus,
+            exportpfade,
             funkdatenPruefung);
     }
 }

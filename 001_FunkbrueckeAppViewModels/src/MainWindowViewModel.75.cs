@@ -34,17 +34,17 @@ public partial class MainWindowViewModel : ViewModelBase
                 || ergebnis.Paket is null
                 || string.IsNullOrWhiteSpace(ergebnis.RahmenText))
             {
-                if (Fb2LinkBakeCodec.VersucheFindenUndDekodieren(ergebnis.Text, out var frequenzText, out var fb2Pfad, out _)
-                    && fb2Pfad is not null)
+                if (Fb2LinkBakeCodec.VersucheFindenUndDekodieren(ergebnis.Text, out var bakeRahmenText, out var bake, out _)
+                    && bake is not null)
                 {
                     _liveRxSamples.Clear();
-                    VerarbeiteFb2LinkBake(fb2Pfad, frequenzText, "Live-2-FSK-RX");
+                    VerarbeiteFb2LinkBake(bake, bakeRahmenText, "Live-2-FSK-RX");
                 }
-                else if (Fb2RahmenCodec.VersucheFindenRahmen(ergebnis.Text, out var frequenzText2, out var fb2Rahmen, out _)
+                else if (Fb2RahmenCodec.VersucheFindenRahmen(ergebnis.Text, out var fb2RahmenText, out var fb2Rahmen, out _)
                     && fb2Rahmen is not null)
                 {
                     _liveRxSamples.Clear();
-                    VerarbeiteFb2Rahmen(fb2Rahmen, frequenzText2, "Live-2-FSK-RX");
+                    VerarbeiteFb2Rahmen(fb2Rahmen, fb2RahmenText, "Live-2-FSK-RX");
                 }
                 else if (ergebnis.SignalQualitaet > 0.12)
                 {
