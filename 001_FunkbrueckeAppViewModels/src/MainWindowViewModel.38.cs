@@ -56,14 +56,14 @@ public partial class MainWindowViewModel : ViewModelBase
         if (string.IsNullOrWhiteSpace(ziel) ||
             ziel.Equals(BroadcastRufzeichen, StringComparison.OrdinalIgnoreCase) ||
             ziel.Equals(EigenesRufzeichen, StringComparison.OrdinalIgnoreCase) ||
-            !_fb2NachbarModi.TryGetValue(ziel, out var nachbarmmodus))
+            !_fb2NachbarModi.TryGetValue(ziel, out var nachbarModus))
         {
             return 0d;
         }
 
         // A missing offset counts as 0 Hz. Any stored offset is limited to ±180 Hz, so 250 becomes
         // 180 and -300 becomes -180.
-        return Math.Clamp(nachbarmmodus.FrequenzAbweichungHz ?? 0d, -180d, 180d);
+        return Math.Clamp(nachbarModus.FrequenzAbweichungHz ?? 0d, -180d, 180d);
     }
 
     private bool IstGueltigesEinfachZiel(string ziel, out string hinweis)

@@ -365,7 +365,7 @@ public partial class MainWindowViewModel : ViewModelBase
 
             // Route/Hop is only demanded when the point's evidence target, reason or target
             // mentions routing. "->" is accepted as a route notation, so "A -> B" is enough.
-            if (BenenoetigtRouteOderHop(punkt) &&
+            if (BenoetigtRouteOderHop(punkt) &&
                 !EnthaeltEines(zielText, "Route", "Hop", "->"))
             {
                 fehlend.Add("Route/Hop");
@@ -417,7 +417,7 @@ public partial class MainWindowViewModel : ViewModelBase
                gespeichertesErgebnis.ErfolgBestaetigt == ergebnis.ErfolgBestaetigt;
     }
 
-    private static bool BenenoetigtRouteOderHop(FeldtestBetaFolgebelegFeldlaufLiveNachversuchAbhakpunktZeile punkt)
+    private static bool BenoetigtRouteOderHop(FeldtestBetaFolgebelegFeldlaufLiveNachversuchAbhakpunktZeile punkt)
     {
         return EnthaeltEines(punkt.Nachweisziel, "Route", "Hop", "Mesh") ||
                EnthaeltEines(punkt.Grund, "Route", "Hop", "Mesh") ||

@@ -62,7 +62,7 @@ public partial class MainWindowViewModel : ViewModelBase
     private string _fb2MvpZweiStationenEinzelschrittAbbruchregel = "nach 60 Sekunden ohne ACK wird die produktive Annahme nachweislich fehlgeschlagen eingetragen";
     private string _tonausgabeStatus = "Testton noch nicht gesendet";
     private string _fb2ToolchainStatus = "Testton noch nicht vorbereitet";
-    private string _fb2ToolchainModult = "modulation/fb2_fsk_modem.c";
+    private string _fb2ToolchainModul = "modulation/fb2_fsk_modem.c";
     private string _feldteamTeilnehmer = "noch nicht eingetragen";
     private string _feldteamRollen = "noch nicht eingetragen";
     private string _feldteamVereinbarteUhrzeit = "noch nicht eingetragen";

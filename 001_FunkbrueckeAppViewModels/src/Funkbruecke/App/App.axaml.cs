@@ -110,9 +110,9 @@ public partial class App : Avalonia.Application
             ("Logbuch", 2),
             ("Formulare", 3),
             ("Diagnose", 4),
-            ("Einstellungen", 5)) is { } haupTab)
+            ("Einstellungen", 5)) is { } hauptTab)
         {
-            ansichtModell.HauptTabIndex = haupTab;
+            ansichtModell.HauptTabIndex = hauptTab;
         }
 
         if (ErmittleTabIndexAusUmgebung(

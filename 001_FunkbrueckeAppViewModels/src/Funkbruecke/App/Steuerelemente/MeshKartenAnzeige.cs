@@ -373,10 +373,10 @@ public sealed class MeshKartenAnzeige : Control
         var laengeSpanne = Math.Max(0.35, maxLaenge - minLaenge);
         // Adds 22 % margin on each side, at least 0.12 degrees. Example: a 2-degree latitude span
         // gets 0.44 degrees above and below.
-        var rand = Math.Max(0.12, breiteSpanne * 0.22);
-        var rand2 = Math.Max(0.12, laengeSpanne * 0.22);
+        var randBreite = Math.Max(0.12, breiteSpanne * 0.22);
+        var randLaenge = Math.Max(0.12, laengeSpanne * 0.22);
 
-        return new KartenProjektor(minBreite - rand, maxBreite + rand, minLaenge - rand2, maxLaenge + rand2, groesse);
+        return new KartenProjektor(minBreite - randBreite, maxBreite + randBreite, minLaenge - randLaenge, maxLaenge + randLaenge, groesse);
     }
 
     private static void ZeichneText(DrawingContext context, string text, Point punkt, double groesse, IBrush pinsel, Typeface? schrift = null)
