@@ -263,8 +263,8 @@ public static class Fb2SchmalbandAudioRxVorstufe {
 
         // Only the per-window checksums go in here, so any change to a window's fields shows up
         // through its own checksum.
-        foreach (var onePair in fenster) {
-            SchreibeUInt16(daten, onePair.FensterPruefsumme);
+        foreach (var einzelfenster in fenster) {
+            SchreibeUInt16(daten, einzelfenster.FensterPruefsumme);
         }
 
         return FunkbrueckePaketCodec.Crc16Ccitt([.. daten]);

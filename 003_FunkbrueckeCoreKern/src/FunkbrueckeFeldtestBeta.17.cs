@@ -166,7 +166,7 @@ public static partial class FunkbrueckeFeldtestBeta
         var status = blockierendePunkte > 0
             ? "Sperre"
             : "Warnung";
-        var hoff = blockierendePunkte > 0
+        var kurzfassung = blockierendePunkte > 0
             ? "FB2-MVP-Zwei-Stationen-Test: Vorbereitung blockiert; Frequenz, FB1-Horchfenster, Modus oder Stationspaar müssen geprüft werden."
             : testBestaetigungVollstaendig
                 ? "FB2-MVP-Zwei-Stationen-Test: vollständig vorbereitet, aber nur mit manueller beaufsichtigter Einzelfreigabe nutzbar."
@@ -212,7 +212,7 @@ public static partial class FunkbrueckeFeldtestBeta
             kennung,
             punkte.Length,
             blockierendePunkte,
-            hoff,
+            kurzfassung,
             testzeile,
             naechsteAktion,
             punkte);
@@ -375,7 +375,7 @@ public static partial class FunkbrueckeFeldtestBeta
         var status = einzelschrittFreigabereif
             ? "Warnung"
             : "Sperre";
-        var hoff = einzelschrittFreigabereif
+        var kurzfassung = einzelschrittFreigabereif
             ? "FB2-MVP-Zwei-Stationen-Einzelschritt: Testauftrag ist vorbereitet; er enthält Erwartungsrahmen, sendet aber nicht."
             : "FB2-MVP-Zwei-Stationen-Einzelschritt: Testauftrag blockiert; Vorbereitung oder Auftragsdaten fehlen.";
         var auftragszeile =
@@ -411,7 +411,7 @@ public static partial class FunkbrueckeFeldtestBeta
             normAbbruchregel,
             punkte.Length,
             blockierendePunkte,
-            hoff,
+            kurzfassung,
             auftragszeile,
             naechsteAktion,
             punkte);

@@ -193,20 +193,20 @@ namespace Funkbruecke.Core.Kern
         {
             // Blocks are listed before warnings, so the first objection is always a block when one
             // exists. Within each group the order of the check points is kept.
-            FunkbrueckeBetaStartentscheidungsPunkt? ersterEisprucePunkt = startentscheidung.Pruefpunkte
+            FunkbrueckeBetaStartentscheidungsPunkt? ersterEinwandPunkt = startentscheidung.Pruefpunkte
                 .Where(punkt => IstSperre(punkt.Status))
                 .Concat(startentscheidung.Pruefpunkte.Where(punkt => IstWarnung(punkt.Status)))
                 .FirstOrDefault();
             bool gruen = startentscheidung.FeldversuchFreigegeben
                 && startentscheidung.Status.Equals("OK", StringComparison.OrdinalIgnoreCase)
                 && startentscheidung.Freigabe.Equals("bereit", StringComparison.OrdinalIgnoreCase);
-            string ersterEinwand = ersterEisprucePunkt is null
+            string ersterEinwand = ersterEinwandPunkt is null
                 ? "Keine offene Sperre oder Warnung in der Freigabe-Kette."
-                : ersterEisprucePunkt.Bereich + ": " + ersterEisprucePunkt.Status + " - " + ersterEisprucePunkt.NaechsteAktion;
+                : ersterEinwandPunkt.Bereich + ": " + ersterEinwandPunkt.Status + " - " + ersterEinwandPunkt.NaechsteAktion;
             // With no objection, the action and the expected proof fall back to the values of the
             // start decision itself.
-            string einwandAktion = ersterEisprucePunkt?.NaechsteAktion ?? startentscheidung.NaechsterHandgriff;
-            string einwandErwartung = ersterEisprucePunkt?.Erwartung ?? startentscheidung.BenoetigterNachweis;
+            string einwandAktion = ersterEinwandPunkt?.NaechsteAktion ?? startentscheidung.NaechsterHandgriff;
+            string einwandErwartung = ersterEinwandPunkt?.Erwartung ?? startentscheidung.BenoetigterNachweis;
             string naechsterBeleg = gruen
                 ? "Bereit für echten Mehrstationsversuch: Freigabe-Kette ist vollständig grün."
                 : "Noch nicht bereit für echten Mehrstationsversuch: " + ersterEinwand;
