@@ -48,7 +48,7 @@ public static class Fb2SchmalbandAudioRxSampleEntscheidungsCodec
         // This is stored as the plan's validity flag and is what PruefePlan feeds back into the
         // checksum as IstGueltig. An empty decision list counts as conclusive as long as the
         // source evaluation is valid.
-        var istSchluesigeEntscheidung = istGueltig &&
+        var istSchluessigeEntscheidung = istGueltig &&
                                        (entscheidungen.Length == 0 ||
                                         entscheidungen.All(PruefeEntscheidung));
         var meldung = ErzeugeMeldung(
@@ -69,7 +69,7 @@ public static class Fb2SchmalbandAudioRxSampleEntscheidungsCodec
             mittlererPegel,
             istAuswertbar,
             istFreigegeben,
-            istSchluesigeEntscheidung,
+            istSchluessigeEntscheidung,
             meldung,
             naechsteAktion);
 
@@ -83,7 +83,7 @@ public static class Fb2SchmalbandAudioRxSampleEntscheidungsCodec
             mittlererPegel,
             istAuswertbar,
             istFreigegeben,
-            istSchluesigeEntscheidung,
+            istSchluessigeEntscheidung,
             meldung,
             naechsteAktion,
             pruefsumme);

@@ -65,26 +65,26 @@ public static class Ft991aPraxistestPlan
         // first "bereit", then the first "offen"/"läuft", then the first "Warnung". A "bereit"
         // step wins over an earlier "offen" step. For example, with ["OK", "offen", "bereit"] the
         // focus is the third step.
-        var aktuelleindex = FindeErstenStatus(werte, status => IstStatus(status, "Sperre") || IstStatus(status, "Fehler"));
+        var aktuellerIndex = FindeErstenStatus(werte, status => IstStatus(status, "Sperre") || IstStatus(status, "Fehler"));
         var quelle = "Blocker";
-        if (aktuelleindex < 0)
+        if (aktuellerIndex < 0)
         {
-            aktuelleindex = FindeErstenStatus(werte, status => IstStatus(status, "bereit"));
+            aktuellerIndex = FindeErstenStatus(werte, status => IstStatus(status, "bereit"));
             quelle = "Nächster Schritt";
         }
-        if (aktuelleindex < 0)
+        if (aktuellerIndex < 0)
         {
-            aktuelleindex = FindeErstenStatus(werte, status => IstStatus(status, "offen") || IstStatus(status, "läuft"));
+            aktuellerIndex = FindeErstenStatus(werte, status => IstStatus(status, "offen") || IstStatus(status, "läuft"));
             quelle = "Nächster Schritt";
         }
-        if (aktuelleindex < 0)
+        if (aktuellerIndex < 0)
         {
-            aktuelleindex = FindeErstenStatus(werte, status => IstStatus(status, "Warnung"));
+            aktuellerIndex = FindeErstenStatus(werte, status => IstStatus(status, "Warnung"));
             quelle = "Warnung";
         }
         // This branch is reached only when no value matches any of the searches. Values that are
         // "OK" or an unrecognised string both count as finished.
-        if (aktuelleindex < 0)
+        if (aktuellerIndex < 0)
         {
             return new Ft991aPraxistestFokus(
                 "Fertig",
@@ -98,8 +98,8 @@ public static class Ft991aPraxistestPlan
 
         // The search above always returns an index below both the step count and the status count.
         // The clamp and the "offen" fallback therefore leave such an index unchanged.
-        var schritt = StandardSchritte[Math.Clamp(aktuelleindex, 0, StandardSchritte.Count - 1)];
-        var status = aktuelleindex < werte.Length ? werte[aktuelleindex] : "offen";
+        var schritt = StandardSchritte[Math.Clamp(aktuellerIndex, 0, StandardSchritte.Count - 1)];
+        var status = aktuellerIndex < werte.Length ? werte[aktuellerIndex] : "offen";
         return new Ft991aPraxistestFokus(quelle, schritt.Nummer, schritt.Name, status, schritt.Nachweis, schritt.NaechsteAktion, schritt.Abbruchregel);
     }
 

@@ -299,15 +299,15 @@ public sealed class Fb2MvpSendeauftragSpeicher
         catch (Exception fehler) when (
             fehler is IOException or InvalidDataException or UnauthorizedAccessException or ArgumentException)
         {
-            var fehler2 = ErzeugeWavRxFehlerBilanz(
+            var fehlerBilanz = ErzeugeWavRxFehlerBilanz(
                 pruefzeitpunkt,
                 jsonPfad,
                 wavPfad,
                 bilanzPfad,
                 "WAV-RX-Rückprüfung fehlgeschlagen: " + fehler.Message,
                 "Artefakt neu erzeugen oder fehlerhafte WAV-Datei entfernen.");
-            SpeichereWavRxBilanz(fehler2);
-            return fehler2;
+            SpeichereWavRxBilanz(fehlerBilanz);
+            return fehlerBilanz;
         }
     }
 
