@@ -34,17 +34,17 @@ public partial class MainWindowViewModel : ViewModelBase
                 || ergebnis.Paket is null
                 || string.IsNullOrWhiteSpace(ergebnis.RahmenText))
             {
-                if (Fb2LinkBakeCodec.VersucheFindenUndDekodieren(ergebnis.Text, out var frequenzText, out var fb2Pfad, out _)
-                    && fb2Pfad is not null)
+                if (Fb2LinkBakeCodec.VersucheFindenUndDekodieren(ergebnis.Text, out var bakeRahmenText, out var bake, out _)
+                    && bake is not null)
                 {
                     _liveRxSamples.Clear();
-                    VerarbeiteFb2LinkBake(fb2Pfad, frequenzText, "Live-2-FSK-RX");
+                    VerarbeiteFb2LinkBake(bake, bakeRahmenText, "Live-2-FSK-RX");
                 }
-                else if (Fb2RahmenCodec.VersucheFindenRahmen(ergebnis.Text, out var frequenzText2, out var fb2Rahmen, out _)
+                else if (Fb2RahmenCodec.VersucheFindenRahmen(ergebnis.Text, out var fb2RahmenText, out var fb2Rahmen, out _)
                     && fb2Rahmen is not null)
                 {
                     _liveRxSamples.Clear();
-                    VerarbeiteFb2Rahmen(fb2Rahmen, frequenzText2, "Live-2-FSK-RX");
+                    VerarbeiteFb2Rahmen(fb2Rahmen, fb2RahmenText, "Live-2-FSK-RX");
                 }
                 else if (ergebnis.SignalQualitaet > 0.12)
                 {
@@ -610,7 +610,7 @@ public partial class MainWindowViewModel : ViewModelBase
             {
                 // Throttles UI updates to at most one every 200 ms. If the last update was 80 ms
                 // ago, this waits 120 ms; a negative remainder means no wait.
-                var wartezeit = _letzteAudioUiAktualisierung + TimeSpan.FromMilliseconds(200) - DateTimeOffset.UtcNow;
+                var wartezeit = _letzteAudioUiAktualisierung + TimeSpan.FromMilliseconds(AudioUiAktualisierungIntervallMs) - DateTimeOffset.UtcNow;
                 if (wartezeit > TimeSpan.Zero)
                 {
                     await Task.Delay(wartezeit);
@@ -727,7 +727,7 @@ public partial class MainWindowViewModel : ViewModelBase
     {
         LetzterCatBefehl = $"{befehl} → {ergebnis}";
         CatMonitor.Insert(0, new CatMonitorZeile(DateTime.Now.ToString("HH:mm:ss"), richtung, befehl, antwort + " · " + ergebnis));
-        while (CatMonitor.Count > MaxHauptRxTxAnzeige)
+        while (CatMonitor.Count > 40)
         {
             CatMonitor.RemoveAt(CatMonitor.Count - 1);
         }
@@ -736,7 +736,7 @@ public partial class MainWindowViewModel : ViewModelBase
     private void FuegeAudioMonitorHinzu(string richtung, string aktion, string ergebnis)
     {
         AudioMonitor.Insert(0, new AudioMonitorZeile(DateTime.Now.ToString("HH:mm:ss"), richtung, aktion, ergebnis));
-        while (AudioMonitor.Count > MaxHauptRxTxAnzeige)
+        while (AudioMonitor.Count > 40)
         {
             AudioMonitor.RemoveAt(AudioMonitor.Count - 1);
         }
@@ -756,9 +756,8 @@ public partial class MainWindowViewModel : ViewModelBase
         {
             FuegeFb2LiveEreignisHinzu($"Paket {richtung}", status, "Seq " + sequenz + ": " + beschreibung);
         }
-        // The packet monitor is capped by MaxDateiTransfersAnzeige, not by the RX/TX display
-        // limit.
-        while (PaketMonitor.Count > MaxDateiTransfersAnzeige)
+        // The packet monitor is capped at 50 here, not by the RX/TX display limit.
+        while (PaketMonitor.Count > 50)
         {
             PaketMonitor.RemoveAt(PaketMonitor.Count - 1);
         }
@@ -790,7 +789,7 @@ public partial class MainWindowViewModel : ViewModelBase
             detail));
         FuegeFb2LiveEreignisHinzu(schritt, status, detail);
 
-        while (Fb2DirektFeldtestEreignisse.Count > MaxHauptRxTxAnzeige)
+        while (Fb2DirektFeldtestEreignisse.Count > 40)
         {
             Fb2DirektFeldtestEreignisse.RemoveAt(Fb2DirektFeldtestEreignisse.Count - 1);
         }

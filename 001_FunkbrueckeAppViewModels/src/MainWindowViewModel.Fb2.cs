@@ -24,7 +24,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // ushort.MaxValue the +1 is clamped back to 65535 rather than wrapping to 0. It is only
         // used for the display if creating the order fails, because it is replaced by the order's
         // own sequence number further down.
-        var fb2Sequenznummer = (ushort)Math.Clamp((int)_sequenz + 1, 0, ushort.MaxValue);
+        var fb2Sequenznummer = (ushort)Math.Clamp(_sequenz + 1, 0, ushort.MaxValue);
 
         try
         {
@@ -106,7 +106,7 @@ public partial class MainWindowViewModel : ViewModelBase
         var definition = Fb2ModusKatalog.Hole(gewaehlterModus);
         // This is the provisional sequence number for displays on the early blocking paths. Once
         // the release has been granted, the value from the release replaces it.
-        var fb2Sequenznummer = (ushort)Math.Clamp((int)_sequenz + 1, 0, ushort.MaxValue);
+        var fb2Sequenznummer = (ushort)Math.Clamp(_sequenz + 1, 0, ushort.MaxValue);
         FunkbrueckeBetaFolgebelegFb2MvpZweiStationenEinzelschrittTestauftrag? beobachteterTestTxAuftrag = null;
         Fb2LaborSendung? sendung = null;
 
@@ -433,7 +433,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // The sample links are timestamped 2 to 12 minutes before now so that they count as
         // recent. The list is cleared first, which keeps repeated calls from piling up duplicate
         // links.
-        _meshGelernteLinks.Add(new MeshLink(EigenesRufzeichen, "DL1ABC", 94, EinfachStatusAktualisierungVerzoegerungMs, 1, 96, letzterLernlauf.AddMinutes(-2), true, "16-MFSK"));
+        _meshGelernteLinks.Add(new MeshLink(EigenesRufzeichen, "DL1ABC", 94, 180, 1, 96, letzterLernlauf.AddMinutes(-2), true, "16-MFSK"));
         _meshGelernteLinks.Add(new MeshLink("DL1ABC", LeitstationRufzeichen, 89, 230, 2, 91, letzterLernlauf.AddMinutes(-4), true, "8-MFSK"));
         _meshGelernteLinks.Add(new MeshLink(EigenesRufzeichen, "DK5XYZ", 68, 640, 8, 73, letzterLernlauf.AddMinutes(-9), true, "4-FSK"));
         _meshGelernteLinks.Add(new MeshLink("DK5XYZ", LeitstationRufzeichen, 74, 510, 6, 80, letzterLernlauf.AddMinutes(-12), true, "4-FSK"));
