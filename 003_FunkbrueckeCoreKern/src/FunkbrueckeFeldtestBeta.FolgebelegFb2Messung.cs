@@ -293,7 +293,6 @@ namespace Funkbruecke.Core.Kern
             // Even with blocked lab points the status stays at Warnung, never Sperre. A missing or
             // empty attachment (keinAnhang) counts as OK.
             var status = darfMitfuehren || keinAnhang ? "OK" : "Warnung";
-            var imFeldlaufErlaubt = darfMitfuehren;
             var entscheidung = keinAnhang
                 ? "kein FB2-Laboranhang"
                 : darfMitfuehren
@@ -304,7 +303,7 @@ namespace Funkbruecke.Core.Kern
 
             // Both variants keep the FB1/Mesh field run allowed. Only the treatment of the lab
             // values differs.
-            var news = imFeldlaufErlaubt
+            var news = darfMitfuehren
                 ? "FB1/Mesh-Feldlauf bleibt erlaubt; FB2-Laborwerte dürfen als Anlage mitgeführt werden."
                 : "FB1/Mesh-Feldlauf bleibt erlaubt; FB2-Laborwerte werden nicht als vollständige Anlage gewertet.";
             var details = new List<string>
@@ -335,7 +334,7 @@ namespace Funkbruecke.Core.Kern
             return new FunkbrueckeBetaFolgebelegFb2FeldlaufStartpruefung(
                 status,
                 true,
-                imFeldlaufErlaubt,
+                darfMitfuehren,
                 entscheidung,
                 news,
                 $"FB2-Feldlauf-Startprüfung: {entscheidung}; FB1/Mesh-Feldlauf erlaubt, keine produktive FB2-Freigabe.",
