@@ -303,14 +303,14 @@ namespace Funkbruecke.Core.Kern
 
             // Both variants keep the FB1/Mesh field run allowed. Only the treatment of the lab
             // values differs.
-            var news = darfMitfuehren
+            var feldlaufwirkung = darfMitfuehren
                 ? "FB1/Mesh-Feldlauf bleibt erlaubt; FB2-Laborwerte dürfen als Anlage mitgeführt werden."
                 : "FB1/Mesh-Feldlauf bleibt erlaubt; FB2-Laborwerte werden nicht als vollständige Anlage gewertet.";
             var details = new List<string>
             {
                 $"Laborlage: {laborampel.Laborlage}.",
                 $"Berichtanlage: {(laborampel.DarfAlsBerichtanlageDienen ? "ja" : "nein")}.",
-                news,
+                feldlaufwirkung,
                 "Keine produktive FB2-Freigabe; vor TX zählen weiterhin Kanalwächter, FB1-Horchfenster und technische Startfreigabe."
             };
 
@@ -336,7 +336,7 @@ namespace Funkbruecke.Core.Kern
                 true,
                 darfMitfuehren,
                 entscheidung,
-                news,
+                feldlaufwirkung,
                 $"FB2-Feldlauf-Startprüfung: {entscheidung}; FB1/Mesh-Feldlauf erlaubt, keine produktive FB2-Freigabe.",
                 naechsteAktion,
                 details);
