@@ -134,7 +134,7 @@ public partial class MainWindowViewModel : ViewModelBase
         // the Length check is required.
         var qsoNachweisVollstaendig = qsoSchritte.Length > 0 &&
                                       qsoSchritte.All(schritt => schritt.Status.Equals("bereit", StringComparison.OrdinalIgnoreCase));
-        var qsoSchrittSperretSchon = qsoSchritte.Any(schritt => schritt.Status.Equals("Sperre", StringComparison.OrdinalIgnoreCase));
+        var qsoSchrittGesperrt = qsoSchritte.Any(schritt => schritt.Status.Equals("Sperre", StringComparison.OrdinalIgnoreCase));
         // Productive TX counts as locked only if every stage and the view model's own flag all
         // report it still locked; a single open stage makes the whole check false.
         var produktiverTxSicher = testTxAuftrag.ProduktiverFb2TxWeiterGesperrt &&
@@ -171,7 +171,7 @@ public partial class MainWindowViewModel : ViewModelBase
             timeout.Ampel,
             automatikSicher,
             qsoNachweisVollstaendig,
-            qsoSchrittSperretSchon,
+            qsoSchrittGesperrt,
             qsoProtokoll is not null,
             qsoProtokoll?.QsoVollstaendig ?? false,
             qsoProtokoll?.ProtokollId ?? string.Empty,

@@ -253,7 +253,7 @@ public static partial class FunkbrueckeFeldtestBeta
         // Blocking points are counted from the Releasecheck itself, not from the entries, so a
         // point counts even when its Funkspur resolution says "gelöst".
         var aktuelleSperren = releasecheck.Pruefpunkte.Count(pruefpunkt => IstSperre(pruefpunkt.Status));
-        var durchFunkspurlOesbar = eintraege.Count(eintrag => IstDurchFunkspurLoesbar(eintrag.Automatikstatus));
+        var durchFunkspurLoesbar = eintraege.Count(eintrag => IstDurchFunkspurLoesbar(eintrag.Automatikstatus));
         var manuelleSperren = eintraege.Count(eintrag => IstSperre(eintrag.AktuellerStatus)
             && eintrag.Automatikstatus.Equals("bleibt manuell", StringComparison.OrdinalIgnoreCase));
         // One Funkspur-resolvable blocker is enough to lower the overall status from Sperre to
@@ -261,7 +261,7 @@ public static partial class FunkbrueckeFeldtestBeta
         // gives Warnung.
         var status = aktuelleSperren == 0
             ? "OK"
-            : durchFunkspurlOesbar > 0
+            : durchFunkspurLoesbar > 0
                 ? "Warnung"
                 : "Sperre";
         // Funkspur-resolvable entries are placed before manual blockers, so the suggested action
@@ -277,10 +277,10 @@ public static partial class FunkbrueckeFeldtestBeta
 
         return new FunkbrueckeBetaSperrenAufloesung(
             status,
-            $"Sperrenauflösung: {aktuelleSperren} Sperre(n), {durchFunkspurlOesbar} durch Funkspuren lösbar oder teilweise lösbar, {manuelleSperren} manuell.",
+            $"Sperrenauflösung: {aktuelleSperren} Sperre(n), {durchFunkspurLoesbar} durch Funkspuren lösbar oder teilweise lösbar, {manuelleSperren} manuell.",
             naechsteAktion,
             aktuelleSperren,
-            durchFunkspurlOesbar,
+            durchFunkspurLoesbar,
             manuelleSperren,
             eintraege);
     }

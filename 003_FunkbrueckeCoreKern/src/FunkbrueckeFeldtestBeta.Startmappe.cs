@@ -21,8 +21,8 @@ public static partial class FunkbrueckeFeldtestBeta
         // Each named entry is looked up by a fixed German label, so renaming a section in the
         // Startpaket changes these lookups as well.
         var stationsrollen = FindeStartpaketEintrag(startpaket, "Stationsrollen");
-        var frequenzundprofil = FindeStartpaketEintrag(startpaket, "Frequenz und Profil");
-        var abbruchundsicherheit = FindeStartpaketEintrag(startpaket, "Abbruch und Sicherheit");
+        var frequenzUndProfil = FindeStartpaketEintrag(startpaket, "Frequenz und Profil");
+        var abbruchUndSicherheit = FindeStartpaketEintrag(startpaket, "Abbruch und Sicherheit");
         var nachweise = FindeStartpaketEintrag(startpaket, "Nachweise");
         var exportpfadeEintrag = FindeStartpaketEintrag(startpaket, "Exportpfade");
         // Items where the source reports OK get a standing reminder as their next action;
@@ -37,16 +37,16 @@ public static partial class FunkbrueckeFeldtestBeta
                 stationsrollen.Status == "OK" ? "Rollen im Startpaket belassen." : stationsrollen.NaechsteAktion),
             new FunkbrueckeBetaV090OrganisationsPruefpunkt(
                 "Frequenz",
-                frequenzundprofil.Status,
-                frequenzundprofil.Inhalt,
+                frequenzUndProfil.Status,
+                frequenzUndProfil.Inhalt,
                 "Frequenz, Betriebsart, Profil und Leistung sind an allen Stationen abgestimmt.",
-                frequenzundprofil.Status == "OK" ? "Frequenz vor TX noch einmal gegenlesen." : frequenzundprofil.NaechsteAktion),
+                frequenzUndProfil.Status == "OK" ? "Frequenz vor TX noch einmal gegenlesen." : frequenzUndProfil.NaechsteAktion),
             new FunkbrueckeBetaV090OrganisationsPruefpunkt(
                 "Abbruchwort",
-                abbruchundsicherheit.Status,
-                abbruchundsicherheit.Inhalt,
+                abbruchUndSicherheit.Status,
+                abbruchUndSicherheit.Inhalt,
                 "Abbruchwort, Not-Aus, Kanalprüfung und FB1-Horchfenster sind bekannt.",
-                abbruchundsicherheit.Status == "OK" ? "Abbruchwort beim Start vorlesen." : abbruchundsicherheit.NaechsteAktion),
+                abbruchUndSicherheit.Status == "OK" ? "Abbruchwort beim Start vorlesen." : abbruchUndSicherheit.NaechsteAktion),
             new FunkbrueckeBetaV090OrganisationsPruefpunkt(
                 "Nachweise",
                 nachweise.Status,
