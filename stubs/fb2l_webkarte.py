@@ -2,9 +2,9 @@
 """Stand-in for the FB2L web map service (heartbeat ingest).
 
 FunkBrücke POSTs the heartbeat JSON of Fb2lWebHeartbeatErzeuger.KodiereJson
-(003_FunkbrueckeCoreKern) to FB2L_WEB_HEARTBEAT_URL (default http://127.0.0.1:8788/), with
+(Funkbruecke.Core) to FB2L_WEB_HEARTBEAT_URL (default http://127.0.0.1:8788/), with
 "Authorization: Bearer <FB2L_INGEST_TOKEN>" when that is set
-(002_FunkbrueckeInfrastructure/src/Netz/Fb2lWebKartenPublisher.cs). This stand-in listens on
+(Funkbruecke.Infrastructure/src/Netz/Fb2lWebKartenPublisher.cs). This stand-in listens on
 loopback, refuses a wrong or missing token with 401 when it was started with one, refuses
 anything that is not such a heartbeat with 400, keeps the latest heartbeat per station
 (optionally in a JSON file) and lists what it holds on GET.

@@ -2,7 +2,7 @@
 """Stand-in for the Yaesu FT-991A transceiver on a serial port (CAT).
 
 FunkBrücke drives the radio with the commands of YaesuCatBefehlssatz
-(002_FunkbrueckeInfrastructure/src/Cat/YaesuCatKomponenten.cs). This stand-in opens a
+(Funkbruecke.Infrastructure/src/Cat/YaesuCatKomponenten.cs). This stand-in opens a
 pseudo-terminal, prints the device path to enter as CAT port in FunkBrücke (baud rate does
 not matter on a pseudo-terminal) and answers each command from its own state: VFO A/B, mode,
 PTT, power and tuner. Read commands answer like the radio, set commands answer nothing,
