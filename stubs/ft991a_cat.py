@@ -47,8 +47,8 @@ class Funkgeraet:
             return f"FA{self.vfo_a:09d};"
         if befehl == "FB":
             return f"FB{self.vfo_b:09d};"
-        # The radio itself takes nine digits; FunkBrücke pads to eleven, so both are taken.
-        treffer = re.fullmatch(r"F([AB])(\d{9,11})", befehl)
+        # Like the radio, a set command takes exactly nine digits.
+        treffer = re.fullmatch(r"F([AB])(\d{9})", befehl)
         if treffer:
             frequenz = int(treffer.group(2))
             if not 30_000 <= frequenz <= 450_000_000:

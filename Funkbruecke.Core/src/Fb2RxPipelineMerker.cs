@@ -53,7 +53,7 @@ public sealed class Fb2RxPipelineMerker
         if (eigenesEcho)
         {
             return new Fb2RxPipelineErgebnis(
-                schluessel, false, true, anUns, rundruf, true, false, false,
+                schluessel, false, true, anUns, rundruf, false, false, false,
                 Fb2RxPipelineAktion.EigenesEcho,
                 $"FB2-RX: eigenes Echo Sequenz {rahmen.Kopf.Sequenznummer}.",
                 absender + " -> " + empfaenger + "; der Rahmen wird für Kanalwächter und Diagnose übernommen, erzeugt aber keine neue Nutzantwort.",

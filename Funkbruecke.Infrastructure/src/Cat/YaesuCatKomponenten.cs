@@ -102,9 +102,9 @@ public static class YaesuCatBefehlssatz
             throw new ArgumentOutOfRangeException(nameof(frequenzHz), "Die Frequenz liegt außerhalb des geplanten FT-991A-Bereichs.");
         }
 
-        // Always pads to eleven digits with invariant culture, e.g. 14074000 becomes
-        // "FA00014074000;".
-        return FormattableString.Invariant($"FA{frequenzHz:00000000000};");
+        // Always pads to the radio's nine digits with invariant culture, e.g. 14074000 becomes
+        // "FA014074000;".
+        return FormattableString.Invariant($"FA{frequenzHz:000000000};");
     }
 
     public static string LeseBetriebsart() => "MD0;";

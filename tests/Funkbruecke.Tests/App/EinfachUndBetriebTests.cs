@@ -67,7 +67,7 @@ public class EinfachUndBetriebTests
     }
 
     [AvaloniaFact]
-    public void Vfo_B_wird_gelesen_und_kopiert_und_CAT_Status_bleibt_nach_dem_Start_verbunden()
+    public void Vfo_A_wird_gesetzt_Vfo_B_gelesen_und_kopiert_und_CAT_Status_bleibt_nach_dem_Start_verbunden()
     {
         var stub = Path.Combine(SucheProjektwurzel(), "stubs", "ft991a_cat.py");
         var port = Path.Combine(TestAnwendung.DatenOrdner, "ft991a-vfo");
@@ -99,6 +99,11 @@ public class EinfachUndBetriebTests
 
             Klicke(Knopf(hauptfenster, "Split vorbereiten"));
             WarteBis(() => ansichtModell.CatMonitor[0].Befehl == "AB;" && !ansichtModell.CatBeschaeftigt);
+
+            // The radio takes the new VFO-A frequency, and the status read back shows it.
+            ansichtModell.FrequenzEingabe = "7040000";
+            Klicke(Knopf(hauptfenster, "Frequenz setzen"));
+            WarteBis(() => ansichtModell.FrequenzAnzeige.StartsWith("7.040.000 Hz"), 10);
 
             // Connected in the first seconds: once the delayed device scans are done, the status
             // tells the connection again, not a loading step.

@@ -77,6 +77,19 @@ public class TestUndDiagnoseTests
     }
 
     [AvaloniaFact]
+    public void Ein_eigenes_Fb2_Echo_wird_nur_beobachtet()
+    {
+        var hauptfenster = StarteHauptfensterBereit();
+        var ansichtModell = (MainWindowViewModel)hauptfenster.DataContext!;
+
+        ansichtModell.EmpfangsRahmenEingabe = Fb2RahmenCodec.Kodiere(Fb2RahmenArt.Paket, Fb2UebertragungsModus.ZweiFskRobust,
+            300, "JALDAVAN/P", "DK5XYZ", "Echo"u8.ToArray()).RahmenText;
+        Klicke(Knopf(hauptfenster, "Rahmen dekodieren"));
+
+        Assert.Equal("FB2-RX-Pfad beobachtet ohne produktive Folgeaktion.", ansichtModell.Diagnose.First(zeile => zeile.Bereich == "FB2-RX-Pfad").Status);
+    }
+
+    [AvaloniaFact]
     public void Ein_bei_belegtem_Kanal_zurueckgestellter_Auftrag_bleibt_faellig()
     {
         var hauptfenster = StarteHauptfensterBereit();

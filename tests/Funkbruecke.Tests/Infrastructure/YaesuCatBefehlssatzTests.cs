@@ -11,7 +11,7 @@ public sealed class YaesuCatBefehlssatzTests
     [Fact]
     public void Befehle_haben_das_Ft991a_Format()
     {
-        Assert.Equal("FA00014074000;", YaesuCatBefehlssatz.SetzeVfoAFrequenz(14_074_000));
+        Assert.Equal("FA014074000;", YaesuCatBefehlssatz.SetzeVfoAFrequenz(14_074_000));
         Assert.Equal("PC050;", YaesuCatBefehlssatz.SetzeLeistung(50));
         Assert.Equal("AC002;", YaesuCatBefehlssatz.SetzeTuner(true));
         Assert.Equal("AC000;", YaesuCatBefehlssatz.SetzeTuner(false));
